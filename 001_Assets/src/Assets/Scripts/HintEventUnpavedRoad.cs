@@ -1,0 +1,25 @@
+using UnityEngine;
+using LanleVo.Simulation;
+using KGFUtils;
+
+public class HintEventUnpavedRoad : HintEventBasicWO<WORoad>
+{
+    public HintEventUnpavedRoad(HintDescMgr hintDescMgr)
+       : base(hintDescMgr)
+    {
+
+    }
+
+    public sealed override string Key
+    {
+        get
+        {
+            return "UnpavedRoad";
+        }
+    }
+
+    public override bool IsValid(WORoad road, GameInstance gameInstance, GameUI gameUI)
+    {
+        return !road.IsPaved;
+    }
+}

@@ -1,0 +1,9 @@
+namespace LanleVo.Simulation
+{
+  internal class WOMuseum : TerrainObject
+  {
+    public WOMuseum()
+    {
+    }
+  }
+}

@@ -1,0 +1,17 @@
+using System;
+using JetBrains.Annotations;
+using LanleVo.GameMessages;
+using LanleVo.Simulation;
+using PlayerIOClient;
+using UnityEngine;
+using Random = System.Random;
+using Assert = LanleVo.Simulation.Assert;
+
+public class ClientProcessing : MonoBehaviour {
+    [UsedImplicitly]
+    public GameInstance GameInstance;
+
+    public Config Config {
+        get { return GameInstance.Game.Config; }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+#region SetHelperArrowAction Enum
+[System.Serializable]
+public enum SetHelperArrowAction { Nothing, Clear, Set }
+#endregion

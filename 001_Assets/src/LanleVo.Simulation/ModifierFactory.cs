@@ -1,0 +1,12 @@
+#region
+
+
+#endregion
+
+namespace LanleVo.Simulation {
+    public class ModifierFactory {
+
+        public ModifierFactory() {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using PlayerIOClient;
+
+public class LanleVoPlayer
+{
+	public LanleVoPlayer() {}
+
+	public string PlayerID { get; set; }
+}

@@ -1,0 +1,17 @@
+using System;
+using LanleVo.Simulation;
+using UnityEngine;
+using KGFUtils.Settings;
+using Object=UnityEngine.Object;
+
+public class BossPanel : PrincePanel 
+{
+	public BossPanel()
+	{
+		PanelType = PrincePanelType.BOSS;
+	}
+	
+	void Start () 
+	{
+	}
+}

@@ -1,0 +1,16 @@
+using KGFUtils.Settings;
+using PlayerIOClient;
+using UnityEngine;
+
+namespace LanleVo.Simulation
+{
+    class ModifierModifyValueOfGoodByPercent { }
+    class ModifierModifyNumTicksInMoveCycleByPercent { }
+    class ModifierModifyCostByPercent { }
+    class ModifierModifyCreepRadiusByPercent { }
+    class ModifierIncreaseGameLengthInHours { }
+    class ModifierIncreaseMaxHarvests { }
+    class ModifierIncreaseGold { }
+    class ModifierUnlockTutorialVillage { }
+    class ModifierSetHarvestable { }
+}

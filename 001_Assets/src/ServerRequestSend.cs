@@ -1,0 +1,8 @@
+using PlayerIOClient;
+
+public interface ServerRequestSend
+{
+    string type { get; }
+
+    bool copyToMessage(Message msg);
+}

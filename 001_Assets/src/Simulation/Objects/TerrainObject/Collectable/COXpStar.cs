@@ -1,0 +1,9 @@
+namespace LanleVo.Simulation
+{
+  class COXpStar : CollectableObject
+  {
+    public COXpStar()
+    {
+    }
+  }
+}

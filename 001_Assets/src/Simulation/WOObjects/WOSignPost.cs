@@ -1,0 +1,42 @@
+using System.Text;
+
+namespace LanleVo.Simulation
+{
+    class WOSignPost : TerrainObject
+    {
+        public WOSignPost()
+        {
+        }
+
+        public override void Save(Serializer serializer)
+        {
+            base.Save(serializer);
+        }
+
+        public override void Load(Serializer serializer, World world, MapDesc mapDesc)
+        {
+            base.Load(serializer, world, mapDesc);
+
+            if (serializer.SaveVersion >= 110)
+            {
+                return;
+            }
+
+            if (serializer.SaveVersion >= 100)
+            {
+                UseDialogInfo = true;
+                int messageCount = serializer.GetInt();
+                for (int i = 0; i < messageCount; i++)
+                {
+                    DialogInfo.Messages.Add(serializer.GetString());
+                }
+            }
+
+            if (serializer.SaveVersion >= 105)
+            {
+                bool isClassic = serializer.GetBoolean();
+                DialogInfo.SetDialogInfoType(isClassic ? DialogInfoType.Classic : DialogInfoType.Color);
+            }
+        }
+    }
+}

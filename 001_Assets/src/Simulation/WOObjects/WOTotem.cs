@@ -1,0 +1,9 @@
+namespace LanleVo.Simulation
+{
+    public class WOTotem : TerrainObject
+    {
+        public WOTotem ()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using KGFUtils.Settings;
+
+namespace LanleVo.Simulation
+{
+    class WODeco : TerrainObject
+    {
+        public WODeco() { }
+    }
+}

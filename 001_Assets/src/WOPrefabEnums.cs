@@ -1,0 +1,12 @@
+public enum WOPrefabIconStyle
+{
+    Normal,
+    Parchment,
+    Large
+}
+
+public enum WOPrefabRenderType
+{
+    Normal,
+    Frozen
+}

@@ -1,0 +1,812 @@
+namespace PlayerIOClient.Internal
+{
+	public abstract partial class identifier12
+	{
+		#region AccessTokenConnectArgs
+		public partial class identifier108 : PlayerIOClient.Internal.MPB.identifier658
+		{
+			#region Methods
+			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId)
+			{
+				if (identifier109 != null)
+				{
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier109);
+				}
+				if (identifier110 != null)
+				{
+					writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier110);
+				}
+				if (identifier111 != null)
+				{
+					writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier111);
+				}
+				if (identifier112 != null && identifier112.Count > 0)
+				{
+					foreach (string PlayerInsightSegment in identifier112)
+					{
+						if (PlayerInsightSegment != null)
+						{
+							writer.WriteTag(4, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+							writer.WriteString(PlayerInsightSegment);
+						}
+					}
+				}
+				if (identifier113 != null)
+				{
+					writer.WriteTag(5, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier113);
+				}
+				if (identifier114 != null && identifier114.Count > 0)
+				{
+					foreach (identifier12.identifier22 ClientInfo in identifier114)
+					{
+						if (ClientInfo != null)
+						{
+							writer.WriteTag(6, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+							writer.WriteMessage(ClientInfo, sizeCacheId);
+						}
+					}
+				}
+			}
+			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader)
+			{
+				int Id;
+				PlayerIOClient.Internal.MPB.identifier662 WireType;
+				while (reader.ReadHeader(out Id, out WireType))
+				switch (Id)
+				{
+					case 1:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier109 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "GameId");
+					break;
+					case 2:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier110 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(2, "AccessToken");
+					break;
+					case 3:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier111 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(3, "PartnerId");
+					break;
+					case 4:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					{
+						if (identifier112 == null)
+						identifier112 = new global::System.Collections.Generic.List<string>();
+						identifier112.Add(reader.ReadString());
+					}
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(4, "PlayerInsightSegments");
+					break;
+					case 5:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier113 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(5, "ClientAPI");
+					break;
+					case 6:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					{
+						if (identifier114 == null)
+						identifier114 = new global::System.Collections.Generic.List<identifier12.identifier22>();
+						identifier114.Add(reader.ReadMessage(new identifier12.identifier22()));
+					}
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(6, "ClientInfo");
+					break;
+					default:	reader.Skip(Id, WireType);	break;
+				}
+			}
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+				return cachedSize;
+				int size = 0;
+				if (identifier109 != null)
+				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier109);
+				if (identifier110 != null)
+				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(2) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier110);
+				if (identifier111 != null)
+				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(3) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier111);
+				if (identifier112 != null && identifier112.Count > 0)
+				foreach (string PlayerInsightSegment in identifier112)
+				{
+					if (PlayerInsightSegment != null)
+					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(4) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(PlayerInsightSegment);
+				}
+				if (identifier113 != null)
+				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(5) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier113);
+				if (identifier114 != null && identifier114.Count > 0)
+				foreach (identifier12.identifier22 ClientInfo in identifier114)
+				{
+					if (ClientInfo != null)
+					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(6) + PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(ClientInfo, sizeCacheId);
+				}
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+			#endregion
+		}
+		#endregion
+		#region AccessTokenConnectOutput
+		public class identifier115 : PlayerIOClient.Internal.MPB.identifier658
+		{
+			#region Properties
+			private string token;
+			public string identifier116
+			{
+				get
+				{
+					return token;
+				}
+				set
+				{
+					token = value;
+				}
+			}
+			private string userId;
+			public string identifier117
+			{
+				get
+				{
+					return userId;
+				}
+				set
+				{
+					userId = value;
+				}
+			}
+			private bool showBranding;
+			public bool identifier118
+			{
+				get
+				{
+					return showBranding;
+				}
+				set
+				{
+					showBranding = value;
+				}
+			}
+			private string gameFSRedirectMap;
+			public string identifier119
+			{
+				get
+				{
+					return gameFSRedirectMap;
+				}
+				set
+				{
+					gameFSRedirectMap = value;
+				}
+			}
+			private string facebookUserId;
+			public string identifier120
+			{
+				get
+				{
+					return facebookUserId;
+				}
+				set
+				{
+					facebookUserId = value;
+				}
+			}
+			private string partnerId;
+			public string identifier121
+			{
+				get
+				{
+					return partnerId;
+				}
+				set
+				{
+					partnerId = value;
+				}
+			}
+			private identifier12.identifier32 playerInsightState;
+			public identifier12.identifier32 identifier122
+			{
+				get
+				{
+					return playerInsightState;
+				}
+				set
+				{
+					playerInsightState = value;
+				}
+			}
+			#endregion
+			#region Methods
+			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId)
+			{
+				if (identifier116 != null)
+				{
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier116);
+				}
+				if (identifier117 != null)
+				{
+					writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier117);
+				}
+				if (identifier118)
+				{
+					writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.Varint);
+					writer.WriteBool(identifier118);
+				}
+				if (identifier119 != null)
+				{
+					writer.WriteTag(4, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier119);
+				}
+				if (identifier120 != null)
+				{
+					writer.WriteTag(5, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier120);
+				}
+				if (identifier121 != null)
+				{
+					writer.WriteTag(6, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier121);
+				}
+				if (identifier122 != null)
+				{
+					writer.WriteTag(7, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteMessage(identifier122, sizeCacheId);
+				}
+			}
+			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader)
+			{
+				int Id;
+				PlayerIOClient.Internal.MPB.identifier662 WireType;
+				while (reader.ReadHeader(out Id, out WireType))
+				switch (Id)
+				{
+					case 1:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier116 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "Token");
+					break;
+					case 2:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier117 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(2, "UserId");
+					break;
+					case 3:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.Varint)
+					identifier118 = reader.ReadBool();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(3, "ShowBranding");
+					break;
+					case 4:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier119 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(4, "GameFSRedirectMap");
+					break;
+					case 5:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier120 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(5, "FacebookUserId");
+					break;
+					case 6:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier121 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(6, "PartnerId");
+					break;
+					case 7:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier122 = reader.ReadMessage(new identifier12.identifier32());
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(7, "PlayerInsightState");
+					break;
+					default:	reader.Skip(Id, WireType);	break;
+				}
+			}
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+				return cachedSize;
+				int size = 0;
+				if (identifier116 != null)
+				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier116);
+				if (identifier117 != null)
+				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(2) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier117);
+				if (identifier118)
+				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(3) + PlayerIOClient.Internal.MPB.identifier683.GetBoolSize(identifier118);
+				if (identifier119 != null)
+				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(4) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier119);
+				if (identifier120 != null)
+				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(5) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier120);
+				if (identifier121 != null)
+				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(6) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier121);
+				if (identifier122 != null)
+				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(7) + PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(identifier122, sizeCacheId);
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+			#endregion
+			#region Generated
+			private object cachedSizeId;
+			private int cachedSize;
+			#endregion
+		}
+		#endregion
+		#region AccessTokenConnect
+		public abstract class identifier123<T>
+		{
+			#region Properties
+			public identifier12 Channel;
+			#endregion
+			#region Methods
+			public abstract T Convert(identifier12.identifier115 output);
+			public T Call()
+			{
+				return Convert(Channel.Call<identifier12.identifier108, identifier12.identifier115, PlayerIOError>(418, new identifier12.identifier108
+				{
+					identifier109 = GameId,
+					identifier110 = AccessToken,
+					identifier111 = PartnerId,
+					identifier112 = PlayerInsightSegments,
+					identifier113 = ClientAPI,
+					identifier114 = identifier0.Convert(ClientInfo)
+				}));
+			}
+			public void CallAsync(Callback<T> onSuccess, Callback<PlayerIOError> onError)
+			{
+				if (inUse) throw new global::System.Exception("Caller already in use");
+				inUse = true;
+				this.onSuccess = onSuccess;
+				Channel.Call<identifier12.identifier108, identifier12.identifier115, PlayerIOError>(418, new identifier12.identifier108
+				{
+					identifier109 = GameId,
+					identifier110 = AccessToken,
+					identifier111 = PartnerId,
+					identifier112 = PlayerInsightSegments,
+					identifier113 = ClientAPI,
+					identifier114 = identifier0.Convert(ClientInfo)
+				}, new Callback<identifier12.identifier115>(success), onError);
+			}
+			private void success(identifier12.identifier115 output)
+			{
+				var obj = Convert(output);
+				if (onSuccess != null) {
+					onSuccess(obj);
+				}
+			}
+			#endregion
+			#region Generated
+			private bool inUse;
+			private Callback<T> onSuccess;
+			public string GameId;
+			public string AccessToken;
+			public string PartnerId;
+			public global::System.Collections.Generic.List<string> PlayerInsightSegments;
+			public string ClientAPI;
+			public global::System.Collections.Generic.Dictionary<string, string> ClientInfo;
+			#endregion
+		}
+		#endregion
+		#region SteamConnectArgs
+		public class identifier124 : PlayerIOClient.Internal.MPB.identifier658
+		{
+			#region Properties
+			private string gameId;
+			public string identifier125
+			{
+				get
+				{
+					return gameId;
+				}
+				set
+				{
+					gameId = value;
+				}
+			}
+			private string steamAppId;
+			public string identifier126
+			{
+				get
+				{
+					return steamAppId;
+				}
+				set
+				{
+					steamAppId = value;
+				}
+			}
+			private string steamSessionTicket;
+			public string identifier127
+			{
+				get
+				{
+					return steamSessionTicket;
+				}
+				set
+				{
+					steamSessionTicket = value;
+				}
+			}
+			private global::System.Collections.Generic.List<string> playerInsightSegments;
+			public global::System.Collections.Generic.List<string> identifier128
+			{
+				get
+				{
+					return playerInsightSegments;
+				}
+				set
+				{
+					playerInsightSegments = value;
+				}
+			}
+			private string clientApi;
+			public string identifier129
+			{
+				get
+				{
+					return clientApi;
+				}
+				set
+				{
+					clientApi = value;
+				}
+			}
+			private global::System.Collections.Generic.List<identifier12.identifier22> clientInfo;
+			public global::System.Collections.Generic.List<identifier12.identifier22> identifier130
+			{
+				get
+				{
+					return clientInfo;
+				}
+				set
+				{
+					clientInfo = value;
+				}
+			}
+			#endregion
+			#region Methods
+			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId)
+			{
+				if (identifier125 != null)
+				{
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier125);
+				}
+				if (identifier126 != null)
+				{
+					writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier126);
+				}
+				if (identifier127 != null)
+				{
+					writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier127);
+				}
+				if (identifier128 != null && identifier128.Count > 0)
+				{
+					foreach (string PlayerInsightSegment in identifier128)
+					{
+						if (PlayerInsightSegment != null)
+						{
+							writer.WriteTag(4, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+							writer.WriteString(PlayerInsightSegment);
+						}
+					}
+				}
+				if (identifier129 != null)
+				{
+					writer.WriteTag(5, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier129);
+				}
+				if (identifier130 != null && identifier130.Count > 0)
+				{
+					foreach (identifier12.identifier22 ClientInfo in identifier130)
+					{
+						if (ClientInfo != null)
+						{
+							writer.WriteTag(6, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+							writer.WriteMessage(ClientInfo, sizeCacheId);
+						}
+					}
+				}
+			}
+			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader)
+			{
+				int Id;
+				PlayerIOClient.Internal.MPB.identifier662 WireType;
+				while (reader.ReadHeader(out Id, out WireType))
+				switch (Id)
+				{
+					case 1:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier125 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "GameId");
+					break;
+					case 2:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier126 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(2, "SteamAppId");
+					break;
+					case 3:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier127 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(3, "SteamSessionTicket");
+					break;
+					case 4:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					{
+						if (identifier128 == null)
+						identifier128 = new global::System.Collections.Generic.List<string>();
+						identifier128.Add(reader.ReadString());
+					}
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(4, "PlayerInsightSegments");
+					break;
+					case 5:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier129 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(5, "ClientAPI");
+					break;
+					case 6:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					{
+						if (identifier130 == null)
+						identifier130 = new global::System.Collections.Generic.List<identifier12.identifier22>();
+						identifier130.Add(reader.ReadMessage(new identifier12.identifier22()));
+					}
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(6, "ClientInfo");
+					break;
+					default:	reader.Skip(Id, WireType);	break;
+				}
+			}
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+				return cachedSize;
+				int size = 0;
+				if (identifier125 != null)
+				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier125);
+				if (identifier126 != null)
+				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier126);
+				if (identifier127 != null)
+				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier127);
+				if (identifier128 != null && identifier128.Count > 0)
+				foreach (string PlayerInsightSegment in identifier128)
+				{
+					if (PlayerInsightSegment != null)
+					size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(PlayerInsightSegment);
+				}
+				if (identifier129 != null)
+				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier129);
+				if (identifier130 != null && identifier130.Count > 0)
+				foreach (identifier12.identifier22 ClientInfo in identifier130)
+				{
+					if (ClientInfo != null)
+					size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(ClientInfo, sizeCacheId);
+				}
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+			#endregion
+			#region Generated
+			private object cachedSizeId;
+			private int cachedSize;
+			#endregion
+		}
+		#endregion
+		#region SteamConnectOutput
+		public class identifier131 : PlayerIOClient.Internal.MPB.identifier658
+		{
+			#region Properties
+			private string token;
+			public string identifier132
+			{
+				get
+				{
+					return token;
+				}
+				set
+				{
+					token = value;
+				}
+			}
+			private string userId;
+			public string identifier133
+			{
+				get
+				{
+					return userId;
+				}
+				set
+				{
+					userId = value;
+				}
+			}
+			private bool showBranding;
+			public bool identifier134
+			{
+				get
+				{
+					return showBranding;
+				}
+				set
+				{
+					showBranding = value;
+				}
+			}
+			private string gameFSRedirectMap;
+			public string identifier135
+			{
+				get
+				{
+					return gameFSRedirectMap;
+				}
+				set
+				{
+					gameFSRedirectMap = value;
+				}
+			}
+			private string partnerId;
+			public string identifier136
+			{
+				get
+				{
+					return partnerId;
+				}
+				set
+				{
+					partnerId = value;
+				}
+			}
+			private identifier12.identifier32 playerInsightState;
+			public identifier12.identifier32 identifier137
+			{
+				get
+				{
+					return playerInsightState;
+				}
+				set
+				{
+					playerInsightState = value;
+				}
+			}
+			#endregion
+			#region Methods
+			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId)
+			{
+				if (identifier132 != null)
+				{
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier132);
+				}
+				if (identifier133 != null)
+				{
+					writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier133);
+				}
+				if (identifier134)
+				{
+					writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.Varint);
+					writer.WriteBool(identifier134);
+				}
+				if (identifier135 != null)
+				{
+					writer.WriteTag(4, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier135);
+				}
+				if (identifier136 != null)
+				{
+					writer.WriteTag(5, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteString(identifier136);
+				}
+				if (identifier137 != null)
+				{
+					writer.WriteTag(6, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteMessage(identifier137, sizeCacheId);
+				}
+			}
+			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader)
+			{
+				int Id;
+				PlayerIOClient.Internal.MPB.identifier662 WireType;
+				while (reader.ReadHeader(out Id, out WireType))
+				switch (Id)
+				{
+					case 1:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier132 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "Token");
+					break;
+					case 2:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier133 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(2, "UserId");
+					break;
+					case 3:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.Varint)
+					identifier134 = reader.ReadBool();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(3, "ShowBranding");
+					break;
+					case 4:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier135 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(4, "GameFSRedirectMap");
+					break;
+					case 5:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier136 = reader.ReadString();
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(5, "PartnerId");
+					break;
+					case 6:
+					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					identifier137 = reader.ReadMessage(new identifier12.identifier32());
+					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(6, "PlayerInsightState");
+					break;
+					default:	reader.Skip(Id, WireType);	break;
+				}
+			}
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+				return cachedSize;
+				int size = 0;
+				if (identifier132 != null)
+				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier132);
+				if (identifier133 != null)
+				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier133);
+				if (identifier134)
+				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetBoolSize(identifier134);
+				if (identifier135 != null)
+				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier135);
+				if (identifier136 != null)
+				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier136);
+				if (identifier137 != null)
+				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(identifier137, sizeCacheId);
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+			#endregion
+			#region Generated
+			private object cachedSizeId;
+			private int cachedSize;
+			#endregion
+		}
+		#endregion
+		#region SteamConnect
+		public abstract partial class identifier138<T>
+		{
+			#region Properties
+			public identifier12 Channel;
+			#endregion
+			#region Methods
+			public abstract T Convert(identifier12.identifier131 output);
+			public T Call()
+			{
+				return Convert(Channel.Call<identifier12.identifier124, identifier12.identifier131, PlayerIOError>(421, new identifier12.identifier124
+				{
+					identifier125 = GameId,
+					identifier126 = SteamAppId,
+					identifier127 = SteamSessionTicket,
+					identifier128 = PlayerInsightSegments,
+					identifier129 = ClientAPI,
+					identifier130 = identifier0.Convert(ClientInfo)
+				}));
+			}
+			#endregion
+			#region Generated
+			private bool inUse;
+			private Callback<T> onSuccess;
+			public string GameId;
+			public string SteamAppId;
+			public string SteamSessionTicket;
+			public global::System.Collections.Generic.List<string> PlayerInsightSegments;
+			public string ClientAPI;
+			public global::System.Collections.Generic.Dictionary<string, string> ClientInfo;
+			#endregion
+		}
+		#endregion
+	}
+}
