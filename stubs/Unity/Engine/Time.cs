@@ -12,12 +12,13 @@ namespace UnityEngine
 		// When above zero, each frame lasts 1/captureFramerate seconds whatever time really passed.
 		public static int captureFramerate { get; set; }
 
-		// Feed: starts the next frame, realDeltaTime seconds after the last; also starts the frame's input.
+		// Feed: starts the next frame, realDeltaTime seconds after the last; also starts the frame's input and GUI layout.
 		public static void NextFrame(float realDeltaTime)
 		{
 			_deltaTime = captureFramerate > 0 ? 1f / captureFramerate : realDeltaTime;
 			_time += _deltaTime;
 			Input.NextFrame();
+			GUILayoutUtility.BeginGUI();
 		}
 	}
 }

@@ -1,0 +1,95 @@
+// Stands in for the Unity engine: UnityEngine.WWW. A real download (HttpClient; file:// URLs read the file) that starts
+// when made; a coroutine that yields it goes on once isDone.
+using System;
+using System.Collections;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public sealed class WWW
+	{
+		private static readonly HttpClient _client = new HttpClient();
+
+		private readonly Task _download;
+		private byte[] _bytes = new byte[0];
+		private string _error;
+
+		public WWW(string url)
+		{
+			this.url = url;
+			_download = Download(new HttpRequestMessage(HttpMethod.Get, url));
+		}
+
+		public WWW(string url, byte[] postData, Hashtable headers)
+		{
+			this.url = url;
+			HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url);
+			request.Content = new ByteArrayContent(postData);
+			if (headers != null)
+			{
+				foreach (DictionaryEntry header in headers)
+				{
+					string name = header.Key.ToString();
+					string value = header.Value == null ? string.Empty : header.Value.ToString();
+					if (!request.Headers.TryAddWithoutValidation(name, value))
+						request.Content.Headers.TryAddWithoutValidation(name, value);
+				}
+			}
+			_download = Download(request);
+		}
+
+		public string url { get; private set; }
+
+		public bool isDone { get { return _download.IsCompleted; } }
+
+		// Null when the download succeeded; else what went wrong, e.g. "404 Not Found".
+		public string error
+		{
+			get { Wait(); return _error; }
+		}
+
+		public byte[] bytes
+		{
+			get { Wait(); return _bytes; }
+		}
+
+		public string text
+		{
+			get { Wait(); return Encoding.UTF8.GetString(_bytes); }
+		}
+
+		private void Wait()
+		{
+			_download.Wait();
+		}
+
+		private async Task Download(HttpRequestMessage request)
+		{
+			try
+			{
+				if (request.RequestUri.IsFile)
+				{
+					_bytes = await File.ReadAllBytesAsync(request.RequestUri.LocalPath).ConfigureAwait(false);
+					return;
+				}
+				using (HttpResponseMessage response = await _client.SendAsync(request).ConfigureAwait(false))
+				{
+					_bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+					if (!response.IsSuccessStatusCode)
+						_error = (int)response.StatusCode + " " + response.ReasonPhrase;
+				}
+			}
+			catch (Exception e)
+			{
+				_error = e.InnerException != null ? e.InnerException.Message : e.Message;
+			}
+			finally
+			{
+				request.Dispose();
+			}
+		}
+	}
+}
