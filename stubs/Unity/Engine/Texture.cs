@@ -1,0 +1,59 @@
+// Stands in for the Unity engine's textures: Texture, Texture2D, RenderTexture. They keep their size and
+// format; nothing is drawn, so there are no pixels to upload or read back.
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+		public int width { get; internal set; }
+		public int height { get; internal set; }
+	}
+
+	public sealed class Texture2D : Texture
+	{
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true)
+		{
+		}
+
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		{
+			this.width = width;
+			this.height = height;
+			this.format = format;
+		}
+
+		public TextureFormat format { get; private set; }
+
+		public void Apply(bool updateMipmaps)
+		{
+		}
+
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+		}
+	}
+
+	public sealed class RenderTexture : Texture
+	{
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+		{
+			this.width = width;
+			this.height = height;
+			this.depth = depth;
+			this.format = format;
+		}
+
+		// The texture cameras and ReadPixels work on when set; null is the screen.
+		public static RenderTexture active { get; set; }
+
+		public int depth { get; private set; }
+		public RenderTextureFormat format { get; private set; }
+
+		public void Create()
+		{
+		}
+
+		public void Release()
+		{
+		}
+	}
+}
