@@ -8,6 +8,15 @@ namespace UnityEngine
 			this.text = text;
 		}
 
+		public GUIContent(string text, Texture image, string tooltip)
+		{
+			this.text = text;
+			this.image = image;
+			this.tooltip = tooltip;
+		}
+
 		public string text { get; set; }
+		public Texture image { get; set; }
+		public string tooltip { get; set; }
 	}
 }

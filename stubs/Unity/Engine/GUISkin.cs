@@ -1,7 +1,7 @@
 // Stands in for the Unity engine: UnityEngine.GUISkin (the styles of the immediate-mode GUI).
 namespace UnityEngine
 {
-	public class GUISkin
+	public class GUISkin : ScriptableObject
 	{
 		private GUIStyle _box = new GUIStyle { name = "box" };
 		private GUIStyle _textArea = new GUIStyle { name = "textarea" };

@@ -61,6 +61,46 @@ namespace UnityEngine
 			get { Wait(); return Encoding.UTF8.GetString(_bytes); }
 		}
 
+		// Sizes the texture to the downloaded PNG or JPEG (nothing is drawn, so the pixels are not kept); anything
+		// else gives Unity's 8x8 "no image" texture.
+		public void LoadImageIntoTexture(Texture2D tex)
+		{
+			byte[] data = bytes;
+			int width = 8;
+			int height = 8;
+			if (data.Length >= 24 && data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G')
+			{
+				width = BigEndian(data, 16, 4);
+				height = BigEndian(data, 20, 4);
+			}
+			else if (data.Length >= 4 && data[0] == 0xFF && data[1] == 0xD8)
+			{
+				// Walk the JPEG segments to the start-of-frame marker that holds the size.
+				int pos = 2;
+				while (pos + 9 < data.Length && data[pos] == 0xFF)
+				{
+					byte marker = data[pos + 1];
+					if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+					{
+						height = BigEndian(data, pos + 5, 2);
+						width = BigEndian(data, pos + 7, 2);
+						break;
+					}
+					pos += 2 + BigEndian(data, pos + 2, 2);
+				}
+			}
+			tex.width = width;
+			tex.height = height;
+		}
+
+		private static int BigEndian(byte[] data, int offset, int count)
+		{
+			int value = 0;
+			for (int i = 0; i < count; i++)
+				value = (value << 8) | data[offset + i];
+			return value;
+		}
+
 		private void Wait()
 		{
 			_download.Wait();
