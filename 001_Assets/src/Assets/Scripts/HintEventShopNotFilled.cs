@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using LanleVo.Simulation;
-using KGFUtils;
 
 public class HintEventShopNotFilled : HintEvent
 {

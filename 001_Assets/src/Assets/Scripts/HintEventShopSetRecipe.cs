@@ -1,6 +1,5 @@
 using UnityEngine;
 using LanleVo.Simulation;
-using KGFUtils;
 
 public class HintEventShopSetRecipe : HintEvent
 {

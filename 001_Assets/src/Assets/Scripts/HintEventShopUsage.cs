@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using LanleVo.Simulation;
-using KGFUtils;
 
 public class HintEventShopUsage : HintEvent
 {

@@ -1,5 +1,4 @@
 using LanleVo.Simulation;
-using KGFUtils;
 
 public class HintGoalCraftGood : HintGoal
 {

@@ -1,5 +1,4 @@
 using LanleVo.Simulation;
-using KGFUtils;
 using UnityEngine;
 
 public class HintGoalDeliverIceTower2 : HintGoalDeliverIceTower

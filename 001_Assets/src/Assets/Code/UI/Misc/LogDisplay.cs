@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using KGFMessageBox;
 using Debug = UnityEngine.Debug;
 using JetBrains.Annotations;
 using UnityEngine;

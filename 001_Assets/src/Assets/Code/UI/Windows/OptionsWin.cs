@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using JetBrains.Annotations;
-using PopupManager = KGFMessageBox.PopupManager;
 
 public class OptionsWin : Window
 {
@@ -42,7 +41,7 @@ public class OptionsWin : Window
 			PopupManager.ShowMessageBox("Observer link created",
 				"An observer link has been copied to your clipboard!  Share your map with friends!",
 				() => { },
-				KGFMessageBox.PopupPriority.Normal,
+				PopupPriority.Normal,
 				"ok");
 		}
 	}

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using KGFClientProjectUtility;
 using LanleVo.Simulation;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Leap;
 using System.Collections.Generic;
 using LanleVo.Common;
 

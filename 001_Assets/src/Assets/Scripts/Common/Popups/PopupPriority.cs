@@ -1,0 +1,7 @@
+/// Which popups WindowMgr.QueuePopup shows first.
+public enum PopupPriority
+{
+    Normal,
+    High,
+    Max
+}
