@@ -207,6 +207,11 @@ public abstract class EZAnimation
 		return new Vector3(interp(time, start.x, delta.x, duration), interp(time, start.y, delta.y, duration), interp(time, start.z, delta.z, duration));
 	}
 
+	protected static Color Difference(Color a, Color b)
+	{
+		return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
+	}
+
 	protected static Color Interpolate(Interpolator interp, float time, Color start, Color delta, float duration)
 	{
 		return new Color(interp(time, start.r, delta.r, duration), interp(time, start.g, delta.g, duration),
@@ -377,7 +382,7 @@ public class FadeSpriteAlpha : EZAnimation
 		anim.sprite = sprite;
 		anim.m_mode = mode;
 		anim.start = mode == ANIM_MODE.FromTo ? begin : sprite.Color;
-		anim.delta = mode == ANIM_MODE.By ? dest : dest - anim.start;
+		anim.delta = mode == ANIM_MODE.By ? dest : Difference(dest, anim.start);
 		anim.interpolator = interp;
 		anim.duration = dur;
 		anim.m_wait = delay;
@@ -413,7 +418,7 @@ public class FadeTextAlpha : EZAnimation
 		anim.text = text;
 		anim.m_mode = mode;
 		anim.start = mode == ANIM_MODE.FromTo ? begin : text.Color;
-		anim.delta = mode == ANIM_MODE.By ? dest : dest - anim.start;
+		anim.delta = mode == ANIM_MODE.By ? dest : Difference(dest, anim.start);
 		anim.interpolator = interp;
 		anim.duration = dur;
 		anim.m_wait = delay;

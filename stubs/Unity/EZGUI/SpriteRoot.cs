@@ -178,7 +178,7 @@ public abstract class SpriteBase : SpriteRoot
 			return;
 		curAnim = anim;
 		playInReverse = false;
-		curFrame = Mathf.Clamp(frame, 0, Math.Max(anim.GetFrameCount() - 1, 0));
+		curFrame = Math.Max(Math.Min(frame, anim.GetFrameCount() - 1), 0);
 		frameTimer = 0;
 		animating = anim.GetFrameCount() > 0;
 	}
@@ -253,7 +253,7 @@ public abstract class SpriteBase : SpriteRoot
 					curFrame = playInReverse ? curAnim.GetFrameCount() - 1 : 0;
 					continue;
 				}
-				curFrame = Mathf.Clamp(curFrame, 0, curAnim.GetFrameCount() - 1);
+				curFrame = Math.Max(Math.Min(curFrame, curAnim.GetFrameCount() - 1), 0);
 				animating = false;
 				if (_animCompleteDelegate != null)
 					_animCompleteDelegate(this);

@@ -139,7 +139,7 @@ public class SpriteText : MonoBehaviour, IUseCamera
 
 	public Vector2 BottomRight
 	{
-		get { return TopLeft + new Vector2(PixelSize.x, -PixelSize.y); }
+		get { return new Vector2(TopLeft.x + PixelSize.x, TopLeft.y - PixelSize.y); }
 	}
 
 	// World position just before the character at charIndex.

@@ -1,6 +1,7 @@
 // Stands in for the EZ GUI kit: UIManager, which turns the mouse into pointer events each frame. It
 // raycasts through its UI cameras, hands each event to the control under the pointer and to its pointer
 // listeners, and keeps the keyboard focus.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -63,7 +64,7 @@ public class UIManager : MonoBehaviour
 	public void AddCamera(Camera cam, LayerMask mask, float depth, int index)
 	{
 		var list = new List<EZCameraSettings>(uiCameras);
-		list.Insert(Mathf.Clamp(index, 0, list.Count), new EZCameraSettings { camera = cam, mask = mask, rayDepth = depth });
+		list.Insert(Math.Max(Math.Min(index, list.Count), 0), new EZCameraSettings { camera = cam, mask = mask, rayDepth = depth });
 		uiCameras = list.ToArray();
 	}
 

@@ -79,8 +79,8 @@ public class UIListItemContainer : ControlBase, IUIListObject
 			else
 				continue;
 			Vector3 offset = c.transform.position - transform.position;
-			tl += new Vector2(offset.x, offset.y);
-			br += new Vector2(offset.x, offset.y);
+			tl = new Vector2(tl.x + offset.x, tl.y + offset.y);
+			br = new Vector2(br.x + offset.x, br.y + offset.y);
 			topLeftEdge = any ? new Vector2(Mathf.Min(topLeftEdge.x, tl.x), Mathf.Max(topLeftEdge.y, tl.y)) : tl;
 			bottomRightEdge = any ? new Vector2(Mathf.Max(bottomRightEdge.x, br.x), Mathf.Min(bottomRightEdge.y, br.y)) : br;
 			any = true;
