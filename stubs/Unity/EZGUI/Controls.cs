@@ -125,6 +125,12 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 	protected EZInputDelegate inputDelegate;
 	protected EZValueChangedDelegate changeDelegate;
 
+	// The game's copy of EZ GUI named the control's object this way too.
+	public GameObject GameObject
+	{
+		get { return gameObject; }
+	}
+
 	public virtual string Text
 	{
 		get { return spriteText != null ? spriteText.Text : m_text; }
