@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
+using Channel = PlayerIOClient.Internal.identifier12;
 
 namespace PlayerIOClient.Internal
 {
-	public abstract partial class Channel
+	public abstract partial class identifier12
 	{		
 		#region References used by other classes
 		public abstract class ConfigProvider<T>
@@ -125,7 +126,7 @@ namespace PlayerIOClient.Internal
 			  set { providerArguments = value; }
 			}
 
-			public void Serialize(MPB.CodeOutputStream writer, object sizeCacheId)
+			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
 			{
 				if(Provider != null)
 				{
@@ -145,10 +146,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.CodeInputStream reader)
+			public void Deserialize(MPB.identifier682 reader)
 			{
 				int field;
-				MPB.WireType wf;
+				MPB.identifier662 wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -219,7 +220,7 @@ namespace PlayerIOClient.Internal
 			  set { vaultContents = value; }
 			}
 
-			public void Serialize(MPB.CodeOutputStream writer, object sizeCacheId)
+			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
 			{
 				if(ProviderResults != null && ProviderResults.Count > 0)
 				{
@@ -239,10 +240,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.CodeInputStream reader)
+			public void Deserialize(MPB.identifier682 reader)
 			{
 				int field;
-				MPB.WireType wf;
+				MPB.identifier662 wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -355,7 +356,7 @@ namespace PlayerIOClient.Internal
 			  set { count = value; }
 			}
 
-			public void Serialize(MPB.CodeOutputStream writer, object sizeCacheId)
+			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
 			{
 				if(Key != null)
 				{
@@ -369,10 +370,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.CodeInputStream reader)
+			public void Deserialize(MPB.identifier682 reader)
 			{
 				int field;
-				MPB.WireType wf;
+				MPB.identifier662 wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -422,14 +423,14 @@ namespace PlayerIOClient.Internal
 			private object cachedSizeId;
 			private int cachedSize;
 
-			public void Serialize(MPB.CodeOutputStream writer, object sizeCacheId)
+			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
 			{
 			}
 			
-			public void Deserialize(MPB.CodeInputStream reader)
+			public void Deserialize(MPB.identifier682 reader)
 			{
 				int field;
-				MPB.WireType wf;
+				MPB.identifier662 wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					reader.Skip(field, wf);
@@ -500,7 +501,7 @@ namespace PlayerIOClient.Internal
 			  set { partnerId = value; }
 			}
 
-			public void Serialize(MPB.CodeOutputStream writer, object sizeCacheId)
+			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
 			{
 				if(PartnerId != null)
 				{
@@ -509,10 +510,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.CodeInputStream reader)
+			public void Deserialize(MPB.identifier682 reader)
 			{
 				int field;
-				MPB.WireType wf;
+				MPB.identifier662 wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -552,14 +553,14 @@ namespace PlayerIOClient.Internal
 			private object cachedSizeId;
 			private int cachedSize;
 
-			public void Serialize(MPB.CodeOutputStream writer, object sizeCacheId)
+			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
 			{
 			}
 			
-			public void Deserialize(MPB.CodeInputStream reader)
+			public void Deserialize(MPB.identifier682 reader)
 			{
 				int field;
-				MPB.WireType wf;
+				MPB.identifier662 wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					reader.Skip(field, wf);
@@ -585,14 +586,14 @@ namespace PlayerIOClient.Internal
 			private object cachedSizeId;
 			private int cachedSize;
 
-			public void Serialize(MPB.CodeOutputStream writer, object sizeCacheId)
+			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
 			{
 			}
 			
-			public void Deserialize(MPB.CodeInputStream reader)
+			public void Deserialize(MPB.identifier682 reader)
 			{
 				int field;
-				MPB.WireType wf;
+				MPB.identifier662 wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					reader.Skip(field, wf);
@@ -623,7 +624,7 @@ namespace PlayerIOClient.Internal
 			  set { state = value; }
 			}
 
-			public void Serialize(MPB.CodeOutputStream writer, object sizeCacheId)
+			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
 			{
 				if(State != null)
 				{
@@ -632,10 +633,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.CodeInputStream reader)
+			public void Deserialize(MPB.identifier682 reader)
 			{
 				int field;
-				MPB.WireType wf;
+				MPB.identifier662 wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -721,7 +722,7 @@ namespace PlayerIOClient.Internal
 			  set { segments = value; }
 			}
 
-			public void Serialize(MPB.CodeOutputStream writer, object sizeCacheId)
+			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
 			{
 				if(Segments != null && Segments.Count > 0)
 				{
@@ -736,10 +737,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.CodeInputStream reader)
+			public void Deserialize(MPB.identifier682 reader)
 			{
 				int field;
-				MPB.WireType wf;
+				MPB.identifier662 wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -793,7 +794,7 @@ namespace PlayerIOClient.Internal
 			  set { state = value; }
 			}
 
-			public void Serialize(MPB.CodeOutputStream writer, object sizeCacheId)
+			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
 			{
 				if(State != null)
 				{
@@ -802,10 +803,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.CodeInputStream reader)
+			public void Deserialize(MPB.identifier682 reader)
 			{
 				int field;
-				MPB.WireType wf;
+				MPB.identifier662 wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -899,7 +900,7 @@ namespace PlayerIOClient.Internal
 			  set { invitationChannel = value; }
 			}
 
-			public void Serialize(MPB.CodeOutputStream writer, object sizeCacheId)
+			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
 			{
 				if(InvitingUserId != null)
 				{
@@ -913,10 +914,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.CodeInputStream reader)
+			public void Deserialize(MPB.identifier682 reader)
 			{
 				int field;
-				MPB.WireType wf;
+				MPB.identifier662 wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -966,14 +967,14 @@ namespace PlayerIOClient.Internal
 			private object cachedSizeId;
 			private int cachedSize;
 
-			public void Serialize(MPB.CodeOutputStream writer, object sizeCacheId)
+			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
 			{
 			}
 			
-			public void Deserialize(MPB.CodeInputStream reader)
+			public void Deserialize(MPB.identifier682 reader)
 			{
 				int field;
-				MPB.WireType wf;
+				MPB.identifier662 wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					reader.Skip(field, wf);

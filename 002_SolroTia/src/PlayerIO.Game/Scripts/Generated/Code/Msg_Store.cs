@@ -5,8 +5,9 @@ namespace PlayerIOClient.Internal
     using PlayerIOClient.Internal;
     using System;
     using System.Collections.Generic;
+    using Connection = PlayerIOClient.Internal.identifier12;
 
-    public abstract partial class Connection
+    public abstract partial class identifier12
     {
     			public class Msg_SpendCurrency : Internal.MPB.IMessage
 			{
@@ -22,7 +23,7 @@ namespace PlayerIOClient.Internal
     			public string Reason { get { return this.mf; } set { this.mf = value; } }
     
     
-    			public void Serialize(Internal.MPB.Writer writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
     			{
     				if (this.Amount != 0)
     				{
@@ -37,10 +38,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.Reader reader)
+                public void Deserialize(Internal.MPB.identifier682 reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.WireType wireType;
+                    Internal.MPB.identifier662 wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -223,7 +224,7 @@ namespace PlayerIOClient.Internal
     			public Connection.PlayerObjectList VaultContents { get { return this.mg; } set { this.mg = value; } }
     
     
-    			public void Serialize(Internal.MPB.Writer writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
     			{
     				if (this.VaultContents != null)
     				{
@@ -232,10 +233,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.Reader reader)
+                public void Deserialize(Internal.MPB.identifier682 reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.WireType wireType;
+                    Internal.MPB.identifier662 wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -292,7 +293,7 @@ namespace PlayerIOClient.Internal
     			public bool StoreItems { get { return this.mi; } set { this.mi = value; } }
     
     
-    			public void Serialize(Internal.MPB.Writer writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
     			{
     				if (this.Items != null && this.Items.Count > 0)
                     {
@@ -313,10 +314,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.Reader reader)
+                public void Deserialize(Internal.MPB.identifier682 reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.WireType wireType;
+                    Internal.MPB.identifier662 wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -400,7 +401,7 @@ namespace PlayerIOClient.Internal
     			public System.Collections.Generic.List<Connection.Msg_ValueObject> Payload { get { return this.mk; } set { this.mk = value; } }
     
     
-    			public void Serialize(Internal.MPB.Writer writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
     			{
     				if (this.ItemKey != null)
     				{
@@ -421,10 +422,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.Reader reader)
+                public void Deserialize(Internal.MPB.identifier682 reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.WireType wireType;
+                    Internal.MPB.identifier662 wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -504,7 +505,7 @@ namespace PlayerIOClient.Internal
     			public Connection.PlayerObjectList VaultContents { get { return this.ml; } set { this.ml = value; } }
     
     
-    			public void Serialize(Internal.MPB.Writer writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
     			{
     				if (this.VaultContents != null)
     				{
@@ -513,10 +514,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.Reader reader)
+                public void Deserialize(Internal.MPB.identifier682 reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.WireType wireType;
+                    Internal.MPB.identifier662 wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -615,7 +616,7 @@ namespace PlayerIOClient.Internal
     			public System.Collections.Generic.List<Connection.Msg_KeyValuePair> Items { get { return this.mm; } set { this.mm = value; } }
     
     
-    			public void Serialize(Internal.MPB.Writer writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
     			{
     				if (this.Items != null && this.Items.Count > 0)
                     {
@@ -630,10 +631,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.Reader reader)
+                public void Deserialize(Internal.MPB.identifier682 reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.WireType wireType;
+                    Internal.MPB.identifier662 wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -697,7 +698,7 @@ namespace PlayerIOClient.Internal
     			public Connection.PlayerObjectList VaultContents { get { return this.mn; } set { this.mn = value; } }
     
     
-    			public void Serialize(Internal.MPB.Writer writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
     			{
     				if (this.VaultContents != null)
     				{
@@ -706,10 +707,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.Reader reader)
+                public void Deserialize(Internal.MPB.identifier682 reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.WireType wireType;
+                    Internal.MPB.identifier662 wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -814,7 +815,7 @@ namespace PlayerIOClient.Internal
     			public System.Collections.Generic.List<Connection.Msg_KeyValuePair> Items { get { return this.mq; } set { this.mq = value; } }
     
     
-    			public void Serialize(Internal.MPB.Writer writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
     			{
     				if (this.Provider != null)
     				{
@@ -847,10 +848,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.Reader reader)
+                public void Deserialize(Internal.MPB.identifier682 reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.WireType wireType;
+                    Internal.MPB.identifier662 wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -957,7 +958,7 @@ namespace PlayerIOClient.Internal
     			public System.Collections.Generic.List<Connection.Msg_KeyValue> ProviderArguments { get { return this.mr; } set { this.mr = value; } }
     
     
-    			public void Serialize(Internal.MPB.Writer writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
     			{
     				if (this.ProviderArguments != null && this.ProviderArguments.Count > 0)
                     {
@@ -972,10 +973,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.Reader reader)
+                public void Deserialize(Internal.MPB.identifier682 reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.WireType wireType;
+                    Internal.MPB.identifier662 wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)

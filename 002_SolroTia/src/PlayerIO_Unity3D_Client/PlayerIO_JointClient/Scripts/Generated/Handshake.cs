@@ -4,10 +4,14 @@ using System.Linq;
 using System.Text;
 using PlayerIOClient;
 using PlayerIOClient.Internal.MPB;
+using ApiChannel = PlayerIOClient.Internal.identifier12;
+using MessageWriter = PlayerIOClient.Internal.MPB.identifier684;
+using MessageReader = PlayerIOClient.Internal.MPB.identifier682;
+using WireType = PlayerIOClient.Internal.MPB.identifier662;
 
 namespace PlayerIOClient.Internal 
 {
-    public abstract partial class ApiChannel 
+    public abstract partial class identifier12
     {
         public partial class KeyValue : IMessage
         {

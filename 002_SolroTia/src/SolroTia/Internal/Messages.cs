@@ -1,0 +1,1048 @@
+using System;
+using System.Collections.Generic;
+using PlayerIOClient.Internal.MPB;
+
+namespace PlayerIOClient.Internal
+{
+	// Messages and message halves that the callers name and no file held, written from their callers and twins.
+	public abstract partial class identifier12
+	{
+		public class ConnectArgs : IMessage
+		{
+			private object cachedSizeId;
+			private int cachedSize;
+			public string GameId { get; set; }
+			public string ConnectionId { get; set; }
+			public string UserId { get; set; }
+			public string Auth { get; set; }
+			public string PartnerId { get; set; }
+			public List<string> PlayerInsightSegments { get; set; }
+			public string ClientAPI { get; set; }
+			public List<KeyValue> ClientInfo { get; set; }
+
+			public void Serialize(identifier684 writer, object sizeCacheId)
+			{
+				if (GameId != null)
+				{
+					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteString(GameId);
+				}
+				if (ConnectionId != null)
+				{
+					writer.WriteTag(2, identifier662.LengthDelimited);
+					writer.WriteString(ConnectionId);
+				}
+				if (UserId != null)
+				{
+					writer.WriteTag(3, identifier662.LengthDelimited);
+					writer.WriteString(UserId);
+				}
+				if (Auth != null)
+				{
+					writer.WriteTag(4, identifier662.LengthDelimited);
+					writer.WriteString(Auth);
+				}
+				if (PartnerId != null)
+				{
+					writer.WriteTag(5, identifier662.LengthDelimited);
+					writer.WriteString(PartnerId);
+				}
+				if (PlayerInsightSegments != null)
+					foreach (string item in PlayerInsightSegments)
+					{
+						writer.WriteTag(6, identifier662.LengthDelimited);
+						writer.WriteString(item);
+					}
+				if (ClientAPI != null)
+				{
+					writer.WriteTag(7, identifier662.LengthDelimited);
+					writer.WriteString(ClientAPI);
+				}
+				if (ClientInfo != null)
+					foreach (KeyValue item in ClientInfo)
+					{
+						writer.WriteTag(8, identifier662.LengthDelimited);
+						writer.WriteMessage(item, sizeCacheId);
+					}
+			}
+
+			public void Deserialize(identifier682 reader)
+			{
+				int field;
+				identifier662 wireType;
+				while (reader.ReadHeader(out field, out wireType))
+				{
+					switch (field)
+					{
+						case 1:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(1, "GameId");
+							GameId = reader.ReadString();
+							break;
+						case 2:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(2, "ConnectionId");
+							ConnectionId = reader.ReadString();
+							break;
+						case 3:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(3, "UserId");
+							UserId = reader.ReadString();
+							break;
+						case 4:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(4, "Auth");
+							Auth = reader.ReadString();
+							break;
+						case 5:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(5, "PartnerId");
+							PartnerId = reader.ReadString();
+							break;
+						case 6:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(6, "PlayerInsightSegments");
+							if (PlayerInsightSegments == null)
+								PlayerInsightSegments = new List<string>();
+							PlayerInsightSegments.Add(reader.ReadString());
+							break;
+						case 7:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(7, "ClientAPI");
+							ClientAPI = reader.ReadString();
+							break;
+						case 8:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(8, "ClientInfo");
+							if (ClientInfo == null)
+								ClientInfo = new List<KeyValue>();
+							ClientInfo.Add(reader.ReadMessage(new KeyValue()));
+							break;
+						default:
+							reader.Skip(field, wireType);
+							break;
+					}
+				}
+			}
+
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+					return cachedSize;
+				int size = 0;
+				if (GameId != null)
+					size += identifier683.GetTagSize(1) + identifier683.GetStringSize(GameId);
+				if (ConnectionId != null)
+					size += identifier683.GetTagSize(2) + identifier683.GetStringSize(ConnectionId);
+				if (UserId != null)
+					size += identifier683.GetTagSize(3) + identifier683.GetStringSize(UserId);
+				if (Auth != null)
+					size += identifier683.GetTagSize(4) + identifier683.GetStringSize(Auth);
+				if (PartnerId != null)
+					size += identifier683.GetTagSize(5) + identifier683.GetStringSize(PartnerId);
+				if (PlayerInsightSegments != null)
+					foreach (string item in PlayerInsightSegments)
+						size += identifier683.GetTagSize(6) + identifier683.GetStringSize(item);
+				if (ClientAPI != null)
+					size += identifier683.GetTagSize(7) + identifier683.GetStringSize(ClientAPI);
+				if (ClientInfo != null)
+					foreach (KeyValue item in ClientInfo)
+						size += identifier683.GetTagSize(8) + identifier683.GetMessageSize(item, sizeCacheId);
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+		}
+
+		public partial class identifier81
+		{
+
+			public void Serialize(identifier684 writer, object sizeCacheId)
+			{
+				if (identifier82 != 0)
+				{
+					writer.WriteTag(1, identifier662.Varint);
+					writer.WriteInt32(identifier82);
+				}
+				if (identifier83 != null)
+				{
+					writer.WriteTag(2, identifier662.LengthDelimited);
+					writer.WriteString(identifier83);
+				}
+				if (identifier84 != null)
+				{
+					writer.WriteTag(3, identifier662.LengthDelimited);
+					writer.WriteString(identifier84);
+				}
+				if (cu != null)
+				{
+					writer.WriteTag(4, identifier662.LengthDelimited);
+					writer.WriteString(cu);
+				}
+				if (cv != null)
+				{
+					writer.WriteTag(5, identifier662.LengthDelimited);
+					writer.WriteString(cv);
+				}
+				if (cw != null)
+				{
+					writer.WriteTag(6, identifier662.LengthDelimited);
+					writer.WriteString(cw);
+				}
+			}
+
+			public void Deserialize(identifier682 reader)
+			{
+				int field;
+				identifier662 wireType;
+				while (reader.ReadHeader(out field, out wireType))
+				{
+					switch (field)
+					{
+						case 1:
+							if (wireType != identifier662.Varint)
+								throw new identifier677.identifier678(1, "ErrorCode");
+							identifier82 = reader.ReadInt32();
+							break;
+						case 2:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(2, "Message");
+							identifier83 = reader.ReadString();
+							break;
+						case 3:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(3, "UsernameError");
+							identifier84 = reader.ReadString();
+							break;
+						case 4:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(4, "PasswordError");
+							cu = reader.ReadString();
+							break;
+						case 5:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(5, "EmailError");
+							cv = reader.ReadString();
+							break;
+						case 6:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(6, "CaptchaError");
+							cw = reader.ReadString();
+							break;
+						default:
+							reader.Skip(field, wireType);
+							break;
+					}
+				}
+			}
+
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+					return cachedSize;
+				int size = 0;
+				if (identifier82 != 0)
+					size += identifier683.GetTagSize(1) + identifier683.GetInt32Size(identifier82);
+				if (identifier83 != null)
+					size += identifier683.GetTagSize(2) + identifier683.GetStringSize(identifier83);
+				if (identifier84 != null)
+					size += identifier683.GetTagSize(3) + identifier683.GetStringSize(identifier84);
+				if (cu != null)
+					size += identifier683.GetTagSize(4) + identifier683.GetStringSize(cu);
+				if (cv != null)
+					size += identifier683.GetTagSize(5) + identifier683.GetStringSize(cv);
+				if (cw != null)
+					size += identifier683.GetTagSize(6) + identifier683.GetStringSize(cw);
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+		}
+
+		public partial class identifier108
+		{
+			private object cachedSizeId;
+			private int cachedSize;
+			public string identifier109 { get; set; }
+			public string identifier110 { get; set; }
+			public string identifier111 { get; set; }
+			public List<string> identifier112 { get; set; }
+			public string identifier113 { get; set; }
+			public List<identifier22> identifier114 { get; set; }
+		}
+
+		public class identifier155 : identifier658
+		{
+			private object cachedSizeId;
+			private int cachedSize;
+			public string identifier156 { get; set; }
+			public int identifier157 { get; set; }
+
+			public void Serialize(identifier684 writer, object sizeCacheId)
+			{
+				if (identifier156 != null)
+				{
+					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteString(identifier156);
+				}
+				if (identifier157 != 0)
+				{
+					writer.WriteTag(2, identifier662.Varint);
+					writer.WriteInt32(identifier157);
+				}
+			}
+
+			public void Deserialize(identifier682 reader)
+			{
+				int field;
+				identifier662 wireType;
+				while (reader.ReadHeader(out field, out wireType))
+				{
+					switch (field)
+					{
+						case 1:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(1, "Address");
+							identifier156 = reader.ReadString();
+							break;
+						case 2:
+							if (wireType != identifier662.Varint)
+								throw new identifier677.identifier678(2, "Port");
+							identifier157 = reader.ReadInt32();
+							break;
+						default:
+							reader.Skip(field, wireType);
+							break;
+					}
+				}
+			}
+
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+					return cachedSize;
+				int size = 0;
+				if (identifier156 != null)
+					size += identifier683.GetTagSize(1) + identifier683.GetStringSize(identifier156);
+				if (identifier157 != 0)
+					size += identifier683.GetTagSize(2) + identifier683.GetInt32Size(identifier157);
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+		}
+
+		public class identifier159 : identifier658
+		{
+			private object cachedSizeId;
+			private int cachedSize;
+			public string identifier160 { get; set; }
+			public List<identifier22> identifier161 { get; set; }
+			public int identifier162 { get; set; }
+			public int identifier163 { get; set; }
+			public bool identifier164 { get; set; }
+
+			public void Serialize(identifier684 writer, object sizeCacheId)
+			{
+				if (identifier160 != null)
+				{
+					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteString(identifier160);
+				}
+				if (identifier161 != null)
+					foreach (identifier22 item in identifier161)
+					{
+						writer.WriteTag(2, identifier662.LengthDelimited);
+						writer.WriteMessage(item, sizeCacheId);
+					}
+				if (identifier162 != 0)
+				{
+					writer.WriteTag(3, identifier662.Varint);
+					writer.WriteInt32(identifier162);
+				}
+				if (identifier163 != 0)
+				{
+					writer.WriteTag(4, identifier662.Varint);
+					writer.WriteInt32(identifier163);
+				}
+				if (identifier164)
+				{
+					writer.WriteTag(5, identifier662.Varint);
+					writer.WriteBool(identifier164);
+				}
+			}
+
+			public void Deserialize(identifier682 reader)
+			{
+				int field;
+				identifier662 wireType;
+				while (reader.ReadHeader(out field, out wireType))
+				{
+					switch (field)
+					{
+						case 1:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(1, "RoomType");
+							identifier160 = reader.ReadString();
+							break;
+						case 2:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(2, "SearchCriteria");
+							if (identifier161 == null)
+								identifier161 = new List<identifier22>();
+							identifier161.Add(reader.ReadMessage(new identifier22()));
+							break;
+						case 3:
+							if (wireType != identifier662.Varint)
+								throw new identifier677.identifier678(3, "ResultLimit");
+							identifier162 = reader.ReadInt32();
+							break;
+						case 4:
+							if (wireType != identifier662.Varint)
+								throw new identifier677.identifier678(4, "ResultOffset");
+							identifier163 = reader.ReadInt32();
+							break;
+						case 5:
+							if (wireType != identifier662.Varint)
+								throw new identifier677.identifier678(5, "OnlyDevRooms");
+							identifier164 = reader.ReadBool();
+							break;
+						default:
+							reader.Skip(field, wireType);
+							break;
+					}
+				}
+			}
+
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+					return cachedSize;
+				int size = 0;
+				if (identifier160 != null)
+					size += identifier683.GetTagSize(1) + identifier683.GetStringSize(identifier160);
+				if (identifier161 != null)
+					foreach (identifier22 item in identifier161)
+						size += identifier683.GetTagSize(2) + identifier683.GetMessageSize(item, sizeCacheId);
+				if (identifier162 != 0)
+					size += identifier683.GetTagSize(3) + identifier683.GetInt32Size(identifier162);
+				if (identifier163 != 0)
+					size += identifier683.GetTagSize(4) + identifier683.GetInt32Size(identifier163);
+				if (identifier164)
+					size += identifier683.GetTagSize(5) + identifier683.GetBoolSize(identifier164);
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+		}
+
+		public partial class identifier165
+		{
+			private object cachedSizeId;
+			private int cachedSize;
+			public List<identifier167> identifier166 { get; set; }
+
+			public void Serialize(identifier684 writer, object sizeCacheId)
+			{
+				if (identifier166 != null)
+					foreach (identifier167 item in identifier166)
+					{
+						writer.WriteTag(1, identifier662.LengthDelimited);
+						writer.WriteMessage(item, sizeCacheId);
+					}
+			}
+
+			public void Deserialize(identifier682 reader)
+			{
+				int field;
+				identifier662 wireType;
+				while (reader.ReadHeader(out field, out wireType))
+				{
+					switch (field)
+					{
+						case 1:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(1, "Rooms");
+							if (identifier166 == null)
+								identifier166 = new List<identifier167>();
+							identifier166.Add(reader.ReadMessage(new identifier167()));
+							break;
+						default:
+							reader.Skip(field, wireType);
+							break;
+					}
+				}
+			}
+		}
+
+		public partial class identifier191
+		{
+
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+					return cachedSize;
+				int size = 0;
+				if (extendedRoomId != null)
+					size += identifier683.GetTagSize(1) + identifier683.GetStringSize(extendedRoomId);
+				if (newPlayerCount != 0)
+					size += identifier683.GetTagSize(2) + identifier683.GetInt32Size(newPlayerCount);
+				if (closed)
+					size += identifier683.GetTagSize(3) + identifier683.GetBoolSize(closed);
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+		}
+
+		public class identifier304 : identifier658
+		{
+			private object cachedSizeId;
+			private int cachedSize;
+			public string identifier305 { get; set; }
+			public Msg_ValueObject identifier306 { get; set; }
+
+			public void Serialize(identifier684 writer, object sizeCacheId)
+			{
+				if (identifier305 != null)
+				{
+					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteString(identifier305);
+				}
+				if (identifier306 != null)
+				{
+					writer.WriteTag(2, identifier662.LengthDelimited);
+					writer.WriteMessage(identifier306, sizeCacheId);
+				}
+			}
+
+			public void Deserialize(identifier682 reader)
+			{
+				int field;
+				identifier662 wireType;
+				while (reader.ReadHeader(out field, out wireType))
+				{
+					switch (field)
+					{
+						case 1:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(1, "Name");
+							identifier305 = reader.ReadString();
+							break;
+						case 2:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(2, "Value");
+							identifier306 = reader.ReadMessage(new Msg_ValueObject());
+							break;
+						default:
+							reader.Skip(field, wireType);
+							break;
+					}
+				}
+			}
+
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+					return cachedSize;
+				int size = 0;
+				if (identifier305 != null)
+					size += identifier683.GetTagSize(1) + identifier683.GetStringSize(identifier305);
+				if (identifier306 != null)
+					size += identifier683.GetTagSize(2) + identifier683.GetMessageSize(identifier306, sizeCacheId);
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+		}
+
+		public class Msg_ValueObject : IMessage
+		{
+			private object cachedSizeId;
+			private int cachedSize;
+			public int ValueType { get; set; }
+			public string String { get; set; }
+			public int Int { get; set; }
+			public long Long { get; set; }
+			public bool Bool { get; set; }
+			public List<identifier304> Properties { get; set; }
+
+			public void Serialize(identifier684 writer, object sizeCacheId)
+			{
+				if (ValueType != 0)
+				{
+					writer.WriteTag(1, identifier662.Varint);
+					writer.WriteInt32(ValueType);
+				}
+				if (String != null)
+				{
+					writer.WriteTag(2, identifier662.LengthDelimited);
+					writer.WriteString(String);
+				}
+				if (Int != 0)
+				{
+					writer.WriteTag(3, identifier662.Varint);
+					writer.WriteInt32(Int);
+				}
+				if (Long != 0)
+				{
+					writer.WriteTag(4, identifier662.Varint);
+					writer.WriteInt64(Long);
+				}
+				if (Bool)
+				{
+					writer.WriteTag(5, identifier662.Varint);
+					writer.WriteBool(Bool);
+				}
+				if (Properties != null)
+					foreach (identifier304 item in Properties)
+					{
+						writer.WriteTag(6, identifier662.LengthDelimited);
+						writer.WriteMessage(item, sizeCacheId);
+					}
+			}
+
+			public void Deserialize(identifier682 reader)
+			{
+				int field;
+				identifier662 wireType;
+				while (reader.ReadHeader(out field, out wireType))
+				{
+					switch (field)
+					{
+						case 1:
+							if (wireType != identifier662.Varint)
+								throw new identifier677.identifier678(1, "ValueType");
+							ValueType = reader.ReadInt32();
+							break;
+						case 2:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(2, "String");
+							String = reader.ReadString();
+							break;
+						case 3:
+							if (wireType != identifier662.Varint)
+								throw new identifier677.identifier678(3, "Int");
+							Int = reader.ReadInt32();
+							break;
+						case 4:
+							if (wireType != identifier662.Varint)
+								throw new identifier677.identifier678(4, "Long");
+							Long = reader.ReadInt64();
+							break;
+						case 5:
+							if (wireType != identifier662.Varint)
+								throw new identifier677.identifier678(5, "Bool");
+							Bool = reader.ReadBool();
+							break;
+						case 6:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(6, "Properties");
+							if (Properties == null)
+								Properties = new List<identifier304>();
+							Properties.Add(reader.ReadMessage(new identifier304()));
+							break;
+						default:
+							reader.Skip(field, wireType);
+							break;
+					}
+				}
+			}
+
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+					return cachedSize;
+				int size = 0;
+				if (ValueType != 0)
+					size += identifier683.GetTagSize(1) + identifier683.GetInt32Size(ValueType);
+				if (String != null)
+					size += identifier683.GetTagSize(2) + identifier683.GetStringSize(String);
+				if (Int != 0)
+					size += identifier683.GetTagSize(3) + identifier683.GetInt32Size(Int);
+				if (Long != 0)
+					size += identifier683.GetTagSize(4) + identifier683.GetInt64Size(Long);
+				if (Bool)
+					size += identifier683.GetTagSize(5) + identifier683.GetBoolSize(Bool);
+				if (Properties != null)
+					foreach (identifier304 item in Properties)
+						size += identifier683.GetTagSize(6) + identifier683.GetMessageSize(item, sizeCacheId);
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+		}
+
+		public class identifier386 : identifier658
+		{
+			private object cachedSizeId;
+			private int cachedSize;
+			public uint identifier387 { get; set; }
+			public uint identifier388 { get; set; }
+
+			public void Serialize(identifier684 writer, object sizeCacheId)
+			{
+				if (identifier387 != 0)
+				{
+					writer.WriteTag(1, identifier662.Varint);
+					writer.WriteUInt32(identifier387);
+				}
+				if (identifier388 != 0)
+				{
+					writer.WriteTag(2, identifier662.Varint);
+					writer.WriteUInt32(identifier388);
+				}
+			}
+
+			public void Deserialize(identifier682 reader)
+			{
+				int field;
+				identifier662 wireType;
+				while (reader.ReadHeader(out field, out wireType))
+				{
+					switch (field)
+					{
+						case 1:
+							if (wireType != identifier662.Varint)
+								throw new identifier677.identifier678(1, "Page");
+							identifier387 = reader.ReadUInt32();
+							break;
+						case 2:
+							if (wireType != identifier662.Varint)
+								throw new identifier677.identifier678(2, "PageSize");
+							identifier388 = reader.ReadUInt32();
+							break;
+						default:
+							reader.Skip(field, wireType);
+							break;
+					}
+				}
+			}
+
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+					return cachedSize;
+				int size = 0;
+				if (identifier387 != 0)
+					size += identifier683.GetTagSize(1) + identifier683.GetUInt32Size(identifier387);
+				if (identifier388 != 0)
+					size += identifier683.GetTagSize(2) + identifier683.GetUInt32Size(identifier388);
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+		}
+
+		public class identifier389 : identifier658
+		{
+			private object cachedSizeId;
+			private int cachedSize;
+			public List<identifier391> identifier390 { get; set; }
+
+			public void Serialize(identifier684 writer, object sizeCacheId)
+			{
+				if (identifier390 != null)
+					foreach (identifier391 item in identifier390)
+					{
+						writer.WriteTag(1, identifier662.LengthDelimited);
+						writer.WriteMessage(item, sizeCacheId);
+					}
+			}
+
+			public void Deserialize(identifier682 reader)
+			{
+				int field;
+				identifier662 wireType;
+				while (reader.ReadHeader(out field, out wireType))
+				{
+					switch (field)
+					{
+						case 1:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(1, "Entries");
+							if (identifier390 == null)
+								identifier390 = new List<identifier391>();
+							identifier390.Add(reader.ReadMessage(new identifier391()));
+							break;
+						default:
+							reader.Skip(field, wireType);
+							break;
+					}
+				}
+			}
+
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+					return cachedSize;
+				int size = 0;
+				if (identifier390 != null)
+					foreach (identifier391 item in identifier390)
+						size += identifier683.GetTagSize(1) + identifier683.GetMessageSize(item, sizeCacheId);
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+		}
+
+		public partial class identifier391
+		{
+			private object cachedSizeId;
+			private int cachedSize;
+			public int identifier392 { get; set; }
+			public string identifier393 { get; set; }
+			public long identifier394 { get; set; }
+			public List<string> identifier395 { get; set; }
+			public string identifier396 { get; set; }
+			public string identifier397 { get; set; }
+			public string identifier398 { get; set; }
+		}
+
+		public partial class identifier422
+		{
+
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+					return cachedSize;
+				int size = 0;
+				if (identifier423 != null)
+					size += identifier683.GetTagSize(1) + identifier683.GetMessageSize(identifier423, sizeCacheId);
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+		}
+
+		public partial class Msg_ReceiveCurrency
+		{
+			private object cachedSizeId;
+			private int cachedSize;
+			public PlayerObjectList VaultContents { get; set; }
+
+			public void Serialize(identifier684 writer, object sizeCacheId)
+			{
+				if (VaultContents != null)
+				{
+					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteMessage(VaultContents, sizeCacheId);
+				}
+			}
+
+			public void Deserialize(identifier682 reader)
+			{
+				int field;
+				identifier662 wireType;
+				while (reader.ReadHeader(out field, out wireType))
+				{
+					switch (field)
+					{
+						case 1:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(1, "VaultContents");
+							VaultContents = reader.ReadMessage(new PlayerObjectList());
+							break;
+						default:
+							reader.Skip(field, wireType);
+							break;
+					}
+				}
+			}
+		}
+
+		public class BuyItemInput : IMessage
+		{
+			private object cachedSizeId;
+			private int cachedSize;
+			public string Provider { get; set; }
+			public List<KeyValue> Arguments { get; set; }
+			public List<Msg_KeyValuePair> Items { get; set; }
+
+			public void Serialize(identifier684 writer, object sizeCacheId)
+			{
+				if (Provider != null)
+				{
+					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteString(Provider);
+				}
+				if (Arguments != null)
+					foreach (KeyValue item in Arguments)
+					{
+						writer.WriteTag(2, identifier662.LengthDelimited);
+						writer.WriteMessage(item, sizeCacheId);
+					}
+				if (Items != null)
+					foreach (Msg_KeyValuePair item in Items)
+					{
+						writer.WriteTag(3, identifier662.LengthDelimited);
+						writer.WriteMessage(item, sizeCacheId);
+					}
+			}
+
+			public void Deserialize(identifier682 reader)
+			{
+				int field;
+				identifier662 wireType;
+				while (reader.ReadHeader(out field, out wireType))
+				{
+					switch (field)
+					{
+						case 1:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(1, "Provider");
+							Provider = reader.ReadString();
+							break;
+						case 2:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(2, "PurchaseArguments");
+							if (Arguments == null)
+								Arguments = new List<KeyValue>();
+							Arguments.Add(reader.ReadMessage(new KeyValue()));
+							break;
+						case 3:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(3, "Items");
+							if (Items == null)
+								Items = new List<Msg_KeyValuePair>();
+							Items.Add(reader.ReadMessage(new Msg_KeyValuePair()));
+							break;
+						default:
+							reader.Skip(field, wireType);
+							break;
+					}
+				}
+			}
+
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+					return cachedSize;
+				int size = 0;
+				if (Provider != null)
+					size += identifier683.GetTagSize(1) + identifier683.GetStringSize(Provider);
+				if (Arguments != null)
+					foreach (KeyValue item in Arguments)
+						size += identifier683.GetTagSize(2) + identifier683.GetMessageSize(item, sizeCacheId);
+				if (Items != null)
+					foreach (Msg_KeyValuePair item in Items)
+						size += identifier683.GetTagSize(3) + identifier683.GetMessageSize(item, sizeCacheId);
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+		}
+
+		public class SimpleRecoverPasswordArgs : IMessage
+		{
+			private object cachedSizeId;
+			private int cachedSize;
+			public string GameId { get; set; }
+			public string UsernameOrEmail { get; set; }
+
+			public void Serialize(identifier684 writer, object sizeCacheId)
+			{
+				if (GameId != null)
+				{
+					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteString(GameId);
+				}
+				if (UsernameOrEmail != null)
+				{
+					writer.WriteTag(2, identifier662.LengthDelimited);
+					writer.WriteString(UsernameOrEmail);
+				}
+			}
+
+			public void Deserialize(identifier682 reader)
+			{
+				int field;
+				identifier662 wireType;
+				while (reader.ReadHeader(out field, out wireType))
+				{
+					switch (field)
+					{
+						case 1:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(1, "GameId");
+							GameId = reader.ReadString();
+							break;
+						case 2:
+							if (wireType != identifier662.LengthDelimited)
+								throw new identifier677.identifier678(2, "UsernameOrEmail");
+							UsernameOrEmail = reader.ReadString();
+							break;
+						default:
+							reader.Skip(field, wireType);
+							break;
+					}
+				}
+			}
+
+			public int CalculateSize(object sizeCacheId)
+			{
+				if (cachedSizeId == sizeCacheId)
+					return cachedSize;
+				int size = 0;
+				if (GameId != null)
+					size += identifier683.GetTagSize(1) + identifier683.GetStringSize(GameId);
+				if (UsernameOrEmail != null)
+					size += identifier683.GetTagSize(2) + identifier683.GetStringSize(UsernameOrEmail);
+				cachedSizeId = sizeCacheId;
+				cachedSize = size;
+				return size;
+			}
+		}
+
+		public abstract partial class identifier53<T>
+		{
+			public identifier12 Channel;
+			private bool inUse;
+			private Callback<T> onSuccess;
+			public string GameId;
+			public string UsernameOrEmail;
+			public string Password;
+			public List<string> PlayerInsightSegments;
+			public string ClientAPI;
+			public Dictionary<string, string> ClientInfo;
+
+			public abstract T Convert(identifier46 output);
+		}
+
+		public abstract partial class BuyItemCaller<T>
+		{
+			public identifier12 Channel;
+			private bool inUse;
+			private Callback<T> onSuccess;
+			public string Provider;
+			public Dictionary<string, string> PurchaseArguments;
+			public List<Msg_KeyValuePair> Items;
+
+			public abstract T Convert(BuyItemOutputInfo output);
+		}
+
+		public partial class identifier81
+		{
+			internal PlayerIORegistrationError ToError()
+			{
+				return new PlayerIORegistrationError((ErrorCode)identifier82, identifier83, identifier84, cu, cv, cw);
+			}
+		}
+	}
+
+	public static class identifier0
+	{
+		public static List<identifier12.identifier22> Convert(Dictionary<string, string> values)
+		{
+			return identifier12.KeyValue.ToList<identifier12.identifier22>(values);
+		}
+	}
+
+	public static class Converter
+	{
+		public static List<identifier12.KeyValue> Convert(Dictionary<string, string> values)
+		{
+			return identifier12.KeyValue.ToList<identifier12.KeyValue>(values);
+		}
+	}
+}

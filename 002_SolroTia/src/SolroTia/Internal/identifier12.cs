@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using PlayerIOClient.Internal.MPB;
+
+namespace PlayerIOClient.Internal
+{
+	// The API container's own half: the calls the message callers go through, and the messages they name that no file held.
+	public abstract partial class identifier12
+	{
+		public abstract void SetToken(string token);
+		public abstract O Call<A, O, E>(int method, A args) where A : identifier658, new() where O : identifier658, new() where E : Exception;
+		public abstract void Call<A, O, E>(int method, A args, Callback<O> success, Callback<E> error) where A : identifier658, new() where O : identifier658, new() where E : Exception;
+
+		// A failed call's answer: an ApiError, or for a registration the error with each field's complaint.
+		protected E GetError<E>(Stream responseStream) where E : Exception
+		{
+			if (typeof(E) == typeof(PlayerIORegistrationError))
+			{
+				return identifier685.Deserialize<identifier81>(responseStream).ToError() as E;
+			}
+			ApiError error = identifier685.Deserialize<ApiError>(responseStream);
+			return new PlayerIOError((ErrorCode)error.ErrorCode, error.Message) as E;
+		}
+
+		public partial class KeyValue
+		{
+			private object cachedSizeId;
+			private int cachedSize;
+			public string Key { get; set; }
+			public string Value { get; set; }
+
+			public void Serialize(identifier684 writer, object sizeCacheId)
+			{
+				if (Key != null)
+				{
+					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteString(Key);
+				}
+				if (Value != null)
+				{
+					writer.WriteTag(2, identifier662.LengthDelimited);
+					writer.WriteString(Value);
+				}
+			}
+
+			public void Deserialize(identifier682 reader)
+			{
+				int field;
+				identifier662 wireType;
+				while (reader.ReadHeader(out field, out wireType))
+				{
+					if (field == 1 && wireType == identifier662.LengthDelimited) Key = reader.ReadString();
+					else if (field == 2 && wireType == identifier662.LengthDelimited) Value = reader.ReadString();
+					else if (field == 1 || field == 2) throw new identifier677.identifier678((uint)field, field == 1 ? "Key" : "Value");
+					else reader.Skip(field, wireType);
+				}
+			}
+
+			public static List<Msg_KeyValue> Convert(Dictionary<string, string> values)
+			{
+				return ToList<Msg_KeyValue>(values);
+			}
+
+			internal static List<T> ToList<T>(Dictionary<string, string> values) where T : KeyValue, new()
+			{
+				List<T> list = new List<T>();
+				if (values != null)
+					foreach (KeyValuePair<string, string> pair in values)
+						list.Add(new T { Key = pair.Key, Value = pair.Value });
+				return list;
+			}
+		}
+
+		// The same key/value message under the names the other callers use.
+		public class identifier22 : KeyValue { }
+		public class Msg_KeyValue : KeyValue { }
+		public class identifier32 : PlayerInsightState { }
+		public class identifier46 : SimpleConnectOutput { }
+		public class PlayerObjectList : identifier404 { }
+		public class VaultEntry : identifier404 { }
+		public class FileListInfo : PlayerInsightState { }
+		public class Msg_CreditCurrency : Msg_SpendCurrency { }
+		public class BuyItemOutputInfo : identifier402 { }
+
+		public class identifier39 : SimpleConnectArgs
+		{
+			public string identifier40 { get { return GameId; } set { GameId = value; } }
+			public string identifier41 { get { return UsernameOrEmail; } set { UsernameOrEmail = value; } }
+			public string identifier42 { get { return Password; } set { Password = value; } }
+			public List<string> identifier43 { get { return PlayerInsightSegments; } set { PlayerInsightSegments = value; } }
+			public string identifier44 { get { return ClientAPI; } set { ClientAPI = value; } }
+			public List<identifier22> identifier45 { set { ClientInfo = value == null ? null : new List<KeyValue>(value); } }
+		}
+	}
+}
