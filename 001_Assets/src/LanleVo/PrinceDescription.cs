@@ -228,7 +228,7 @@ public class PrinceDescription
 		JoinedGame = new DateTime(serializer.GetLong(), DateTimeKind.Utc);
 		MaxIncome = serializer.GetInt();
 		MaxGroupIncome = serializer.GetInt();
-		if (serializer.SaveVersion >= Serializer.SaveVersionNumber.PrinceXP)
+		if (serializer.SaveVersion >= SaveVersion.AddXpAndLevelToPrinceDesc)
 		{
 			Xp = serializer.GetInt();
 			_level = serializer.GetInt();
@@ -239,7 +239,7 @@ public class PrinceDescription
 			_level = 0;
 		}
 
-		if (serializer.SaveVersion >= Serializer.SaveVersionNumber.PrinceSkillPoints)
+		if (serializer.SaveVersion >= SaveVersion.SkillPointsConfig)
 		{
 			_skillPointsGranted = serializer.GetInt();
 		}
@@ -249,7 +249,7 @@ public class PrinceDescription
 		}
 		InventorySlots = serializer.GetInt();
 
-		if (serializer.SaveVersion >= Serializer.SaveVersionNumber.MentorPrinces)
+		if (serializer.SaveVersion >= SaveVersion.AddedIsMentorPrinceToPrinceDesc)
 		{
 			IsMentorPrince = serializer.GetBoolean();
 		}
@@ -258,7 +258,7 @@ public class PrinceDescription
 			IsMentorPrince = false;
 		}
 
-		if (serializer.SaveVersion >= Serializer.SaveVersionNumber.EditorPrinces)
+		if (serializer.SaveVersion >= SaveVersion.AddedIsEditorPrinceToPrinceDesc)
 		{
 			IsEditorPrince = serializer.GetBoolean();
 		}
@@ -268,7 +268,7 @@ public class PrinceDescription
 		}
 
 		VaultOverflow = false;
-		if (serializer.SaveVersion >= Serializer.SaveVersionNumber.VaultOverflow)
+		if (serializer.SaveVersion >= SaveVersion.VaultOverflowRules)
 		{
 			VaultOverflow = serializer.GetBoolean();
 		}
@@ -291,7 +291,7 @@ public class PrinceDescription
 			_gameHistory.Add(details);
 		}
 
-		if (serializer.SaveVersion >= Serializer.SaveVersionNumber.CopyStarsEarnedByMapInPrinces)
+		if (serializer.SaveVersion >= SaveVersion.StarsEarnedByMap)
 		{
 			int numStarsEarnedEntries = serializer.GetInt();
 			StarsEarnedByMap = new Dictionary<string, int>(numStarsEarnedEntries);
@@ -309,7 +309,7 @@ public class PrinceDescription
 
 		PrinceRecipeLevelInfo = new PrinceRecipeLevelInfo(serializer, this);
 
-		if (serializer.SaveVersion < Serializer.SaveVersionNumber.Version0182)
+		if (serializer.SaveVersion < SaveVersion.AddedMarketItemMgr)
 		{
 			ResourcesInGame = new List<string>();
 		}
@@ -1184,7 +1184,7 @@ public class PrinceDescription
 					}
 				}
 
-				if (gameDesc.Version < Serializer.SaveVersionNumber.GameRewardKey)
+				if (gameDesc.Version < RulesVersion.GameRewardKey)
 				{
 					rewards = new GameDescription.PrinceReward { PrinceID = princeID, LootAwarded = new List<String>() };
 				}

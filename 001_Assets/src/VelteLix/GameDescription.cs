@@ -260,21 +260,21 @@ public class GameDescription
 
     public GameDescription (Serializer serializer, MapDescMgr mapDescMgr = null)
     {
-		if (serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save118)
+		if (serializer.SaveVersion >= SaveVersion.MapShortDescAddedToGameDescription)
 		{
 			MapShortDesc = new MapShortDesc(serializer);
 		}
 		
         GameID = serializer.GetString();
 
-        if (serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save74)
+        if (serializer.SaveVersion >= SaveVersion.AddPopulationSegment)
         {
             PopulationSegment = serializer.GetString();
         }
 
-		if (serializer.SaveVersion < LanleVo.Simulation.Config.SaveVersion.Save122) // old game length as days in 75..122
+		if (serializer.SaveVersion < SaveVersion.ModifyingMapDesc) // old game length as days in 75..122
 		{
-			if (serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save75)
+			if (serializer.SaveVersion >= SaveVersion.ConversionToMapDesc)
 			{
 				serializer.GetInt();
 			}
@@ -282,12 +282,12 @@ public class GameDescription
         
         Version = (RulesVersion) serializer.GetInt();
 		
-		if (serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save75)
+		if (serializer.SaveVersion >= SaveVersion.ConversionToMapDesc)
 		{
 			Seed = serializer.GetInt();
 		}
 
-		if (serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save76)
+		if (serializer.SaveVersion >= SaveVersion.AddedGameLength)
 		{
 			GameLength = TimeSpan.Parse(serializer.GetString());
 		}
@@ -298,7 +298,7 @@ public class GameDescription
 		
         StartTime = new DateTime((long)serializer.GetLong(), DateTimeKind.Utc);
 		
-		if (serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save137)
+		if (serializer.SaveVersion >= SaveVersion.IsLockedForMatchingAdded)
 		{
 			MatchingTime = new DateTime((long)serializer.GetLong(), DateTimeKind.Utc);
 		}
@@ -310,7 +310,7 @@ public class GameDescription
         GameOverTime = new DateTime((long)serializer.GetLong(), DateTimeKind.Utc);
         LastMoveTime = new DateTime((long)serializer.GetLong(), DateTimeKind.Utc);
 
-		if (serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save78)
+		if (serializer.SaveVersion >= SaveVersion.AddingGameLockTime)
 		{
 			LockTime = new DateTime((long)serializer.GetLong(), DateTimeKind.Utc);
 		}
@@ -319,7 +319,7 @@ public class GameDescription
 			LockTime = StartTime.AddMinutes(GameLength.TotalMinutes / 2);
 		}
 
-		if (serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save137)
+		if (serializer.SaveVersion >= SaveVersion.IsLockedForMatchingAdded)
 		{
 			IsLockedToMatching = serializer.GetBoolean();
 		}
@@ -328,7 +328,7 @@ public class GameDescription
 			IsLockedToMatching = false;
 		}
 
-	    if (serializer.SaveVersion >= Config.SaveVersion.Save205)
+	    if (serializer.SaveVersion >= SaveVersion.AddCloseToVictory)
 	    {
 	        CloseToVictory = serializer.GetBoolean();
 	    }
@@ -339,7 +339,7 @@ public class GameDescription
 
 		LastMovePlayer = serializer.GetString();
 
-		if (serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save75)
+		if (serializer.SaveVersion >= SaveVersion.ConversionToMapDesc)
 		{
 			GameDescFlags = (GameDescFlags) serializer.GetInt();
 		}
@@ -363,15 +363,15 @@ public class GameDescription
 		}
 
 	    string mapKey = null;
-		if (serializer.SaveVersion < LanleVo.Simulation.Config.SaveVersion.Save124)
+		if (serializer.SaveVersion < SaveVersion.RemoveMapKeyFromGameDescription)
 		{
-			if (serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save75)
+			if (serializer.SaveVersion >= SaveVersion.ConversionToMapDesc)
 			{
-				mapKey = serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save75 ? serializer.GetString() : "map_frost";
+				mapKey = serializer.SaveVersion >= SaveVersion.ConversionToMapDesc ? serializer.GetString() : "map_frost";
 			}
 			else
 			{
-				string boss = serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save45 ? serializer.GetString() : string.Empty;
+				string boss = serializer.SaveVersion >= SaveVersion.AddedBosses ? serializer.GetString() : string.Empty;
 				
 				if (!string.IsNullOrEmpty(boss))
 				{
@@ -379,7 +379,7 @@ public class GameDescription
 				}
 				else
 				{
-					mapKey = serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save75 ? serializer.GetString() : "map_frost";
+					mapKey = serializer.SaveVersion >= SaveVersion.ConversionToMapDesc ? serializer.GetString() : "map_frost";
 				}
 			}
 		}
@@ -389,19 +389,19 @@ public class GameDescription
 			MapShortDesc = mapDescMgr.LookupMapDescShort(mapKey ?? "map_frost", MapDescMode.Edit);
 		}
 
-	    if (serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save89 &&
-	        serializer.SaveVersion < LanleVo.Simulation.Config.SaveVersion.Save135)
+	    if (serializer.SaveVersion >= SaveVersion.GameDescriptionLevel &&
+	        serializer.SaveVersion < SaveVersion.RemoveGameDescriptionLevel)
 	    {
 	        serializer.GetInt(); // Influence
 	    }
 
-		if (serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save109)
+		if (serializer.SaveVersion >= SaveVersion.MoveGameOverToDescription)
 		{
 			Won = serializer.GetBoolean();
 		}
 
-	    if (serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save63 &&
-	        serializer.SaveVersion < LanleVo.Simulation.Config.SaveVersion.Save75)
+	    if (serializer.SaveVersion >= SaveVersion.AddPlayerRequirements &&
+	        serializer.SaveVersion < SaveVersion.ConversionToMapDesc)
 	    {
 	        int numNames = serializer.GetInt();
 	        for (; numNames > 0; numNames--)
@@ -411,12 +411,12 @@ public class GameDescription
 	    }
 		
 		ObserverUrl = string.Empty;
-		if (serializer.SaveVersion >= LanleVo.Simulation.Config.SaveVersion.Save61)
+		if (serializer.SaveVersion >= SaveVersion.ObserverUrlAdded)
 		{
 			ObserverUrl = serializer.GetString();
 		}
 
-		if (serializer.SaveVersion >= Config.SaveVersion.Save151)
+		if (serializer.SaveVersion >= SaveVersion.AddedNumPrinceMentorsToGameDescription)
 		{
 			NumPrinceMentors = serializer.GetInt();
 		}
@@ -432,7 +432,7 @@ public class GameDescription
 			PrinceToPlayer principle = new PrinceToPlayer();
 			
 			principle.PrinceID = serializer.GetString();
-			if (serializer.SaveVersion < LanleVo.Simulation.Config.SaveVersion.Save62)
+			if (serializer.SaveVersion < SaveVersion.RemovePlayerID)
 			{
 				serializer.GetString(); // Prince name
 			}
@@ -454,7 +454,7 @@ public class GameDescription
 		
 		Production = new List<PrinceProduction>();
 
-		if (serializer.SaveVersion >= Config.SaveVersion.Save198)
+		if (serializer.SaveVersion >= SaveVersion.GoldenGoodsCarryForward)
 		{
 			int numProductions = serializer.GetInt();
 			for (; numProductions > 0; numProductions--)
@@ -474,7 +474,7 @@ public class GameDescription
 			}
 		}
 		
-		if (serializer.SaveVersion >= Config.SaveVersion.Save81)
+		if (serializer.SaveVersion >= SaveVersion.FinalScore)
 		{
 			FinalScore = serializer.GetInt();
 		}
@@ -483,7 +483,7 @@ public class GameDescription
 			UpdateFinalScore();
 		}
 		
-		if (serializer.SaveVersion >= Config.SaveVersion.Save180)
+		if (serializer.SaveVersion >= SaveVersion.TimeBasedXP)
 		{
 			TimeBasedXP = serializer.GetBoolean();
 			XPForWinning = serializer.GetInt();
@@ -495,7 +495,7 @@ public class GameDescription
 		}
 		
 		Goals = new List<Goal>();
-		if (serializer.SaveVersion >= Config.SaveVersion.Save83)
+		if (serializer.SaveVersion >= SaveVersion.GameGoals)
 		{
 			int numGoals = serializer.GetInt();
 			for (; numGoals > 0; numGoals--)
@@ -507,7 +507,7 @@ public class GameDescription
 		}
 		
 		Rewards = new List<PrinceReward>();
-		if (serializer.SaveVersion >= Config.SaveVersion.Save93)
+		if (serializer.SaveVersion >= SaveVersion.XPRewardSaved)
 		{
 			int numRewards = serializer.GetInt();
 			for (; numRewards > 0; numRewards--)
@@ -517,14 +517,14 @@ public class GameDescription
 				reward.PrinceID = serializer.GetString();
 				reward.TotalXPRewarded = serializer.GetInt();
 				reward.NumStarsRewarded = serializer.GetInt();
-				if (serializer.SaveVersion >= Config.SaveVersion.Save97)
+				if (serializer.SaveVersion >= SaveVersion.AddRewardKey)
 				{
 					reward.RewardKey = serializer.GetInt();
 				}
 				
 				reward.LootAwarded = new List<string>();
 				
-				if (serializer.SaveVersion >= Config.SaveVersion.Save96)
+				if (serializer.SaveVersion >= SaveVersion.LootAddedToXPRewardBinary)
 				{
 					int numLoot = serializer.GetInt();
 					for (; numLoot > 0; numLoot--)
@@ -1460,7 +1460,7 @@ public class GameDescription
 			Value = serializer.GetInt();
 
 			// These are not actually used, but need to move along
-			if (serializer.SaveVersion < Config.SaveVersion.Save127 && serializer.SaveVersion >= Config.SaveVersion.Save94)
+			if (serializer.SaveVersion < SaveVersion.LootInGoals && serializer.SaveVersion >= SaveVersion.MapGoalDescAddedToGoal)
 			{
 				MapGoalDesc mapGoalDesc = new MapGoalDesc();
 				mapGoalDesc.Load(serializer);

@@ -76,7 +76,7 @@ namespace LanleVo.Simulation
         {
             PlayerIndex = serializer.GetInt();
             Message = serializer.GetString();
-            if (serializer.SaveVersion >= WOL.ChatTimeStamps)
+            if (serializer.SaveVersion >= SaveVersion.AddedTimeStampToChatEntry)
             {
                 UtcTimeStamp = new DateTime(serializer.GetLong(), DateTimeKind.Utc);
             }

@@ -91,7 +91,7 @@ namespace LanleVo.Simulation
 
         public void Load(Serializer serializer)
         {
-            if (serializer.SaveVersion >= WOL.LocalizedString)
+            if (serializer.SaveVersion >= SaveVersion.AddedMessageSavingToSignPosts)
             {
                 int messageCount = serializer.GetInt();
                 _messages = new List<string>(messageCount);
@@ -101,11 +101,11 @@ namespace LanleVo.Simulation
                 }
             }
 
-            if (serializer.SaveVersion >= WOL.MoreDialogTypes)
+            if (serializer.SaveVersion >= SaveVersion.DialogShowTypeAdded)
             {
                 _dialogInfoType = (DialogInfoType) serializer.GetInt();
             }
-            else if (serializer.SaveVersion >= WOL.Popups)
+            else if (serializer.SaveVersion >= SaveVersion.AddedShowAlwaysToSignPost)
             {
                 bool showAlways = serializer.GetBoolean();
                 _dialogInfoType = showAlways ? DialogInfoType.ShowAlways : DialogInfoType.ShowOnMouseover;

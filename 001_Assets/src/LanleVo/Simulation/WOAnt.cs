@@ -46,7 +46,7 @@ namespace LanleVo.Simulation
 
         public override void BeginProcessing(Game game)
         {
-            if (game.GameDescription.Version < WOL.ItemSwap)
+            if (game.GameDescription.Version < RulesVersion.ItemSwap)
             {
                 game.WorldObjectsMgr.AddToProcessingList(this, ProcessCagedAction, ProcessingType.Action, WODesc.MoveCost);
             }
@@ -220,7 +220,7 @@ namespace LanleVo.Simulation
             
             TerrainObjectGridCell[] cardinalCells = game.World.GetCardinalCellsByAntPriority(CurrConnector.Loc, Rotation);
 
-            bool pickupTotallyFoxConfusing = game.GameDescription.Version < WOL.SkippedCherryTrees;
+            bool pickupTotallyFoxConfusing = game.GameDescription.Version < RulesVersion.SkippedCherryTrees;
 
             for (int i = 0; i < Constants.NUM_CARDINALS; ++i)
             {

@@ -117,7 +117,7 @@ namespace LanleVo.Simulation
                 Sayings.Add(serializer.GetString());
             }
 
-            if (serializer.SaveVersion < Game.SaveVersion.R187)
+            if (serializer.SaveVersion < SaveVersion.RemoveRequiredInventory)
             {
                 int numRemoved = serializer.GetInt();
                 for (int i = 0; i < numRemoved; ++i)

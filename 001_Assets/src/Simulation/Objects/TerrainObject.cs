@@ -374,7 +374,7 @@ namespace LanleVo.Simulation
 
             // There may be no loc!
             var hasLoc = true;
-            if (serializer.SaveVersion < SaveFormat.SaveVersionLocationlessObjects)
+            if (serializer.SaveVersion < SaveVersion.SaveVersionLocationlessObjects)
             {
                 hasLoc = serializer.GetBoolean();
             }
@@ -401,10 +401,10 @@ namespace LanleVo.Simulation
 				}
             }
 
-            if (serializer.SaveVersion >= SaveFormat.SaveVersionLocationlessObjects && this is WOHarvestable)
+            if (serializer.SaveVersion >= SaveVersion.SaveVersionLocationlessObjects && this is WOHarvestable)
                 return; // Harvestables put their data after the loop counter data, and hence need their save routine to resume from there.
 
-            if (serializer.SaveVersion < SaveFormat.SaveVersion115Overhaul)
+            if (serializer.SaveVersion < SaveVersion.ReduceWorldObjSize)
             {
                 var oldLoc = new WorldLoc();
                 oldLoc.Load(serializer);
@@ -412,18 +412,18 @@ namespace LanleVo.Simulation
 
             SetRotation(world, serializer.GetInt());
 
-            if (serializer.SaveVersion >= SaveFormat.SaveVersion50PreviousLocation)
+            if (serializer.SaveVersion >= SaveVersion.SaveCreepGrid)
             {
                 HasBeenCreepProcessed = serializer.GetBoolean();
             }
 
-            if (serializer.SaveVersion >= SaveFormat.SaveVersion106LockedTerrainObjects)
+            if (serializer.SaveVersion >= SaveVersion.AddedLockedStateForTOs)
             {
                 Locked = serializer.GetBoolean();
                 LockedRotation = serializer.GetBoolean();
             }
 
-            if (serializer.SaveVersion >= SaveFormat.SaveVersion110LandHolderDialog && serializer.SaveVersion < SaveFormat.SaveVersion112LandHolderDialogEnum)
+            if (serializer.SaveVersion >= SaveVersion.DialogInfoAddedToTerrainObject && serializer.SaveVersion < SaveVersion.DialogInfoMovedToWorldObject)
             {
                 UseDialogInfo = serializer.GetBoolean();
                 if (!UseDialogInfo)
@@ -480,7 +480,7 @@ namespace LanleVo.Simulation
             CreepGridCells.Clear();
 
             // Make sure that we correctly register for creep events on ALL of the creep tiles that our object will possibly affect
-            if (world.Game.GameDescription.Version < GameVersion.Version670TerrainObjectOwners)
+            if (world.Game.GameDescription.Version < RulesVersion.Version670TerrainObjectOwners)
             {
                 var creepGridCell = world.CreepGrid.GetCell((int)value.X, (int)value.Y);
                 Assert.Test(creepGridCell != null);

@@ -44,7 +44,7 @@ namespace LanleVo.Simulation {
 
 		public GoodDescPackage(GoodDescMgr goodDescMgr, Serializer serializer) {
             // see if we need to read in the old format
-            if (serializer.SaveVersion < Serializer.GDS_REMOVE_GOODDESC_PACKAGE)
+            if (serializer.SaveVersion < SaveVersion.GDS_REMOVE_GOODDESC_PACKAGE)
             {
                 int tier;
                 int levelGate;
@@ -402,7 +402,7 @@ namespace LanleVo.Simulation {
 		}
 
 		public GoodRecipe(Serializer serializer) {
-			if (serializer.SaveVersion < Serializer.GDS_REMOVE_GOODDESC_PACKAGE) {
+			if (serializer.SaveVersion < SaveVersion.GDS_REMOVE_GOODDESC_PACKAGE) {
 				serializer.GetInt(); // ignore unsed int
 			}
 			int ingredientsNum = serializer.GetInt();

@@ -10,7 +10,7 @@ namespace LanleVo.Simulation {
 			OKText = serializer.GetString();
 			Timing = serializer.GetFloat();
 			Priority = serializer.GetInt();
-			if (serializer.SaveVersion < Serializer.UVU_AUTO_HINT_MIN_VALUES) {
+			if (serializer.SaveVersion < SaveVersion.UVU_AUTO_HINT_MIN_VALUES) {
 				// we don't want TargetX and Y any more
 				serializer.GetFloat();
 				serializer.GetInt();
@@ -27,7 +27,7 @@ namespace LanleVo.Simulation {
 				MapKeys = serializer.GetString();
 			}
 
-			if (serializer.SaveVersion < Serializer.GMD_ALLOWED_HINT_GOALS) {
+			if (serializer.SaveVersion < SaveVersion.AddHintGoals) {
 				AllowedGoals = new List<string>();
 			} else {
 				int allowedGoalsCount = serializer.GetInt();

@@ -15,7 +15,7 @@ namespace LanleVo.Simulation
         public MapPlayerDesc(Serializer serializer)
         {
             // Newer saves store the player type as a string
-            if (serializer.SaveVersion >= Serializer.SaveVersions.PlayerStateStrings)
+            if (serializer.SaveVersion >= SaveVersion.ExplicitMapPlayerDescType)
             {
                 MapPlayerDescType = (MapPlayerDescType) Enum.Parse(typeof(MapPlayerDescType), serializer.GetString());
             }
@@ -35,7 +35,7 @@ namespace LanleVo.Simulation
             }
 
             // We also port the world loc to a MapTag loc
-            if (serializer.SaveVersion >= Serializer.SaveVersions.MapPlayerDescTags)
+            if (serializer.SaveVersion >= SaveVersion.ConversionToLocationTags)
             {
                 LocationTag = serializer.GetString();
             }

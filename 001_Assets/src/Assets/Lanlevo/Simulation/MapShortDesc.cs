@@ -155,7 +155,7 @@ namespace LanleVo.Simulation
                 : new TimeSpan(days: 4, hours: 0, minutes: 0, seconds: 0);
             ShowTimer = serializer.GetBoolean();
             ShowHints = false; 
-            if (serializer.SaveVersion >= Serializer.SaveVersions.HintsForTutorials)
+            if (serializer.SaveVersion >= SaveVersion.BeginHintWork)
             {
                 ShowHints = serializer.GetBoolean();
             }
@@ -192,7 +192,7 @@ namespace LanleVo.Simulation
                 MapGoalDescs.Add(mapGoalDesc);
             }
 
-            if (serializer.SaveVersion < Serializer.SaveVersions.RemoveNotes)
+            if (serializer.SaveVersion < SaveVersion.RemoveNotes)
             {
                 // we don't save our map notes in server save file descriptions anymore
                 var count2 = serializer.GetInt();

@@ -71,7 +71,7 @@ namespace LanleVo.Simulation
         public MapTagManager(Serializer serializer)
         {
             _taggedLocs = new Dictionary<string, WorldLoc>();
-            if (serializer.SaveVersion < Serializer.SaveVersions.MapTags)
+            if (serializer.SaveVersion < SaveVersion.AddedTagManager)
                 return;
 
             // now read in that many tags that we save

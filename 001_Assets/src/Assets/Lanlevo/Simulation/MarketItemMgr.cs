@@ -38,7 +38,7 @@ namespace LanleVo.Simulation
 
         public MarketItemMgr(Serializer serializer)
         {
-            if (serializer.SaveVersion < Serializer.SaveVersions.VerifyServerCode)
+            if (serializer.SaveVersion < SaveVersion.AddedMarketItemMgr)
             {
                 _lookup = new List<MarketItem>();
                 return;

@@ -202,7 +202,7 @@ namespace LanleVo.Simulation
                 this.TowerLocs.Add(loc);
             }
 
-            if (serializer.SaveVersion >= SaveFileVersion.RecipeSnapshot)
+            if (serializer.SaveVersion >= SaveVersion.RecipeAltarSnapshotSupport)
             {
                 var numRecipeAltars = serializer.GetInt();
                 _recipeAltarSnapshots = new List<RecipeAltarSnapshot>(numRecipeAltars);
@@ -212,7 +212,7 @@ namespace LanleVo.Simulation
                     s.loc = new WorldLoc();
                     s.loc.Load(serializer);
                     s.outputGoodKey = serializer.GetString();
-                    if (serializer.SaveVersion >= SaveFileVersion.RecipeProficiency)
+                    if (serializer.SaveVersion >= SaveVersion.GoodDescSubKeyAdded)
                     {
                         s.outputGoodSubKey = serializer.GetString();
                     }
@@ -221,7 +221,7 @@ namespace LanleVo.Simulation
                         s.outputGoodSubKey = s.outputGoodKey;
                     }
 
-                    if (serializer.SaveVersion >= SaveFileVersion.RecipeLevelUp)
+                    if (serializer.SaveVersion >= SaveVersion.GoodDescLevelAdded)
                     {
                         s.outputGoodLevel = serializer.GetInt();
                     }

@@ -178,7 +178,7 @@ namespace LanleVo.Simulation
             Key = serializer.GetString();
             MapTagManager = new MapTagManager(serializer);
 
-            if (serializer.SaveVersion >= Config.SaveVersion.V128_MapDESC_STRUCT_EDIT_UPDATES)
+            if (serializer.SaveVersion >= SaveVersion.LastSaveTimeAddedToMapDesc)
             {
                 LastSaveTime = new DateTime(serializer.GetLong());
             }
@@ -198,11 +198,11 @@ namespace LanleVo.Simulation
             GameLength = TimeSpan.TryParse(serializer.GetString(), out var o) ? o : new TimeSpan(4, 0, 0, 0);
             ShowTimer = serializer.GetBoolean();
 
-            if (serializer.SaveVersion >= Config.SaveVersion.V180_MapDESC_ADDED_MISSING_SAVES) TimeBasedXP = serializer.GetBoolean();
+            if (serializer.SaveVersion >= SaveVersion.TimeBasedXP) TimeBasedXP = serializer.GetBoolean();
             else TimeBasedXP = true;
 
             ShowHints = false;
-            if (serializer.SaveVersion >= Config.SaveVersion.V199_PUTTING_THE_K_IN_KGAMES)
+            if (serializer.SaveVersion >= SaveVersion.BeginHintWork)
             {
                 ShowHints = serializer.GetBoolean();
             }
@@ -214,7 +214,7 @@ namespace LanleVo.Simulation
                 PopSegRestrictions.Add(serializer.GetString());
             }
 
-            if (serializer.SaveVersion < Config.SaveVersion.V187_DEPRECATING_AND_TRUDGING_SOME_THINGS)
+            if (serializer.SaveVersion < SaveVersion.RemoveRequiredInventory)
             {
                 // Old style class file overrides no longer supported.
                 // Eat overrides to keep data stream correct
@@ -248,7 +248,7 @@ namespace LanleVo.Simulation
 
             MapSize = (MapSize)Enum.Parse(typeof(MapSize), serializer.GetString());
             UseSavedWorld = serializer.GetBoolean();
-            if (serializer.SaveVersion >= Config.SaveVersion.V136_HARVESTABLES_ADDED)
+            if (serializer.SaveVersion >= SaveVersion.AddedGenerateHarvestablesMapDesc)
             {
                 GenerateHarvestables = serializer.GetBoolean();
                 GenerateMiniBosses = serializer.GetBoolean();
@@ -258,12 +258,12 @@ namespace LanleVo.Simulation
 
             InitialGold = serializer.GetInt();
             InitialMentorGold = InitialGold;
-            if (serializer.SaveVersion >= Config.SaveVersion.V207_SPLIT_MENTOR_GOLD)
+            if (serializer.SaveVersion >= SaveVersion.InitialMentorGold)
             {
                 InitialMentorGold = serializer.GetInt();
             }
 
-            if (serializer.SaveVersion < Config.SaveVersion.V131_BOOLEAN_SAVE_UPDATE)
+            if (serializer.SaveVersion < SaveVersion.ConversionToLocationTags)
             {
                 serializer.GetString();
                 serializer.GetInt();
@@ -273,7 +273,7 @@ namespace LanleVo.Simulation
 
             BonusXPDesc = new BonusXpDesc(serializer);
 
-            if (serializer.SaveVersion >= Config.SaveVersion.V134_HIDE_GAME_UI_DURING_INTROS)
+            if (serializer.SaveVersion >= SaveVersion.OptionToHideGameUIDuringIntroDialogs)
             {
                 HideGameUIDuringIntroDialogs = serializer.GetBoolean();
             }
@@ -304,7 +304,7 @@ namespace LanleVo.Simulation
                 MapBossDescs.Add(bossDesc);
             }
 
-            if (serializer.SaveVersion >= Config.SaveVersion.V141_REMOVING_DEADMINS)
+            if (serializer.SaveVersion >= SaveVersion.InitialEventTriggerMgr)
             {
                 TriggerEventMgr = new TriggerEventMgr(serializer);
             }

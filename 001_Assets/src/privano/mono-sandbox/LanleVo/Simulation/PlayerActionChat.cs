@@ -44,7 +44,7 @@ namespace LanleVo.Simulation
         {
             base.Load( serializer );
             _message = serializer.GetString();
-            if ( serializer.SaveVersion >= SaveFileVersion.ChatTargeting )
+            if ( serializer.SaveVersion >= SaveVersion.ChatTargeting )
             {
                 _loc = serializer.GetWorldLoc( false );
             }

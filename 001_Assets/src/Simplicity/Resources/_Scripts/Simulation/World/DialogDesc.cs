@@ -106,13 +106,13 @@ namespace LanleVo.Simulation {
 			Caption  = serializer.GetString();
 			Body     = serializer.GetString();
 
-			if (serializer.SaveVersion >= SimWorld.SaveVersion.DialogPromptUsesLocationTag) {
+			if (serializer.SaveVersion >= SaveVersion.ConversionToLocationTags) {
 				LocationTag = serializer.GetString();
 			}
 			else {
 				Assert.Test(mapTagManager != null, "mapTagManager != null");
 				PlacementType loadType = (PlacementType)Enum.Parse(typeof(PlacementType), serializer.GetString());
-				if (serializer.SaveVersion >= SimWorld.SaveVersion.ArchitGridBoundLocs) {
+				if (serializer.SaveVersion >= SaveVersion.ArchitGridBoundLocs) {
 					serializer.GetInt();
 				}
 				int posX = serializer.GetInt();
@@ -127,13 +127,13 @@ namespace LanleVo.Simulation {
 				}
 			}
 			
-			if (serializer.SaveVersion >= SimWorld.SaveVersion.GenericDialogPrompt) {
+			if (serializer.SaveVersion >= SaveVersion.AddingUIPointingCapsToDialogs) {
 				HintPromptAnchor = (HintPromptAnchor)Enum.Parse(typeof(HintPromptAnchor), serializer.GetString());
 				DialogDescType = (DialogDescType)Enum.Parse(typeof(DialogDescType), serializer.GetString());
 				GameUIType = (GameUI.GameUIType)Enum.Parse(typeof(GameUI.GameUIType), serializer.GetString());
 				GameUIKey = serializer.GetString();
 			}
-			if (serializer.SaveVersion >= SimWorld.SaveVersion.DialogPromptRequireClickDrag) {
+			if (serializer.SaveVersion >= SaveVersion.DialogDescClickDrag) {
 				RequireClickDrag = serializer.GetBoolean();
 			}
 		}

@@ -32,7 +32,7 @@ namespace LanleVo.Simulation
 			Recipe = new GoodRecipe(serializer);
 
 			Key = serializer.GetString();
-			if (serializer.SaveVersion >= SimWorld.SaveVersion.GoodsDefinedByXML)
+			if (serializer.SaveVersion >= SaveVersion.GoodDescSubKeyAdded)
 			{
 				SubKey = serializer.GetString();
 			}
@@ -48,7 +48,7 @@ namespace LanleVo.Simulation
 			ShopKeeper = string.Format("Mrs. {0}", DisplayName);
 			Occupation = "Crafter";
 
-			if (serializer.SaveVersion >= SimWorld.SaveVersion.GoodsAltars)
+			if (serializer.SaveVersion >= SaveVersion.RecipeAltarDataAddedToGoodDesc)
 			{
 				AltarType = serializer.GetString();
 				AllowJunk = serializer.GetBoolean();
@@ -56,17 +56,17 @@ namespace LanleVo.Simulation
 			}
 
 			Level = 0;
-			if (serializer.SaveVersion >= SimWorld.SaveVersion.QuestLevelImplementation)
+			if (serializer.SaveVersion >= SaveVersion.GoodDescLevelAdded)
 			{
 				Level = serializer.GetInt();
 			}
 
-			if (serializer.SaveVersion >= SimWorld.SaveVersion.GoldenGoodImplementation)
+			if (serializer.SaveVersion >= SaveVersion.GoldenDropAdded)
 			{
 				goldenDropChance = serializer.GetInt();
 			}
 
-			if (serializer.SaveVersion >= SimWorld.SaveVersion.GoodLevelProgressionImplementation)
+			if (serializer.SaveVersion >= SaveVersion.UpgradeDescAddedToGoodDescs)
 			{
 				if (serializer.GetBoolean())
 					MinorUpgradeDesc = new GoodUpgradeDesc(serializer);
@@ -92,7 +92,7 @@ namespace LanleVo.Simulation
 			Key = serializer.GetString();
 			SubKey = serializer.GetString();
 
-			if (serializer.SaveVersion >= SimWorld.SaveVersion.GoodBillingonSaveRedesign)
+			if (serializer.SaveVersion >= SaveVersion.AddedOccupationAndShopKeeperToGoodDesc)
 			{
 				ShopKeeper = serializer.GetString();
 				Occupation = serializer.GetString();
