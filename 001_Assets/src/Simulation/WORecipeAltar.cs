@@ -118,11 +118,11 @@ namespace LanleVo.Simulation
         public override void Load(Serializer serializer, World world, MapDesc mapDesc)
         {
             base.Load(serializer, world, mapDesc);
-            if (serializer.SaveVersion >= 156 ||
+            if (serializer.SaveVersion >= SaveVersion.BlankRecipeAltarsNowLoadAsRegularAltars ||
                 WODesc.Type != "wotype_blank_recipe_altar")
             {
                 _outputGoodKey = serializer.GetString();
-                if (serializer.SaveVersion >= 167)
+                if (serializer.SaveVersion >= SaveVersion.GoodDescSubKeyAdded)
                 {
                     _outputGoodSubKey = serializer.GetString();
                 }
@@ -131,7 +131,7 @@ namespace LanleVo.Simulation
                     // For compatibility with older saves
                     _outputGoodSubKey = _outputGoodKey;
                 }
-                if (serializer.SaveVersion >= 176)
+                if (serializer.SaveVersion >= SaveVersion.MoreGoodDescLevel)
                 {
                     _outputGoodLevel = serializer.GetInt();
                 }
@@ -139,7 +139,7 @@ namespace LanleVo.Simulation
                 {
                     _outputGoodLevel = 0;
                 }
-                if (serializer.SaveVersion >= 155)
+                if (serializer.SaveVersion >= SaveVersion.RecipeAltarLock)
                 {
                     LockedRecipe = serializer.GetBoolean();
                 }

@@ -67,7 +67,7 @@ namespace LanleVo.Simulation
             base.Load(serializer, world, mapDesc);
 
             // Removed in save version 209
-            if (serializer.SaveVersion < 209)
+            if (serializer.SaveVersion < SaveVersion.ReduceGameBinary)
             {
                 _trampleMaskVisible = serializer.GetInt();
             }

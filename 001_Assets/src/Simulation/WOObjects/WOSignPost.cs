@@ -17,12 +17,12 @@ namespace LanleVo.Simulation
         {
             base.Load(serializer, world, mapDesc);
 
-            if (serializer.SaveVersion >= 110)
+            if (serializer.SaveVersion >= SaveVersion.DialogInfoAddedToTerrainObject)
             {
                 return;
             }
 
-            if (serializer.SaveVersion >= 100)
+            if (serializer.SaveVersion >= SaveVersion.AddedMessageSavingToSignPosts)
             {
                 UseDialogInfo = true;
                 int messageCount = serializer.GetInt();
@@ -32,7 +32,7 @@ namespace LanleVo.Simulation
                 }
             }
 
-            if (serializer.SaveVersion >= 105)
+            if (serializer.SaveVersion >= SaveVersion.AddedShowAlwaysToSignPost)
             {
                 bool isClassic = serializer.GetBoolean();
                 DialogInfo.SetDialogInfoType(isClassic ? DialogInfoType.Classic : DialogInfoType.Color);

@@ -46,7 +46,7 @@ namespace LanleVo.Simulation
         {
             base.Load(serializer, world, mapDesc);
             
-            if (serializer.SaveVersion >= 64)
+            if (serializer.SaveVersion >= SaveVersion.TowerDemolition)
             {
                 int numVotes = serializer.GetInt();
                 for (int i = 0; i < numVotes; i++)

@@ -318,14 +318,14 @@ namespace LanleVo.Simulation
             PlayerIndex = serializer.GetInt();
             CycleCreated = serializer.GetInt();
 
-            if (serializer.SaveVersion < 115)
+            if (serializer.SaveVersion < SaveVersion.ReduceWorldObjSize)
             {
                 serializer.GetBoolean();
             }
 
             IsTutorialObject = serializer.GetBoolean();
             
-            if ( serializer.SaveVersion >= 112 )
+            if ( serializer.SaveVersion >= SaveVersion.DialogInfoMovedToWorldObject )
             {
                 UseDialogInfo = serializer.GetBoolean();
                 if (!UseDialogInfo)

@@ -280,9 +280,9 @@ namespace LanleVo.Simulation
     public override void Load(Serializer serializer, World world, MapDesc mapDesc)
     {
       base.Load(serializer, world, mapDesc);
-      if (serializer.SaveVersion >= 42)
+      if (serializer.SaveVersion >= SaveVersion.IceTotemFirstSave)
       {
-        if (serializer.SaveVersion >= 132)
+        if (serializer.SaveVersion >= SaveVersion.UseLocationTagForIceTowers)
         {
           this._iceFortressLocTag = serializer.GetString();
         }
@@ -296,7 +296,7 @@ namespace LanleVo.Simulation
         if (string.IsNullOrEmpty(this.DesiredGood))
           this.DesiredGood = null;
       }
-      this.IsLocked = serializer.SaveVersion >= 57 && serializer.GetBoolean();
+      this.IsLocked = serializer.SaveVersion >= SaveVersion.AddedIceFortLocking && serializer.GetBoolean();
     }
 
     public override bool DoGUI(GUIDataHelper guiDataHelper, MapDesc mapDesc)

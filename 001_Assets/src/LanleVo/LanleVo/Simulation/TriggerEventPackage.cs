@@ -26,7 +26,7 @@ namespace LanleVo.Simulation
         public TriggerEventPackage(Serializer serializer)
         {
             // do this before loading the cluster
-            if (serializer.SaveVersion >= 142)
+            if (serializer.SaveVersion >= SaveVersion.MoreTriggerEventData)
                 Key = serializer.GetString();
             BeginTriggerCluster = new TriggerCluster(serializer);
             EndTriggerCluster = new TriggerCluster(serializer);

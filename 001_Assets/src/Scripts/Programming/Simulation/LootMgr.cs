@@ -11,7 +11,7 @@ namespace LanleVo.Simulation
 
         public LootMgr(Serializer serializer)
         {
-            if (serializer.SaveVersion < 196)
+            if (serializer.SaveVersion < SaveVersion.LootChestsAdded)
             {
                 LootChests = new Dictionary<string, LootChest>();
                 LootDrops = new Dictionary<string, LootDrops>();

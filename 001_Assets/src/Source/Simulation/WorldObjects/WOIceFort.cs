@@ -139,26 +139,26 @@ namespace LanleVo.Simulation
         public override void Load(Serializer serializer, World world, MapDesc mapDesc)
         {
             base.Load(serializer, world, mapDesc);
-            if (serializer.SaveVersion >= 43)
+            if (serializer.SaveVersion >= SaveVersion.IceFortressFirstSave)
             {
                 MaxHealth = serializer.GetInt();
                 Towers = new List<WOIceTower>();
             }
 
-            if (serializer.SaveVersion >= 49) {
+            if (serializer.SaveVersion >= SaveVersion.IceFortsAdded) {
                 Boss = serializer.GetString();
                 IsDefeated = serializer.GetBoolean();
             } else {
                 Boss = "boss_frost";
             }
 
-            if (serializer.SaveVersion >= 57) {
+            if (serializer.SaveVersion >= SaveVersion.AddedIceFortLocking) {
                 IsLocked = serializer.GetBoolean();
-                if (serializer.SaveVersion >= 80)
+                if (serializer.SaveVersion >= SaveVersion.MinibossUnlockInfo)
                 {
                     _unlockingPlayer = serializer.GetInt();
                 }
-                if (serializer.SaveVersion >= 58) {
+                if (serializer.SaveVersion >= SaveVersion.AddedIceFortLocking2) {
                     int count = serializer.GetInt();
                     _towerLocs = new List<WorldLoc>();
                     Towers = new List<WOIceTower>();

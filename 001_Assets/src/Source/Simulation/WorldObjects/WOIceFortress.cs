@@ -92,13 +92,13 @@ namespace LanleVo.Simulation
         public override void Load(Serializer serializer, World world, MapDesc mapDesc)
         {
             base.Load(serializer, world, mapDesc);
-            if (serializer.SaveVersion >= 43)
+            if (serializer.SaveVersion >= SaveVersion.IceFortressFirstSave)
             {
                 MaxHealth = serializer.GetInt();
                 Totems = new List<WOIceTower>();
             }
 
-            if (serializer.SaveVersion >= 55) {
+            if (serializer.SaveVersion >= SaveVersion.AddedBossToIceFortress) {
                 Boss = serializer.GetString();
             } else {
                 Boss = "";

@@ -173,7 +173,7 @@ namespace LanleVo.Simulation {
             YSize = serializer.GetInt();
             SetupGrid(XSize, YSize);
 
-            if (serializer.SaveVersion >= 50) {
+            if (serializer.SaveVersion >= SaveVersion.SaveCreepGrid) {
                 CreepGrid.Load(serializer);
             }
         }
