@@ -93,7 +93,7 @@ public class RoyalReport : Window
         _xpReward = xpReward;
         _loot = _xpReward.LootAwarded;
 
-        if (game.GameDescription.Version < 679)
+        if ((int)game.GameDescription.Version < 679)
         {
             // Only incorporate process information from games played with the version of the game with the current xp calcs.
             // All other games are invalid.

@@ -155,7 +155,7 @@ namespace LanleVo.Simulation
 
             Assert.Test (ant.GetTopGood() != null);
             bool isCrystal = ant.GetTopGood().GoodDesc.GoodType == GoodType.Crystal;
-            if (isCrystal && game.GameDescription.Version >= 675)
+            if (isCrystal && (int)game.GameDescription.Version >= 675)
             {
                 return DropoffResult.NoDropoff;
             }
