@@ -45,7 +45,7 @@ namespace LanleVo.Simulation {
             float factor = 1f;
             foreach (ValueModifierEntry me in _modifierEntries) {
                 // a little sanity testing for whether the object which created the modifier is still around
-                if (me.TerrainObject.WorldObjectState != TerrainObject.TerrainState.Valid) {
+                if (me.TerrainObject.WorldObjectState != WorldObjectState.Alive) {
                     // remove this modifier
                     if (toRemove == null) {
                         toRemove = new List<ValueModifierEntry>();

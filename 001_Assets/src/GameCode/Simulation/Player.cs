@@ -1768,7 +1768,7 @@ namespace LanleVo.Simulation
                 if (wo.PlayerIndex != PlayerIndex) continue;
                 if (wo.IsTutorialObject) continue;
                 if (wo.IsGhost) continue;
-                if (wo.WorldObjectState != WorldObjectState.Complete) continue;
+                if (wo.WorldObjectState != WorldObjectState.Alive) continue;
                 var terrainObject = wo as TerrainObject;
                 if (terrainObject != null && terrainObject.Locked) continue;
                 var desc = wo.WODesc;

@@ -129,7 +129,7 @@ namespace LanleVo.Simulation
         None = 0,
         IsServer = 1,
         IsTutorial = 2,
-        IsScoreUpdater = 3
+        IsScoreUpdater = 4
     }
 
     public enum GoalType
@@ -262,7 +262,8 @@ namespace LanleVo.Simulation
         ServerRelayToClients = 1,
         ImmediateClientProcess = 2,
         ServerInitiatedOnly = 4,
-        SetToPending = 8
+        SetToPending = 8,
+        SendImmediateToServer = 16
     }
 
     public enum PlayerActionType

@@ -244,7 +244,7 @@ namespace LanleVo.Simulation
                 if (terrainObject.ObjectID == -1)
                     continue;
                 // if they are not in the game don't process them
-                if (terrainObject.WorldObjectState != WorldObjectState.InGame)
+                if (terrainObject.WorldObjectState != WorldObjectState.Alive)
                     continue;
                 // dont' process ghosts
                 if (terrainObject.IsGhost)
@@ -325,7 +325,7 @@ namespace LanleVo.Simulation
 
                     // get the object in the cell and see if it needs to be added
                     TerrainObject terrainObject = game.World.GetTerrainObject(targetCell.Loc);
-                    if (terrainObject == null || terrainObject.IsGhost || terrainObject.ObjectID == -1 || terrainObject.WorldObjectState != WorldObjectState.InGame)
+                    if (terrainObject == null || terrainObject.IsGhost || terrainObject.ObjectID == -1 || terrainObject.WorldObjectState != WorldObjectState.Alive)
                         continue;
 
                     // if it's the same player index add it to the entries to process

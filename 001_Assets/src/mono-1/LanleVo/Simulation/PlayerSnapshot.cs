@@ -41,7 +41,7 @@ namespace LanleVo.Simulation
                 if (terrainObject.ObjectID < 0)
                     continue;
 
-                if (terrainObject.WorldObjectState != WorldObject.EWorldObjectState.Live)
+                if (terrainObject.WorldObjectState != WorldObjectState.Alive)
                     continue;
 
                 var terrainObjectSnapshot = terrainObject.GenerateSnapshot();
@@ -94,7 +94,7 @@ namespace LanleVo.Simulation
                 if (obj.ObjectID < 0)
                     continue;
 
-                if (obj.WorldObjectState != WorldObject.EWorldObjectState.Live)
+                if (obj.WorldObjectState != WorldObjectState.Alive)
                     continue;
 
                 if (this.TowerLocs.Contains(obj.Loc))

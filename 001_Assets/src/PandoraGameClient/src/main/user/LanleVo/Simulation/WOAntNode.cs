@@ -49,7 +49,7 @@ namespace LanleVo.Simulation
 			for(int i = _ants.Count-1; i >= 0; i--)
 			{
 				WOAnt ant = _ants[i];
-				if(ant.WorldObjectState != WorldObjectState.Living)
+				if(ant.WorldObjectState != WorldObjectState.Alive)
 				{
 					_ants.RemoveAt(i);
 				}

@@ -86,7 +86,7 @@ namespace LanleVo.Simulation
             get
             {
                 return PlayerActionProcessingFlag.ServerRelayToClients | PlayerActionProcessingFlag.SendImmediateToServer | PlayerActionProcessingFlag.ImmediateClientProcess |
-                    (_isSetToPending ? PlayerActionProcessingFlag.SetToPlacedAfterSendSuccess : 0);
+                    (_isSetToPending ? PlayerActionProcessingFlag.SetToPending : 0);
             }
         }
 
