@@ -103,10 +103,10 @@ class SRRRequestGameInit : ServerRequestReceive
         {
             ByteSerializer ser = new ByteSerializer();
             ser.Add(209);
-            game.Config.Save(ser, server.MapDescMode == GameMapDescMode.Client ? 
+            game.Config.Save(ser, server.MapDescMode == MapDescMode.Live ? 
                 Config.SaveType.StripForClient : Config.SaveType.StripForServer);
 
-            game.Save(ser, server.MapDescMode == GameMapDescMode.Client ? 
+            game.Save(ser, server.MapDescMode == MapDescMode.Live ? 
                 Config.SaveType.StripForClient : Config.SaveType.StripForServer);
 
             gameBinary = ser.GetBytes(false);

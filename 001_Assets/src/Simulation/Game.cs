@@ -245,6 +245,7 @@ namespace LanleVo.Simulation
 
         // Used for dumping relevant game 
         private readonly List<string> _gameEventLog = new List<string>();
+        public readonly List<string> FreeBuildings = new List<string>();
         public List<string> GameEventLog { get { return _gameEventLog; } }
 
         public void LogGameEvent(string str)

@@ -40,7 +40,7 @@ namespace LanleVo.Simulation
         {
             switch (TriggerEventStage)
             {
-                case TriggerEventStage.Active:
+                case TriggerEventStage.Processing:
                     break;
             }
         }

@@ -637,7 +637,7 @@ public class GameDescription
 		foreach (MapShortDesc.PlayerCreationType type in MapShortDesc.PlayerCreationTypes)
 		{
 			Player player = null;
-			if (type == MapShortDesc.PlayerCreationType.AI)
+			if (type == MapShortDesc.PlayerCreationType.Boss)
 			{
 				player = new Player(playerList.Count, false, false, false);
 			}

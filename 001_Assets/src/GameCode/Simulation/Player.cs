@@ -1333,7 +1333,7 @@ namespace LanleVo.Simulation
             }
             for (int i = _playerEvents.Count - 1; i >= 0; --i)
             {
-                if (_playerEvents[i].Type == PlayerEvent.EventType.GoalCompleted)
+                if (_playerEvents[i].Type == PlayerEvent.EventType.GoalAchieved)
                 {
                     _playerEvents.RemoveAt(i);
                 }

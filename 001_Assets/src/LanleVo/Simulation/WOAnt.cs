@@ -187,7 +187,7 @@ namespace LanleVo.Simulation
                 }
 
                 DropoffResult result = dropoff.Dropoff(game, this);
-                if (result == DropoffResult.Dropoff)
+                if (result == DropoffResult.Success)
                 {
                     ClearTempDialog();
 

@@ -35,7 +35,7 @@ namespace LanleVo.Simulation
             if (serializer.SaveVersion >= SaveVersion.AddedShowAlwaysToSignPost)
             {
                 bool isClassic = serializer.GetBoolean();
-                DialogInfo.SetDialogInfoType(isClassic ? DialogInfoType.Classic : DialogInfoType.Color);
+                DialogInfo.SetDialogInfoType(isClassic ? DialogInfoType.ShowAlways : DialogInfoType.ShowOnMouseover);
             }
         }
     }

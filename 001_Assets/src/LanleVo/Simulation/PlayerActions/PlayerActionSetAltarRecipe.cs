@@ -110,7 +110,7 @@ namespace LanleVo.Simulation
 
 		protected virtual bool HasAccessToRecipe(Game game, Player player)
 		{
-			return MapDescMode == MapDescMode.Editing || game.PlayerHasAccessToRecipe(player, RecipeKey, RecipeSubKey, RecipeLevel);
+			return MapDescMode == MapDescMode.Edit || game.PlayerHasAccessToRecipe(player, RecipeKey, RecipeSubKey, RecipeLevel);
 		}
 
 		public override bool CanDoAction(Game game)

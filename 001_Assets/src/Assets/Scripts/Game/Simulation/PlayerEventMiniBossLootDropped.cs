@@ -17,8 +17,8 @@ namespace LanleVo.Simulation
 			Loot = new List<string>();
 			foreach (string item in loot)
 			{
-				Assert.Test(!item.StartsWith(LootEntry.ADDCROWNS), "!item.StartsWith(LootEntry.ADDCROWNS)");
-				if (item.StartsWith(LootEntry.ADDCROWNS))
+				Assert.Test(!item.StartsWith(LootEntry.AddCrowns), "!item.StartsWith(LootEntry.AddCrowns)");
+				if (item.StartsWith(LootEntry.AddCrowns))
 				{
 					continue;
 				}

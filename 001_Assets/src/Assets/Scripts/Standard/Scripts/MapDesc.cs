@@ -374,7 +374,7 @@ namespace LanleVo.Simulation
                 {
                     var dbPlayerDesc = playersArray.GetObject(i);
                     var playerDesc = new MapPlayerDesc(dbPlayerDesc);
-                    if (playerDesc.MapPlayerDescType != MapPlayerDescType.Invalid)
+                    if (playerDesc.MapPlayerDescType != MapPlayerDescType.Inactive)
                         MapPlayerDescs.Add(playerDesc);
                 }
             }
@@ -675,7 +675,7 @@ namespace LanleVo.Simulation
             var numPlayers = 0;
             foreach (var playerDesc in MapPlayerDescs)
             {
-                if (playerDesc.MapPlayerDescType != MapPlayerDescType.Invalid)
+                if (playerDesc.MapPlayerDescType != MapPlayerDescType.Inactive)
                     numPlayers++;
             }
             // Each boss we have is a player.

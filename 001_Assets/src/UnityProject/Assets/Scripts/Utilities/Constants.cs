@@ -5,6 +5,7 @@ public class Constants
     public const int NumStartingPrinces = 2;
     public const bool UseServer = true;
     public const int GuestloginVersion = 8;
+    public const int NUM_CARDINALS = 4;
     
     public static DateTime BackCompatEnd { get { return new DateTime(2013, 7, 14); } }
 

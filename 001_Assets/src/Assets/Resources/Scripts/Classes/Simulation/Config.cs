@@ -6,7 +6,8 @@ namespace LanleVo.Simulation {
     public class Config {
         public enum SaveType {
             Full = 0,
-            StripForClient = 1
+            StripForClient = 1,
+            StripForServer = 2
         }
 
         private EditorConfigOverrides _configOverrides;

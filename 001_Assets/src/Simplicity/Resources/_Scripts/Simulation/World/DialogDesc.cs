@@ -118,7 +118,7 @@ namespace LanleVo.Simulation {
 				int posX = serializer.GetInt();
 				int posY = serializer.GetInt();
 				
-				if (loadType == PlacementType.World) {
+				if (loadType == PlacementType.WorldSizeDividedByValue) {
 					// ConvertLegacy* is only valid for load upgrading
 					LocationTag = MapTagManager.ConvertLegacyScaledLocToTag(posX, posY);
 				}

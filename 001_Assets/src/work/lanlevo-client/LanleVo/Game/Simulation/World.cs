@@ -541,7 +541,7 @@ namespace LanleVo.Simulation {
 
                 var numPlayerSlots = mapDesc.MapBossDescs.Count;
                 foreach (var playerDesc in mapDesc.MapPlayerDescs) {
-                    if (playerDesc.MapPlayerDescType != MapPlayerDescType.LocalPlayer) {
+                    if (playerDesc.MapPlayerDescType == MapPlayerDescType.Inactive) {
                         continue; // ghost player
                     }
 
@@ -654,7 +654,7 @@ namespace LanleVo.Simulation {
 
                 var playerIndex = mapDesc.MapBossDescs.Count;
                 foreach (var playerDesc in mapDesc.MapPlayerDescs) {
-                    if (playerDesc.MapPlayerDescType != MapPlayerDescType.LocalPlayer) {
+                    if (playerDesc.MapPlayerDescType == MapPlayerDescType.Inactive) {
                         continue; // ghost player
                     }
 
