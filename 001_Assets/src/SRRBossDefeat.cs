@@ -115,7 +115,7 @@ class SRRBossDefeat : ServerRequestReceive
             BossDesc bossDesc = game.Config.BossDescMgr.LookupBossDesc(woIceFort.Boss);
             Assert.Test(bossDesc != null, "minibossDesc != null");
 
-            ContentPackageDesc lootPackage = bossDesc.Loot;
+            LootPackage lootPackage = bossDesc.Loot;
 
             List<string> rewards = lootPackage.ActivatePackage(
                 game.Config.WODescMgr, server.Random, int.MaxValue);

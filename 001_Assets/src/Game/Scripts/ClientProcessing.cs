@@ -5,7 +5,7 @@ using LanleVo.Simulation;
 using PlayerIOClient;
 using UnityEngine;
 using Random = System.Random;
-using Assert = LanleVo.Simulation.Assert;
+using Assert = global::Assert;
 
 public class ClientProcessing : MonoBehaviour {
     [UsedImplicitly]

@@ -1,7 +1,7 @@
 using System.Collections;
 using JetBrains.Annotations;
 using UnityEngine;
-using Assert = LanleVo.Shared.Assert;
+using Assert = global::Assert;
 using Random = UnityEngine.Random;
 using WOHarvestable = LanleVo.Simulation.WOHarvestable;
 

@@ -321,7 +321,7 @@ public class CourtUtil
             return;
         }
 
-        GoodsDescMgr goodsDescMgr = Globals.GameInstance.Game.Config.GoodDescMgr;
+        GoodDescMgr goodsDescMgr = Globals.GameInstance.Game.Config.GoodDescMgr;
         GoodDescPackage package = goodsDescMgr.LookupGoodsDescPackage(goodKey);
         if (package == null)
         {
