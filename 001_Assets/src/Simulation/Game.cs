@@ -12,28 +12,6 @@ using LanleVo.Simulation.Facebook;
 
 namespace LanleVo.Simulation
 {
-    public delegate bool HasAccessToRecipe(String princeId, String goodKey, String goodSubKey, int goodLevel);
-    public delegate void OnFillResourcesFromPrinceDesc(Player player, HashSet<String> resources );
-    public delegate void OnCycleSync(int cycleIncrement, int requestByPlayerIndex);
-    public delegate void OnMiniBossEvent(String princeId, String miniBoss, MiniBossEvent miniBossEvent);
-    public delegate void OnGoalRewarded(String princeId, string[] playerRewards, int goldReward);
-
-    public delegate void OnGameLeft(String princeID);
-    public delegate void OnPrinceKicked(String princeID);
-    public delegate void OnGameInvite(String princeID, String invitedPrinceDisplayName, int invitedPlayerIndex);
-    public delegate void OnGameInviteByEmail(String princeID, String email, int invitedPlayerIndex);
-    public delegate void OnCancelGameInvite(String princeID, int invitedPlayerIndex);
-    public delegate void OnGameInviteCompleted(String inviteID);
-    public delegate void OnSyncToPrince(String princeID);
-    public delegate void OnGoldenGoodDrop(String princeID, string goodKey, int dropIndex);
-    public delegate void OnPlayerResourceUpdateReceived(String princeID);
-    public delegate void OnConsumeItem(String princeID, string item);
-    
-    public delegate void OnRewardXp(XPReward xpReward);
-    public delegate void OnMapEditRequested(string playerDisplayName, string request);
-    public delegate void OnMapTestToggled(bool testing);
-    public delegate void OnServerEditAckReceived(string ack);
-
     public class Game
     {
         private const int MaxGameEventLogSize = 1024;

@@ -1,7 +1,5 @@
 namespace LanleVo.Simulation
 {
-  public delegate void OnCollectionChanged(CollectableObject collectableObject);
-
   public class CollectableObject : WorldObject
   {
     private TerrainObjectGridCell _toCell;
