@@ -56,7 +56,7 @@ class SRRBossDefeat : ServerRequestReceive
         server.StopPlayerActionBuffering();
     }
 
-    public void Process(ServerMessageDaemon server,
+    public override void Process(ServerMessageDaemon server,
         Game game,
         GameProcessingServer gameProcessing,
         LanleVoPlayer lanleVoPlayer,

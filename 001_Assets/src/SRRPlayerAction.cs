@@ -8,7 +8,7 @@ class SRRPlayerAction : ServerRequestReceive
 {
     public SRRPlayerAction() : base() { }
 
-    public void Process(ServerMessageDaemon server,
+    public override void Process(ServerMessageDaemon server,
         Game game,
         GameProcessingServer gameProcessing,
         LanleVoPlayer lanleVoPlayer,

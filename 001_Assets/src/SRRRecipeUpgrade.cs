@@ -6,7 +6,7 @@ class SRRRecipeUpgrade : ServerRequestReceive
 {
     public SRRRecipeUpgrade() : base() { }
 
-    public void Process(ServerMessageDaemon server,
+    public override void Process(ServerMessageDaemon server,
         Game game,
         GameProcessingServer gameProcessing,
         LanleVoPlayer lanleVoPlayer,

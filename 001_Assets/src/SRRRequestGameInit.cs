@@ -15,7 +15,7 @@ class SRRRequestGameInit : ServerRequestReceive
         server.SendServerMessage(gameInitFailed, playerID);
     }
 
-    public void Process(ServerMessageDaemon server,
+    public override void Process(ServerMessageDaemon server,
         Game game,
         GameProcessingServer gameProcessing,
         LanleVoPlayer lanleVoPlayer,

@@ -14,7 +14,7 @@ internal class SRRAddPlayer : ServerRequestReceive
 
 	public SRRAddPlayer() {}
 	
-	public void Process(ServerMessageDaemon server, LanleVo.Simulation.Game game, GameProcessingServer gameProcessing, LanleVoPlayer lanleVoPlayer, Message msg)
+	public override void Process(ServerMessageDaemon server, LanleVo.Simulation.Game game, GameProcessingServer gameProcessing, LanleVoPlayer lanleVoPlayer, Message msg)
 	{		
 		var idx = (uint)0;
 		_playerDesc = new PlayerDescription(msg, idx++);
