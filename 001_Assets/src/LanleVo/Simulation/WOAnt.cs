@@ -108,7 +108,7 @@ namespace LanleVo.Simulation
             return null;
         }
 
-        public void SetGood(Good good, int slot)
+        public void SetGood(Good good, int slot = 0)
         {
             Assert.Test(slot == 0);
 

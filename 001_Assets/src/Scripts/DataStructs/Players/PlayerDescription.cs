@@ -53,7 +53,7 @@ public class PlayerDescription
             {
                 princeID = PrinceDescriptions[0].PrinceID;
             }
-            PrinceDescription princeDesc = PrinceDescription.CreateForStandalone( PlayerID, princeID, i, isRehearsal:false, isTest:false );
+            PrinceDescription princeDesc = PrinceDescription.CreateForStandalone( PlayerID, princeID, i, isMentorPrince:false, isEditorPrince:false );
 
             if( i > 0 )
             {
@@ -274,7 +274,7 @@ public class PlayerDescription
         MentorCustomPreference = 0;
 
         string princeID = Guid.NewGuid().ToString();
-        PrinceDescription princeDesc = PrinceDescription.CreateForStandalone( PlayerID, princeID, 0, isRehearsal: false, isTest: false );
+        PrinceDescription princeDesc = PrinceDescription.CreateForStandalone( PlayerID, princeID, 0, isMentorPrince: false, isEditorPrince: false );
 
         PrinceDescriptions.Add( princeDesc );
     }
