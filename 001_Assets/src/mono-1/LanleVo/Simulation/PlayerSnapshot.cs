@@ -41,7 +41,7 @@ namespace LanleVo.Simulation
                 if (terrainObject.ObjectID < 0)
                     continue;
 
-                if (terrainObject.WorldObjectState != WorldObject.EWorldObjectState.Live)
+                if (terrainObject.WorldObjectState != WorldObjectState.Alive)
                     continue;
 
                 var terrainObjectSnapshot = terrainObject.GenerateSnapshot();
@@ -94,7 +94,7 @@ namespace LanleVo.Simulation
                 if (obj.ObjectID < 0)
                     continue;
 
-                if (obj.WorldObjectState != WorldObject.EWorldObjectState.Live)
+                if (obj.WorldObjectState != WorldObjectState.Alive)
                     continue;
 
                 if (this.TowerLocs.Contains(obj.Loc))
@@ -202,7 +202,7 @@ namespace LanleVo.Simulation
                 this.TowerLocs.Add(loc);
             }
 
-            if (serializer.SaveVersion >= SaveFileVersion.RecipeSnapshot)
+            if (serializer.SaveVersion >= SaveVersion.RecipeAltarSnapshotSupport)
             {
                 var numRecipeAltars = serializer.GetInt();
                 _recipeAltarSnapshots = new List<RecipeAltarSnapshot>(numRecipeAltars);
@@ -212,7 +212,7 @@ namespace LanleVo.Simulation
                     s.loc = new WorldLoc();
                     s.loc.Load(serializer);
                     s.outputGoodKey = serializer.GetString();
-                    if (serializer.SaveVersion >= SaveFileVersion.RecipeProficiency)
+                    if (serializer.SaveVersion >= SaveVersion.GoodDescSubKeyAdded)
                     {
                         s.outputGoodSubKey = serializer.GetString();
                     }
@@ -221,7 +221,7 @@ namespace LanleVo.Simulation
                         s.outputGoodSubKey = s.outputGoodKey;
                     }
 
-                    if (serializer.SaveVersion >= SaveFileVersion.RecipeLevelUp)
+                    if (serializer.SaveVersion >= SaveVersion.GoodDescLevelAdded)
                     {
                         s.outputGoodLevel = serializer.GetInt();
                     }
