@@ -35,7 +35,7 @@ namespace LanleVo.Simulation {
             serializer.Add(OrigValue);
         }
 
-        public int GetCurrValue(World world, int playerIndex, WorldLoc loc, int cycleIncrement) {
+        public int GetCurrValue(World world, int playerIndex, WorldLoc loc = null, int cycleIncrement = 0) {
             if (_modifierEntries == null) {
                 return OrigValue;
             }

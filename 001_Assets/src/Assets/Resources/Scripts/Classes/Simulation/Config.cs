@@ -19,6 +19,9 @@ namespace LanleVo.Simulation {
 
         private int _numTicksInNightCycle;
 
+        public Config() {
+        }
+
         public Config(Serializer serializer) {
             ConfigVersion = serializer.GetInt();
 
@@ -482,7 +485,7 @@ namespace LanleVo.Simulation {
             System.Collections.Generic.List<float> actualWeights = new System.Collections.Generic.List<float>();
             foreach (XmlNode node in ConfigSplitWeights.ChildNodes) {
                 // All nodes might have spurious line breaks (due to config file # comments)
-                actualWeights.Add(HelperFunctions.GetFloatValueInNode(node, 0.0f));
+                actualWeights.Add(HelperFunctions.GetFloatValueInNode(node, 0.0f, 0));
             }
 
             float[] floatWeights = actualWeights.ToArray();

@@ -64,8 +64,23 @@ namespace LanleVo.Simulation {
 						continue;
 
 					AllGoodPackages.Add(pkg);
+					_goodDescsLookup[pkg.Key] = pkg;
+					if (pkg.Key == "good_junk")
+					{
+						JunkPackage = pkg;
+					}
+
+					List<GoodDescPackage> goodList;
+					if (!_lookupByType.TryGetValue(pkg.GoodType, out goodList))
+					{
+						goodList = new List<GoodDescPackage>();
+						_lookupByType[pkg.GoodType] = goodList;
+					}
+					goodList.Add(pkg);
 				}  // for each good package
 			}  // if packages
+
+			SetupPostLoad();
 		}
 		
 		public List<GoodDescPackage> AllGoodPackages { get; private set; }
