@@ -1,0 +1,9 @@
+namespace LanleVo.Simulation
+{
+    /// <summary>
+    /// Marks the world objects that carry goods (ants, altars, stations, stores, towers).
+    /// </summary>
+    internal interface Carrier
+    {
+    }
+}
