@@ -108,7 +108,7 @@ namespace LanleVo.Simulation
             return null;
         }
 
-        public void SetGood(Good good, int slot)
+        public void SetGood(Good good, int slot = 0)
         {
             Assert.Test(slot == 0);
 
@@ -187,7 +187,7 @@ namespace LanleVo.Simulation
                 }
 
                 DropoffResult result = dropoff.Dropoff(game, this);
-                if (result == DropoffResult.Dropoff)
+                if (result == DropoffResult.Success)
                 {
                     ClearTempDialog();
 
