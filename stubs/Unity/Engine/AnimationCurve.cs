@@ -18,12 +18,6 @@ namespace UnityEngine
 		{
 		}
 
-		public Keyframe[] keys
-		{
-			get { return (Keyframe[])_keys.Clone(); }
-			set { _keys = (Keyframe[])value.Clone(); Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time)); }
-		}
-
 		// Before the first key and after the last the curve holds the end value.
 		public float Evaluate(float time)
 		{

@@ -16,8 +16,8 @@ namespace UnityEngine
 			_outTangent = 0f;
 		}
 
-		public float time { get { return _time; } set { _time = value; } }
-		public float value { get { return _value; } set { _value = value; } }
+		public float time { get { return _time; } }
+		public float value { get { return _value; } }
 		public float inTangent { get { return _inTangent; } set { _inTangent = value; } }
 		public float outTangent { get { return _outTangent; } set { _outTangent = value; } }
 	}

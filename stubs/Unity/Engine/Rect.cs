@@ -18,8 +18,8 @@ namespace UnityEngine
 
 		public float x { get { return _x; } set { _x = value; } }
 		public float y { get { return _y; } set { _y = value; } }
-		public float width { get { return _width; } set { _width = value; } }
-		public float height { get { return _height; } set { _height = value; } }
+		public float width { get { return _width; } }
+		public float height { get { return _height; } }
 
 		public Vector2 center { get { return new Vector2(_x + _width / 2f, _y + _height / 2f); } }
 
