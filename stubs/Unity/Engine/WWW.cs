@@ -20,25 +20,28 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			this.url = url;
-			_download = Download(new HttpRequestMessage(HttpMethod.Get, url));
+			_download = Download(() => new HttpRequestMessage(HttpMethod.Get, url));
 		}
 
 		public WWW(string url, byte[] postData, Hashtable headers)
 		{
 			this.url = url;
-			HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url);
-			request.Content = new ByteArrayContent(postData);
-			if (headers != null)
+			_download = Download(() =>
 			{
-				foreach (DictionaryEntry header in headers)
+				HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url);
+				request.Content = new ByteArrayContent(postData);
+				if (headers != null)
 				{
-					string name = header.Key.ToString();
-					string value = header.Value == null ? string.Empty : header.Value.ToString();
-					if (!request.Headers.TryAddWithoutValidation(name, value))
-						request.Content.Headers.TryAddWithoutValidation(name, value);
+					foreach (DictionaryEntry header in headers)
+					{
+						string name = header.Key.ToString();
+						string value = header.Value == null ? string.Empty : header.Value.ToString();
+						if (!request.Headers.TryAddWithoutValidation(name, value))
+							request.Content.Headers.TryAddWithoutValidation(name, value);
+					}
 				}
-			}
-			_download = Download(request);
+				return request;
+			});
 		}
 
 		public string url { get; private set; }
@@ -106,10 +109,13 @@ namespace UnityEngine
 			_download.Wait();
 		}
 
-		private async Task Download(HttpRequestMessage request)
+		// A bad URL shows as the error, as any other failed download.
+		private async Task Download(Func<HttpRequestMessage> makeRequest)
 		{
+			HttpRequestMessage request = null;
 			try
 			{
+				request = makeRequest();
 				if (request.RequestUri.IsFile)
 				{
 					_bytes = await File.ReadAllBytesAsync(request.RequestUri.LocalPath).ConfigureAwait(false);
@@ -128,7 +134,8 @@ namespace UnityEngine
 			}
 			finally
 			{
-				request.Dispose();
+				if (request != null)
+					request.Dispose();
 			}
 		}
 	}
