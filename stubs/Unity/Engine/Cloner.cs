@@ -88,7 +88,7 @@ namespace UnityEngine
 
 		private static bool IsSaved(FieldInfo field)
 		{
-			if (field.IsNotSerialized || field.IsInitOnly || field.IsLiteral)
+			if (field.IsDefined(typeof(NonSerializedAttribute), false) || field.IsInitOnly || field.IsLiteral)
 				return false;
 			return (field.IsPublic || field.DeclaringType.Namespace == "UnityEngine") && IsSavedType(field.FieldType);
 		}
@@ -101,7 +101,7 @@ namespace UnityEngine
 				return type.GetArrayRank() == 1 && IsSavedType(type.GetElementType());
 			if (type.IsGenericType)
 				return type.GetGenericTypeDefinition() == typeof(List<>) && IsSavedType(type.GetGenericArguments()[0]);
-			return type.IsClass && type.IsSerializable && !type.IsAbstract && !typeof(Delegate).IsAssignableFrom(type)
+			return type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !type.IsAbstract && !typeof(Delegate).IsAssignableFrom(type)
 				&& (type.Namespace == null || !type.Namespace.StartsWith("System"));
 		}
 
