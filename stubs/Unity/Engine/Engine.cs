@@ -55,7 +55,15 @@ namespace UnityEngine
 				if (!(camera is null) && camera._running)
 					camera.Render();
 			}
-			Send(behaviours, "OnGUI");
+			foreach (Behaviour behaviour in behaviours)
+			{
+				// Each OnGUI lays out its controls from the top left of the screen.
+				if (behaviour._running && behaviour._started && FindMessage(behaviour.GetType(), "OnGUI")[0] != null)
+				{
+					GUILayoutUtility.BeginGUI();
+					Call(behaviour, "OnGUI");
+				}
+			}
 			DestroyQueued();
 		}
 
