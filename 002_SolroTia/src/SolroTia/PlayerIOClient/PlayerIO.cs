@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using PlayerIOClient.Internal;
+
+namespace PlayerIOClient
+{
+	// The entry to the service: its calls run as coroutines of the owner, so their callbacks come on the frame loop.
+	public static class PlayerIO
+	{
+		internal static MonoBehaviour owner;
+		private static readonly QuickConnect quickConnect = new UnityQuickConnect();
+
+		public static void UnityInit(MonoBehaviour owner)
+		{
+			PlayerIO.owner = owner;
+		}
+
+		public static QuickConnect QuickConnect { get { return quickConnect; } }
+
+		// The service's address: the setting PLAYERIO_URL, else the stand-in's default on this machine.
+		internal static string Endpoint
+		{
+			get { return (Environment.GetEnvironmentVariable("PLAYERIO_URL") ?? "http://127.0.0.1:8790").TrimEnd('/'); }
+		}
+
+		internal static identifier12.identifier494 NewChannel()
+		{
+			return new identifier12.identifier494(Endpoint + "/api");
+		}
+	}
+
+	public class SimpleGetCaptchaOutput
+	{
+		public readonly string CaptchaKey;
+		public readonly string CaptchaImageUrl;
+
+		internal SimpleGetCaptchaOutput(string captchaKey, string captchaImageUrl)
+		{
+			CaptchaKey = captchaKey;
+			CaptchaImageUrl = captchaImageUrl;
+		}
+	}
+
+	internal class UnityQuickConnect : QuickConnect
+	{
+		private class SimpleConnectCaller : identifier12.identifier53<Client>
+		{
+			public override Client Convert(identifier12.identifier46 output) { return new Client((identifier12.identifier494)Channel, output.Token, output.UserId); }
+		}
+
+		private class CaptchaCaller : identifier12.identifier61<SimpleGetCaptchaOutput>
+		{
+			public override SimpleGetCaptchaOutput Convert(identifier12.identifier58 output) { return new SimpleGetCaptchaOutput(output.identifier59, output.identifier60); }
+		}
+
+		private class FacebookCaller : identifier12.identifier123<Client>
+		{
+			public override Client Convert(identifier12.identifier115 output) { return new Client((identifier12.identifier494)Channel, output.identifier116, output.identifier117); }
+		}
+
+		private class PartnerConnectCaller : identifier12.ConnectCall<Client>
+		{
+			public override Client Convert(identifier12.ConnectOutput output) { return new Client((identifier12.identifier494)Channel, output.Token, output.UserId); }
+		}
+
+		public override void SimpleConnect(string gameId, string usernameOrEmail, string password, Callback<Client> successCallback, Callback<PlayerIOError> errorCallback)
+		{
+			new SimpleConnectCaller { Channel = PlayerIO.NewChannel(), GameId = gameId, UsernameOrEmail = usernameOrEmail, Password = password }
+				.CallAsync(successCallback, errorCallback);
+		}
+
+		public override void SimpleGetCaptcha(string gameId, int width, int height, Callback<SimpleGetCaptchaOutput> successCallback, Callback<PlayerIOError> errorCallback)
+		{
+			new CaptchaCaller { Channel = PlayerIO.NewChannel(), GameId = gameId, Width = width, Height = height }.CallAsync(successCallback, errorCallback);
+		}
+
+		public override void SimpleRegister(string gameId, string username, string password, string email,
+			string captchaKey, string captchaValue, Dictionary<string, string> extraData, string partnerId,
+			Callback<Client> successCallback, Callback<PlayerIORegistrationError> errorCallback)
+		{
+			identifier12.identifier494 channel = PlayerIO.NewChannel();
+			identifier12.identifier62 args = new identifier12.identifier62
+			{
+				identifier63 = gameId, identifier64 = username, identifier65 = password, identifier66 = email,
+				identifier67 = captchaKey, identifier68 = captchaValue, identifier69 = identifier0.Convert(extraData), identifier70 = partnerId,
+			};
+			channel.Call<identifier12.identifier62, identifier12.identifier74, PlayerIORegistrationError>(403, args, delegate(identifier12.identifier74 output)
+			{
+				if (successCallback != null)
+					successCallback(new Client(channel, output.identifier75, output.identifier76));
+			}, errorCallback);
+		}
+
+		public override void SimpleRecoverPassword(string gameId, string usernameOrEmail, Callback successCallback, Callback<PlayerIOError> errorCallback)
+		{
+			identifier12.SimpleRecoverPasswordArgs args = new identifier12.SimpleRecoverPasswordArgs { GameId = gameId, UsernameOrEmail = usernameOrEmail };
+			PlayerIO.NewChannel().Call<identifier12.SimpleRecoverPasswordArgs, identifier12.identifier487, Internal.PlayerIOError>(406, args, delegate(identifier12.identifier487 output)
+			{
+				if (successCallback != null)
+					successCallback();
+			}, errorCallback);
+		}
+
+		public override void FacebookOAuthConnect(string gameId, string access_token, string partnerId, Callback<Client> successCallback, Callback<PlayerIOError> errorCallback)
+		{
+			new FacebookCaller { Channel = PlayerIO.NewChannel(), GameId = gameId, AccessToken = access_token, PartnerId = partnerId }.CallAsync(successCallback, errorCallback);
+		}
+
+		// Kongregate signs in through the general connect, as the connection "kongregate".
+		public override void KongregateConnect(string gameId, string userId, string gameAuthToken, Callback<Client> successCallback, Callback<PlayerIOError> errorCallback)
+		{
+			new PartnerConnectCaller { Channel = PlayerIO.NewChannel(), GameId = gameId, ConnectionId = "kongregate", UserId = userId, Auth = gameAuthToken }
+				.CallAsync(successCallback, errorCallback);
+		}
+	}
+}
