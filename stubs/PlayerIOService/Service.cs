@@ -1,0 +1,384 @@
+// Stands in for the PlayerIO service: authentication (simple users, guests, partner sign-ins), BigDB kept in files,
+// a PayVault that answers unpaid, GameFS from local files, the error log appended to a file. API calls come as
+// 002's messages on the wire; BigDB and the rest in the plain form the client library shares (PlainForm).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+using PlayerIOClient;
+using PlayerIOClient.Internal;
+using PlayerIOClient.Internal.MPB;
+using PlayerIOError = PlayerIOClient.PlayerIOError;
+
+namespace PlayerIOService
+{
+	public class Service : IDisposable
+	{
+		private readonly HttpListener listener = new HttpListener();
+		private readonly string dataDir;
+		private readonly Dictionary<string, string> userByToken = new Dictionary<string, string>();
+		private readonly object sync = new object();
+
+		public Service(int port, string dataDir)
+		{
+			this.dataDir = dataDir;
+			Directory.CreateDirectory(Path.Combine(dataDir, "bigdb"));
+			Url = "http://127.0.0.1:" + port;
+			listener.Prefixes.Add(Url + "/");
+			listener.Start();
+		}
+
+		public string Url { get; private set; }
+
+		public void Run()
+		{
+			while (listener.IsListening)
+			{
+				HttpListenerContext context;
+				try { context = listener.GetContext(); }
+				catch (HttpListenerException) { return; }
+				catch (ObjectDisposedException) { return; }
+				ThreadPool.QueueUserWorkItem(_ => Answer(context));
+			}
+		}
+
+		public void Dispose()
+		{
+			listener.Close();
+		}
+
+		// A test's own credit: the only way coins come into a vault.
+		public void Credit(string userId, int coins)
+		{
+			lock (sync)
+			{
+				DatabaseObject vault = LoadObject("PayVault", userId) ?? new DatabaseObject();
+				vault.Set("Coins", (vault.Contains("Coins") ? vault.GetInt("Coins") : 0) + coins);
+				SaveObject("PayVault", userId, vault, null);
+			}
+		}
+
+		private void Answer(HttpListenerContext context)
+		{
+			byte[] body;
+			using (MemoryStream read = new MemoryStream())
+			{
+				context.Request.InputStream.CopyTo(read);
+				body = read.ToArray();
+			}
+			string path = context.Request.Url.AbsolutePath.Trim('/');
+			string userId;
+			lock (sync)
+				userByToken.TryGetValue(context.Request.Headers["playertoken"] ?? string.Empty, out userId);
+			byte[] answer;
+			try
+			{
+				if (path.StartsWith("api/"))
+					answer = Api(int.Parse(path.Substring(4)), body, userId);
+				else if (path.StartsWith("gamefs/"))
+					answer = File.ReadAllBytes(Path.Combine(dataDir, "gamefs", path.Substring(7)));
+				else
+					answer = Encoding.UTF8.GetBytes(Plain(path, (JsonObject)JsonNode.Parse(Encoding.UTF8.GetString(body)), userId).ToJsonString());
+			}
+			catch (FileNotFoundException)
+			{
+				context.Response.StatusCode = 404;
+				answer = new byte[0];
+			}
+			context.Response.OutputStream.Write(answer, 0, answer.Length);
+			context.Response.Close();
+		}
+
+		// ---- API calls: 002's messages. The answer: a token flag (and token), a success flag, then the output or an ApiError.
+		private byte[] Api(int method, byte[] body, string userId)
+		{
+			try
+			{
+				switch (method)
+				{
+					case 400: return SimpleConnect(Read<identifier12.identifier39>(body));
+					case 403: return Register(Read<identifier12.identifier62>(body));
+					case 415: return Ok(null, new identifier12.identifier58 { identifier59 = Guid.NewGuid().ToString("N"), identifier60 = Url + "/gamefs/captcha.png" });
+					case 406: return Recover(Read<identifier12.SimpleRecoverPasswordArgs>(body));
+					case 418: return Partner("facebook", Read<identifier12.identifier108>(body).identifier110, m => new identifier12.identifier115 { identifier116 = m.Token, identifier117 = m.UserId });
+					case 10: return Partner(Read<identifier12.ConnectArgs>(body).ConnectionId, Read<identifier12.ConnectArgs>(body).UserId, m => m);
+				}
+				if (userId == null)
+					return Fail(ErrorCode.AccessDenied, "Not connected");
+				switch (method)
+				{
+					case 163: return Ok(null, new identifier12.identifier402 { identifier403 = Vault(userId) });
+					case 160: return Ok(null, new identifier12.identifier389 { identifier390 = new List<identifier12.identifier391>() });
+					case 172: return Debit(userId, Read<identifier12.Msg_SpendCurrency>(body));
+					case 166: return Fail(ErrorCode.VaultItemNotFound, "The vault holds no such item");
+					case 181: return Fail(ErrorCode.NotEnoughCoins, "Not paid: the vault has not the coins for this purchase");
+					case 184: return Fail(ErrorCode.UnknownPayVaultProvider, "Not paid: no payment provider takes payments here");
+					case 30: return Ok(null, new identifier12.identifier165 { identifier166 = new List<identifier12.identifier167>() });
+					case 27: return Fail(ErrorCode.UnknownRoom, "Rooms are not run by this service yet");
+				}
+				return Fail(ErrorCode.GeneralError, "Unknown method " + method);
+			}
+			catch (PlayerIOError error)
+			{
+				return Fail(error.ErrorCode, error.Message);
+			}
+		}
+
+		private static T Read<T>(byte[] body) where T : identifier658, new()
+		{
+			return identifier685.Deserialize<T>(new MemoryStream(body));
+		}
+
+		private static byte[] Ok(string token, identifier658 output)
+		{
+			MemoryStream answer = new MemoryStream();
+			if (token == null)
+				answer.WriteByte(0);
+			else
+			{
+				byte[] raw = Encoding.UTF8.GetBytes(token);
+				answer.WriteByte(1);
+				answer.WriteByte((byte)(raw.Length >> 8));
+				answer.WriteByte((byte)raw.Length);
+				answer.Write(raw, 0, raw.Length);
+			}
+			answer.WriteByte(1);
+			byte[] message = identifier685.Serialize(output);
+			answer.Write(message, 0, message.Length);
+			return answer.ToArray();
+		}
+
+		private static byte[] Fail(ErrorCode code, string message)
+		{
+			return Fail(new identifier12.ApiError { ErrorCode = (int)code, Message = message });
+		}
+
+		private static byte[] Fail(identifier658 error)
+		{
+			byte[] message = identifier685.Serialize(error);
+			byte[] answer = new byte[message.Length + 2];
+			message.CopyTo(answer, 2);
+			return answer;
+		}
+
+		private byte[] Connected(string userId, Func<identifier12.SimpleConnectOutput, identifier658> output)
+		{
+			string token = Guid.NewGuid().ToString("N");
+			lock (sync)
+				userByToken[token] = userId;
+			return Ok(token, output(new identifier12.SimpleConnectOutput { Token = token, UserId = userId }));
+		}
+
+		private byte[] SimpleConnect(identifier12.identifier39 args)
+		{
+			DatabaseObject user = LoadObject("Users", "simple" + args.UsernameOrEmail) ?? FindByEmail(args.UsernameOrEmail);
+			if (user == null)
+				return Fail(ErrorCode.UnknownUser, "Unknown user");
+			if (user.GetString("Password") != args.Password)
+				return Fail(ErrorCode.InvalidPassword, "Wrong password");
+			return Connected(user.GetString("UserId"), m => m);
+		}
+
+		private byte[] Register(identifier12.identifier62 args)
+		{
+			string usernameError = string.IsNullOrEmpty(args.identifier64) ? "A username is needed"
+				: LoadObject("Users", "simple" + args.identifier64) != null ? "The username is taken" : null;
+			string passwordError = string.IsNullOrEmpty(args.identifier65) ? "A password is needed" : null;
+			string captchaError = !string.IsNullOrEmpty(args.identifier67) && string.IsNullOrEmpty(args.identifier68) ? "The captcha is not answered" : null;
+			if (usernameError != null || passwordError != null || captchaError != null)
+				return Fail(new identifier12.identifier81 { identifier82 = (int)ErrorCode.InvalidRegistrationData, identifier83 = usernameError ?? passwordError ?? captchaError, identifier84 = usernameError });
+			DatabaseObject user = new DatabaseObject();
+			user.Set("UserId", "simple" + args.identifier64);
+			user.Set("Password", args.identifier65);
+			user.Set("Email", args.identifier66 ?? string.Empty);
+			SaveObject("Users", "simple" + args.identifier64, user, null);
+			return Connected("simple" + args.identifier64, m => new identifier12.identifier74 { identifier75 = m.Token, identifier76 = m.UserId });
+		}
+
+		private byte[] Recover(identifier12.SimpleRecoverPasswordArgs args)
+		{
+			DatabaseObject user = LoadObject("Users", "simple" + args.UsernameOrEmail) ?? FindByEmail(args.UsernameOrEmail);
+			if (user == null)
+				return Fail(ErrorCode.UnknownUser, "Unknown user");
+			File.AppendAllText(Path.Combine(dataDir, "mail.log"), DateTime.UtcNow.ToString("o") + " password reminder to " + user.GetString("Email") + Environment.NewLine);
+			return Ok(null, new identifier12.identifier487());
+		}
+
+		private DatabaseObject FindByEmail(string email)
+		{
+			foreach (string file in Directory.GetFiles(TableDir("Users")))
+			{
+				DatabaseObject user = LoadObject("Users", Path.GetFileNameWithoutExtension(file));
+				if (user.GetString("Email") == email && email != string.Empty)
+					return user;
+			}
+			return null;
+		}
+
+		// A sign-in partner's user: the id or token it is given stands for that partner's user.
+		private byte[] Partner(string partner, string partnerUserId, Func<identifier12.SimpleConnectOutput, identifier658> output)
+		{
+			if (string.IsNullOrEmpty(partnerUserId))
+				return Fail(ErrorCode.AccessDenied, "No " + partner + " user given");
+			return Connected(partner + partnerUserId, output);
+		}
+
+		private identifier12.identifier404 Vault(string userId)
+		{
+			DatabaseObject vault = LoadObject("PayVault", userId);
+			int coins = vault != null && vault.Contains("Coins") ? vault.GetInt("Coins") : 0;
+			return new identifier12.identifier404 { identifier405 = vault == null ? "0" : vault.GetString("Version"), identifier406 = coins, identifier407 = new List<identifier12.identifier408>() };
+		}
+
+		private byte[] Debit(string userId, identifier12.Msg_SpendCurrency args)
+		{
+			lock (sync)
+			{
+				identifier12.identifier404 vault = Vault(userId);
+				if (vault.identifier406 < args.Amount)
+					return Fail(ErrorCode.NotEnoughCoins, "Not paid: the vault has " + vault.identifier406 + " coins");
+				Credit(userId, -(int)args.Amount);
+				return Ok(null, new identifier12.Msg_ReceiveVaultContents { VaultContents = ToPlayerObjectList(Vault(userId)) });
+			}
+		}
+
+		private static identifier12.PlayerObjectList ToPlayerObjectList(identifier12.identifier404 vault)
+		{
+			return new identifier12.PlayerObjectList { identifier405 = vault.identifier405, identifier406 = vault.identifier406, identifier407 = vault.identifier407 };
+		}
+
+		// ---- The plain form: BigDB, ErrorLog, partner pay, rooms.
+		private JsonObject Plain(string path, JsonObject args, string userId)
+		{
+			if (userId == null)
+				return Error(ErrorCode.AccessDenied, "Not connected");
+			lock (sync)
+			{
+				try
+				{
+					return new JsonObject { ["result"] = PlainCall(path, args, userId) };
+				}
+				catch (PlayerIOError error)
+				{
+					return Error(error.ErrorCode, error.Message);
+				}
+			}
+		}
+
+		private JsonNode PlainCall(string path, JsonObject args, string userId)
+		{
+			string table = (string)args["table"];
+			switch (path)
+			{
+				case "bigdb/load":
+				case "bigdb/loadorcreate":
+					string key = (string)args["keys"][0];
+					DatabaseObject found = LoadObject(table, key);
+					if (found == null && path == "bigdb/loadorcreate")
+					{
+						SaveObject(table, key, new DatabaseObject(), null);
+						found = LoadObject(table, key);
+					}
+					return new JsonArray(found == null ? null : ToJson(table, key, found));
+				case "bigdb/save":
+					JsonObject obj = (JsonObject)args["object"];
+					DatabaseObject saved = PlainForm.FromJson(obj);
+					return SaveObject((string)obj["table"], (string)obj["key"], saved, (bool)args["optimistic"] ? (string)obj["version"] : null);
+				case "bigdb/delete":
+					foreach (JsonNode deleted in (JsonArray)args["keys"])
+						File.Delete(ObjectFile(table, (string)deleted));
+					return true;
+				case "bigdb/loadrange":
+					return LoadRange(table, (string)args["index"], (JsonArray)args["path"], args["start"] as JsonArray, args["stop"] as JsonArray, (int)args["limit"]);
+				case "errorlog/write":
+					File.AppendAllText(Path.Combine(dataDir, "errorlog.txt"), DateTime.UtcNow.ToString("o") + " " + userId + " " + args.ToJsonString() + Environment.NewLine);
+					return true;
+				case "partnerpay/trigger":
+				case "partnerpay/settag":
+					return true;
+			}
+			throw new PlayerIOError(ErrorCode.UnknownRoom, "No such room: rooms are not run by this service yet");
+		}
+
+		private static JsonObject Error(ErrorCode code, string message)
+		{
+			return new JsonObject { ["error"] = (int)code, ["message"] = message };
+		}
+
+		private string TableDir(string table)
+		{
+			string dir = Path.Combine(dataDir, "bigdb", table);
+			Directory.CreateDirectory(dir);
+			return dir;
+		}
+
+		private string ObjectFile(string table, string key)
+		{
+			if (string.IsNullOrEmpty(key) || key.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || key.StartsWith("."))
+				throw new PlayerIOError(ErrorCode.InvalidBigDBKey, "Invalid key: " + key);
+			return Path.Combine(TableDir(table), key + ".json");
+		}
+
+		private DatabaseObject LoadObject(string table, string key)
+		{
+			string file = ObjectFile(table, key);
+			if (!File.Exists(file))
+				return null;
+			JsonObject stored = (JsonObject)JsonNode.Parse(File.ReadAllText(file));
+			DatabaseObject obj = PlainForm.FromJson(stored);
+			obj.Set("Version", (string)stored["version"]);
+			return obj;
+		}
+
+		private JsonObject ToJson(string table, string key, DatabaseObject obj)
+		{
+			string version = obj.GetString("Version");
+			JsonObject properties = PlainForm.PropertiesToJson(obj);
+			properties.Remove("Version");
+			return new JsonObject { ["table"] = table, ["key"] = key, ["version"] = version, ["properties"] = properties };
+		}
+
+		// Writes the object with a new version; with expectedVersion, only when the stored one is still that version.
+		private string SaveObject(string table, string key, DatabaseObject obj, string expectedVersion)
+		{
+			DatabaseObject stored = LoadObject(table, key);
+			string current = stored == null ? null : stored.GetString("Version");
+			if (expectedVersion != null && expectedVersion != current)
+				throw new PlayerIOError(ErrorCode.StaleVersion, "The object was changed since it was loaded");
+			string version = ((current == null ? 0 : long.Parse(current)) + 1).ToString();
+			JsonObject properties = PlainForm.PropertiesToJson(obj);
+			properties.Remove("Version");
+			JsonObject json = new JsonObject { ["table"] = table, ["key"] = key, ["version"] = version, ["properties"] = properties };
+			File.WriteAllText(ObjectFile(table, key), json.ToJsonString());
+			return version;
+		}
+
+		private JsonArray LoadRange(string table, string index, JsonArray path, JsonArray start, JsonArray stop, int limit)
+		{
+			List<KeyValuePair<IComparable, JsonObject>> hits = new List<KeyValuePair<IComparable, JsonObject>>();
+			foreach (string file in Directory.GetFiles(TableDir(table), "*.json"))
+			{
+				string key = Path.GetFileNameWithoutExtension(file);
+				DatabaseObject obj = LoadObject(table, key);
+				JsonObject json = ToJson(table, key, obj);
+				JsonArray value = (JsonArray)((JsonObject)json["properties"])[index];
+				if (value == null)
+					continue;
+				IComparable indexed = (IComparable)PlainForm.ValueFromJson(value);
+				bool matches = path.Count == 0 || indexed.CompareTo(PlainForm.ValueFromJson((JsonArray)path[0])) == 0;
+				if (matches && start != null && indexed.CompareTo(PlainForm.ValueFromJson(start)) < 0) matches = false;
+				if (matches && stop != null && indexed.CompareTo(PlainForm.ValueFromJson(stop)) > 0) matches = false;
+				if (matches)
+					hits.Add(new KeyValuePair<IComparable, JsonObject>(indexed, json));
+			}
+			hits.Sort((a, b) => a.Key.CompareTo(b.Key));
+			JsonArray result = new JsonArray();
+			for (int i = 0; i < hits.Count && i < limit; i++)
+				result.Add(hits[i].Value);
+			return result;
+		}
+	}
+}
