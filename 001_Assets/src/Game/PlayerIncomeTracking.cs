@@ -1,4 +1,3 @@
-using LanleVo.GameData.Good;
 using System;
 using System.Collections.Generic;
 using System.Linq;

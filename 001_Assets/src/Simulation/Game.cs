@@ -5,10 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using KGFUtils.Settings;
-using LanleVo.Simulation.DataTypes;
-using LanleVo.Simulation.ExperienceService;
-using LanleVo.Simulation.Facebook;
 
 namespace LanleVo.Simulation
 {

@@ -1,4 +1,3 @@
-using Common;
 using PlayerIOClient;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using LanleVo.UI;
 using UnityEngine;
-using LanleVo.Simulation.Rewind;
 
 namespace LanleVo.Simulation
 {

@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using KGFUtils.Settings;
-using LanleVo.Simulation.ModifierEffects;
-using LanleVo.Settings;
-using LanleVo.Simulation.ModifierTriggers;
 using UnityEngine;
 using String = System.String;
 

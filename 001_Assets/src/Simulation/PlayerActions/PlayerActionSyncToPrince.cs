@@ -1,4 +1,3 @@
-using LanleVo.GraphicalClient;
 
 namespace LanleVo.Simulation
 {

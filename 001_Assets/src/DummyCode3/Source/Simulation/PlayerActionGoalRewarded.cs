@@ -1,4 +1,3 @@
-using LanleVo.UI.Quests;
 
 namespace LanleVo.Simulation
 {

@@ -1,5 +1,4 @@
 using System;
-using LanleVo.GraphicalClient;
 
 namespace LanleVo.Simulation
 {

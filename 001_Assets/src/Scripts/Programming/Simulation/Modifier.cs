@@ -1,4 +1,3 @@
-using KGFUtils.Settings;
 using PlayerIOClient;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using KGFUtils.Settings;
 
 namespace LanleVo.Simulation
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using KGFUtils.Settings;
 
 namespace LanleVo.Simulation
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using KGFUtils.Settings;
 
 namespace LanleVo.Simulation
 {

@@ -1,5 +1,4 @@
 using System;
-using LanleVo.Utility;
 using UnityEngine;
 
 namespace LanleVo.Simulation

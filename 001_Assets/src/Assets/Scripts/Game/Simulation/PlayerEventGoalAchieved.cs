@@ -1,6 +1,4 @@
 using System;
-using LanleVo.UI;
-using LanleVo.Utility;
 using UnityEngine;
 
 namespace LanleVo.Simulation

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LanleVo.UI;
-using LanleVo.Utility;
 using UnityEngine;
 
 namespace LanleVo.Simulation

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LanleVo.Utility;
 using UnityEngine;
 
 namespace LanleVo.Simulation

@@ -1,5 +1,3 @@
-using LanleVo.UI;
-using LanleVo.Utility;
 using UnityEngine;
 
 namespace LanleVo.Simulation

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Assets.Scripts.Common.KGFUtils.DoorsRandomization.Shared;
 using JetBrains.Annotations;
-using LanleVo.Simulation.MaintenanceJobs.ParameterObjects;
-using LanleVo.Simulation.WorldBuilding;
 using PlayerIOClient;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System;
 
-using Leap;
 
 namespace LanleVo.Simulation
 {

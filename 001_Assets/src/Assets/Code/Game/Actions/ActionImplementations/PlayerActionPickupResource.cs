@@ -1,4 +1,3 @@
-using Leap;
 using System.Collections.Generic;
 
 namespace LanleVo.Simulation

@@ -1,6 +1,4 @@
-using Leap;
 using System.Collections.Generic;
-using LanleVo.Common;
 
 namespace LanleVo.Simulation
 {

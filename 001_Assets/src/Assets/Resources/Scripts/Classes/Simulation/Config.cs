@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Xml;
-using KGFUtils.Settings;
 
 namespace LanleVo.Simulation {
     public class Config {

@@ -1,4 +1,3 @@
-using KongregateOAuth;
 
 namespace LanleVo.Simulation
 {

@@ -1,5 +1,4 @@
 using System;
-using Leap;
 
 namespace LanleVo.Simulation
 {

@@ -1,5 +1,4 @@
 using LanleVo.Simulation;
-using Leap;
 
 namespace LanleVo.Simulation
 {

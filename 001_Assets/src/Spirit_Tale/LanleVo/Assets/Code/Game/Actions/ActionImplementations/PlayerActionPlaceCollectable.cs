@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Leap;
 
 namespace LanleVo.Simulation
 {

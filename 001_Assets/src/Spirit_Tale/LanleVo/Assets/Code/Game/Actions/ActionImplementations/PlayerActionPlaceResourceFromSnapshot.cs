@@ -1,4 +1,3 @@
-using Leap;
 
 namespace LanleVo.Simulation
 {
