@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using PlayerIOClient;
 using System.Xml;
 using LanleVo.Simulation;
-using LanleVo.Simulation.Config;
+using static LanleVo.Simulation.Config;
 
 public class MarketItem
 {

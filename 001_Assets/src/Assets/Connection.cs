@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using LanleVo.Simulation.Config;
+using static LanleVo.Simulation.Config;
 using PlayerIOClient;
 
 public class Connection
