@@ -81,7 +81,7 @@ namespace LanleVo.Simulation
 
         public List<WorldObject> GetAllObjectsForPlayer(int playerIndex)
         {
-            return _worldObjects.FindAll(wo => wo.PlayerIndex == playerIndex);
+            return _worldObjects.FindAll(wo => wo.PlayerIndex == playerIndex && wo.WorldObjectState != WorldObjectState.DeadAndDone);
         }
 
         private static WorldObject NewWorldObject(string woType)
