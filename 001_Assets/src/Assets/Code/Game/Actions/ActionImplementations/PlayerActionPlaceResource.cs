@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LanleVo.Common;
 
 namespace LanleVo.Simulation
 {
