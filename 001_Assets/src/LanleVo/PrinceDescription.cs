@@ -1422,7 +1422,7 @@ public class PrinceDescription
 						conn.ClearOnMessageHandlers();
 
 						SMRAddPlayerResult result = new SMRAddPlayerResult();
-						result.process(message);
+						result.process(message, null);
 
 						completed(conn);
 					}

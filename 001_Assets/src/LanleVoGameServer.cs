@@ -1,0 +1,301 @@
+using System;
+using System.Collections.Generic;
+using PlayerIOClient;
+using LanleVo.Simulation;
+
+/// <summary>
+/// The server side of one game: the server's Game and its GameProcessingServer, the client requests
+/// through ServerReqReceiveFactory, the game hooks the server needs, and what goes back to the players
+/// (player actions buffered into one message while buffering). ConnectionStandalone runs one in process;
+/// a room runs one the same way, handing it what its players send and delivering what it sends.
+/// </summary>
+public class LanleVoGameServer : ServerMessageDaemon
+{
+    readonly Action<string, Message> _sendToPlayer;
+    readonly Action<string, string> _disconnectPlayer;
+
+    readonly List<LanleVoPlayer> _players = new List<LanleVoPlayer>();
+    readonly Dictionary<string, PlayerDescription> _playerDescriptions = new Dictionary<string, PlayerDescription>();
+
+    readonly List<PlayerAction> _bufferedPlayerActions = new List<PlayerAction>();
+    int _playerActionBuffering;
+    int _actionMsgID;
+
+    public LanleVoGameServer(Game game, MapDescMode mapDescMode, Action<string, Message> sendToPlayer, Action<string, string> disconnectPlayer)
+    {
+        Game = game;
+        MapDescMode = mapDescMode;
+        Random = new Random(game.RandomSeed);
+
+        _sendToPlayer = sendToPlayer;
+        _disconnectPlayer = disconnectPlayer;
+
+        game.AddHasAccessToRecipe(HasAccessToRecipe);
+        game.AddOnFillResourcesFromPrinceDesc(FillResourcesFromPrinceDesc);
+        game.AddOnPrinceKickedHandler(OnPrinceKicked);
+        game.AddGoldenGoodDropHandler(OnGoldenGoodDrop);
+
+        GameProcessing = new GameProcessingServer(this, game);
+    }
+
+    public Game Game { get; private set; }
+    public GameProcessingServer GameProcessing { get; private set; }
+
+    /// <summary> True once the cycles owed since the game was last run have been processed. </summary>
+    public bool IsReady { get; private set; }
+
+    public MapDescMode MapDescMode { get; private set; }
+    public bool IsObserver { get { return false; } }
+    public bool GameHasClosed { get; private set; }
+    public Random Random { get; private set; }
+
+    public static Game CreateGame(Config config, GameDescription gameDescription, MapDesc mapDesc, ErrorLog errorLog)
+    {
+        return new Game(GameUseFlags.IsServer, gameDescription, config, mapDesc, errorLog);
+    }
+
+    /// <summary> Loads a game saved by Save: the save version, the config, then the game. </summary>
+    public static Game LoadGame(byte[] bytes)
+    {
+        ByteSerializer serializer = new ByteSerializer(bytes, false);
+        serializer.BeginRead();
+        serializer.SaveVersion = (SaveVersion)serializer.GetInt();
+        Config config = new Config(serializer);
+        return new Game(GameUseFlags.IsServer, serializer, config);
+    }
+
+    public byte[] Save()
+    {
+        ByteSerializer serializer = new ByteSerializer();
+        serializer.Add(209);
+        Game.Config.Save(serializer, Config.SaveType.Full);
+        Game.Save(serializer, Config.SaveType.Full);
+        return serializer.GetBytes(false);
+    }
+
+    /// <summary> Runs the game: first the owed cycles, a slice a call, then the live processing. </summary>
+    public void Process()
+    {
+        if (GameHasClosed)
+        {
+            return;
+        }
+
+        if (!IsReady)
+        {
+            if (GameProcessing.InitialProcessing(true))
+            {
+                GameProcessing.FinalizeInitialProcessing();
+                IsReady = true;
+            }
+            return;
+        }
+
+        GameProcessing.Process(false);
+    }
+
+    public void AddPlayer(LanleVoPlayer lanleVoPlayer, PlayerDescription playerDescription)
+    {
+        _players.Add(lanleVoPlayer);
+        _playerDescriptions[lanleVoPlayer.PlayerID] = playerDescription;
+    }
+
+    public void RemovePlayer(LanleVoPlayer lanleVoPlayer)
+    {
+        _players.Remove(lanleVoPlayer);
+        UpdateOnlineStatusForPlayers();
+    }
+
+    public void Close()
+    {
+        GameHasClosed = true;
+    }
+
+    /// <summary> A request from a player: handled by the ServerRequestReceive made for its type. </summary>
+    public void Receive(LanleVoPlayer lanleVoPlayer, Message msg)
+    {
+        ServerRequestReceive request = ServerReqReceiveFactory.CreateServerReq(msg.Type);
+        if (request == null)
+        {
+            LogMessageToServer("Unknown request from " + lanleVoPlayer.PlayerID + ": " + msg.Type);
+            return;
+        }
+
+        request.Process(this, Game, GameProcessing, lanleVoPlayer, msg);
+    }
+
+    public void SendServerMessage(ServerMessageSend msg, string playerID)
+    {
+        Message message = Message.Create(msg.type);
+        msg.copyToMessage(message);
+        _sendToPlayer(playerID, message);
+    }
+
+    public void SendServerMessageToAll(ServerMessageSend msg)
+    {
+        foreach (LanleVoPlayer player in _players.ToArray())
+        {
+            SendServerMessage(msg, player.PlayerID);
+        }
+    }
+
+    public void ReloadPlayerDescription(string playerId, Action completed)
+    {
+        // The player's description is the one it joined with; nothing newer to load.
+        completed();
+    }
+
+    public void SendPlayerAction(PlayerAction action)
+    {
+        if (_playerActionBuffering > 0)
+        {
+            _bufferedPlayerActions.Add(action);
+            return;
+        }
+
+        SendServerMessageToAll(new SMSPlayerAction(action, _actionMsgID++));
+    }
+
+    public void StartPlayerActionBuffering()
+    {
+        ++_playerActionBuffering;
+    }
+
+    public void StopPlayerActionBuffering()
+    {
+        if (--_playerActionBuffering > 0 || _bufferedPlayerActions.Count == 0)
+        {
+            return;
+        }
+
+        SMSPlayerAction msg = new SMSPlayerAction(_bufferedPlayerActions, _actionMsgID++);
+        _bufferedPlayerActions.Clear();
+        SendServerMessageToAll(msg);
+    }
+
+    public void UpdateOnlineStatusForPlayers()
+    {
+        foreach (Player player in Game.Players)
+        {
+            if (player.IsActiveHuman)
+            {
+                PrinceDescription princeDesc = FindPrinceDescription(player.PrinceID);
+                player.IsOnline = princeDesc != null && _players.Exists(p => p.PlayerID == princeDesc.PlayerID);
+            }
+        }
+    }
+
+    public void CheckForInvite(string playerID, Action<bool, int> completed)
+    {
+        // A game of this server's own players has no invites waiting.
+        completed(false, -1);
+    }
+
+    public void DisconnectPlayer(string playerId, string reason)
+    {
+        LanleVoPlayer player = _players.Find(p => p.PlayerID == playerId);
+        if (player == null)
+        {
+            return;
+        }
+
+        RemovePlayer(player);
+        _disconnectPlayer(playerId, reason);
+    }
+
+    public void ProcessGameMods()
+    {
+        // Modifications queued for a game come from the game database; a game run here has none queued.
+    }
+
+    public void LogMessageToServer(string error)
+    {
+        LogMessageToServer(error, null, null);
+    }
+
+    public void LogMessageToServer(string error, Exception exception)
+    {
+        LogMessageToServer(error, exception, null);
+    }
+
+    public void LogMessageToServer(string error, Exception exception, Dictionary<string, string> extraData)
+    {
+        Log.LogError(LogCategory.GameServer, "{0} {1}", error, exception);
+        if (extraData != null)
+        {
+            foreach (KeyValuePair<string, string> data in extraData)
+            {
+                Log.LogError(LogCategory.GameServer, "  {0}: {1}", data.Key, data.Value);
+            }
+        }
+    }
+
+    public void ZeroOutPrinceLevel(Player player)
+    {
+        LogMessageToServer("ZeroOutPrinceLevel needs the prince database: " + player.PrinceID);
+    }
+
+    PrinceDescription FindPrinceDescription(string princeID)
+    {
+        foreach (PlayerDescription playerDescription in _playerDescriptions.Values)
+        {
+            PrinceDescription princeDesc = playerDescription.GetPrinceDescriptionByID(princeID);
+            if (princeDesc != null)
+            {
+                return princeDesc;
+            }
+        }
+        return null;
+    }
+
+    bool HasAccessToRecipe(string princeID, string goodKey, string goodSubKey, int goodLevel)
+    {
+        // Legacy check for old game versions
+        if ((int)Game.GameDescription.Version < 679)
+        {
+            return true;
+        }
+
+        PrinceDescription princeDesc = FindPrinceDescription(princeID);
+        GoodDescPackage goodDescPackage = Game.Config.GoodDescMgr.LookupGoodsDescPackage(goodKey);
+        if (princeDesc == null || goodDescPackage == null)
+        {
+            return false;
+        }
+
+        return goodDescPackage.HasAccessToRecipe(princeDesc, Game.Config, Game, goodSubKey, goodLevel);
+    }
+
+    void FillResourcesFromPrinceDesc(Player player, HashSet<string> resources)
+    {
+        PrinceDescription princeDesc = FindPrinceDescription(player.PrinceID);
+        if (princeDesc != null)
+        {
+            resources.UnionWith(princeDesc.ResourcesInGame);
+        }
+    }
+
+    void OnPrinceKicked(string princeID)
+    {
+        PrinceDescription princeDesc = FindPrinceDescription(princeID);
+        if (princeDesc != null)
+        {
+            DisconnectPlayer(princeDesc.PlayerID, "Kicked");
+        }
+    }
+
+    void OnGoldenGoodDrop(string princeID, string goodKey, int dropIndex)
+    {
+        PrinceDescription princeDesc = FindPrinceDescription(princeID);
+        if (princeDesc == null)
+        {
+            return;
+        }
+
+        // The client fetches its golden goods table again when told of a new one.
+        Message message = Message.Create("GoldenGoodGiven");
+        message.Add(goodKey);
+        message.Add(dropIndex);
+        _sendToPlayer(princeDesc.PlayerID, message);
+    }
+}
