@@ -15,7 +15,7 @@ class SRRRequestGameInit : ServerRequestReceive
         server.SendServerMessage(gameInitFailed, playerID);
     }
 
-    public void Process(ServerMessageDaemon server,
+    public override void Process(ServerMessageDaemon server,
         Game game,
         GameProcessingServer gameProcessing,
         LanleVoPlayer lanleVoPlayer,
@@ -103,10 +103,10 @@ class SRRRequestGameInit : ServerRequestReceive
         {
             ByteSerializer ser = new ByteSerializer();
             ser.Add(209);
-            game.Config.Save(ser, server.MapDescMode == GameMapDescMode.Client ? 
+            game.Config.Save(ser, server.MapDescMode == MapDescMode.Live ? 
                 Config.SaveType.StripForClient : Config.SaveType.StripForServer);
 
-            game.Save(ser, server.MapDescMode == GameMapDescMode.Client ? 
+            game.Save(ser, server.MapDescMode == MapDescMode.Live ? 
                 Config.SaveType.StripForClient : Config.SaveType.StripForServer);
 
             gameBinary = ser.GetBytes(false);

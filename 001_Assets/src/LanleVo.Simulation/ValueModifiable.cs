@@ -35,7 +35,7 @@ namespace LanleVo.Simulation {
             serializer.Add(OrigValue);
         }
 
-        public int GetCurrValue(World world, int playerIndex, WorldLoc loc, int cycleIncrement) {
+        public int GetCurrValue(World world, int playerIndex, WorldLoc loc = null, int cycleIncrement = 0) {
             if (_modifierEntries == null) {
                 return OrigValue;
             }
@@ -45,7 +45,7 @@ namespace LanleVo.Simulation {
             float factor = 1f;
             foreach (ValueModifierEntry me in _modifierEntries) {
                 // a little sanity testing for whether the object which created the modifier is still around
-                if (me.TerrainObject.WorldObjectState != TerrainObject.TerrainState.Valid) {
+                if (me.TerrainObject.WorldObjectState != WorldObjectState.Alive) {
                     // remove this modifier
                     if (toRemove == null) {
                         toRemove = new List<ValueModifierEntry>();

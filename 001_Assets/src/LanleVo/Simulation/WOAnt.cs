@@ -46,7 +46,7 @@ namespace LanleVo.Simulation
 
         public override void BeginProcessing(Game game)
         {
-            if (game.GameDescription.Version < WOL.ItemSwap)
+            if (game.GameDescription.Version < RulesVersion.ItemSwap)
             {
                 game.WorldObjectsMgr.AddToProcessingList(this, ProcessCagedAction, ProcessingType.Action, WODesc.MoveCost);
             }
@@ -108,7 +108,7 @@ namespace LanleVo.Simulation
             return null;
         }
 
-        public void SetGood(Good good, int slot)
+        public void SetGood(Good good, int slot = 0)
         {
             Assert.Test(slot == 0);
 
@@ -187,7 +187,7 @@ namespace LanleVo.Simulation
                 }
 
                 DropoffResult result = dropoff.Dropoff(game, this);
-                if (result == DropoffResult.Dropoff)
+                if (result == DropoffResult.Success)
                 {
                     ClearTempDialog();
 
@@ -220,7 +220,7 @@ namespace LanleVo.Simulation
             
             TerrainObjectGridCell[] cardinalCells = game.World.GetCardinalCellsByAntPriority(CurrConnector.Loc, Rotation);
 
-            bool pickupTotallyFoxConfusing = game.GameDescription.Version < WOL.SkippedCherryTrees;
+            bool pickupTotallyFoxConfusing = game.GameDescription.Version < RulesVersion.SkippedCherryTrees;
 
             for (int i = 0; i < Constants.NUM_CARDINALS; ++i)
             {

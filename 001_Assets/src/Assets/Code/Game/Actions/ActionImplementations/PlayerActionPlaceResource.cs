@@ -1,4 +1,3 @@
-using Leap;
 using System.Collections.Generic;
 using LanleVo.Common;
 
@@ -94,7 +93,7 @@ namespace LanleVo.Simulation
             get
             {
                 return PlayerActionProcessingFlag.ServerRelayToClients | PlayerActionProcessingFlag.SendImmediateToServer | PlayerActionProcessingFlag.ImmediateClientProcess |
-                    (_isSetToPending ? PlayerActionProcessingFlag.SetToPlacedAfterSendSuccess : 0);
+                    (_isSetToPending ? PlayerActionProcessingFlag.SetToPending : 0);
             }
         }
 

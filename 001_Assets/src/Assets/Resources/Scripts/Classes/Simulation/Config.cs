@@ -6,7 +6,8 @@ namespace LanleVo.Simulation {
     public class Config {
         public enum SaveType {
             Full = 0,
-            StripForClient = 1
+            StripForClient = 1,
+            StripForServer = 2
         }
 
         private EditorConfigOverrides _configOverrides;
@@ -18,6 +19,9 @@ namespace LanleVo.Simulation {
         public int[] SkillPtsPerLevel;
 
         private int _numTicksInNightCycle;
+
+        public Config() {
+        }
 
         public Config(Serializer serializer) {
             ConfigVersion = serializer.GetInt();
@@ -482,7 +486,7 @@ namespace LanleVo.Simulation {
             System.Collections.Generic.List<float> actualWeights = new System.Collections.Generic.List<float>();
             foreach (XmlNode node in ConfigSplitWeights.ChildNodes) {
                 // All nodes might have spurious line breaks (due to config file # comments)
-                actualWeights.Add(HelperFunctions.GetFloatValueInNode(node, 0.0f));
+                actualWeights.Add(HelperFunctions.GetFloatValueInNode(node, 0.0f, 0));
             }
 
             float[] floatWeights = actualWeights.ToArray();

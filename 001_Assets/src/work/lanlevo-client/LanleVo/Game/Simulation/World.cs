@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using KGF.Diagnostics;
 using PlayerIOClient;
 
 namespace LanleVo.Simulation {
@@ -173,7 +172,7 @@ namespace LanleVo.Simulation {
             YSize = serializer.GetInt();
             SetupGrid(XSize, YSize);
 
-            if (serializer.SaveVersion >= 50) {
+            if (serializer.SaveVersion >= SaveVersion.SaveCreepGrid) {
                 CreepGrid.Load(serializer);
             }
         }
@@ -541,7 +540,7 @@ namespace LanleVo.Simulation {
 
                 var numPlayerSlots = mapDesc.MapBossDescs.Count;
                 foreach (var playerDesc in mapDesc.MapPlayerDescs) {
-                    if (playerDesc.MapPlayerDescType != MapPlayerDescType.LocalPlayer) {
+                    if (playerDesc.MapPlayerDescType == MapPlayerDescType.Inactive) {
                         continue; // ghost player
                     }
 
@@ -654,7 +653,7 @@ namespace LanleVo.Simulation {
 
                 var playerIndex = mapDesc.MapBossDescs.Count;
                 foreach (var playerDesc in mapDesc.MapPlayerDescs) {
-                    if (playerDesc.MapPlayerDescType != MapPlayerDescType.LocalPlayer) {
+                    if (playerDesc.MapPlayerDescType == MapPlayerDescType.Inactive) {
                         continue; // ghost player
                     }
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Leap;
 
 namespace LanleVo.Simulation
 {
@@ -86,7 +85,7 @@ namespace LanleVo.Simulation
             get
             {
                 return PlayerActionProcessingFlag.ServerRelayToClients | PlayerActionProcessingFlag.SendImmediateToServer | PlayerActionProcessingFlag.ImmediateClientProcess |
-                    (_isSetToPending ? PlayerActionProcessingFlag.SetToPlacedAfterSendSuccess : 0);
+                    (_isSetToPending ? PlayerActionProcessingFlag.SetToPending : 0);
             }
         }
 
