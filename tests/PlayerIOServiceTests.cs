@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using PlayerIOClient;
+using UnityEngine;
+using Xunit;
+
+// The PlayerIO client library against the service stand-in on 127.0.0.1, through the real wire format.
+public class PlayerIOServiceTests : IDisposable
+{
+	private readonly PlayerIOService.Service service;
+	private readonly string data = Path.Combine(Path.GetTempPath(), "playerio-test-" + Guid.NewGuid().ToString("N"));
+
+	public PlayerIOServiceTests()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		service = new PlayerIOService.Service(port, data);
+		new System.Threading.Thread(service.Run) { IsBackground = true }.Start();
+		Environment.SetEnvironmentVariable("PLAYERIO_URL", service.Url);
+		PlayerIO.UnityInit(new GameObject("PlayerIO").AddComponent<MonoBehaviour>());
+	}
+
+	public void Dispose()
+	{
+		service.Dispose();
+		Directory.Delete(data, true);
+	}
+
+	// Runs frames until the callbacks set the result (the calls answer on the frame loop).
+	private static T Await<T>(Func<T> result) where T : class
+	{
+		for (int frame = 0; frame < 500 && result() == null; frame++)
+		{
+			Engine.RunFrame(0.02f);
+			System.Threading.Thread.Sleep(5);
+		}
+		return result();
+	}
+
+	private Client Register(string name)
+	{
+		Client client = null;
+		PlayerIO.QuickConnect.SimpleRegister("lanlevo", name, "secret", name + "@example.org", null, null, null, null, c => client = c, e => Assert.Fail(e.ToString()));
+		return Await(() => client);
+	}
+
+	[Fact]
+	public void SimpleConnectAndVaultRefresh()
+	{
+		Register("ann");
+		Client client = null;
+		PlayerIOError refused = null;
+		PlayerIO.QuickConnect.SimpleConnect("lanlevo", "ann", "wrong", c => client = c, e => refused = e);
+		Assert.Equal(ErrorCode.InvalidPassword, Await(() => refused).ErrorCode);
+		PlayerIO.QuickConnect.SimpleConnect("lanlevo", "ann", "secret", c => client = c, e => Assert.Fail(e.ToString()));
+		Assert.Equal("simpleann", Await(() => client).ConnectUserId);
+
+		service.Credit("simpleann", 7);
+		string refreshed = null;
+		client.PayVault.Refresh(() => refreshed = "done", e => Assert.Fail(e.ToString()));
+		Await(() => refreshed);
+		Assert.Equal(7, client.PayVault.Coins);
+	}
+
+	[Fact]
+	public void StaleOptimisticSaveFails()
+	{
+		Client client = Register("bob");
+		DatabaseObject first = null, second = null;
+		client.BigDB.LoadOrCreate("Princes", "p1", o => first = o, e => Assert.Fail(e.ToString()));
+		Await(() => first);
+		client.BigDB.Load("Princes", "p1", o => second = o, e => Assert.Fail(e.ToString()));
+		Await(() => second);
+
+		string saved = null;
+		first.Set("Live.Level", 2).Save(true, () => saved = "saved", e => Assert.Fail(e.ToString()));
+		Await(() => saved);
+		PlayerIOError stale = null;
+		second.Set("Live.Level", 3).Save(true, () => Assert.Fail("a stale save went through"), e => stale = e);
+		Assert.Equal(ErrorCode.StaleData, Await(() => stale).ErrorCode);
+
+		DatabaseObject reloaded = null;
+		client.BigDB.Load("Princes", "p1", o => reloaded = o);
+		Assert.Equal(2, Await(() => reloaded).GetInt("Live.Level"));
+	}
+
+	[Fact]
+	public void PurchaseWithoutCoinsIsRefused()
+	{
+		Client client = Register("cy");
+		PlayerIOError refused = null;
+		client.PayVault.Buy(true, new[] { new BuyItemInfo("crown") }, () => Assert.Fail("bought unpaid"), e => refused = e);
+		Assert.Equal(ErrorCode.NotEnoughCoins, Await(() => refused).ErrorCode);
+	}
+}
