@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using LanleVo.Simulation.ModifierEntries;
 
 #endregion
 

@@ -2,7 +2,6 @@
 
 
 using System.Collections.Generic;
-using LanleVo.Simulation.ModifierEntries;
 
 #endregion
 
