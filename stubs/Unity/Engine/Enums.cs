@@ -4,10 +4,6 @@ namespace UnityEngine
 	public enum HideFlags
 	{
 		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSave = 4,
-		NotEditable = 8,
 		HideAndDontSave = 13
 	}
 
@@ -20,14 +16,11 @@ namespace UnityEngine
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
-		SolidColor = 2,
-		Depth = 3,
 		Nothing = 4
 	}
 
 	public enum TextureFormat
 	{
-		RGB24 = 3,
 		ARGB32 = 5
 	}
 

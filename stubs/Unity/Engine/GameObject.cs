@@ -13,10 +13,6 @@ namespace UnityEngine
 		internal bool _appliedActive;
 		private readonly Transform _transform;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;

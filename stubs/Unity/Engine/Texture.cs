@@ -10,6 +10,8 @@ namespace UnityEngine
 
 	public sealed class Texture2D : Texture
 	{
+		private TextureFormat _format;
+
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true)
 		{
 		}
@@ -18,10 +20,8 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
+			_format = format;
 		}
-
-		public TextureFormat format { get; private set; }
 
 		public void Apply(bool updateMipmaps)
 		{
@@ -34,19 +34,19 @@ namespace UnityEngine
 
 	public sealed class RenderTexture : Texture
 	{
+		private int _depth;
+		private RenderTextureFormat _format;
+
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
 		{
 			this.width = width;
 			this.height = height;
-			this.depth = depth;
-			this.format = format;
+			_depth = depth;
+			_format = format;
 		}
 
 		// The texture cameras and ReadPixels work on when set; null is the screen.
 		public static RenderTexture active { get; set; }
-
-		public int depth { get; private set; }
-		public RenderTextureFormat format { get; private set; }
 
 		public void Create()
 		{
