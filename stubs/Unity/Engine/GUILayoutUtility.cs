@@ -73,6 +73,7 @@ namespace UnityEngine
 						case GUILayoutOption.Kind.MinWidth: width = Mathf.Max(width, option.value); break;
 						case GUILayoutOption.Kind.MaxWidth: width = Mathf.Min(width, option.value); break;
 						case GUILayoutOption.Kind.MaxHeight: height = Mathf.Min(height, option.value); break;
+						// ExpandWidth: a control keeps the width of its text here.
 					}
 				}
 			}
