@@ -1,7 +1,7 @@
 // Stands in for the EZ GUI kit: the pointer event, the control interfaces and the controls
 // (ControlBase, AutoSpriteControlBase, UIButton, UIActionBtn, UIRadioBtn, UIStateToggleBtn, UISlider,
-// UITextField) and BTButton, the game's copy's button with an on-screen size. Controls keep their state;
-// a pointer event runs the input delegates, then a tap calls methodToInvoke on scriptWithMethodToInvoke.
+// UITextField). Controls keep their state; a pointer event runs the input delegates, then a tap calls
+// methodToInvoke on scriptWithMethodToInvoke.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -234,21 +234,6 @@ public class UIButton : AutoSpriteControlBase
 
 public class UIActionBtn : UIButton
 {
-}
-
-// The game's copy of EZ GUI: a button whose size is given in screen pixels (one UI unit is one pixel here).
-public class BTButton : UIButton
-{
-	public Vector2 sizeOnScreen
-	{
-		get { return new Vector2(width, height); }
-		set { SetSize(value.x, value.y); }
-	}
-
-	public void SetSizeOnScreen(float w, float h)
-	{
-		SetSize(w, h);
-	}
 }
 
 public class UIRadioBtn : AutoSpriteControlBase

@@ -76,7 +76,7 @@ public class HintEventShopNotFilled : HintEvent
     {
         if (_tracked != null)
         {
-            if (_tracked.CraftedGoodsCount > 0 || _tracked.WorldObjectState != WorldObjectState.Normal)
+            if (_tracked.CraftedGoodsCount > 0 || _tracked.WorldObjectState != WorldObjectState.Alive)
             {
                 _tracked = null;
                 return false;

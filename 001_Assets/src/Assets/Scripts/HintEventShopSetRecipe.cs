@@ -32,7 +32,7 @@ public class HintEventShopSetRecipe : HintEvent
             {
                 return false;
             }
-            if (_tracked.WorldObjectState != WorldObjectState.Normal)
+            if (_tracked.WorldObjectState != WorldObjectState.Alive)
             {
                 return false;
             }

@@ -133,7 +133,7 @@ public class HintEventTowerVote : HintEvent
                 {
                     continue;
                 }
-                if (wo.WorldObjectState != WorldObjectState.Normal)
+                if (wo.WorldObjectState != WorldObjectState.Alive)
                 {
                     continue;
                 }

@@ -543,7 +543,7 @@ public class MapEditor : MonoBehaviour
 
                                     foreach (var wo in Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects)
                                     {
-                                        if (wo.WorldObjectState != WorldObjectState.Active)
+                                        if (wo.WorldObjectState != WorldObjectState.Alive)
                                             continue;
 
                                         if (wo.ActualUnmodifiedPlayerIndex == PlayerSelected)
@@ -694,7 +694,7 @@ public class MapEditor : MonoBehaviour
             return;
         }
 
-        if (SelectedObject.WorldObjectState != WorldObjectState.Active)
+        if (SelectedObject.WorldObjectState != WorldObjectState.Alive)
         {
             SelectedObject = null;
             return;

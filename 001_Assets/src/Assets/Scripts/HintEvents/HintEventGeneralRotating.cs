@@ -54,7 +54,7 @@ public class HintEventGeneralRotating : HintEvent
 		
 		if (_current != null)
 		{
-			if (_current.WorldObjectState == WorldObjectStates.Idle)
+			if (_current.WorldObjectState == WorldObjectState.Alive)
 			{
 				return true;
 			}

@@ -1623,7 +1623,7 @@ public class GameInputMgr : MonoBehaviour, NonUIMouseoverHandler
                                 PopupManager.ShowTwoButtonMessageBox("Vote to demolish?", voteMessage,
                                     delegate
                                     { 
-                                        if (to.WorldObjectState == WorldObjectState.Normal)
+                                        if (to.WorldObjectState == WorldObjectState.Alive)
                                         {
                                             PlayerActionDemolishVote action = new PlayerActionDemolishVote(this.GameInstance.LocalPlayer, to.Loc, true);
                                             this.GameInstance.PlayerActionQueueMgr.AddLocalPlayerAction(action);
@@ -1631,7 +1631,7 @@ public class GameInputMgr : MonoBehaviour, NonUIMouseoverHandler
                                     },
                                     delegate 
                                     { 
-                                        if (to.WorldObjectState == WorldObjectState.Normal)
+                                        if (to.WorldObjectState == WorldObjectState.Alive)
                                         {
                                             PlayerActionDemolishVote action = new PlayerActionDemolishVote(this.GameInstance.LocalPlayer, to.Loc, false);
                                             this.GameInstance.PlayerActionQueueMgr.AddLocalPlayerAction(action);

@@ -180,7 +180,7 @@ public class TreasureChest : MonoBehaviour, GameTextParser
         bool success = false;
         int attempts = 0;
 
-        while (spawnObj != null && spawnObj.WorldObjectState == WorldObjectState.Operational && attempts < 13)
+        while (spawnObj != null && spawnObj.WorldObjectState == WorldObjectState.Alive && attempts < 13)
         {
             attempts++;
             var loc = spawnObj.Loc;

@@ -24,7 +24,7 @@ public class HintEventShiftDrag : HintEvent {
 
 		if(gameInstance.LocalPlayer == null) { return false; }
 
-		if(_lastRoad != null && _lastRoad.WorldObjectState != WorldObjectStates.Exists) { _lastRoad = null; }
+		if(_lastRoad != null && _lastRoad.WorldObjectState != WorldObjectState.Alive) { _lastRoad = null; }
 
 		if(!_hasInstalledCallback) {
 			gameInstance.LocalPlayer.AddResourcePlacedHandler((to, loc, woDesc, cost, num) => {

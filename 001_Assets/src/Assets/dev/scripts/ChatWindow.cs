@@ -172,7 +172,7 @@ public class ChatWindow : Window {
         }
 
         if (_woChat == null ||
-            _woChat.WorldObjectState != WorldObjectState.Exists) {
+            _woChat.WorldObjectState != WorldObjectState.Alive) {
             Release();
             return;
         }

@@ -83,7 +83,7 @@ public class TutorialEventHintPromptAnt : TutorialEventHintPromptBase
         if (_started)
         {
             Assert.Test(_ant != null, "_ant != null");
-            if (_ant.WorldObjectState != WorldObjectState.InRange)
+            if (_ant.WorldObjectState != WorldObjectState.Alive)
             {
                 _ant = null;
                 _started = false;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using LanleVo.Simulation;
-using Logging;
 using UnityEngine;
 
 public class RecipeScrollListMenu : MonoBehaviour, IComparer<string>, IComparer<GoodDesc>, ICourtMenu, IFilterable
@@ -269,12 +268,12 @@ public class RecipeScrollListMenu : MonoBehaviour, IComparer<string>, IComparer<
             var goodPackage = goodDesc.GetPackage();
             if (goodDesc == null)
             {
-                Log.Error("GoodDesc is null.");
+                Log.LogError(LogCategory.None, "GoodDesc is null.");
                 continue;
             }
             if (goodPackage == null)
             {
-                Log.Error("goodPackage is null.");
+                Log.LogError(LogCategory.None, "goodPackage is null.");
                 continue;
             }
             var newEntry = CreateEntry(goodDesc);
@@ -322,7 +321,7 @@ public class RecipeScrollListMenu : MonoBehaviour, IComparer<string>, IComparer<
     {
         if (goodPackage == null)
         {
-            Log.Error("goodPackage is null.");
+            Log.LogError(LogCategory.None, "goodPackage is null.");
             return;
         }
 

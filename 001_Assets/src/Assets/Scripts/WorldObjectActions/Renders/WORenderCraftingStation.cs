@@ -32,7 +32,7 @@ public class WORenderCraftingStation : WORenderStatic
 
 	private void OnDayCycle(Game game)
 	{
-		if(Globals.GameInstance.GameProcessing.ProcessingPhase == ProcessingStage.Decision)
+		if(Globals.GameInstance.GameProcessing.ProcessingPhase == ProcessingPhase.BeginCycle)
 		{
 			_beamShown = false;
 		}

@@ -41,7 +41,7 @@ public class MouseoverDisplayResource : MouseoverDisplay
     public int BottomPadding;
 
     [UsedImplicitly]
-    public AutoLayoutAndSize AutoLayoutAndSize;
+    public BackAutosize AutoLayoutAndSize;
 
     [UsedImplicitly]
     private void Start()
@@ -138,7 +138,7 @@ public class MouseoverDisplayResource : MouseoverDisplay
 
         FlavorText.Text = woDesc.LongDescription ?? string.Empty;
 
-        AutoLayoutAndSize.SetReady();
+        AutoLayoutAndSize.SetReady(Vector3.zero);
 
         return true;
     }

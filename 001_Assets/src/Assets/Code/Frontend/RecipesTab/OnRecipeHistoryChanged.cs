@@ -1,0 +1,2 @@
+// Fired when the recipe history moves.
+public delegate void OnRecipeHistoryChanged();

@@ -1,0 +1,6 @@
+// Which side a row of good icons is anchored on.
+public enum GoodIconAlignment
+{
+    Left,
+    Right,
+}

@@ -1,0 +1,4 @@
+// A recipe entry of the court's lists (a crafter entry or an upgrade entry).
+public interface IRecipeEntry
+{
+}
