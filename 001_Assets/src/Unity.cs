@@ -427,7 +427,7 @@ public class GoodRender : MonoBehaviour
         _moveFromPosition = DetermineRelativePosition(gameObject.transform.localPosition);
 
         var desc = _currDesc;
-        if (desc.MoveType == MoveType.None)
+        if (desc.MoveType == MoveType.Linear)
         {
             _gravityArcMovement = null;
         }

@@ -2,7 +2,11 @@ public enum WOPrefabIconStyle
 {
     Normal,
     Parchment,
-    Large
+    Large,
+    HUD,
+    HUDAvail,
+    Crate,
+    Shadow
 }
 
 public enum WOPrefabRenderType

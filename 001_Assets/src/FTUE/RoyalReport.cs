@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using LanleVo.Simulation;
-using LanleVoUtils;
 using UnityEngine;
 using JetBrains.Annotations;
 

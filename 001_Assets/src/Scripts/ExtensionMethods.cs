@@ -94,4 +94,10 @@ public static class ExtensionMethods {
 	}
 
 	public static Vector3 Round(this Vector3 vector) { return new Vector3(Mathf.Round(vector.x), Mathf.Round(vector.y), Mathf.Round(vector.z)); }
+
+	public static System.Collections.Generic.List<T> Sorted<T>(this System.Collections.Generic.IEnumerable<T> items, Comparison<T> comparison) {
+		var sorted = new System.Collections.Generic.List<T>(items);
+		sorted.Sort(comparison);
+		return sorted;
+	}
 }

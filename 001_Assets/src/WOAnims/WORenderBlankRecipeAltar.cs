@@ -1,6 +1,5 @@
 using UnityEngine;
 using LanleVo.Simulation;
-using KGFUtils.Settings;
 using JetBrains.Annotations;
 
 public class WORenderBlankRecipeAltar : WORenderStatic

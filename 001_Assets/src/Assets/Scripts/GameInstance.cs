@@ -182,7 +182,7 @@ public class GameInstance : MonoBehaviour
     }
   }
 
-  public void SwitchPlayer( int index, bool focusCamera )
+  public void SwitchPlayer( int index, bool focusCamera = true )
   {
     if (Game.IsTutorial == false && IsObserver == false && Game.IsEditMode == false)
     {

@@ -24,7 +24,7 @@ public class MouseoverDisplayEntry
 
                 // Make sure all cameras are assigned correctly
                 var comps = new List<Component>();
-                HelperFunctions.GetComponentsInChildrenRecurse(_instance, true, comps);
+                HelperFunctions.GetComponentsInChildrenRecurse<IUseCamera>(_instance, true, comps);
                 foreach (Component goc in comps)
                 {
                     var comp = goc as IUseCamera;

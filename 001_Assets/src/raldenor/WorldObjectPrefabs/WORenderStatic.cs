@@ -126,7 +126,7 @@ public class WORenderStatic : MonoBehaviour, GameTextParser
 	}
 	
 	//-----------------------------------------------------------------
-	public void PlayAnim(string anim, bool pause, bool reverse = false)
+	public void PlayAnim(string anim, bool pause = false, bool reverse = false)
 	{
 		if( Sprite != null )
 		{

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using JetBrains.Annotations;
 using UnityEngine;
 using LanleVo.Simulation;
-using KGFUtils.Settings;
 
 public class WORenderRecipeAltar : WORenderStatic
 {

@@ -108,7 +108,7 @@ public class WOPrefabContainer : MonoBehaviour
         return prefab;
     }
 
-    public GameObject GetWOIconGameObject(LanleVo.Simulation.WODesc desc, WOPrefabIconStyle style)
+    public GameObject GetWOIconGameObject(LanleVo.Simulation.WODesc desc, WOPrefabIconStyle style = WOPrefabIconStyle.Normal)
     {
         return GetWOIconGameObject(desc, style, int.MaxValue, 48, true);
     }

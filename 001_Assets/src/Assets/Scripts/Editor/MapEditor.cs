@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using JetBrains.Annotations;
-using KGFUtils.Settings;
 using LanleVo.Simulation;
 using UnityEngine;
 using Object = UnityEngine.Object;

@@ -1,3 +1,4 @@
+using LanleVo.Simulation;
 using UnityEngine;
 
 public class HintEventGeneralPickup : HintEvent

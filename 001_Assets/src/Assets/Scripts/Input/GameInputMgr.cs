@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using LanleVo.CrashReport;
-using LanleVo.Generated.Simulation;
 using LanleVo.Simulation;
 using UnityEngine;
 using LayerMask = UnityEngine.LayerMask;

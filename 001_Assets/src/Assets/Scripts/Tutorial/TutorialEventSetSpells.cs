@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using LanleVo.LomaEngine;
 using LanleVo.Simulation;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System;
 using JetBrains.Annotations;
-using LanleVo.LomaEngine;
 using UnityEngine;
 
 public class TutorialStaticInfoDisplay : MonoBehaviour

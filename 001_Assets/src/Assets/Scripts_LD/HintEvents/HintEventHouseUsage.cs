@@ -1,3 +1,5 @@
+using LanleVo.Simulation;
+
 public class HintEventHouseUsage : HintEvent {
 
 	bool _lastValidResult;

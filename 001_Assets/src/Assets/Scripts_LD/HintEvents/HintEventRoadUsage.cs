@@ -1,3 +1,5 @@
+using LanleVo.Simulation;
+
 public class HintEventRoadUsage : HintEvent {
 
 	bool _lastValidResult;

@@ -1,6 +1,5 @@
 using System;
 using JetBrains.Annotations;
-using KGFUtils.Settings;
 using LanleVo.Simulation;
 using UnityEngine;
 

@@ -151,7 +151,7 @@ public class WOPrefabColor : MonoBehaviour
     {
         if (to != null && (to.IsFrozen() || to.PlayerIndex == 0))
         { 
-            SetRenderType(ColorCyanWhenFrozen?WOPrefabRenderType.Active:WOPrefabRenderType.Normal, false);
+            SetRenderType(ColorCyanWhenFrozen?WOPrefabRenderType.Frozen:WOPrefabRenderType.Normal, false);
         }
         else
         {

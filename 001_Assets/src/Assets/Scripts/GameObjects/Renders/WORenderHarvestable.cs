@@ -1,7 +1,6 @@
 using System.Collections;
 using JetBrains.Annotations;
 using UnityEngine;
-using Assert = global::Assert;
 using Random = UnityEngine.Random;
 using WOHarvestable = LanleVo.Simulation.WOHarvestable;
 

@@ -88,7 +88,7 @@ public class CourtUtil
     /// Create numIcons icons with the given parentTransform and append them
     /// onto the icons list.
     /// </summary>
-    public static List<CourtIcon> CreateGoodIcons(int numIcons, GoodRenderType renderType, GoodsPrefabContainer goodPrefabContainer, Transform parentTransform, UIListItemContainer container, GameObject mouseoverPrefab, OnCrafterSelected mouseoverCallback)
+    public static List<CourtIcon> CreateGoodIcons(int numIcons, GoodRenderType renderType, GoodsPrefabContainer goodPrefabContainer, Transform parentTransform, UIListItemContainer container = null, GameObject mouseoverPrefab = null, OnCrafterSelected mouseoverCallback = null)
     {
         var result = new List<CourtIcon>(numIcons);
 
@@ -160,7 +160,7 @@ public class CourtUtil
         LayoutIcons(icons, alignment, anchorPositionX, PLAN_ICON_OFFSET_Y);
     }
 
-    public static void LayoutGoodIcons(List<CourtIcon> icons, bool isCrystalRecipe, SpriteText crystalLabel, GoodIconAlignment alignment, int anchorPositionX)
+    public static void LayoutGoodIcons(List<CourtIcon> icons, bool isCrystalRecipe, SpriteText crystalLabel, GoodIconAlignment alignment, int anchorPositionX = 0)
     {
         if (isCrystalRecipe)
         {

@@ -1,4 +1,3 @@
-using Assets.Simulation;
 using JetBrains.Annotations;
 using LanleVo.Simulation;
 using System;

@@ -1,7 +1,6 @@
 using System;
 using LanleVo.Simulation;
 using UnityEngine;
-using KGFUtils.Settings;
 using Object=UnityEngine.Object;
 
 public class BossPanel : PrincePanel 

@@ -1,5 +1,4 @@
 using System;
-using KGFUtils.Settings;
 using LanleVo.Simulation;
 using UnityEngine;
 using Object = UnityEngine.Object;
