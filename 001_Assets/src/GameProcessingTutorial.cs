@@ -29,7 +29,7 @@ namespace LanleVo.Simulation
             CurrCycleIncrementAcrossPhasesAsFloat =
                 Game.CurrCycleIncrementAcrossPhases +
                 Game.CycleTicksAccum +
-                Math.Min(Game.TimeAccum / (float)Game.GetMoveTiming(), 1.0f);
+                Math.Min((float)Game.TimeAccum / (float)Game.GetMoveTiming(), 1.0f);
         }
 
         public override bool IsReady { get; protected set; }

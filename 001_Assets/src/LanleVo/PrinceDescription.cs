@@ -933,7 +933,7 @@ public class PrinceDescription
 		{
 			IncomePerDay = player.CycleScore;
 			GoldInGame = player.CurrencySetPlayer.GetGold();
-			CycleDuration = game.Config.NumTicksInAllPhases() * game.Config.MoveTiming;
+			CycleDuration = game.Config.NumTicksInAllPhases(int.MaxValue) * game.Config.MoveTiming;
 			GoldMeasureTime = DateTime.UtcNow;
 
 			if (game.GameDescription.GameID != GameID)

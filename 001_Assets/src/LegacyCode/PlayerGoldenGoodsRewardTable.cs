@@ -125,7 +125,7 @@ public class PlayerGoldenGoodsRewardTable {
     return results;
   }
 
-  public int CalculateNumberPopped(string good) {
+  public int CalculateNumberPopped(string good = null) {
     int count = 0;
     bool considerAll = string.IsNullOrEmpty(good);
     foreach (KeyValuePair<string, PlayerGoldenGoodReward> pair in GoldenGoodRewards) {

@@ -110,7 +110,7 @@ public static class HelperFunctions {
 		return str;
 	}
 
-	public static int GetIntValueInObj(DatabaseObject obj, string objName, int def) {
+	public static int GetIntValueInObj(this DatabaseObject obj, string objName, int def) {
 		if (obj == null || !obj.Contains(objName)) {
 			return def;
 		}
@@ -118,7 +118,7 @@ public static class HelperFunctions {
 		return obj.GetInt(objName);
 	}
 
-	public static float GetFloatValueInObj(DatabaseObject obj, string objName, float def) {
+	public static float GetFloatValueInObj(this DatabaseObject obj, string objName, float def) {
 		if (obj == null || !obj.Contains(objName)) {
 			return def;
 		}
@@ -126,7 +126,7 @@ public static class HelperFunctions {
 		return obj.GetFloat(objName);
 	}
 
-	public static T GetEnumValueInObj<T>(DatabaseObject obj, string objName, T def) {
+	public static T GetEnumValueInObj<T>(this DatabaseObject obj, string objName, T def) {
 		if (obj == null || !obj.Contains(objName)) {
 			return def;
 		}
@@ -139,7 +139,7 @@ public static class HelperFunctions {
 		return (T) Enum.Parse(typeof(T), str);
 	}
 
-	public static string GetStringValueInObj(DatabaseObject obj, string objName, string def) {
+	public static string GetStringValueInObj(this DatabaseObject obj, string objName, string def) {
 		if (obj == null || !obj.Contains(objName)) {
 			return def;
 		}
@@ -147,7 +147,7 @@ public static class HelperFunctions {
 		return obj.GetString(objName);
 	}
 
-	public static bool GetBoolValueInObj(DatabaseObject obj, string objName, bool def) {
+	public static bool GetBoolValueInObj(this DatabaseObject obj, string objName, bool def) {
 		if (obj == null || !obj.Contains(objName)) {
 			return def;
 		}

@@ -452,6 +452,12 @@ namespace LanleVo.Simulation
     {
         Alive,
         Dead,
-        DeadAndDone
+        DeadAndDone,
+        // other names the files use for a living object
+        Normal = Alive,
+        Active = Alive,
+        Exists = Alive,
+        InRange = Alive,
+        Operational = Alive
     }
 }

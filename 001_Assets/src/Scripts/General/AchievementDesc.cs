@@ -10,17 +10,17 @@ namespace LanleVo.Simulation
     {
         public AchievementDesc(XmlNode node, int configSet)
         {
-            Key = HelperFunctions.GetStringValueInElement(node, "Key", string.Empty);
-            AchievementType = HelperFunctions.GetEnumValueInElement(node, "Type", AchievementType.Unknown);
-            Param1AsString = HelperFunctions.GetStringValueInElement(node, "Param1", string.Empty);
-            Param2AsString = HelperFunctions.GetStringValueInElement(node, "Param2", string.Empty);
-            Caption = HelperFunctions.GetStringValueInElement(node, "Caption", string.Empty);
-            Description = HelperFunctions.GetStringValueInElement(node, "Description", string.Empty);
-            FlavorText = HelperFunctions.GetStringValueInElement(node, "FlavorText", string.Empty);
+            Key = HelperFunctions.GetStringValueInElement(node, "Key", string.Empty, configSet);
+            AchievementType = HelperFunctions.GetEnumValueInElement(node, "Type", AchievementType.Unknown, configSet);
+            Param1AsString = HelperFunctions.GetStringValueInElement(node, "Param1", string.Empty, configSet);
+            Param2AsString = HelperFunctions.GetStringValueInElement(node, "Param2", string.Empty, configSet);
+            Caption = HelperFunctions.GetStringValueInElement(node, "Caption", string.Empty, configSet);
+            Description = HelperFunctions.GetStringValueInElement(node, "Description", string.Empty, configSet);
+            FlavorText = HelperFunctions.GetStringValueInElement(node, "FlavorText", string.Empty, configSet);
 
-            UnearnedCaption = HelperFunctions.GetStringValueInElement(node, "UnearnedCaption", string.Empty);
-            UnearnedDescription = HelperFunctions.GetStringValueInElement(node, "UnearnedDescription", string.Empty);
-            UnearnedFlavorText = HelperFunctions.GetStringValueInElement(node, "UnearnedFlavorText", string.Empty);
+            UnearnedCaption = HelperFunctions.GetStringValueInElement(node, "UnearnedCaption", string.Empty, configSet);
+            UnearnedDescription = HelperFunctions.GetStringValueInElement(node, "UnearnedDescription", string.Empty, configSet);
+            UnearnedFlavorText = HelperFunctions.GetStringValueInElement(node, "UnearnedFlavorText", string.Empty, configSet);
 
             LootPackage = new LootPackage(node.SelectSingleNode("LootPackage"), configSet);
 

@@ -5,7 +5,6 @@ using JetBrains.Annotations;
 using PlayerIOClient;
 using UnityEngine;
 using LanleVo.Simulation;
-using LanleVo.TimeSeries;
 
 /// <summary>
 /// The Player Description counts as meta state of the game - can be saved between games, used to control the game... XP? Coins? Gems?
@@ -319,7 +318,7 @@ public class PlayerDescription
     [PublicAPI]
     public int CalculateVaultSlotsUsed( PlayerGoldenGoodsRewardTable goldenGoodsTable, Config config )
     {
-        int numGoldenGoodsUsed = goldenGoodsTable.CalculateNumberPopped( dayCalc: default(TimeSeriesCalculator) );
+        int numGoldenGoodsUsed = goldenGoodsTable.CalculateNumberPopped();
         int numInventoryUsed = 0;
         RulesVersion rulesVersion = config.RulesVersion;
         foreach( InventoryItem invItem in Inventory )

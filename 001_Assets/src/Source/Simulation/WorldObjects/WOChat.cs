@@ -80,9 +80,9 @@ namespace LanleVo.Simulation
             SeenUpdateIncrementByPlayerIndex.Clear();
             const int WithoutSeenUpdateIncrementByPlayerIndex = 54;
             const int WithFixedSeenUpdateIncrementByPlayerIndex = 75;
-            if (serializer.SaveVersion >= WithoutSeenUpdateIncrementByPlayerIndex)
+            if ((int)serializer.SaveVersion >= WithoutSeenUpdateIncrementByPlayerIndex)
             {
-                if (serializer.SaveVersion < WithFixedSeenUpdateIncrementByPlayerIndex)
+                if ((int)serializer.SaveVersion < WithFixedSeenUpdateIncrementByPlayerIndex)
                 {
                     for (int player = 0; player < 9; player++)
                     {

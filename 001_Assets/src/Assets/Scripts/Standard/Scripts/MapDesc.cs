@@ -318,7 +318,7 @@ namespace LanleVo.Simulation
         {
             MapState = obj.GetEnumValueInObj("MapState", MapState.Live); // Defaulting to live when not stored.
 
-            Key = obj.GetStringValueInObj("Key", KeyFailValue: "Unknown");
+            Key = obj.GetStringValueInObj("Key", "Unknown");
 
             MapTagManager = new MapTagManager(obj.Contains("TagManager") ? obj.GetObject("TagManager") : null);
 
@@ -331,19 +331,19 @@ namespace LanleVo.Simulation
                 LastSaveTime = DateTime.UtcNow;
             }
 
-            NumActiveBosses = obj.GetIntValueInObj("NumActiveBosses");
+            NumActiveBosses = obj.GetIntValueInObj("NumActiveBosses", 0);
 
-            DisplayName = obj.GetStringValueInObj("DisplayName", KeyFailValue: "Unknown Display Name");
-            Level = obj.GetIntValueInObj("Level");
-            Difficulty = obj.GetStringValueInObj("Difficulty", KeyFailValue: "Medium");
-            Priority = obj.GetIntValueInObj("Priority");
-            GoldCap = obj.GetIntValueInObj("GoldCap");
+            DisplayName = obj.GetStringValueInObj("DisplayName", "Unknown Display Name");
+            Level = obj.GetIntValueInObj("Level", 0);
+            Difficulty = obj.GetStringValueInObj("Difficulty", "Medium");
+            Priority = obj.GetIntValueInObj("Priority", 0);
+            GoldCap = obj.GetIntValueInObj("GoldCap", 0);
             GoldToWin = obj.GetIntValueInObj("GoldToWin", -1);
-            TimedGame = obj.GetBoolValueInObj("TimedGame", KeyFailValue: true);
-            ShowTimer = obj.GetBoolValueInObj("ShowTimer", KeyFailValue: true);
-            TimeBasedXP = obj.GetBoolValueInObj("TimeBasedXP", KeyFailValue: true);
-            ShowHints = obj.GetBoolValueInObj("ShowHints", KeyFailValue: false);
-            var gameLengthString = obj.GetStringValueInObj("GameLength", KeyFailValue: "4.00:00");
+            TimedGame = obj.GetBoolValueInObj("TimedGame", true);
+            ShowTimer = obj.GetBoolValueInObj("ShowTimer", true);
+            TimeBasedXP = obj.GetBoolValueInObj("TimeBasedXP", true);
+            ShowHints = obj.GetBoolValueInObj("ShowHints", false);
+            var gameLengthString = obj.GetStringValueInObj("GameLength", "4.00:00");
             if (TimeSpan.TryParse(gameLengthString, out var r))
                 GameLength = r;
             else
@@ -392,23 +392,23 @@ namespace LanleVo.Simulation
 
             LootPackage = new LootPackage(obj.GetObject("LootPackage"));
 
-            MapSize = obj.GetEnumValueInObj("MapSize", KeyFailValue: MapSize.Large);
+            MapSize = obj.GetEnumValueInObj("MapSize", MapSize.Large);
 
-            UseSavedWorld = obj.GetBoolValueInObj("UseSavedWorld", KeyFailValue: false);
+            UseSavedWorld = obj.GetBoolValueInObj("UseSavedWorld", false);
 
-            GenerateHarvestables = obj.GetBoolValueInObj("GenerateHarvestables");
-            GenerateMiniBosses = obj.GetBoolValueInObj("GenerateMiniBosses");
+            GenerateHarvestables = obj.GetBoolValueInObj("GenerateHarvestables", false);
+            GenerateMiniBosses = obj.GetBoolValueInObj("GenerateMiniBosses", false);
 
-            WorldBuildingKey = obj.GetStringValueInObj("WorldBuildingKey", KeyFailValue: "default");
+            WorldBuildingKey = obj.GetStringValueInObj("WorldBuildingKey", "default");
 
-            InitialGold = obj.GetIntValueInObj("InitialGold");
+            InitialGold = obj.GetIntValueInObj("InitialGold", 0);
             InitialMentorGold = obj.GetIntValueInObj("InitialMentorGold", InitialGold);
 
-            XpPerStar = obj.GetIntValueInObj("XPPerStar", KeyFailValue: 5);
+            XpPerStar = obj.GetIntValueInObj("XPPerStar", 5);
 
             BonusXPDesc = new BonusXpDesc(obj.GetObject("BonusXP"));
 
-            HideGameUIDuringIntroDialogs = obj.GetBoolValueInObj("HideGameUIDuringIntroDialogs", KeyFailValue: false);
+            HideGameUIDuringIntroDialogs = obj.GetBoolValueInObj("HideGameUIDuringIntroDialogs", false);
 
             IntroDialogs = new List<DialogDesc>();
             CompletionDialogs = new List<DialogDesc>();

@@ -127,6 +127,27 @@ class PlayerActionQueueMgrTutorial : PlayerActionQueueMgr
         }
     }
 
+    // No server in a tutorial: actions are done as they are added, so nothing waits to be sent, refused or redone.
+    public override void AddPlayerActionFromServer(PlayerAction action)
+    {
+    }
+
+    public override void AddPlayerActionRefused(int playerIndex, int actionID, string reason, int resetGold)
+    {
+    }
+
+    public override void Process(bool forceFlush)
+    {
+    }
+
+    public override void UndoLocalActions(bool clearActions = false)
+    {
+    }
+
+    public override void RedoLocalActions()
+    {
+    }
+
     public override PlayerAction PendingPlayerAction { get; protected set; }
     public override string GetDebugString()
     {

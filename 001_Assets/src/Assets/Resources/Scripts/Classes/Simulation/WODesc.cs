@@ -19,7 +19,7 @@ namespace LanleVo.Simulation {
             CreepAffectsSelf = HelperFunctions.GetBoolValueInElement(xml, "CreepAffectsSelf", false, configSet);
             CanDestroy = HelperFunctions.GetBoolValueInElement(xml, "CanDestroy", false, configSet);
             CanRotate = HelperFunctions.GetBoolValueInElement(xml, "CanRotate", false, configSet);
-            CanPath = HelperFunctions.GetBoolValueInElement(xml, "CanPath", false, configSet);
+            CanPath = HelperFunctions.GetStringValueInElement(xml, "CanPath", string.Empty, configSet);
             CanJump = HelperFunctions.GetBoolValueInElement(xml, "CanJump", false, configSet);
             CanHarvest = HelperFunctions.GetBoolValueInElement(xml, "CanHarvest", false, configSet);
             CanPlaceInOthersTerritory = HelperFunctions.GetBoolValueInElement(xml, "CanPlaceInOthersTerritory", false, configSet);
@@ -79,7 +79,7 @@ namespace LanleVo.Simulation {
             CreepAffectsSelf = serializer.GetBoolean();
             CanDestroy = serializer.GetBoolean();
             CanRotate = serializer.GetBoolean();
-            CanPath = serializer.GetBoolean();
+            CanPath = serializer.GetString();
             CanJump = serializer.GetBoolean();
             CanHarvest = serializer.GetBoolean();
             CanPlaceInOthersTerritory = serializer.GetBoolean();
@@ -136,7 +136,7 @@ namespace LanleVo.Simulation {
         public bool CreepAffectsSelf { get; private set; }
         public bool CanDestroy { get; private set; }
         public bool CanRotate { get; private set; }
-        public bool CanPath { get; private set; }
+        public string CanPath { get; private set; }
         public bool CanJump { get; private set; }
         public bool CanHarvest { get; private set; }
         public bool CanPlaceInOthersTerritory { get; private set; }
