@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using LanleVo.Simulation;
 using PlayerIOClient;
 
 public class PrinceRecipeLevelInfoEntry

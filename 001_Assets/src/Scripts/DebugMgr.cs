@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using JetBrains.Annotations;
-using LanleVo.ClientCore.Tutorial;
 using LanleVo.Simulation;
 using UnityEngine;
 using KeyValuePDict = System.Collections.Generic.Dictionary<string, int>;

@@ -6,7 +6,6 @@ using JetBrains.Annotations;
 using LanleVo.Simulation;
 using PlayerIOClient;
 using UnityEngine;
-using Timer = LanleVo.Simulation.Timer;
 
 public class GameInstance : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using System;
 using JetBrains.Annotations;
-using LanleVo.GameMessages;
 using LanleVo.Simulation;
 using PlayerIOClient;
 using UnityEngine;

@@ -983,9 +983,9 @@ namespace LanleVo.Simulation
                     return false;
                 }
 
-                if (Globals.GameInstance != null && Globals.GameInstance.HintGoalMgr != null)
+                if (Globals.GameInstance != null && Globals.GameInstance.HintMgr != null)
                 {
-                    if (Globals.GameInstance.HintGoalMgr.HasAchievedGoalByGoalId("HintGoalPlaceFireTower") != null)
+                    if (Globals.GameInstance.HintMgr.HasAchievedGoalByGoalId("HintGoalPlaceFireTower") != null)
                     {
                         var baseLoc = GetBaseLoc(game);
                         var minDistSqFromBaseToFireTower = float.MaxValue;

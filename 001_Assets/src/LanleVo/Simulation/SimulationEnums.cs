@@ -85,7 +85,8 @@ namespace LanleVo.Simulation
     public enum DialogDescType
     {
         World,
-        UI
+        UI,
+        FromWorldLoc = World
     }
 
     public enum DialogEventType

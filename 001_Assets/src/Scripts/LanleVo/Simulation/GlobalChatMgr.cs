@@ -53,7 +53,7 @@ namespace LanleVo.Simulation
             this.ForceShow = onoff;
         }
 
-        public void AddChat(int playerIndex, string chat, WorldLoc loc)
+        public void AddChat(int playerIndex, string chat, WorldLoc loc = null)
         {
             Assert.Test(!string.IsNullOrEmpty(chat) || loc != null, "!string.IsNullOrEmpty(chat) || loc != null");
 

@@ -53,6 +53,7 @@ public class HintMgr : MonoBehaviour
     private List<HintEvent> _hintEvents;
     private int _hintProcessingIndex;
     private List<HintGoal> _hintGoals;
+    private readonly List<HintGoal> _achievedGoals = new List<HintGoal>();
 	private float _lastHideTime;
 	private bool _prevGoalCompleted;
 
@@ -72,6 +73,12 @@ public class HintMgr : MonoBehaviour
 	}
 
 	public List<HintEvent> Events { get { return _hintEvents; } }
+
+	// The completed goal of that class (e.g. "HintGoalPlaceFireTower"), or null while it isn't completed.
+	public HintGoal HasAchievedGoalByGoalId(string goalId)
+	{
+		return _achievedGoals.Find(goal => goal.GetType().Name == goalId);
+	}
 
     /// <summary>
     /// Initializes the list of tutorial events at the start of the game
@@ -415,6 +422,7 @@ public class HintMgr : MonoBehaviour
 			    bool bActive = _hintGoals[0].IsActive && (string.IsNullOrEmpty(_hintGoals[0].HintGoalDesc.MapKeys) || _hintGoals[0].HintGoalDesc.MapKeys.Contains(mapKey));
 			    if( Globals.ConnectionMgr.GetPlayerOptionTutorialState( _hintGoals[0].Key+mapKey ) > 0 || !bActive )  // if the database shows it's completed already, remove it
 				{
+				    if (bActive) _achievedGoals.Add(_hintGoals[0]);	// completed in an earlier game
 				    _hintGoals.RemoveAt(0);
 					CurrentGoal = null;
 				}
@@ -438,6 +446,7 @@ public class HintMgr : MonoBehaviour
 					    	if(_hintGoals[0].Process(GameInstance, _gameUI))   // true if they completed it
 							{
 								Globals.ConnectionMgr.IncrementPlayerOptionTutorialState( _hintGoals[0].Key+mapKey );     // never show this hint again
+							    _achievedGoals.Add(_hintGoals[0]);
 							    _hintGoals.RemoveAt(0);
 							    KontagentApi.Instance.TrackCustomEvent(CurrentGoal.Key, new KontagentApi.CustomEventParams() { subtype1 = "goal", subtype2 = "complete", subtype3 = GameInstance.Game.GameDescription.MapShortDesc.Key, value=1},string.Empty);		        
 							    _prevGoalCompleted = true; // for kontagent logging
