@@ -85,7 +85,8 @@ namespace LanleVo.Simulation
     public enum DialogDescType
     {
         World,
-        UI
+        UI,
+        FromWorldLoc = World
     }
 
     public enum DialogEventType
@@ -452,6 +453,12 @@ namespace LanleVo.Simulation
     {
         Alive,
         Dead,
-        DeadAndDone
+        DeadAndDone,
+        // other names the files use for a living object
+        Normal = Alive,
+        Active = Alive,
+        Exists = Alive,
+        InRange = Alive,
+        Operational = Alive
     }
 }
