@@ -79,28 +79,6 @@ class PlayerActionQueueMgrTutorial : PlayerActionQueueMgr
         _gameInstance.GameProcessing.ScoreUpdater.AddPlayerAction(action);
     }
 
-    // There is no server in a tutorial: nothing arrives from one, and actions are done as they are added,
-    // so nothing waits to be sent, undone or redone.
-    public override void AddPlayerActionFromServer(PlayerAction action)
-    {
-    }
-
-    public override void AddPlayerActionRefused(int playerIndex, int actionID, string reason, int resetGold)
-    {
-    }
-
-    public override void Process(bool forceFlush)
-    {
-    }
-
-    public override void UndoLocalActions(bool clearActions = false)
-    {
-    }
-
-    public override void RedoLocalActions()
-    {
-    }
-
     public override void FlushPendingAction()
     {
         if (PendingPlayerAction == null)
