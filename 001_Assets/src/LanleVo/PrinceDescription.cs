@@ -633,7 +633,23 @@ public class PrinceDescription
 	{
 		PrinceDescription princeDesc = new PrinceDescription(playerId, princeId, princeIndex, isMentorPrince, isEditorPrince);
 
-		completed(princeDesc, String.Empty);
+		bigDB.LoadOrCreate("Princes", princeId, delegate(DatabaseObject obj)
+		{
+			princeDesc._dbObj = obj;
+			princeDesc.SaveToDB(obj);
+			obj.Save(true, delegate()
+			{
+				completed(princeDesc, String.Empty);
+			},
+			delegate(PlayerIOError error)
+			{
+				completed(null, error.ToString());
+			});
+		},
+		delegate(PlayerIOError error)
+		{
+			completed(null, error.ToString());
+		});
 	}
 
 	public static PrinceDescription CreateForStandalone(string playerId, string princeId, int princeIndex, bool isMentorPrince, bool isEditorPrince)
