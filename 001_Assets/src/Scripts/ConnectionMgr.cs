@@ -586,9 +586,11 @@ public class ConnectionMgr : MonoBehaviour
         SaveTutorialState(key, value);
     }
 
-    public void IncrementPlayerOptionTutorialState(string key)
+    public int IncrementPlayerOptionTutorialState(string key)
     {
-        SetPlayerOptionTutorialState(key, GetPlayerOptionTutorialState(key) + 1);
+        int value = GetPlayerOptionTutorialState(key) + 1;
+        SetPlayerOptionTutorialState(key, value);
+        return value;
     }
 
     private void SaveTutorialState(string key, int value)

@@ -100,7 +100,7 @@ public class MainMenu : Window
             return;
         }
 
-        if(Globals.ConnectionMgr.MapDescMode == MapDescInMenu.DoNotExtractMapDescFromMenuGameworld)
+        if(Globals.ConnectionMgr.MapDescMode != MapDescMode.Edit)
         {
             this.Princes.gameObject.SetActive(true);
             MapEditorMainMenu.enabled = false;
@@ -132,7 +132,7 @@ public class MainMenu : Window
             if(_currPlayerDescription.IsGuest) { LoginName.Text = "Guest (register)"; }
             else { LoginName.Text = "Logged in as " + _currPlayerDescription.DisplayName + " (change)"; }
             
-            if(Globals.ConnectionMgr.MapDescMode == MapDescInMenu.DoNotExtractMapDescFromMenuGameworld)
+            if(Globals.ConnectionMgr.MapDescMode != MapDescMode.Edit)
             {
                 Princes.LoadPanels();
             }
