@@ -52,16 +52,9 @@ namespace PlayerIOClient
 		public int Coins { get; private set; }
 		public VaultItem[] Items { get; private set; }
 
-		public bool Has(string itemKey) { return First(itemKey) != null; }
-
 		public VaultItem First(string itemKey)
 		{
 			return Array.Find(Items, item => item.ItemKey == itemKey);
-		}
-
-		public int Count(string itemKey)
-		{
-			return Array.FindAll(Items, item => item.ItemKey == itemKey).Length;
 		}
 
 		public void Refresh(Callback successCallback, Callback<PlayerIOError> errorCallback)
