@@ -390,7 +390,7 @@ public class RecipeScrollListMenu : MonoBehaviour, IComparer<string>, IComparer<
         
         // ReSharper disable once JoinDeclarationAndInitializer
         PrinceDescription princeDesc = null;
-        if (Globals.ConnectionMgr.MapDescMode != ConnectionMgr.MapDescModeEnum.Default)
+        if (Globals.ConnectionMgr.MapDescMode != MapDescMode.Edit)
         {
             princeDesc = Globals.ConnectionMgr.PlayerDescription.GetPrinceDescriptionByID(
                 Globals.GameInstance.LocalPlayer.PrinceID);
@@ -416,7 +416,7 @@ public class RecipeScrollListMenu : MonoBehaviour, IComparer<string>, IComparer<
                 }
                 
                 var desiredLevel = int.MaxValue;
-                if (Globals.ConnectionMgr.MapDescMode != ConnectionMgr.MapDescModeEnum.Default)
+                if (Globals.ConnectionMgr.MapDescMode != MapDescMode.Edit)
                 {
                     var goodLevelEntry = princeDesc.PrinceRecipeLevelInfo.GetCurrentGoodInfo(goodDescMgr, goodPackage.Key);
                     desiredLevel = goodLevelEntry.GoodLevel;

@@ -41,7 +41,7 @@ public class CrafterEntry : MonoBehaviour, IRecipeEntry
 
         IsLevelGatePassed = true;
 
-        if (Globals.ConnectionMgr.MapDescMode != MapDescMode.Play)
+        if (Globals.ConnectionMgr.MapDescMode != MapDescMode.Edit)
         {
             IsLevelGatePassed = GoodDescPackage.IsLevelGatePassed(princeDesc, config, gameInstance.Game);
         }

@@ -71,7 +71,7 @@ public class UpgradeMenu : RecipeScrollListMenu {
 
 	protected override List<GoodDesc> CreateListOfRecipesToDisplay() {
 		List<GoodDesc> list = new List<GoodDesc>();
-		if (Globals.ConnectionMgr.MapDescMode == MapDescMode.Tutorial) {
+		if (Globals.GameInstance.IsTutorial) {
 			return list;
 		}
 		GoodDescMgr goodDescMgr = Globals.GameInstance.Game.Config.GoodDescMgr;
