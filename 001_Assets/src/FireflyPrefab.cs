@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using JetBrains.Annotations;
+using LanleVo.Simulation;
 using UnityEngine;
 using Random = System.Random;
 

@@ -300,7 +300,7 @@ public class MasterRenderMgr : MonoBehaviour {
                     if (GameInstance.Game.EditorGameOverrides == null ||
                         GameInstance.Game.EditorGameOverrides.ShowGold) {
                         if (wo.IsPlaceableByPlayer && !game.IsEditMode && to != null) {
-                            var cs = localPlayer.GetCurrentResourceCost(wo);
+                            var cs = localPlayer.GetCurrentResourceCost(wo, true);
                             var costText = CostButton.transform.Find("cost_text").GetComponent<SpriteText>();
                             costText.Text = "-" + string.Format("{0:N0}", cs.GetGoldModified(localPlayer.PlayerIndex));
                             costText.SetColor(localPlayer.CurrencySetPlayer.HasSufficient(cs, localPlayer.PlayerIndex) &&

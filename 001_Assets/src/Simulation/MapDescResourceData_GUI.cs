@@ -49,11 +49,11 @@ namespace LanleVo.Simulation
                     SaveVersion versionOfData = (SaveVersion)serializer.GetInt();
                     ByteSerializer s = new ByteSerializer(serializer.GetSubBytes(), false);
                     s.SaveVersion = versionOfData;
-                    _game = new Game(GameUseFlags.IsServer, gameDesc, _config, _mapDesc, s);
+                    _game = new Game(GameUseFlags.IsServer, gameDesc, _config, _mapDesc, s, false, null);
                 }
                 else
                 {
-                    _game = new Game(GameUseFlags.IsServer, gameDesc, _config, _mapDesc);
+                    _game = new Game(GameUseFlags.IsServer, gameDesc, _config, _mapDesc, null);
                 }
                 Response = "Success";
 

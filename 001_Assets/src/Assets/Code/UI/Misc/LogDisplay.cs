@@ -78,7 +78,7 @@ public class LogDisplay : MonoBehaviour
 		var time = Time.time;
 		for (var i = 0; i < Log.LogEntries.Count; i++) {
 			var logEntry = Log.LogEntries[i];
-			if (logEntry.LogType >= LogType.Warning) {
+			if (logEntry.LogType >= Log.LogType.Warning) {
 				// Record the start time of the entry display
 				// for fading out the entry text
 				if (logEntry.LogTime == 0) {

@@ -117,7 +117,7 @@ namespace LanleVo.Simulation
 			}
 			else
 			{
-				Globals.GameInstance.MasterRenderMgr.CameraController.FocusOnWorldLoc(Loc, userCommand: true);
+				Globals.GameInstance.MasterRenderMgr.CameraController.FocusOnWorldLoc(Loc, true);
 				PopupManager.ShowMessageBox(title, msg, () => { Globals.GameInstance.PlayerActionQueueMgr.AddLocalPlayerAction(new PlayerActionPlayerEventProcessed(Globals.GameInstance.LocalPlayer, this));}, PopupPriority.High, "Ok");
 			}
 		}
