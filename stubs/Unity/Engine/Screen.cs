@@ -9,11 +9,13 @@ namespace UnityEngine
 		public static int width { get { return _width; } }
 		public static int height { get { return _height; } }
 		public static bool showCursor { get; set; } = true;
+		public static bool fullScreen { get; set; }
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
 			_width = width;
 			_height = height;
+			fullScreen = fullscreen;
 		}
 	}
 }
