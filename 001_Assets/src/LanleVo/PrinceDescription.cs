@@ -633,7 +633,23 @@ public class PrinceDescription
 	{
 		PrinceDescription princeDesc = new PrinceDescription(playerId, princeId, princeIndex, isMentorPrince, isEditorPrince);
 
-		completed(princeDesc, String.Empty);
+		bigDB.LoadOrCreate("Princes", princeId, delegate(DatabaseObject obj)
+		{
+			princeDesc._dbObj = obj;
+			princeDesc.SaveToDB(obj);
+			obj.Save(true, delegate()
+			{
+				completed(princeDesc, String.Empty);
+			},
+			delegate(PlayerIOError error)
+			{
+				completed(null, error.ToString());
+			});
+		},
+		delegate(PlayerIOError error)
+		{
+			completed(null, error.ToString());
+		});
 	}
 
 	public static PrinceDescription CreateForStandalone(string playerId, string princeId, int princeIndex, bool isMentorPrince, bool isEditorPrince)
@@ -933,7 +949,7 @@ public class PrinceDescription
 		{
 			IncomePerDay = player.CycleScore;
 			GoldInGame = player.CurrencySetPlayer.GetGold();
-			CycleDuration = game.Config.NumTicksInAllPhases() * game.Config.MoveTiming;
+			CycleDuration = game.Config.NumTicksInAllPhases(int.MaxValue) * game.Config.MoveTiming;
 			GoldMeasureTime = DateTime.UtcNow;
 
 			if (game.GameDescription.GameID != GameID)

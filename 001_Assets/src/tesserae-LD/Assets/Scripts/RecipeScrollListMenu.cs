@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using LanleVo.Simulation;
-using Logging;
 using UnityEngine;
 
 public class RecipeScrollListMenu : MonoBehaviour, IComparer<string>, IComparer<GoodDesc>, ICourtMenu, IFilterable
@@ -269,12 +268,12 @@ public class RecipeScrollListMenu : MonoBehaviour, IComparer<string>, IComparer<
             var goodPackage = goodDesc.GetPackage();
             if (goodDesc == null)
             {
-                Log.Error("GoodDesc is null.");
+                Log.LogError(LogCategory.None, "GoodDesc is null.");
                 continue;
             }
             if (goodPackage == null)
             {
-                Log.Error("goodPackage is null.");
+                Log.LogError(LogCategory.None, "goodPackage is null.");
                 continue;
             }
             var newEntry = CreateEntry(goodDesc);
@@ -322,7 +321,7 @@ public class RecipeScrollListMenu : MonoBehaviour, IComparer<string>, IComparer<
     {
         if (goodPackage == null)
         {
-            Log.Error("goodPackage is null.");
+            Log.LogError(LogCategory.None, "goodPackage is null.");
             return;
         }
 
@@ -391,7 +390,7 @@ public class RecipeScrollListMenu : MonoBehaviour, IComparer<string>, IComparer<
         
         // ReSharper disable once JoinDeclarationAndInitializer
         PrinceDescription princeDesc = null;
-        if (Globals.ConnectionMgr.MapDescMode != ConnectionMgr.MapDescModeEnum.Default)
+        if (Globals.ConnectionMgr.MapDescMode != MapDescMode.Edit)
         {
             princeDesc = Globals.ConnectionMgr.PlayerDescription.GetPrinceDescriptionByID(
                 Globals.GameInstance.LocalPlayer.PrinceID);
@@ -417,7 +416,7 @@ public class RecipeScrollListMenu : MonoBehaviour, IComparer<string>, IComparer<
                 }
                 
                 var desiredLevel = int.MaxValue;
-                if (Globals.ConnectionMgr.MapDescMode != ConnectionMgr.MapDescModeEnum.Default)
+                if (Globals.ConnectionMgr.MapDescMode != MapDescMode.Edit)
                 {
                     var goodLevelEntry = princeDesc.PrinceRecipeLevelInfo.GetCurrentGoodInfo(goodDescMgr, goodPackage.Key);
                     desiredLevel = goodLevelEntry.GoodLevel;
