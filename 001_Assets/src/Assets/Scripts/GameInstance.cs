@@ -6,7 +6,6 @@ using JetBrains.Annotations;
 using LanleVo.Simulation;
 using PlayerIOClient;
 using UnityEngine;
-using Timer = LanleVo.Simulation.Timer;
 
 public class GameInstance : MonoBehaviour
 {
@@ -182,7 +181,7 @@ public class GameInstance : MonoBehaviour
     }
   }
 
-  public void SwitchPlayer( int index, bool focusCamera )
+  public void SwitchPlayer( int index, bool focusCamera = true )
   {
     if (Game.IsTutorial == false && IsObserver == false && Game.IsEditMode == false)
     {
