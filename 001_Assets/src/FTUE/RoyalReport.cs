@@ -203,7 +203,9 @@ public class RoyalReport : Window
                 game,
                 GameInstance.GameProcessing.ScoreUpdater.Game,
                 player,
-                false);
+                false,
+                null,
+                null);
 
             PostGameChatButton.gameObject.SetActive(false);
 

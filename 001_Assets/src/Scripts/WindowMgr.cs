@@ -87,12 +87,13 @@ public class WindowMgr : MonoBehaviour
         Show(_shownPopup.GetComponent<Window>(), _shownPopup);
     }
 
-    public void SetMainWindow(string templateName, bool recreate = false)
+    /// Shows the named main window in place of the one showing (made anew when recreate is set); returns it.
+    public Window SetMainWindow(string templateName, bool recreate = false)
     {
         Window mainWindow = GetMainWindow();
         if (mainWindow != null && templateName == _mainWindowTemplateName && !recreate)
         {
-            return;
+            return mainWindow;
         }
 
         HideAllSubWindows();
@@ -100,21 +101,20 @@ public class WindowMgr : MonoBehaviour
         {
             mainWindow.OnHide();
             mainWindow.gameObject.SetActive(false);
-            if (recreate)
-            {
-                DestroyInstance(_mainWindowTemplateName);
-            }
+        }
+        if (recreate)
+        {
+            DestroyInstance(templateName);
         }
 
         _mainWindowTemplateName = null;
         Window window = GetInstance(templateName);
-        if (window == null)
+        if (window != null)
         {
-            return;
+            _mainWindowTemplateName = templateName;
+            Show(window, window.gameObject);
         }
-
-        _mainWindowTemplateName = templateName;
-        Show(window, window.gameObject);
+        return window;
     }
 
     public Window GetMainWindow()

@@ -197,7 +197,7 @@ public class NavPanel : MonoBehaviour
     [UsedImplicitly]
     public void OnAudioToggleButtonClicked()
     {
-        Globals.BrowserBasedPrefs.SetBool(BrowserPref.AudioOn, !Globals.BrowserBasedPrefs.GetBool(BrowserPref.AudioOn));
+        Globals.BrowserBasedPrefs.SetBool(BrowserPref.AudioOn, !Globals.BrowserBasedPrefs.GetBool(BrowserPref.AudioOn, true));
     }
 
     [UsedImplicitly]
