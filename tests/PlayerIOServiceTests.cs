@@ -4,6 +4,9 @@ using System.Net;
 using System.Net.Sockets;
 using PlayerIOClient;
 using UnityEngine;
+
+// In a namespace with its own using, so that Assert is xunit's and not the game's (global) Assert.
+namespace LanleVo.Tests;
 using Xunit;
 
 // The PlayerIO client library against the service stand-in on 127.0.0.1, through the real wire format.
