@@ -227,7 +227,11 @@ public class ConnectionMgr : MonoBehaviour
 
         Client.PayVault.Debit((uint)NameChangePrice, "NameChange", () =>
         {
-            UpdatePlayerObject(playerDescription => playerDescription.IncrementNumNameChangesAvailable(), completed);
+            UpdatePlayerObject(playerDescription => playerDescription.IncrementNumNameChangesAvailable(), (success, error) =>
+            {
+                RefreshPlayerDescription();
+                completed(success, error);
+            });
         },
         error => completed(false, "You don't have enough crowns."));
     }
@@ -541,6 +545,7 @@ public class ConnectionMgr : MonoBehaviour
             PlayerDescription stored = new PlayerDescription(LibraryConfig, playerObj, PlayerDescription.PlayerDescriptionSupplemental);
             change(stored);
             stored.SaveToDb(playerObj);
+            playerObj.Set("NumVaultSlotsPurchased", stored.NumVaultSlotsPurchased);
             playerObj.Save(true, () =>
             {
                 change(PlayerDescription);
@@ -795,6 +800,12 @@ public class ConnectionMgr : MonoBehaviour
 
         if (IsStandalone)
         {
+            if (prince == null)
+            {
+                done(null, JoinGameResult.NoPrinceID, "Worlds cannot be observed in Standalone mode.");
+                return;
+            }
+
             MapShortDesc map = LibraryConfig.MapDescMgr.LookupMapDescShort(gameID, MapDescMode.Live);
             prince.JoinStandalone(PlayerDescription, map, connection =>
             {
@@ -1211,7 +1222,11 @@ public class ConnectionMgr : MonoBehaviour
 
         Client.PayVault.Debit((uint)PlayerDescription.NextPrinceInventorySlotCost, "InventorySlot_" + princeID, () =>
         {
-            UpdatePlayerObject(playerDescription => playerDescription.AddVaultSlot(), completed);
+            UpdatePlayerObject(playerDescription => playerDescription.AddVaultSlot(), (success, error) =>
+            {
+                RefreshPlayerDescription();
+                completed(success, error);
+            });
         },
         error => completed(false, "You don't have enough crowns."));
     }
