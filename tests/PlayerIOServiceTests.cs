@@ -9,11 +9,6 @@ using UnityEngine;
 namespace LanleVo.Tests;
 using Xunit;
 
-namespace LanleVo.Tests;
-
-// Assembly-CSharp has an Assert of its own in the global namespace.
-using Assert = Xunit.Assert;
-
 // The PlayerIO client library against the service stand-in on 127.0.0.1, through the real wire format.
 public class PlayerIOServiceTests : IDisposable
 {
