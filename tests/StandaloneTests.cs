@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using LanleVo.Simulation;
+using PlayerIOClient;
+using UnityEngine;
+using Xunit;
+
+// The game's own offline server: a Standalone game joined through PrinceDescription.JoinStandalone and
+// Connection, as the client does when DebugMgr's "Standalone" setting is on.
+public class StandaloneTests
+{
+    const string Altar = "wo_blank_recipe_altar";
+
+    static void RunFramesUntil(Func<bool> done)
+    {
+        for (int frame = 0; frame < 1000 && !done(); ++frame)
+        {
+            Engine.RunFrame(0.02f);
+        }
+        Assert.True(done());
+    }
+
+    static Message Request(Connection conn, ServerRequestSend request, string answerType)
+    {
+        Message answer = null;
+        conn.AddOnMessage((sender, msg) => { if (msg.Type == answerType) answer = msg; }, true);
+        Message message = Message.Create(request.type);
+        request.copyToMessage(message);
+        conn.Send(message);
+        RunFramesUntil(() => answer != null);
+        conn.ClearOnMessageHandlers();
+        return answer;
+    }
+
+    static Connection Join(PlayerDescription playerDesc, PrinceDescription prince, out Game game)
+    {
+        if (GameObject.Find("ConnectionStandalone") == null)
+        {
+            new GameObject("ConnectionStandalone").AddComponent<ConnectionStandalone>();
+        }
+        MapShortDesc map = new MapShortDesc(new MapDesc("map_standalone", MapSize.Small, false, "default"));
+
+        Connection conn = null;
+        prince.JoinStandalone(playerDesc, map, c => conn = c);
+        RunFramesUntil(() => conn != null);
+
+        SMRGameInit gameInit = new SMRGameInit();
+        gameInit.process(Request(conn, new SRSRequestGameInit(prince.PrinceID, false), ServerMessageTypes.GAMEINIT), null);
+        game = gameInit.Game;
+        return conn;
+    }
+
+    // Sends the action as the client does and applies to the client's game the ACTION that comes back.
+    static void SendAction(Connection conn, Game game, PlayerAction action)
+    {
+        Message answer = Request(conn, new SRSPlayerAction(new List<PlayerAction> { action }), ServerMessageTypes.PLAYERACTION);
+        ByteSerializer serializer = new ByteSerializer(answer.GetByteArray(0), false) { SaveVersion = SaveVersion.ReduceGameBinary };
+        serializer.BeginRead();
+        serializer.GetInt();
+        Assert.Equal(1, serializer.GetInt());
+        PlayerAction relayed = PlayerAction.CreatePlayerAction((PlayerActionType)serializer.GetInt());
+        relayed.Load(serializer);
+        Assert.Equal(action.ActionType, relayed.ActionType);
+        relayed.DoAction(game, false);
+    }
+
+    static WorldLoc PlaceAltar(Connection conn, Game game, Player player)
+    {
+        for (int x = 0; x < game.World.XSize; ++x)
+        {
+            for (int y = 0; y < game.World.YSize; ++y)
+            {
+                if (new PlayerActionPlaceResource(player, new WorldLoc(x, y), Altar, null, false, -1).CanDoAction(game))
+                {
+                    SendAction(conn, game, new PlayerActionPlaceResource(player, new WorldLoc(x, y), Altar, null, false, -1));
+                    return new WorldLoc(x, y);
+                }
+            }
+        }
+        throw new InvalidOperationException("No place for an altar");
+    }
+
+    [Fact]
+    public void PlacePickUpRotateAndAltarRecipeComeBackApplied()
+    {
+        PlayerDescription playerDesc = new PlayerDescription("standalone-player", "Tester");
+        PrinceDescription prince = playerDesc.PrinceDescriptions[0];
+        Connection conn = Join(playerDesc, prince, out Game game);
+        Player player = game.GetPlayerByPrinceID(prince.PrinceID);
+
+        WorldLoc loc = PlaceAltar(conn, game, player);
+        Assert.Equal(Altar, game.World.GetTerrainObject(loc).WODesc.Key);
+
+        int rotation = (game.World.GetTerrainObject(loc).Rotation + 1) % Constants.NUM_CARDINALS;
+        SendAction(conn, game, new PlayerActionRotateResource(player, loc, rotation));
+        Assert.Equal(rotation, game.World.GetTerrainObject(loc).Rotation);
+
+        SendAction(conn, game, new PlayerActionSetAltarRecipe(player, loc, "good_juice", "good_juice", 0));
+        Assert.Equal("good_juice", ((WORecipeAltar)game.World.GetTerrainObject(loc)).GetOutputGoodKey());
+
+        SendAction(conn, game, new PlayerActionPickupResource(player, loc));
+        Assert.Null(game.World.GetTerrainObject(loc));
+        conn.Disconnect();
+    }
+
+    [Fact]
+    public void SavedGameIsJoinedAgainFromTheSave()
+    {
+        // Prince 1 of a standalone player is prince 0 in the game saved as "SaveGame".
+        PlayerDescription playerDesc = new PlayerDescription("standalone-saver", "Saver");
+        Connection conn = Join(playerDesc, playerDesc.PrinceDescriptions[0], out Game game);
+        WorldLoc loc = PlaceAltar(conn, game, game.GetPlayerByPrinceID(playerDesc.PrinceDescriptions[0].PrinceID));
+        conn.SaveForStandalone("SaveGame");
+        conn.Disconnect();
+
+        Join(playerDesc, playerDesc.PrinceDescriptions[1], out Game loaded).Disconnect();
+        Assert.Equal(game.GameDescription.GameID, loaded.GameDescription.GameID);
+        Assert.Equal(Altar, loaded.World.GetTerrainObject(loc).WODesc.Key);
+    }
+}
