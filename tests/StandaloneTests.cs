@@ -5,6 +5,11 @@ using PlayerIOClient;
 using UnityEngine;
 using Xunit;
 
+namespace LanleVo.Tests;
+
+// Assembly-CSharp has an Assert of its own in the global namespace.
+using Assert = Xunit.Assert;
+
 // The game's own offline server: a Standalone game joined through PrinceDescription.JoinStandalone and
 // Connection, as the client does when DebugMgr's "Standalone" setting is on.
 public class StandaloneTests
@@ -50,18 +55,22 @@ public class StandaloneTests
         return conn;
     }
 
-    // Sends the action as the client does and applies to the client's game the ACTION that comes back.
+    // Sends the action as the client does and applies to the client's game the ACTION that comes back
+    // (the action first, then what the server did with it).
     static void SendAction(Connection conn, Game game, PlayerAction action)
     {
         Message answer = Request(conn, new SRSPlayerAction(new List<PlayerAction> { action }), ServerMessageTypes.PLAYERACTION);
         ByteSerializer serializer = new ByteSerializer(answer.GetByteArray(0), false) { SaveVersion = SaveVersion.ReduceGameBinary };
         serializer.BeginRead();
         serializer.GetInt();
-        Assert.Equal(1, serializer.GetInt());
-        PlayerAction relayed = PlayerAction.CreatePlayerAction((PlayerActionType)serializer.GetInt());
-        relayed.Load(serializer);
-        Assert.Equal(action.ActionType, relayed.ActionType);
-        relayed.DoAction(game, false);
+        int count = serializer.GetInt();
+        for (int i = 0; i < count; ++i)
+        {
+            PlayerAction relayed = PlayerAction.CreatePlayerAction((PlayerActionType)serializer.GetInt());
+            relayed.Load(serializer);
+            Assert.True(i > 0 || relayed.ActionType == action.ActionType);
+            relayed.DoAction(game, false);
+        }
     }
 
     static WorldLoc PlaceAltar(Connection conn, Game game, Player player)
