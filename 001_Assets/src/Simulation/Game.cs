@@ -972,7 +972,7 @@ namespace LanleVo.Simulation
             }
 
             int index = Array.FindIndex(Players, 0, p =>
-                string.IsNullOrEmpty(p.PrinceID) && ((p.IsJoinableHuman) || (princeDescription.IsMentorPrince == p.IsMentor)));
+                string.IsNullOrEmpty(p.PrinceID) && ((p.IsJoinableHuman) || (princeDescription.IsMentorPrince && p.IsMentor)));
             if (index < 0)
             {
                 completed(null);
