@@ -98,7 +98,6 @@ namespace LanleVo.Simulation
                 case "wotype_basic":
                     return new WOBasic();
                 case "wotype_blank_recipe_altar":
-                    return new WOBlankRecipeAltar();
                 case "wotype_recipe_altar":
                     return new WORecipeAltar();
                 case "wotype_catandcatcher":
