@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Xml;
 
 namespace LanleVo.Simulation
 {
@@ -79,51 +78,6 @@ namespace LanleVo.Simulation
                     string difficulty = serializer.GetString();
                     MapDifficulties.Add(level, difficulty);
                 }
-            }
-        }
-
-        // The maps the config lists (all of them live), the required ones by pop seg and the difficulty names by level.
-        public MapDescMgr(XmlNode elem, int configSet)
-        {
-            MapDescShortsByMode = new List<MapShortDesc>[Enum.GetNames(typeof(MapDescMode)).Length];
-            for (int i = 0; i < MapDescShortsByMode.Length; i++)
-            {
-                MapDescShortsByMode[i] = new List<MapShortDesc>();
-            }
-            RequiredMapKeysForLiveByPopSeg = new Dictionary<string, List<string>>();
-            MapDifficulties = new Dictionary<int, string>();
-            AvailableLevels = new List<int>();
-            if (elem == null)
-            {
-                return;
-            }
-
-            foreach (XmlNode node in elem.SelectNodes("MAP"))
-            {
-                MapShortDesc mapShortDesc = new MapShortDesc(node, configSet);
-                MapDescShortsByMode[(int) MapDescMode.Live].Add(mapShortDesc);
-                if (!AvailableLevels.Contains(mapShortDesc.Level))
-                {
-                    AvailableLevels.Add(mapShortDesc.Level);
-                }
-            }
-            AvailableLevels.Sort();
-            MinLevel = AvailableLevels.Count > 0 ? AvailableLevels[0] : 0;
-            MaxLevel = AvailableLevels.Count > 0 ? AvailableLevels[AvailableLevels.Count - 1] : 0;
-
-            foreach (XmlNode node in elem.SelectNodes("REQUIRED"))
-            {
-                List<string> mapKeys = new List<string>();
-                foreach (XmlNode mapNode in node.SelectNodes("Map"))
-                {
-                    mapKeys.Add(HelperFunctions.GetStringValueInNode(mapNode, string.Empty, configSet));
-                }
-                RequiredMapKeysForLiveByPopSeg[HelperFunctions.GetStringValueInElement(node, "PopSeg", string.Empty, configSet)] = mapKeys;
-            }
-
-            foreach (XmlNode node in elem.SelectNodes("DIFFICULTY"))
-            {
-                MapDifficulties[HelperFunctions.GetIntValueInElement(node, "Level", 0, configSet)] = HelperFunctions.GetStringValueInElement(node, "Name", string.Empty, configSet);
             }
         }
         #endregion

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Xml;
 using PlayerIOClient;
 
 namespace LanleVo.Simulation
@@ -138,39 +137,6 @@ namespace LanleVo.Simulation
                         continue;
                     _popSegRestrictions.Add(popSegRestriction);
                 }
-            }
-        }
-
-        public MapShortDesc(XmlNode elem, int configSet)
-        {
-            Key = HelperFunctions.GetStringValueInElement(elem, "Key", "Unknown", configSet);
-            MapState = HelperFunctions.GetEnumValueInElement(elem, "MapState", MapState.Live, configSet);
-            Level = HelperFunctions.GetIntValueInElement(elem, "Level", 0, configSet);
-
-            PlayerCreationTypes = new List<PlayerCreationType>();
-            foreach (XmlNode node in elem.SelectNodes("PlayerCreationTypes/Type"))
-            {
-                PlayerCreationTypes.Add((PlayerCreationType) Enum.Parse(typeof (PlayerCreationType), HelperFunctions.GetStringValueInNode(node, string.Empty, configSet)));
-            }
-            NumJoinablePlayers = PlayerCreationTypes.FindAll(t => t == PlayerCreationType.HumanJoinable).Count;
-
-            MapGoalDescs = new List<MapGoalDesc>();
-
-            DisplayName = HelperFunctions.GetStringValueInElement(elem, "DisplayName", "Unknown Display Name", configSet);
-            Difficulty = HelperFunctions.GetStringValueInElement(elem, "Difficulty", "Medium", configSet);
-            TimedGame = HelperFunctions.GetBoolValueInElement(elem, "TimedGame", true, configSet);
-            ShowTimer = HelperFunctions.GetBoolValueInElement(elem, "ShowTimer", true, configSet);
-            ShowHints = HelperFunctions.GetBoolValueInElement(elem, "ShowHints", false, configSet);
-
-            TimeSpan timeSpan;
-            GameLength = TimeSpan.TryParse(HelperFunctions.GetStringValueInElement(elem, "GameLength", "4.00:00", configSet), out timeSpan)
-                ? timeSpan
-                : new TimeSpan(days: 4, hours: 0, minutes: 0, seconds: 0);
-
-            _popSegRestrictions = new List<string>();
-            foreach (XmlNode node in elem.SelectNodes("PopSegRestrictions/PopSeg"))
-            {
-                _popSegRestrictions.Add(HelperFunctions.GetStringValueInNode(node, string.Empty, configSet));
             }
         }
 
