@@ -31,6 +31,9 @@ public class ConnectionMgr : MonoBehaviour
     [UsedImplicitly]
     public TutorialBundle TutorialBundle;
 
+    [UsedImplicitly]
+    public GameObject GameInstancePrefab;
+
     private GameObject _waiting;
     private bool _connected;
     private float _newsRequestTime;
@@ -912,46 +915,12 @@ public class ConnectionMgr : MonoBehaviour
         connection.Send(message);
     }
 
-    // The per-game object as the GameInstance prefab holds it: the managers GameInstance names, and the WORoot the world's objects go under.
+    // The per-game object, made from its prefab: the managers GameInstance names, and the WORoot the world's objects go under.
     private GameInstance CreateGameInstance()
     {
-        GameObject gameInstanceObj = new GameObject("GameInstance");
-        gameInstanceObj.SetActive(false);
-        GameObject woRoot = new GameObject("WORoot");
-        woRoot.transform.parent = gameInstanceObj.transform;
-
-        GameInstance gameInstance = gameInstanceObj.AddComponent<GameInstance>();
-        gameInstance.ClientProcessing = AddChild<ClientProcessing>(gameInstanceObj);
-        gameInstance.MasterRenderMgr = AddChild<MasterRenderMgr>(gameInstanceObj);
-        gameInstance.BubbleTextMgr = AddChild<BubbleTextMgr>(gameInstanceObj);
-        gameInstance.HintMgr = AddChild<HintMgr>(gameInstanceObj);
-        gameInstance.MainGameCamera = AddChild<GameCamera>(gameInstanceObj);
-        gameInstance.GameInputMgr = AddChild<GameInputMgr>(gameInstanceObj);
-        gameInstance.NavPointerMgr = AddChild<NavPointerMgr>(gameInstanceObj);
-        gameInstance.CameraController = AddChild<CameraController>(gameInstanceObj);
-        gameInstance.WOPrefabMgr = AddChild<WOPrefabMgr>(gameInstanceObj);
-        gameInstance.TutorialMgrPrefab = Template<TutorialMgr>(gameInstanceObj);
-        gameInstance.HintPromptPrefab = Template<HintPrompt>(gameInstanceObj);
-
-        gameInstanceObj.SetActive(true);
-        return gameInstance;
-    }
-
-    private static T AddChild<T>(GameObject parent) where T : Component
-    {
-        GameObject child = new GameObject(typeof(T).Name);
-        child.transform.parent = parent.transform;
-        return child.AddComponent<T>();
-    }
-
-    // A prefab the game instantiates: kept inactive under the game instance.
-    private static GameObject Template<T>(GameObject parent) where T : Component
-    {
-        GameObject template = new GameObject(typeof(T).Name + "Prefab");
-        template.SetActive(false);
-        template.transform.parent = parent.transform;
-        template.AddComponent<T>();
-        return template;
+        GameObject gameInstanceObj = (GameObject)Instantiate(GameInstancePrefab);
+        gameInstanceObj.name = "GameInstance";
+        return gameInstanceObj.GetComponent<GameInstance>();
     }
 
     public void LaunchTutorial(PrinceDescription prince, Action<bool> completed)

@@ -67,7 +67,7 @@ namespace UnityEngine
 			DestroyQueued();
 		}
 
-		// Ends the game: OnApplicationQuit to the scripts of active objects.
+		// Ends the game: OnApplicationQuit to the scripts of active objects, then the scene is unloaded (every object destroyed).
 		public static void Quit()
 		{
 			foreach (Behaviour behaviour in _behaviours.ToArray())
@@ -75,6 +75,13 @@ namespace UnityEngine
 				if (!behaviour._destroyed && behaviour._gameObject.activeInHierarchy)
 					Call(behaviour, "OnApplicationQuit");
 			}
+			foreach (GameObject go in Objects.ToArray())
+			{
+				if (go.transform.parent is null)
+					go.DestroyNow();
+			}
+			_toDestroy.Clear();
+			_behaviours.Clear();
 		}
 
 		private static void Send(Behaviour[] behaviours, string message)
