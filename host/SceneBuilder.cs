@@ -136,6 +136,12 @@ namespace LanleVoHost
 			foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
 				Type type = field.FieldType;
+				if (field.GetValue(component) == null && (type.IsArray || type == typeof(string)))
+				{
+					// A field Unity saves is never null: an empty array, an empty string.
+					field.SetValue(component, type.IsArray ? (object)Array.CreateInstance(type.GetElementType(), 0) : string.Empty);
+					continue;
+				}
 				bool isComponent = typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(MonoBehaviour);
 				if (!(isComponent || type == typeof(GameObject)) || (Object)field.GetValue(component) != null)
 					continue;

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Xml;
+using PlayerIOClient;
 
 namespace LanleVo.Simulation
 {
@@ -17,6 +19,44 @@ namespace LanleVo.Simulation
         #endregion
 
         #region Constructors  
+
+        // The config's XML form: a MAP element for each live map (Key, DisplayName, Level, and RequiredFor: the
+        // population segments whose princes play it first); no maps are being edited or tested.
+        public MapDescMgr(XmlNode mapsXml, int configSet)
+        {
+            MapDescShortsByMode = new List<MapShortDesc>[Enum.GetNames(typeof(MapDescMode)).Length];
+            for (int i = 0; i < MapDescShortsByMode.Length; i++)
+            {
+                MapDescShortsByMode[i] = new List<MapShortDesc>();
+            }
+            RequiredMapKeysForLiveByPopSeg = new Dictionary<string, List<string>>();
+            AvailableLevels = new List<int>();
+            MapDifficulties = new Dictionary<int, string> { { 0, "Intro" }, { 1, "Easy" }, { 8, "Medium" }, { 13, "Hard" }, { 20, "Expert" } };
+            foreach (XmlNode mapXml in mapsXml == null ? new XmlDocument().ChildNodes : mapsXml.SelectNodes("MAP"))
+            {
+                DatabaseObject obj = new DatabaseObject();
+                obj.Set("Key", HelperFunctions.GetStringValueInElement(mapXml, "Key", "Unknown", configSet));
+                obj.Set("DisplayName", HelperFunctions.GetStringValueInElement(mapXml, "DisplayName", "Unknown Display Name", configSet));
+                obj.Set("Level", HelperFunctions.GetIntValueInElement(mapXml, "Level", 0, configSet));
+                MapShortDesc map = new MapShortDesc(obj);
+                MapDescShortsByMode[(int) MapDescMode.Live].Add(map);
+                foreach (string popSeg in HelperFunctions.GetStringValueInElement(mapXml, "RequiredFor", string.Empty, configSet).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    if (!RequiredMapKeysForLiveByPopSeg.ContainsKey(popSeg))
+                    {
+                        RequiredMapKeysForLiveByPopSeg[popSeg] = new List<string>();
+                    }
+                    RequiredMapKeysForLiveByPopSeg[popSeg].Add(map.Key);
+                }
+                if (!AvailableLevels.Contains(map.Level))
+                {
+                    AvailableLevels.Add(map.Level);
+                }
+            }
+            AvailableLevels.Sort();
+            MinLevel = AvailableLevels.Count == 0 ? 0 : AvailableLevels[0];
+            MaxLevel = AvailableLevels.Count == 0 ? 0 : AvailableLevels[AvailableLevels.Count - 1];
+        }
 
         public MapDescMgr(Serializer serializer)     
         {

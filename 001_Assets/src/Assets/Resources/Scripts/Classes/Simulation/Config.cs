@@ -432,6 +432,8 @@ namespace LanleVo.Simulation {
 
             LootMgr = new LootMgr(xml.SelectSingleNode("LOOTCHESTS"), xml.SelectSingleNode("LOOTDROPS"), configSet);
 
+            MapDescMgr = new MapDescMgr(xml.SelectSingleNode("MAPS"), configSet);
+
             System.Xml.XmlNodeList levelingNodes = xml.SelectNodes("LEVELING/LEVEL");
             if (levelingNodes == null) {
                 Leveling = new int[0];
