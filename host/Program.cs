@@ -1,35 +1,220 @@
-// The host: does Unity's part for the game (builds the startup scene, runs frames, feeds input, prints the screen).
-// Options: --frames N (frames to run, default 60), --delta S (seconds a frame lasts, default 1/60).
+// The host: does Unity's part for the game. It builds the startup scene, runs frames, feeds input from commands
+// (standard input, or a script file) and prints the screen. Online by default, against the PlayerIO service
+// stand-in (started here when nothing answers on its port); --standalone plays with the game's own server.
 using System;
+using System.Diagnostics;
 using System.Globalization;
+using System.IO;
+using System.Net.Sockets;
+using System.Text;
+using LanleVo.Simulation;
 using UnityEngine;
 
 namespace LanleVoHost
 {
 	public static class Program
 	{
+		private const string Usage = "usage: host [--standalone] [--script FILE] [--delta SECONDS]";
+
+		private static float _delta = 1f / 30f;
+
 		public static int Main(string[] args)
 		{
-			int frames = 60;
-			float delta = 1f / 60f;
+			bool standalone = false;
+			TextReader commands = Console.In;
 			for (int i = 0; i < args.Length; i++)
 			{
-				if (args[i] == "--frames" && i + 1 < args.Length)
-					frames = int.Parse(args[++i], CultureInfo.InvariantCulture);
+				if (args[i] == "--standalone")
+					standalone = true;
+				else if (args[i] == "--script" && i + 1 < args.Length)
+					commands = File.OpenText(args[++i]);
 				else if (args[i] == "--delta" && i + 1 < args.Length)
-					delta = float.Parse(args[++i], CultureInfo.InvariantCulture);
+					_delta = float.Parse(args[++i], CultureInfo.InvariantCulture);
 				else
 				{
-					Console.Error.WriteLine("usage: host [--frames N] [--delta SECONDS]");
+					Console.Error.WriteLine(Usage);
 					return 2;
 				}
 			}
-			Console.WriteLine("LanleVo host");
-			for (int frame = 0; frame < frames; frame++)
-				Engine.RunFrame(delta);
-			Engine.Quit();
-			Console.WriteLine("Ran " + frames + " frames, " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s.");
+
+			Process service = standalone ? null : StartService();
+			Start(standalone);
+			string line;
+			while ((line = commands.ReadLine()) != null && Run(line.Trim()))
+			{
+			}
+			SceneBuilder.Quit();
+			if (service != null)
+			{
+				service.Kill();
+				service.WaitForExit();
+			}
 			return 0;
+		}
+
+		// Starts the client as Unity would: the DebugMgr setting "Standalone" (read from PlayerPrefs) picks the mode.
+		public static void Start(bool standalone)
+		{
+			PlayerPrefs.SetInt("Standalone", standalone ? 1 : 0);
+			SceneBuilder.Build();
+		}
+
+		// Runs one command; false on quit.
+		public static bool Run(string line)
+		{
+			string[] words = line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#"))
+				return true;
+			string rest = words.Length > 1 ? words[1] : string.Empty;
+			string[] values = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			switch (words[0])
+			{
+				case "frames":
+					Frames(int.Parse(rest, CultureInfo.InvariantCulture));
+					break;
+				case "press":
+					UIManager.instance.Press(Control<IUIObject>(rest));
+					Frames(1);
+					break;
+				case "type":
+					int split = rest.IndexOf(' ');
+					UITextField field = Control<UITextField>(split < 0 ? rest : rest.Substring(0, split));
+					int insert = 0;
+					field.SetInputText(split < 0 ? string.Empty : rest.Substring(split + 1), ref insert);
+					Frames(1);
+					break;
+				case "key":
+					KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), rest);
+					Input.SetKey(key, true);
+					Frames(1);
+					Input.SetKey(key, false);
+					Frames(1);
+					break;
+				case "mouse":
+				case "click":
+					Vector3 at = ScreenPoint(values);
+					Input.SetMousePosition(at.x, at.y);
+					Frames(1);
+					if (words[0] == "click")
+					{
+						Input.SetMouseButton(0, true);
+						Frames(1);
+						Input.SetMouseButton(0, false);
+						Frames(1);
+					}
+					break;
+				case "print":
+					Console.Write(Screen());
+					break;
+				case "quit":
+					return false;
+				default:
+					Console.WriteLine("unknown command: " + line + " (commands: frames N, press PATH, type PATH TEXT, key KEY, mouse X Y, click X Y, mouse world X Y, click world X Y, print, quit)");
+					break;
+			}
+			return true;
+		}
+
+		public static void Frames(int count)
+		{
+			for (int frame = 0; frame < count; frame++)
+				Engine.RunFrame(_delta);
+		}
+
+		// A screen point ("X Y"), or the screen point of a world tile through the game's camera ("world X Y").
+		private static Vector3 ScreenPoint(string[] values)
+		{
+			bool world = values[0] == "world";
+			float x = float.Parse(values[world ? 1 : 0], CultureInfo.InvariantCulture);
+			float y = float.Parse(values[world ? 2 : 1], CultureInfo.InvariantCulture);
+			if (!world)
+				return new Vector3(x, y, 0f);
+			return Globals.GameInstance.MainGameCamera.camera.WorldToScreenPoint(new Vector3(x, y, 0f));
+		}
+
+		private static T Control<T>(string path) where T : class
+		{
+			GameObject go = GameObject.Find(path);
+			if (go == null)
+				throw new ArgumentException("no active object " + path);
+			foreach (Component component in go.GetComponents<Component>())
+			{
+				if (component is T)
+					return component as T;
+			}
+			throw new ArgumentException(path + " has no " + typeof(T).Name);
+		}
+
+		// What the screen shows: each window (its texts, values and buttons by path) and the world's objects.
+		public static string Screen()
+		{
+			StringBuilder screen = new StringBuilder();
+			foreach (Window window in UnityEngine.Object.FindObjectsOfType(typeof(Window)))
+			{
+				if (window.transform.parent == null)
+				{
+					screen.AppendLine("window " + window.name + " (" + window.GetType().Name + ")");
+					Controls(window.transform, window.name, screen);
+				}
+			}
+			if (Globals.GameInstance != null && Globals.GameInstance.Game != null)
+			{
+				Game game = Globals.GameInstance.Game;
+				screen.AppendLine("world " + game.World.XSize + "x" + game.World.YSize + ", cycle " + game.GameCycle);
+				foreach (WorldObject wo in game.WorldObjectsMgr.AllWorldObjects)
+					screen.AppendLine("  " + wo.ObjectID + " " + wo.WODesc.Key + " at " + wo.Loc.X + "," + wo.Loc.Y + (wo.IsGhost ? " (ghost)" : string.Empty));
+			}
+			return screen.ToString();
+		}
+
+		private static void Controls(Transform at, string path, StringBuilder screen)
+		{
+			foreach (Component component in at.gameObject.GetComponents<Component>())
+			{
+				SpriteText text = component as SpriteText;
+				AutoSpriteControlBase control = component as AutoSpriteControlBase;
+				if (text != null && !text.IsHidden() && !string.IsNullOrEmpty(text.Text) && !(at.parent != null && at.parent.GetComponent<AutoSpriteControlBase>() != null))
+					screen.AppendLine("  text " + path + ": " + text.Text);
+				else if (control is UITextField)
+					screen.AppendLine("  field " + path + ": " + control.Text);
+				else if (control is UIStateToggleBtn)
+					screen.AppendLine("  toggle " + path + ": " + control.Text + " [state " + ((UIStateToggleBtn)control).StateNum + "]");
+				else if (control is UIRadioBtn)
+					screen.AppendLine("  radio " + path + ": " + control.Text + " [" + ((UIRadioBtn)control).Value + "]");
+				else if (control != null && !control.IsHidden())
+					screen.AppendLine("  button " + path + (string.IsNullOrEmpty(control.Text) ? string.Empty : ": " + control.Text));
+			}
+			foreach (Transform child in at)
+			{
+				if (child.gameObject.activeSelf)
+					Controls(child, path + "/" + child.name, screen);
+			}
+		}
+
+		// The service stand-in, started from its program beside this one unless something answers on its port already.
+		private static Process StartService()
+		{
+			string port = Environment.GetEnvironmentVariable("PLAYERIO_PORT") ?? "8790";
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", "http://127.0.0.1:" + port);
+			try
+			{
+				using (new TcpClient("127.0.0.1", int.Parse(port, CultureInfo.InvariantCulture)))
+					return null;
+			}
+			catch (SocketException)
+			{
+			}
+			string data = Environment.GetEnvironmentVariable("PLAYERIO_DATA") ?? Path.Combine(Directory.GetCurrentDirectory(), "playerio-data");
+			Directory.CreateDirectory(Path.Combine(data, "gamefs"));
+			foreach (string file in new[] { "Config.xml", "News.xml" })
+				File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", file), Path.Combine(data, "gamefs", file), true);
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "PlayerIOService.dll"));
+			start.Environment["PLAYERIO_PORT"] = port;
+			start.Environment["PLAYERIO_DATA"] = data;
+			start.RedirectStandardOutput = true;
+			Process service = Process.Start(start);
+			Console.WriteLine(service.StandardOutput.ReadLine());
+			return service;
 		}
 	}
 }

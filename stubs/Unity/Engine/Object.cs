@@ -1,6 +1,8 @@
 // Stands in for the Unity engine: UnityEngine.Object, the base of everything the engine keeps (objects,
 // components, assets). A destroyed object compares equal to null, as in Unity.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -69,6 +71,17 @@ namespace UnityEngine
 					return found;
 			}
 			return null;
+		}
+
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			List<Object> found = new List<Object>();
+			foreach (GameObject go in Engine.Objects)
+			{
+				if (go.activeInHierarchy)
+					found.AddRange(go.GetComponents<Component>().Where(type.IsInstanceOfType));
+			}
+			return found.ToArray();
 		}
 
 		public static Object Instantiate(Object original)
