@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using LanleVo.Simulation;
-using LanleVoUtils;
 using UnityEngine;
 using JetBrains.Annotations;
 
@@ -204,7 +203,9 @@ public class RoyalReport : Window
                 game,
                 GameInstance.GameProcessing.ScoreUpdater.Game,
                 player,
-                false);
+                false,
+                null,
+                null);
 
             PostGameChatButton.gameObject.SetActive(false);
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using JetBrains.Annotations;
-using KGFUtils.Settings;
 using LanleVo.Simulation;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -543,7 +542,7 @@ public class MapEditor : MonoBehaviour
 
                                     foreach (var wo in Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects)
                                     {
-                                        if (wo.WorldObjectState != WorldObjectState.Active)
+                                        if (wo.WorldObjectState != WorldObjectState.Alive)
                                             continue;
 
                                         if (wo.ActualUnmodifiedPlayerIndex == PlayerSelected)
@@ -694,7 +693,7 @@ public class MapEditor : MonoBehaviour
             return;
         }
 
-        if (SelectedObject.WorldObjectState != WorldObjectState.Active)
+        if (SelectedObject.WorldObjectState != WorldObjectState.Alive)
         {
             SelectedObject = null;
             return;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using LanleVo.CrashReport;
-using LanleVo.Generated.Simulation;
 using LanleVo.Simulation;
 using UnityEngine;
 using LayerMask = UnityEngine.LayerMask;
@@ -1623,7 +1621,7 @@ public class GameInputMgr : MonoBehaviour, NonUIMouseoverHandler
                                 PopupManager.ShowTwoButtonMessageBox("Vote to demolish?", voteMessage,
                                     delegate
                                     { 
-                                        if (to.WorldObjectState == WorldObjectState.Normal)
+                                        if (to.WorldObjectState == WorldObjectState.Alive)
                                         {
                                             PlayerActionDemolishVote action = new PlayerActionDemolishVote(this.GameInstance.LocalPlayer, to.Loc, true);
                                             this.GameInstance.PlayerActionQueueMgr.AddLocalPlayerAction(action);
@@ -1631,7 +1629,7 @@ public class GameInputMgr : MonoBehaviour, NonUIMouseoverHandler
                                     },
                                     delegate 
                                     { 
-                                        if (to.WorldObjectState == WorldObjectState.Normal)
+                                        if (to.WorldObjectState == WorldObjectState.Alive)
                                         {
                                             PlayerActionDemolishVote action = new PlayerActionDemolishVote(this.GameInstance.LocalPlayer, to.Loc, false);
                                             this.GameInstance.PlayerActionQueueMgr.AddLocalPlayerAction(action);
