@@ -10,6 +10,7 @@ namespace LanleVo.Tests;
 using Xunit;
 
 // The PlayerIO client library against the service stand-in on 127.0.0.1, through the real wire format.
+[Collection("Engine")]
 public class PlayerIOServiceTests : IDisposable
 {
 	private readonly PlayerIOService.Service service;

@@ -12,9 +12,20 @@ using Assert = Xunit.Assert;
 
 // The game's own offline server: a Standalone game joined through PrinceDescription.JoinStandalone and
 // Connection, as the client does when DebugMgr's "Standalone" setting is on.
+[Collection("Engine")]
 public class StandaloneTests
 {
     const string Altar = "wo_blank_recipe_altar";
+
+    // The client started as the host starts it, in Standalone mode.
+    public StandaloneTests()
+    {
+        if (GameObject.Find("Globals") == null)
+        {
+            LanleVoHost.Program.Start(true);
+        }
+        RunFramesUntil(() => Globals.ConnectionMgr.IsConnected());
+    }
 
     static void RunFramesUntil(Func<bool> done)
     {
@@ -39,10 +50,6 @@ public class StandaloneTests
 
     static Connection Join(PlayerDescription playerDesc, PrinceDescription prince, out Game game)
     {
-        if (GameObject.Find("ConnectionStandalone") == null)
-        {
-            new GameObject("ConnectionStandalone").AddComponent<ConnectionStandalone>();
-        }
         MapShortDesc map = new MapShortDesc(new MapDesc("map_standalone", MapSize.Small, false, "default"));
 
         Connection conn = null;
