@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using LanleVo.Simulation;
 using UnityEngine;
 
@@ -115,10 +116,17 @@ namespace LanleVoHost
 			return true;
 		}
 
+		// Runs frames in real time, as the player does: the service's answers come while they run.
 		public static void Frames(int count)
 		{
 			for (int frame = 0; frame < count; frame++)
+			{
+				Stopwatch frameTime = Stopwatch.StartNew();
 				Engine.RunFrame(_delta);
+				int left = (int)(_delta * 1000f - frameTime.ElapsedMilliseconds);
+				if (left > 0)
+					Thread.Sleep(left);
+			}
 		}
 
 		// A screen point ("X Y"), or the screen point of a world tile through the game's camera ("world X Y").

@@ -111,6 +111,13 @@ namespace LanleVoHost
 					Placeholders(component, 0);
 			}
 			gameUI.GetComponent<GameUI>().ResourcePanel.gameObject.tag = "ResourcesPanel";
+			// The news panel's list entries: a text in a list item.
+			NewsPanel news = windowMgr.WindowTemplates[0].GetComponent<MainMenu>().Princes.NewsPanelPrefab;
+			foreach (GameObject prototype in new[] { news.NewsHeadingPrototype, news.NewsTextPrototype, news.NewsBulletPrototype })
+			{
+				prototype.AddComponent<UIListItemContainer>();
+				Child(prototype, "Text").AddComponent<SpriteText>();
+			}
 			foreach (GameObject root in _roots)
 			{
 				if (root.transform != _prefabs)
