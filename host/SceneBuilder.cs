@@ -111,6 +111,7 @@ namespace LanleVoHost
 					Placeholders(component, 0);
 			}
 			gameUI.GetComponent<GameUI>().ResourcePanel.gameObject.tag = "ResourcesPanel";
+			_gameInstance.GetComponent<GameInstance>().MainGameCamera.gameObject.AddComponent<Camera>();
 			// The news panel's list entries: a text in a list item.
 			NewsPanel news = windowMgr.WindowTemplates[0].GetComponent<MainMenu>().Princes.NewsPanelPrefab;
 			foreach (GameObject prototype in new[] { news.NewsHeadingPrototype, news.NewsTextPrototype, news.NewsBulletPrototype })

@@ -38,6 +38,13 @@ namespace LanleVo.Simulation
                 obj.Set("Key", HelperFunctions.GetStringValueInElement(mapXml, "Key", "Unknown", configSet));
                 obj.Set("DisplayName", HelperFunctions.GetStringValueInElement(mapXml, "DisplayName", "Unknown Display Name", configSet));
                 obj.Set("Level", HelperFunctions.GetIntValueInElement(mapXml, "Level", 0, configSet));
+                // Its players are those of the map the editor makes by default, as worlds are made from it.
+                DatabaseArray playerCreationTypes = new DatabaseArray();
+                foreach (MapShortDesc.PlayerCreationType type in new MapShortDesc(new MapDesc(obj.GetString("Key"), MapSize.Small, false, "default")).PlayerCreationTypes)
+                {
+                    playerCreationTypes.Add(type.ToString());
+                }
+                obj.Set("PlayerCreationTypes", playerCreationTypes);
                 MapShortDesc map = new MapShortDesc(obj);
                 MapDescShortsByMode[(int) MapDescMode.Live].Add(map);
                 foreach (string popSeg in HelperFunctions.GetStringValueInElement(mapXml, "RequiredFor", string.Empty, configSet).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
