@@ -47,17 +47,17 @@ namespace LanleVo.Tests
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
-			string data = Path.Combine(Path.GetTempPath(), "playerio-host-test-" + Guid.NewGuid().ToString("N"));
+			// Kept beside the PlayerPrefs file: the guest the client registered once is found again, as on the real service.
+			string data = Path.Combine(AppContext.BaseDirectory, "playerio-host-test");
 			Directory.CreateDirectory(Path.Combine(data, "gamefs"));
 			foreach (string file in new[] { "Config.xml", "News.xml" })
-				File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", file), Path.Combine(data, "gamefs", file));
+				File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", file), Path.Combine(data, "gamefs", file), true);
 			using (PlayerIOService.Service service = new PlayerIOService.Service(port, data))
 			{
 				new System.Threading.Thread(service.Run) { IsBackground = true }.Start();
 				Environment.SetEnvironmentVariable("PLAYERIO_URL", service.Url);
 				StartUntilMainMenu(false);
 			}
-			Directory.Delete(data, true);
 		}
 	}
 }
