@@ -41,8 +41,17 @@ namespace LanleVoHost
 			Process service = standalone ? null : StartService();
 			Start(standalone);
 			string line;
-			while ((line = commands.ReadLine()) != null && Run(line.Trim()))
+			bool running = true;
+			while (running && (line = commands.ReadLine()) != null)
 			{
+				try
+				{
+					running = Run(line.Trim());
+				}
+				catch (Exception e)
+				{
+					Console.WriteLine("command failed: " + line + ": " + e.Message);
+				}
 			}
 			SceneBuilder.Quit();
 			if (service != null)
