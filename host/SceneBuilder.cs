@@ -134,7 +134,7 @@ namespace LanleVoHost
 		}
 
 		// Gives each public Component or GameObject field still empty a blank object of the field's type: a child
-		// named after the field, or, for a prefab, an object under "Prefabs"; then does the same for its fields. A field
+		// named after the field, or, for a prefab (a field named "...Prefab"), an object under "Prefabs"; then does the same for its fields. A field
 		// for one of the game's managers points at the GameInstance prefab's, as the scene's did.
 		public static void Placeholders(Component component, int depth)
 		{
@@ -160,7 +160,7 @@ namespace LanleVoHost
 					continue;
 				}
 				GameObject go = new GameObject(field.Name);
-				go.transform.parent = field.Name.Contains("Prefab") ? _prefabs : component.transform;
+				go.transform.parent = field.Name.EndsWith("Prefab") ? _prefabs : component.transform;
 				if (type == typeof(GameObject))
 					field.SetValue(component, go);
 				else if (type == typeof(Transform))
