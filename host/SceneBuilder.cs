@@ -144,10 +144,11 @@ namespace LanleVoHost
 			foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
 				Type type = field.FieldType;
-				if (field.GetValue(component) == null && (type.IsArray || type == typeof(string)))
+				bool isList = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+				if (field.GetValue(component) == null && (type.IsArray || isList || type == typeof(string)))
 				{
-					// A field Unity saves is never null: an empty array, an empty string.
-					field.SetValue(component, type.IsArray ? (object)Array.CreateInstance(type.GetElementType(), 0) : string.Empty);
+					// A field Unity saves is never null: an empty array or list, an empty string.
+					field.SetValue(component, type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : isList ? Activator.CreateInstance(type) : string.Empty);
 					continue;
 				}
 				bool isComponent = typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(MonoBehaviour);
@@ -161,7 +162,14 @@ namespace LanleVoHost
 				}
 				GameObject go = new GameObject(field.Name);
 				go.transform.parent = field.Name.EndsWith("Prefab") ? _prefabs : component.transform;
-				if (type == typeof(GameObject))
+				// A prefab named after one of the game's scripts carries it.
+				Type script = type == typeof(GameObject) ? typeof(GameInstance).Assembly.GetType(field.Name.Replace("Prefab", string.Empty)) : null;
+				if (script != null && typeof(Component).IsAssignableFrom(script))
+				{
+					added.Add(go.AddComponent(script));
+					field.SetValue(component, go);
+				}
+				else if (type == typeof(GameObject))
 					field.SetValue(component, go);
 				else if (type == typeof(Transform))
 					field.SetValue(component, go.transform);
