@@ -146,7 +146,9 @@ namespace LanleVoHost
 			float y = float.Parse(values[world ? 2 : 1], CultureInfo.InvariantCulture);
 			if (!world)
 				return new Vector3(x, y, 0f);
-			return Globals.GameInstance.MainGameCamera.camera.WorldToScreenPoint(new Vector3(x, y, 0f));
+			// The game's own mapping (GameInputMgr.ScreenToWorld) turned round: the point's place on the whole map, less the camera's.
+			Vector3 global = CameraController.WorldToGlobalScreen(new Vector3(x, y, 0f)) - Globals.GameInstance.CameraController.transform.position;
+			return new Vector3(global.x + UnityEngine.Screen.width / 2f, global.y + UnityEngine.Screen.height / 2f, 0f);
 		}
 
 		private static T Control<T>(string path) where T : class
@@ -177,9 +179,10 @@ namespace LanleVoHost
 			if (Globals.GameInstance != null && Globals.GameInstance.Game != null)
 			{
 				Game game = Globals.GameInstance.Game;
-				screen.AppendLine("world " + game.World.XSize + "x" + game.World.YSize + ", cycle " + game.GameCycle);
+				Player local = Globals.GameInstance.LocalPlayer;
+				screen.AppendLine("world " + game.World.XSize + "x" + game.World.YSize + ", cycle " + game.GameCycle + (local == null ? string.Empty : ", you are player " + local.PlayerIndex));
 				foreach (WorldObject wo in game.WorldObjectsMgr.AllWorldObjects)
-					screen.AppendLine("  " + wo.ObjectID + " " + wo.WODesc.Key + " at " + wo.Loc.X + "," + wo.Loc.Y + (wo.IsGhost ? " (ghost)" : string.Empty));
+					screen.AppendLine("  " + wo.ObjectID + " " + wo.WODesc.Key + " at " + wo.Loc.X + "," + wo.Loc.Y + (wo.PlayerIndex >= 0 ? " of player " + wo.PlayerIndex : string.Empty) + (wo.IsGhost ? " (ghost)" : string.Empty));
 			}
 			return screen.ToString();
 		}
@@ -197,7 +200,11 @@ namespace LanleVoHost
 				else if (control is UIStateToggleBtn)
 					screen.AppendLine("  toggle " + path + ": " + control.Text + " [state " + ((UIStateToggleBtn)control).StateNum + "]");
 				else if (control is UIRadioBtn)
-					screen.AppendLine("  radio " + path + ": " + control.Text + " [" + ((UIRadioBtn)control).Value + "]");
+				{
+					// A button of the resources panel shows the world object it places as an icon: its key stands for it.
+					ResourceButton resource = control.GetComponent<ResourceButton>();
+					screen.AppendLine("  radio " + path + ": " + (resource != null ? resource.resource : control.Text) + " [" + ((UIRadioBtn)control).Value + "]");
+				}
 				else if (control != null && !control.IsHidden())
 					screen.AppendLine("  button " + path + (string.IsNullOrEmpty(control.Text) ? string.Empty : ": " + control.Text));
 			}

@@ -111,6 +111,7 @@ namespace LanleVoHost
 					Placeholders(component, 0);
 			}
 			gameUI.GetComponent<GameUI>().ResourcePanel.gameObject.tag = "ResourcesPanel";
+			GameParts(_gameInstance.GetComponent<GameInstance>(), gameUI.GetComponent<GameUI>().ResourcePanel);
 			_gameInstance.GetComponent<GameInstance>().MainGameCamera.gameObject.AddComponent<Camera>();
 			// The news panel's list entries: a text in a list item.
 			NewsPanel news = windowMgr.WindowTemplates[0].GetComponent<MainMenu>().Princes.NewsPanelPrefab;
@@ -183,6 +184,43 @@ namespace LanleVoHost
 				Placeholders(placeholder, depth + 1);
 		}
 
+		// What the game's objects and prefabs carry beside their scripts, which the game reads from them.
+		private static void GameParts(GameInstance game, ResourcesPanel resources)
+		{
+			game.BubbleTextMgr.EntryPrefab = Prefab("EntryPrefab", typeof(BubbleTextEntry), typeof(SpriteText));
+			game.NavPointerMgr.NavPointerPrefab.AddComponent<EZScreenPlacement>();
+			// The world's main camera, to which the UI hands the pointer when no control is under it.
+			game.CameraController.WorldCameraLayers.Add(new WorldCameraLayer { Name = "World", IsMainCamera = true, IsUICamera = true });
+			GameObject terrain = Prefab("TerrainObjectPrefab", typeof(TerrainRenderObject));
+			// Its blank atlas: the sixteen border transitions, then a flower for each player.
+			TerrainRenderObject terrainRender = terrain.GetComponent<TerrainRenderObject>();
+			terrainRender.TransitionAtlas = new Texture2D(256, 128);
+			terrainRender.TransitionAtlasUVs = new Rect[32];
+			for (int tile = 0; tile < 32; tile++)
+				terrainRender.TransitionAtlasUVs[tile] = new Rect(tile % 8 / 8f, tile / 8 / 4f, 1 / 8f, 1 / 4f);
+			foreach (Type mesh in new[] { typeof(TerrainBaseMeshObject), typeof(PlayerBorderMeshObject), typeof(FlowerMeshObject) })
+			{
+				GameObject part = Child(terrain, mesh.Name);
+				part.AddComponent<MeshFilter>();
+				part.AddComponent<MeshRenderer>().material = new Material(mesh.Name);
+				part.AddComponent(mesh);
+			}
+			game.MasterRenderMgr.TerrainRenderMgr.TerrainObjectPrefab = terrain;
+			Child(game.MasterRenderMgr.CostButton.gameObject, "cost_text").AddComponent<SpriteText>();
+			// The resources panel: a back for each slot (the six basic resources, then the prince's inventory) in rows
+			// of three; each entry is a radio button that picks the resource to place.
+			GameObject entry = resources.ResourceEntryPrefab;
+			entry.AddComponent<UIRadioBtn>();
+			entry.GetComponent<ResourceEntry>().ResourceButton = entry.AddComponent<ResourceButton>();
+			Placeholders(resources.PickupGO.AddComponent<ResourceEntry>(), 1);
+			for (int slot = 0; slot < 12; slot++)
+			{
+				GameObject back = Child(resources.gameObject, "Back" + slot);
+				back.transform.localPosition = new Vector3(slot % 3 * 40f, -slot / 3 * 40f, 0f);
+				resources.GameObjectBacks.Add(back.AddComponent<PackedSprite>());
+			}
+		}
+
 		// The GameInstance prefab's own component of that type, or one of its managers'.
 		private static Component Manager(Type type)
 		{
@@ -222,9 +260,15 @@ namespace LanleVoHost
 
 		private static GameObject Prefab(Type type, string name)
 		{
+			return Prefab(name, type);
+		}
+
+		private static GameObject Prefab(string name, params Type[] types)
+		{
 			GameObject go = new GameObject(name);
 			go.transform.parent = _prefabs;
-			go.AddComponent(type);
+			foreach (Type type in types)
+				go.AddComponent(type);
 			return go;
 		}
 	}
