@@ -44,6 +44,7 @@ public class WindowMgr : MonoBehaviour
     private GameObject _shownPopup;
     private string _mainWindowTemplateName;
     private SubWindow _currSubWindow;
+    private readonly List<Window> _showing = new List<Window>();
 
     /// While set, ShowSubWindow shows nothing.
     public bool DisallowSubWindows { get; set; }
@@ -70,6 +71,17 @@ public class WindowMgr : MonoBehaviour
     [UsedImplicitly]
     private void Update()
     {
+        // A window is told it shows on the frame after it was asked for: its caller sets it up first (SelectBossPanel.Setup, TutorialWindow.Setup).
+        List<Window> showing = new List<Window>(_showing);
+        _showing.Clear();
+        foreach (Window window in showing)
+        {
+            if (window != null && window.gameObject.activeSelf && !window.Released)
+            {
+                window.OnShow();
+            }
+        }
+
         if (_shownPopup != null && !IsGone(_shownPopup))
         {
             return;
@@ -295,7 +307,7 @@ public class WindowMgr : MonoBehaviour
         SetRenderCameras(go);
         if (window != null)
         {
-            window.OnShow();
+            _showing.Add(window);
         }
     }
 
