@@ -51,6 +51,9 @@ public class LanleVoGameServer : ServerMessageDaemon
 
     public static Game CreateGame(Config config, GameDescription gameDescription, MapDesc mapDesc, ErrorLog errorLog)
     {
+        // A new world starts now, under the rules of the config it is made with.
+        gameDescription.SetStartTime();
+        gameDescription.SetRulesVersion(config.RulesVersion);
         return new Game(GameUseFlags.IsServer, gameDescription, config, mapDesc, errorLog);
     }
 
