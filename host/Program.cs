@@ -138,17 +138,41 @@ namespace LanleVoHost
 			}
 		}
 
-		// A screen point ("X Y"), or the screen point of a world tile through the game's camera ("world X Y").
+		// A screen point ("X Y"), or the screen point of a world point through the game's camera ("world X Y"), or of the
+		// middle of the free tile nearest the player's palace that the picked resource may go on ("world free").
 		private static Vector3 ScreenPoint(string[] values)
 		{
 			bool world = values[0] == "world";
-			float x = float.Parse(values[world ? 1 : 0], CultureInfo.InvariantCulture);
-			float y = float.Parse(values[world ? 2 : 1], CultureInfo.InvariantCulture);
+			Vector3 point = world && values[1] == "free" ? FreeTile() : new Vector3(
+				float.Parse(values[world ? 1 : 0], CultureInfo.InvariantCulture), float.Parse(values[world ? 2 : 1], CultureInfo.InvariantCulture), 0f);
 			if (!world)
-				return new Vector3(x, y, 0f);
+				return point;
 			// The game's own mapping (GameInputMgr.ScreenToWorld) turned round: the point's place on the whole map, less the camera's.
-			Vector3 global = CameraController.WorldToGlobalScreen(new Vector3(x, y, 0f)) - Globals.GameInstance.CameraController.transform.position;
+			Vector3 global = CameraController.WorldToGlobalScreen(point) - Globals.GameInstance.CameraController.transform.position;
 			return new Vector3(global.x + UnityEngine.Screen.width / 2f, global.y + UnityEngine.Screen.height / 2f, 0f);
+		}
+
+		// The game builds its worlds at random: the tile is found with the game's own placement rule (Player.CanPlaceResource).
+		private static Vector3 FreeTile()
+		{
+			Game game = Globals.GameInstance.Game;
+			Player player = Globals.GameInstance.LocalPlayer;
+			string resource = Globals.GameInstance.GameInputMgr.GetSelectedResourceButton();
+			WorldLoc home = player.GetBaseLoc(game);
+			for (int distance = 1; distance < game.World.XSize / 2; distance++)
+			{
+				for (int dx = -distance; dx <= distance; dx++)
+				{
+					for (int dy = -distance; dy <= distance; dy++)
+					{
+						WorldLoc loc = new WorldLoc((float)Math.Floor(home.X) + dx, (float)Math.Floor(home.Y) + dy);
+						loc.Normalize(game.World.XSize, game.World.YSize);
+						if (player.CanPlaceResource(game, loc, resource, true, false, reason => { }))
+							return new Vector3(loc.X + 0.5f, loc.Y + 0.5f, 0f);
+					}
+				}
+			}
+			throw new InvalidOperationException("no free tile for " + resource);
 		}
 
 		private static T Control<T>(string path) where T : class

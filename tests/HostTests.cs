@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using LanleVo.Simulation;
 using LanleVoHost;
 using Xunit;
 
@@ -38,6 +39,47 @@ namespace LanleVo.Tests
 		public void StandaloneShowsMainMenu()
 		{
 			StartUntilMainMenu(true);
+		}
+
+		private static void RunUntil(Func<bool> done)
+		{
+			for (int frame = 0; frame < 900 && !done(); frame++)
+				Program.Frames(1);
+			Assert.True(done(), Program.Screen());
+		}
+
+		// The world's ant house of the local player, if it stands.
+		private static WorldObject House(Game game)
+		{
+			return game.WorldObjectsMgr.AllWorldObjects.Find(wo => wo.WODesc.Key == "wo_house" && !wo.IsGhost && wo.PlayerIndex == Globals.GameInstance.LocalPlayer.PlayerIndex);
+		}
+
+		// As host/scripts/standalone-build.txt does: a new world launched from the main menu shows the Game window; a
+		// building picked on its resources panel and clicked onto the world stands in the client's world and its server's.
+		[Fact]
+		public void StandaloneWorldTakesABuildingPlacedFromTheGameWindow()
+		{
+			Program.Start(true);
+			try
+			{
+				RunUntil(PrincesShown);
+				Program.Run("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+				RunUntil(() => Program.Screen().Contains("radio Game/ResourcePanel/ResourceEntryPrefab(Clone): wo_house [False]"));
+				Program.Run("press Game/ResourcePanel/ResourceEntryPrefab(Clone)");
+				Program.Run("click world free");
+				Game server = null;
+				RunUntil(() =>
+				{
+					Globals.GameInstance.Connection.SaveForStandalone("HostTestWorld");
+					server = LanleVoGameServer.LoadGame(File.ReadAllBytes(Path.Combine("Saves", "HostTestWorld.sav")));
+					return House(server) != null;
+				});
+				Assert.Equal(House(server).Loc, House(Globals.GameInstance.Game).Loc);
+			}
+			finally
+			{
+				SceneBuilder.Quit();
+			}
 		}
 
 		[Fact]
