@@ -119,7 +119,7 @@ namespace LanleVoHost
 				case "quit":
 					return false;
 				default:
-					Console.WriteLine("unknown command: " + line + " (commands: frames N, press PATH, type PATH TEXT, key KEY, mouse X Y, click X Y, mouse world X Y, click world X Y, print, quit)");
+					Console.WriteLine("unknown command: " + line + " (commands: frames N, press PATH, type PATH TEXT, key KEY, mouse X Y, click X Y, mouse world X Y|free, click world X Y|free, print, quit)");
 					break;
 			}
 			return true;
