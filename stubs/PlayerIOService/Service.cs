@@ -1,6 +1,7 @@
 // Stands in for the PlayerIO service: authentication (simple users, guests, partner sign-ins), BigDB kept in files,
-// a PayVault that answers unpaid, GameFS from local files, the error log appended to a file. API calls come as
-// 002's messages on the wire; BigDB and the rest in the plain form the client library shares (PlainForm).
+// a PayVault that answers unpaid, GameFS from local files, the error log appended to a file, and the game's rooms
+// (Rooms). API calls come as 002's messages on the wire; BigDB and the rest in the plain form the client library
+// shares (PlainForm).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,11 +21,13 @@ namespace PlayerIOService
 		private readonly HttpListener listener = new HttpListener();
 		private readonly string dataDir;
 		private readonly Dictionary<string, string> userByToken = new Dictionary<string, string>();
-		private readonly object sync = new object();
+		private readonly Rooms rooms;
+		internal readonly object sync = new object();
 
 		public Service(int port, string dataDir)
 		{
 			this.dataDir = dataDir;
+			rooms = new Rooms(this);
 			Directory.CreateDirectory(Path.Combine(dataDir, "bigdb"));
 			Url = "http://127.0.0.1:" + port;
 			listener.Prefixes.Add(Url + "/");
@@ -45,8 +48,11 @@ namespace PlayerIOService
 			}
 		}
 
+		internal string DataDir { get { return dataDir; } }
+
 		public void Dispose()
 		{
+			rooms.Dispose();
 			listener.Close();
 		}
 
@@ -80,6 +86,8 @@ namespace PlayerIOService
 					answer = Api(int.Parse(path.Substring(4)), body, userId);
 				else if (path.StartsWith("gamefs/"))
 					answer = File.ReadAllBytes(Path.Combine(dataDir, "gamefs", path.Substring(7)));
+				else if (path.StartsWith("rooms/"))
+					answer = Encoding.UTF8.GetBytes(RoomCall(path, (JsonObject)JsonNode.Parse(Encoding.UTF8.GetString(body)), userId).ToJsonString());
 				else
 					answer = Encoding.UTF8.GetBytes(Plain(path, (JsonObject)JsonNode.Parse(Encoding.UTF8.GetString(body)), userId).ToJsonString());
 			}
@@ -113,11 +121,11 @@ namespace PlayerIOService
 					case 163: return Ok(null, new identifier12.identifier402 { identifier403 = Vault(userId) });
 					case 160: return Ok(null, new identifier12.identifier389 { identifier390 = new List<identifier12.identifier391>() });
 					case 172: return Debit(userId, Read<identifier12.Msg_SpendCurrency>(body));
-					case 166: return Fail(ErrorCode.VaultItemNotFound, "The vault holds no such item");
-					case 181: return Fail(ErrorCode.NotEnoughCoins, "Not paid: the vault has not the coins for this purchase");
+					case 166: return Consume(userId, Read<identifier12.identifier414>(body));
+					case 181: return Buy(userId, Read<identifier12.BuyItemInput>(body));
 					case 184: return Fail(ErrorCode.UnknownPayVaultProvider, "Not paid: no payment provider takes payments here");
-					case 30: return Ok(null, new identifier12.identifier165 { identifier166 = new List<identifier12.identifier167>() });
-					case 27: return Fail(ErrorCode.UnknownRoom, "Rooms are not run by this service yet");
+					case 30: return Ok(null, rooms.List(Read<identifier12.identifier159>(body)));
+					case 27: return Ok(null, rooms.CreateJoin(Read<identifier12.identifier173>(body), userId));
 				}
 				return Fail(ErrorCode.GeneralError, "Unknown method " + method);
 			}
@@ -226,11 +234,69 @@ namespace PlayerIOService
 			return Connected(partner + partnerUserId, output);
 		}
 
+		// The vault: its coins, and its items each kept as the message it is handed out in.
 		private identifier12.identifier404 Vault(string userId)
 		{
-			DatabaseObject vault = LoadObject("PayVault", userId);
-			int coins = vault != null && vault.Contains("Coins") ? vault.GetInt("Coins") : 0;
-			return new identifier12.identifier404 { identifier405 = vault == null ? "0" : vault.GetString("Version"), identifier406 = coins, identifier407 = new List<identifier12.identifier408>() };
+			JsonObject stored = LoadStored("PayVault", userId);
+			DatabaseObject vault = stored == null ? new DatabaseObject() : PlainForm.FromJson(stored);
+			List<identifier12.identifier408> items = new List<identifier12.identifier408>();
+			if (vault.Contains("Items"))
+				foreach (KeyValuePair<string, object> item in vault.GetObject("Items"))
+					items.Add(Read<identifier12.identifier408>((byte[])item.Value));
+			int coins = vault.Contains("Coins") ? vault.GetInt("Coins") : 0;
+			return new identifier12.identifier404 { identifier405 = stored == null ? "0" : (string)stored["version"], identifier406 = coins, identifier407 = items };
+		}
+
+		// Buying with the vault's coins at the prices of the PayVaultItems table; any other provider is money, and unpaid.
+		private byte[] Buy(string userId, identifier12.BuyItemInput args)
+		{
+			if (args.Provider != "coins")
+				return Fail(ErrorCode.UnknownPayVaultProvider, "Not paid: no payment provider takes payments here");
+			lock (sync)
+			{
+				int price = 0;
+				foreach (identifier12.Msg_KeyValuePair item in args.Items)
+				{
+					DatabaseObject forSale = LoadObject("PayVaultItems", item.ItemKey);
+					if (forSale == null)
+						return Fail(ErrorCode.VaultItemNotFound, "No item " + item.ItemKey + " is for sale");
+					price += forSale.Contains("PriceCoins") ? forSale.GetInt("PriceCoins") : 0;
+				}
+				DatabaseObject vault = LoadObject("PayVault", userId) ?? new DatabaseObject();
+				int coins = vault.Contains("Coins") ? vault.GetInt("Coins") : 0;
+				if (coins < price)
+					return Fail(ErrorCode.NotEnoughCoins, "Not paid: the vault has " + coins + " coins, the items cost " + price);
+				vault.Set("Coins", coins - price);
+				foreach (identifier12.Msg_KeyValuePair item in args.Items)
+				{
+					identifier12.identifier408 bought = new identifier12.identifier408 { identifier409 = Guid.NewGuid().ToString("N"), identifier410 = item.ItemKey, identifier411 = DateTime.UtcNow.Ticks };
+					if (item.Payload != null && item.Payload.Count > 0)
+						bought.identifier412 = item.Payload[0].Properties;
+					vault.Set("Items." + bought.identifier409, identifier685.Serialize(bought));
+				}
+				SaveObject("PayVault", userId, vault, null);
+				return Ok(null, new identifier12.BuyItemOutputInfo { identifier403 = Vault(userId) });
+			}
+		}
+
+		private byte[] Consume(string userId, identifier12.identifier414 args)
+		{
+			lock (sync)
+			{
+				DatabaseObject vault = LoadObject("PayVault", userId) ?? new DatabaseObject();
+				DatabaseObject items = vault.GetObject("Items") ?? new DatabaseObject();
+				List<string> ids = args.identifier415 ?? new List<string>();
+				string missing = ids.Find(id => !items.Contains(id));
+				if (missing != null)
+					return Fail(ErrorCode.VaultItemNotFound, "The vault holds no item " + missing);
+				DatabaseObject kept = new DatabaseObject();
+				foreach (KeyValuePair<string, object> item in items)
+					if (!ids.Contains(item.Key))
+						kept.Set(item.Key, (byte[])item.Value);
+				vault.Set("Items", kept);
+				SaveObject("PayVault", userId, vault, null);
+				return Ok(null, new identifier12.identifier416 { identifier417 = Vault(userId) });
+			}
 		}
 
 		private byte[] Debit(string userId, identifier12.Msg_SpendCurrency args)
@@ -276,13 +342,13 @@ namespace PlayerIOService
 				case "bigdb/load":
 				case "bigdb/loadorcreate":
 					string key = (string)args["keys"][0];
-					DatabaseObject found = LoadObject(table, key);
+					JsonObject found = LoadStored(table, key);
 					if (found == null && path == "bigdb/loadorcreate")
 					{
 						SaveObject(table, key, new DatabaseObject(), null);
-						found = LoadObject(table, key);
+						found = LoadStored(table, key);
 					}
-					return new JsonArray(found == null ? null : ToJson(table, key, found));
+					return new JsonArray(found);
 				case "bigdb/save":
 					JsonObject obj = (JsonObject)args["object"];
 					DatabaseObject saved = PlainForm.FromJson(obj);
@@ -292,7 +358,7 @@ namespace PlayerIOService
 						File.Delete(ObjectFile(table, (string)deleted));
 					return true;
 				case "bigdb/loadrange":
-					return LoadRange(table, (string)args["index"], (JsonArray)args["path"], args["start"] as JsonArray, args["stop"] as JsonArray, (int)args["limit"]);
+					return new JsonArray(LoadRange(table, (string)args["index"], (JsonArray)args["path"], args["start"] as JsonArray, args["stop"] as JsonArray, (int)args["limit"]).ToArray());
 				case "errorlog/write":
 					File.AppendAllText(Path.Combine(dataDir, "errorlog.txt"), DateTime.UtcNow.ToString("o") + " " + userId + " " + args.ToJsonString() + Environment.NewLine);
 					return true;
@@ -300,7 +366,22 @@ namespace PlayerIOService
 				case "partnerpay/settag":
 					return true;
 			}
-			throw new PlayerIOError(ErrorCode.UnknownRoom, "No such room: rooms are not run by this service yet");
+			throw new PlayerIOError(ErrorCode.GeneralError, "Unknown call " + path);
+		}
+
+		// Room calls wait for the room's messages, so they go outside the BigDB lock.
+		private JsonObject RoomCall(string path, JsonObject args, string userId)
+		{
+			if (userId == null)
+				return Error(ErrorCode.AccessDenied, "Not connected");
+			try
+			{
+				return new JsonObject { ["result"] = rooms.Call(path, args, userId) };
+			}
+			catch (PlayerIOError error)
+			{
+				return Error(error.ErrorCode, error.Message);
+			}
 		}
 
 		private static JsonObject Error(ErrorCode code, string message)
@@ -322,48 +403,39 @@ namespace PlayerIOService
 			return Path.Combine(TableDir(table), key + ".json");
 		}
 
-		private DatabaseObject LoadObject(string table, string key)
+		// An object as it is kept: table, key, version and properties (PlainForm's form).
+		private JsonObject LoadStored(string table, string key)
 		{
 			string file = ObjectFile(table, key);
-			if (!File.Exists(file))
-				return null;
-			JsonObject stored = (JsonObject)JsonNode.Parse(File.ReadAllText(file));
-			DatabaseObject obj = PlainForm.FromJson(stored);
-			obj.Set("Version", (string)stored["version"]);
-			return obj;
+			return File.Exists(file) ? (JsonObject)JsonNode.Parse(File.ReadAllText(file)) : null;
 		}
 
-		private JsonObject ToJson(string table, string key, DatabaseObject obj)
+		internal DatabaseObject LoadObject(string table, string key)
 		{
-			string version = obj.GetString("Version");
-			JsonObject properties = PlainForm.PropertiesToJson(obj);
-			properties.Remove("Version");
-			return new JsonObject { ["table"] = table, ["key"] = key, ["version"] = version, ["properties"] = properties };
+			JsonObject stored = LoadStored(table, key);
+			return stored == null ? null : PlainForm.FromJson(stored);
 		}
 
 		// Writes the object with a new version; with expectedVersion, only when the stored one is still that version.
-		private string SaveObject(string table, string key, DatabaseObject obj, string expectedVersion)
+		internal string SaveObject(string table, string key, DatabaseObject obj, string expectedVersion)
 		{
-			DatabaseObject stored = LoadObject(table, key);
-			string current = stored == null ? null : stored.GetString("Version");
+			JsonObject stored = LoadStored(table, key);
+			string current = stored == null ? null : (string)stored["version"];
 			if (expectedVersion != null && expectedVersion != current)
 				throw new PlayerIOError(ErrorCode.StaleVersion, "The object was changed since it was loaded");
 			string version = ((current == null ? 0 : long.Parse(current)) + 1).ToString();
 			JsonObject properties = PlainForm.PropertiesToJson(obj);
-			properties.Remove("Version");
 			JsonObject json = new JsonObject { ["table"] = table, ["key"] = key, ["version"] = version, ["properties"] = properties };
 			File.WriteAllText(ObjectFile(table, key), json.ToJsonString());
 			return version;
 		}
 
-		private JsonArray LoadRange(string table, string index, JsonArray path, JsonArray start, JsonArray stop, int limit)
+		internal List<JsonObject> LoadRange(string table, string index, JsonArray path, JsonArray start, JsonArray stop, int limit)
 		{
 			List<KeyValuePair<IComparable, JsonObject>> hits = new List<KeyValuePair<IComparable, JsonObject>>();
 			foreach (string file in Directory.GetFiles(TableDir(table), "*.json"))
 			{
-				string key = Path.GetFileNameWithoutExtension(file);
-				DatabaseObject obj = LoadObject(table, key);
-				JsonObject json = ToJson(table, key, obj);
+				JsonObject json = LoadStored(table, Path.GetFileNameWithoutExtension(file));
 				JsonArray value = (JsonArray)((JsonObject)json["properties"])[index];
 				if (value == null)
 					continue;
@@ -375,10 +447,7 @@ namespace PlayerIOService
 					hits.Add(new KeyValuePair<IComparable, JsonObject>(indexed, json));
 			}
 			hits.Sort((a, b) => a.Key.CompareTo(b.Key));
-			JsonArray result = new JsonArray();
-			for (int i = 0; i < hits.Count && i < limit; i++)
-				result.Add(hits[i].Value);
-			return result;
+			return hits.GetRange(0, Math.Min(limit, hits.Count)).ConvertAll(hit => hit.Value);
 		}
 	}
 }

@@ -35,6 +35,7 @@ public class ConnectionMgr : MonoBehaviour
     private bool _connected;
     private float _newsRequestTime;
     private readonly Dictionary<string, int> _pendingTutorialStates = new Dictionary<string, int>();
+    private readonly Dictionary<string, GameDescription> _foundGames = new Dictionary<string, GameDescription>();
     private event Action<string> OnMapDescEditAckReceived;
     private event Action<MapDescListingEntry[]> OnNewMapDescEntriesReceived;
 
@@ -700,6 +701,7 @@ public class ConnectionMgr : MonoBehaviour
 
         GameDescription[] games = maps.ConvertAll(map =>
             new GameDescription(IsStandalone ? map.Key : Guid.NewGuid().ToString(), popSeg, map, UnityEngine.Random.Range(0, int.MaxValue))).ToArray();
+        Array.ForEach(games, game => _foundGames[game.GameID] = game);
         completed(mapDescMgr.PruneGameDescsByPopSeg(games, popSeg, MapDescMode), string.Empty);
     }
 
@@ -714,7 +716,9 @@ public class ConnectionMgr : MonoBehaviour
             return;
         }
 
-        completed(new[] { new GameDescription(IsStandalone ? map.Key : Guid.NewGuid().ToString(), GetPopSeg(), map, UnityEngine.Random.Range(0, int.MaxValue)) }, string.Empty);
+        GameDescription game = new GameDescription(IsStandalone ? map.Key : Guid.NewGuid().ToString(), GetPopSeg(), map, UnityEngine.Random.Range(0, int.MaxValue));
+        _foundGames[game.GameID] = game;
+        completed(new[] { game }, string.Empty);
     }
 
     public void RespondToInvite(string inviteID, bool accepted)
@@ -758,11 +762,25 @@ public class ConnectionMgr : MonoBehaviour
     }
 
     // The prince joins the game (in its BigDB record), then the game's server is set up; a null prince observes.
+    // A new world found by FindGames is written to the game descriptions first, for the game's room to make it from.
     public void LaunchGame(PrinceDescription prince, string gameID, Action<Connection, JoinGameResult, string> completed)
     {
         if (prince == null || IsStandalone || prince.GameID == gameID)
         {
             SetupGameServer(gameID, prince == null ? null : prince.PrinceID, NavPanelTabSelection.None, completed);
+            return;
+        }
+
+        GameDescription found;
+        if (_foundGames.TryGetValue(gameID, out found))
+        {
+            _foundGames.Clear();
+            BigDB.LoadOrCreate(GameTable, gameID, gameObj =>
+            {
+                found.CopyToDatabaseObject(gameObj);
+                gameObj.Save(true, () => LaunchGame(prince, gameID, completed), error => completed(null, JoinGameResult.Unknown, error.Message));
+            },
+            error => completed(null, JoinGameResult.Unknown, error.Message));
             return;
         }
 

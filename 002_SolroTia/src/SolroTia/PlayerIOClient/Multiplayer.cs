@@ -99,8 +99,8 @@ namespace PlayerIOClient
 		public bool GetBoolean(uint index) { return (bool)values[(int)index]; }
 		public byte[] GetByteArray(uint index) { return (byte[])values[(int)index]; }
 
-		// The plain form a room message travels in (see PlainForm).
-		internal JsonObject ToJson()
+		// The plain form a room message travels in (see PlainForm); the service's rooms read and write it too.
+		public JsonObject ToJson()
 		{
 			JsonArray items = new JsonArray();
 			foreach (object value in values)
@@ -108,7 +108,7 @@ namespace PlayerIOClient
 			return new JsonObject { ["type"] = Type, ["values"] = items };
 		}
 
-		internal static Message FromJson(JsonObject json)
+		public static Message FromJson(JsonObject json)
 		{
 			Message message = new Message((string)json["type"]);
 			foreach (JsonNode value in (JsonArray)json["values"])
@@ -117,12 +117,14 @@ namespace PlayerIOClient
 		}
 	}
 
-	// The connection to a room: messages go out as they are sent; those that come in are handed out on the frame loop.
+	// The connection to a room: messages go out in the order they are sent; those that come in are handed out on the frame loop.
 	public class Connection
 	{
 		private readonly Client client;
 		private readonly string roomId;
 		private readonly string joinKey;
+		private readonly JsonArray outgoing = new JsonArray();
+		private bool sending;
 
 		public event MessageReceivedEventHandler OnMessage;
 		public event DisconnectEventHandler OnDisconnect;
@@ -143,8 +145,25 @@ namespace PlayerIOClient
 
 		public void Send(Message message)
 		{
-			if (Connected)
-				client.PlainCall("rooms/send", new JsonObject { ["room"] = roomId, ["joinKey"] = joinKey, ["message"] = message.ToJson() }, delegate(JsonNode result) { }, Lost);
+			if (!Connected)
+				return;
+			outgoing.Add(message.ToJson());
+			SendOutgoing();
+		}
+
+		// One send at a time, carrying every message that waited for it, so that the room gets them in order.
+		private void SendOutgoing()
+		{
+			if (sending || outgoing.Count == 0 || !Connected)
+				return;
+			JsonArray messages = (JsonArray)outgoing.DeepClone();
+			outgoing.Clear();
+			sending = true;
+			client.PlainCall("rooms/send", new JsonObject { ["room"] = roomId, ["joinKey"] = joinKey, ["messages"] = messages }, delegate(JsonNode result)
+			{
+				sending = false;
+				SendOutgoing();
+			}, Lost);
 		}
 
 		public void Disconnect()

@@ -1,0 +1,283 @@
+// Stands in for the PlayerIO service's multiplayer rooms. A "Game" room runs the game's own server side for the
+// world its id names, as ConnectionStandalone does (LanleVoGameServer through ServerMessageDaemon): the world comes
+// from the service's BigDB (its save in GameSaves, else its description in GameDescriptions, with the config from
+// gamefs/Config.xml), a joining user's player and prince descriptions from its PlayerObjects, PlayerDescriptions
+// and Princes; the world is saved back when its last player leaves. Messages come in by rooms/send, go out by
+// rooms/receive (which waits a little for them) and rooms/leave ends a join (see PlayerIOClient.Connection).
+// All rooms run on one timer, under one lock, so the game's code never runs on two threads at once.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+using System.Threading;
+using LanleVo.Simulation;
+using PlayerIOClient;
+using PlayerIOClient.Internal;
+using PlayerIOError = PlayerIOClient.PlayerIOError;
+
+namespace PlayerIOService
+{
+	public class Rooms : IDisposable
+	{
+		private const string GameRoomType = "Game";
+		private const int ReceiveWaitMilliseconds = 500;
+
+		private class Member
+		{
+			public string UserId;
+			public LanleVoPlayer Player;
+			public readonly List<Message> ToPlayer = new List<Message>();
+			public string DisconnectReason;
+		}
+
+		private class Room
+		{
+			public string Id;
+			public string RoomType;
+			public bool Visible;
+			public Dictionary<string, string> RoomData;
+			public LanleVoGameServer Server;
+			public readonly Dictionary<string, Member> Members = new Dictionary<string, Member>();
+			public readonly List<KeyValuePair<Member, Message>> FromPlayers = new List<KeyValuePair<Member, Message>>();
+		}
+
+		private readonly Service service;
+		private readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
+		private readonly System.Threading.Timer timer;
+		private Config config;
+
+		public Rooms(Service service)
+		{
+			this.service = service;
+			timer = new System.Threading.Timer(Tick, null, 50, 50);
+		}
+
+		public void Dispose()
+		{
+			timer.Dispose();
+		}
+
+		public identifier12.identifier180 CreateJoin(identifier12.identifier173 args, string userId)
+		{
+			lock (rooms)
+			{
+				string princeID;
+				ToDictionary(args.identifier178).TryGetValue("PrinceID", out princeID);
+				PlayerDescription playerDescription = LoadPlayerDescription(userId);
+				if (!string.IsNullOrEmpty(princeID) && playerDescription.GetPrinceDescriptionByID(princeID) == null)
+					throw new PlayerIOError(ErrorCode.AccessDenied, "The prince " + princeID + " is not the player's");
+
+				string roomId = string.IsNullOrEmpty(args.identifier174) ? Guid.NewGuid().ToString("N") : args.identifier174;
+				Room room;
+				if (!rooms.TryGetValue(roomId, out room))
+				{
+					if (args.identifier175 != GameRoomType)
+						throw new PlayerIOError(ErrorCode.UnknownRoom, "No room type " + args.identifier175);
+					room = new Room { Id = roomId, RoomType = args.identifier175, Visible = args.identifier176, RoomData = ToDictionary(args.identifier177) };
+					room.Server = new LanleVoGameServer(LoadGame(roomId), MapDescMode.Live,
+						(playerID, message) => ToPlayer(room, playerID, message),
+						(playerID, reason) => Disconnected(room, playerID, reason));
+					rooms[roomId] = room;
+				}
+
+				Member member = new Member { UserId = userId, Player = new LanleVoPlayer { PlayerID = userId } };
+				string joinKey = Guid.NewGuid().ToString("N");
+				room.Members[joinKey] = member;
+				room.Server.AddPlayer(member.Player, playerDescription);
+				return new identifier12.identifier180 { identifier181 = roomId, identifier182 = joinKey };
+			}
+		}
+
+		public identifier12.identifier165 List(identifier12.identifier159 args)
+		{
+			Dictionary<string, string> criteria = ToDictionary(args.identifier161);
+			List<identifier12.identifier167> found = new List<identifier12.identifier167>();
+			lock (rooms)
+				foreach (Room room in rooms.Values)
+				{
+					if (!room.Visible || room.RoomType != args.identifier160)
+						continue;
+					bool matches = true;
+					foreach (KeyValuePair<string, string> criterion in criteria)
+					{
+						string value;
+						matches &= room.RoomData.TryGetValue(criterion.Key, out value) && value == criterion.Value;
+					}
+					if (matches)
+						found.Add(new identifier12.identifier167 { identifier168 = room.Id, identifier169 = room.RoomType, identifier170 = room.Members.Count, identifier171 = identifier0.Convert(room.RoomData) });
+				}
+			int offset = Math.Min(args.identifier163, found.Count);
+			int limit = args.identifier162 > 0 ? Math.Min(args.identifier162, found.Count - offset) : found.Count - offset;
+			return new identifier12.identifier165 { identifier166 = found.GetRange(offset, limit) };
+		}
+
+		public JsonNode Call(string path, JsonObject args, string userId)
+		{
+			lock (rooms)
+			{
+				Room room;
+				Member member;
+				if (!rooms.TryGetValue((string)args["room"] ?? string.Empty, out room) || !room.Members.TryGetValue((string)args["joinKey"] ?? string.Empty, out member))
+					throw new PlayerIOError(ErrorCode.UnknownRoom, "Not in the room");
+				if (member.UserId != userId)
+					throw new PlayerIOError(ErrorCode.AccessDenied, "Not this user's join");
+				switch (path)
+				{
+					case "rooms/send":
+						foreach (JsonNode message in (JsonArray)args["messages"])
+							room.FromPlayers.Add(new KeyValuePair<Member, Message>(member, Message.FromJson((JsonObject)message)));
+						return true;
+					case "rooms/receive":
+						DateTime until = DateTime.UtcNow.AddMilliseconds(ReceiveWaitMilliseconds);
+						while (member.ToPlayer.Count == 0 && member.DisconnectReason == null && DateTime.UtcNow < until)
+							Monitor.Wait(rooms, until - DateTime.UtcNow);
+						if (member.ToPlayer.Count == 0 && member.DisconnectReason != null)
+						{
+							Leave(room, member);
+							throw new PlayerIOError(ErrorCode.GeneralError, member.DisconnectReason);
+						}
+						JsonArray messages = new JsonArray();
+						member.ToPlayer.ForEach(message => messages.Add(message.ToJson()));
+						member.ToPlayer.Clear();
+						return messages;
+					case "rooms/leave":
+						Leave(room, member);
+						return true;
+				}
+				throw new PlayerIOError(ErrorCode.GeneralError, "Unknown call " + path);
+			}
+		}
+
+		// Runs every room's game, then hands it what its players sent.
+		private void Tick(object state)
+		{
+			lock (rooms)
+			{
+				foreach (Room room in new List<Room>(rooms.Values))
+				{
+					try
+					{
+						room.Server.Process();
+						while (room.Server.IsReady && room.FromPlayers.Count > 0)
+						{
+							KeyValuePair<Member, Message> received = room.FromPlayers[0];
+							room.FromPlayers.RemoveAt(0);
+							if (received.Key.DisconnectReason == null && room.Members.ContainsValue(received.Key))
+								room.Server.Receive(received.Key.Player, received.Value);
+						}
+					}
+					catch (Exception exception)
+					{
+						room.Server.LogMessageToServer("Room " + room.Id + " failed", exception);
+					}
+				}
+				Monitor.PulseAll(rooms);
+			}
+		}
+
+		private static void ToPlayer(Room room, string playerID, Message message)
+		{
+			foreach (Member member in room.Members.Values)
+				if (member.Player.PlayerID == playerID && member.DisconnectReason == null)
+					member.ToPlayer.Add(message);
+		}
+
+		// The game's server let the player go: its joins end once what was sent to them is received.
+		private static void Disconnected(Room room, string playerID, string reason)
+		{
+			foreach (Member member in room.Members.Values)
+				if (member.Player.PlayerID == playerID && member.DisconnectReason == null)
+					member.DisconnectReason = reason;
+		}
+
+		// A join ends; with the last one the room saves its world and closes.
+		private void Leave(Room room, Member member)
+		{
+			foreach (KeyValuePair<string, Member> joined in new List<KeyValuePair<string, Member>>(room.Members))
+				if (joined.Value == member)
+					room.Members.Remove(joined.Key);
+			if (member.DisconnectReason == null)
+				room.Server.RemovePlayer(member.Player);
+			if (room.Members.Count > 0)
+				return;
+			if (room.Server.IsReady)
+				SaveGame(room);
+			room.Server.Close();
+			rooms.Remove(room.Id);
+		}
+
+		private Config Config
+		{
+			get
+			{
+				if (config == null)
+				{
+					config = new Config();
+					config.LoadFromXml(File.ReadAllText(Path.Combine(service.DataDir, "gamefs", "Config.xml")), (float)new Random().NextDouble());
+				}
+				return config;
+			}
+		}
+
+		// The world as it was saved, else a new one from its description (a new map takes the map editor's defaults).
+		private Game LoadGame(string gameID)
+		{
+			DatabaseObject save;
+			DatabaseObject description;
+			lock (service.sync)
+			{
+				save = service.LoadObject("GameSaves", gameID);
+				description = service.LoadObject("GameDescriptions", gameID);
+			}
+			if (save != null)
+				return LanleVoGameServer.LoadGame(save.GetBytes("Binary"));
+			if (description == null)
+				throw new PlayerIOError(ErrorCode.UnknownRoom, "No world " + gameID);
+			GameDescription gameDesc = new GameDescription(description, Config.MapDescMgr);
+			MapDesc mapDesc = new MapDesc(gameDesc.MapShortDesc.Key, MapSize.Small, false, "default");
+			return LanleVoGameServer.CreateGame(Config, gameDesc, mapDesc, null);
+		}
+
+		private void SaveGame(Room room)
+		{
+			Game game = room.Server.Game;
+			byte[] binary = room.Server.Save();
+			lock (service.sync)
+			{
+				DatabaseObject save = new DatabaseObject();
+				save.Set("Binary", binary);
+				service.SaveObject("GameSaves", room.Id, save, null);
+
+				DatabaseObject description = service.LoadObject("GameDescriptions", room.Id) ?? new DatabaseObject();
+				game.GameDescription.UpdateFromGame(game);
+				game.GameDescription.CopyToDatabaseObject(description);
+				service.SaveObject("GameDescriptions", room.Id, description, null);
+			}
+		}
+
+		// The player as the game keeps it in BigDB, with its princes.
+		private PlayerDescription LoadPlayerDescription(string userId)
+		{
+			lock (service.sync)
+			{
+				DatabaseObject playerObj = service.LoadObject("PlayerObjects", userId);
+				if (playerObj == null)
+					throw new PlayerIOError(ErrorCode.AccessDenied, "No player " + userId);
+				DatabaseObject supplemental = service.LoadObject("PlayerDescriptions", userId) ?? new DatabaseObject();
+				PlayerDescription playerDescription = new PlayerDescription(Config, playerObj, new PlayerDescriptionSupplemental(null, supplemental));
+				foreach (JsonObject princeObj in service.LoadRange("Princes", "PlayerID", new JsonArray(PlainForm.ValueToJson(userId)), null, null, int.MaxValue))
+					playerDescription.PrinceDescriptions.Add(new PrinceDescription(PlainForm.FromJson(princeObj)));
+				return playerDescription;
+			}
+		}
+
+		private static Dictionary<string, string> ToDictionary(List<identifier12.identifier22> pairs)
+		{
+			Dictionary<string, string> dictionary = new Dictionary<string, string>();
+			if (pairs != null)
+				foreach (identifier12.identifier22 pair in pairs)
+					dictionary[pair.Key] = pair.Value;
+			return dictionary;
+		}
+	}
+}
