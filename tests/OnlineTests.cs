@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using LanleVoHost;
+using PlayerIOClient;
+using UnityEngine;
+
+namespace LanleVo.Tests;
+using Xunit;
+using Assert = Xunit.Assert;
+
+// The game online as the client plays it: ConnectionMgr in the host's scene, through the PlayerIO client, against
+// the service stand-in on 127.0.0.1 (one for the class; each test signs up its own player).
+[Collection("Engine")]
+public class OnlineTests : IClassFixture<OnlineTests.ServiceFixture>, IDisposable
+{
+	public class ServiceFixture : IDisposable
+	{
+		public readonly PlayerIOService.Service Service;
+		private readonly string data = Path.Combine(Path.GetTempPath(), "playerio-online-" + Guid.NewGuid().ToString("N"));
+
+		public ServiceFixture()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			Directory.CreateDirectory(Path.Combine(data, "gamefs"));
+			File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "Config.xml"), Path.Combine(data, "gamefs", "Config.xml"));
+			Service = new PlayerIOService.Service(port, data);
+			new Thread(Service.Run) { IsBackground = true }.Start();
+		}
+
+		public void Dispose()
+		{
+			Service.Dispose();
+			Directory.Delete(data, true);
+		}
+	}
+
+	// The tests' PlayerPrefs start empty, not from the file a run before left.
+	[ModuleInitializer]
+	internal static void FreshPlayerPrefs()
+	{
+		Environment.SetEnvironmentVariable("LANLEVO_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "lanlevo-prefs-" + Guid.NewGuid().ToString("N") + ".json"));
+	}
+
+	private readonly PlayerIOService.Service service;
+
+	public OnlineTests(ServiceFixture fixture)
+	{
+		service = fixture.Service;
+		Environment.SetEnvironmentVariable("PLAYERIO_URL", service.Url);
+		SceneBuilder.Build();
+		RunFramesUntil(() => Globals.ConnectionMgr.PlayerDescription != null);
+	}
+
+	public void Dispose()
+	{
+		SceneBuilder.Quit();
+	}
+
+	private static void RunFramesUntil(Func<bool> done)
+	{
+		for (int frame = 0; frame < 1500 && !done(); frame++)
+		{
+			Engine.RunFrame(0.02f);
+			Thread.Sleep(2);
+		}
+		Assert.True(done());
+	}
+
+	private static string[] Await(Action<Action<bool, string>> call)
+	{
+		string[] answer = null;
+		call((success, message) => answer = new[] { success.ToString(), message });
+		RunFramesUntil(() => answer != null);
+		return answer;
+	}
+
+	private static string Register()
+	{
+		string email = Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org";
+		Assert.Equal("True", Await(completed => Globals.ConnectionMgr.Register(email, "secret", completed))[0]);
+		return email;
+	}
+
+	[Fact]
+	public void RegisterAndLogin()
+	{
+		Assert.True(Globals.ConnectionMgr.PlayerDescription.IsGuest);
+		string email = Register();
+		Assert.Equal(email, Globals.ConnectionMgr.PlayerDescription.Email);
+		Assert.False(Globals.ConnectionMgr.PlayerDescription.IsGuest);
+
+		Assert.Equal(new[] { "False", "password is incorrect" }, Await(completed => Globals.ConnectionMgr.Login(email, "wrong", completed)));
+		Assert.Equal("True", Await(completed => Globals.ConnectionMgr.Login(email, "secret", completed))[0]);
+		Assert.Equal(email, Globals.ConnectionMgr.PlayerDescription.Email);
+		Assert.Equal(9, Globals.ConnectionMgr.PlayerDescription.PrinceDescriptions.Count);
+	}
+
+	// Two changes to one prince at once: both load the same version, the later save is stale and is made again on the newer one.
+	[Fact]
+	public void StaleSaveIsMadeAgain()
+	{
+		PrinceDescription prince = Globals.ConnectionMgr.PlayerDescription.PrinceDescriptions[0];
+		string[] first = null, second = null;
+		Globals.ConnectionMgr.RequestInventoryChange(prince.PrinceID, new List<InventoryItem> { new InventoryItem("wo_spirit_key") }, new List<string>(), (s, m) => first = new[] { s.ToString(), m });
+		Globals.ConnectionMgr.RequestInventoryChange(prince.PrinceID, new List<InventoryItem> { new InventoryItem("wo_booster_standard") }, new List<string>(), (s, m) => second = new[] { s.ToString(), m });
+		Thread.Sleep(300);
+		RunFramesUntil(() => first != null && second != null);
+		Assert.Equal("True", first[0]);
+		Assert.Equal("True", second[0]);
+
+		PrinceDescription stored = null;
+		PrinceDescription.LoadPrinceDesc(Globals.ConnectionMgr.Client.BigDB, prince.PrinceID, (loaded, error) => stored = loaded);
+		RunFramesUntil(() => stored != null);
+		Assert.Equal(new[] { "wo_spirit_key", "wo_booster_standard" }, stored.ResourcesInGame.OrderByDescending(key => key));
+	}
+
+	// Crowns bought with money: the service takes no payments, and the game ends on its "purchase error".
+	[Fact]
+	public void RefusedCrownPurchaseShowsPurchaseError()
+	{
+		Register();
+		BuyGemsPanel panel = (BuyGemsPanel)Globals.WindowMgr.ShowSubWindow("AddGems");
+		panel.OnClick(400, "$4.99");
+		RunFramesUntil(() => UnityEngine.Object.FindObjectOfType(typeof(MessageBox)) != null);
+		Assert.Equal("purchase error", ((MessageBox)UnityEngine.Object.FindObjectOfType(typeof(MessageBox))).Caption.Text);
+		Assert.Empty(Application.ExternalRequests);
+	}
+
+	// Market items bought with the crowns the vault holds: the price is taken and the item given; without the crowns, refused.
+	[Fact]
+	public void MarketItemIsBoughtWithHeldCrowns()
+	{
+		Register();
+		DatabaseObject price = null;
+		Globals.ConnectionMgr.Client.BigDB.LoadOrCreate("PayVaultItems", "wo_spirit_key", obj => price = obj.Set("PriceCoins", 30), null);
+		RunFramesUntil(() => price != null);
+		string saved = null;
+		price.Save(false, () => saved = "saved", null);
+		RunFramesUntil(() => saved != null);
+		service.Credit(Globals.ConnectionMgr.Client.ConnectUserId, 50);
+
+		Assert.Equal("True", Await(completed => Globals.ConnectionMgr.BuyItem("market_spirit_key", completed))[0]);
+		Assert.Equal(20, Globals.ConnectionMgr.PlayerDescription.NumGems);
+		Assert.Contains(Globals.ConnectionMgr.PlayerDescription.Inventory, item => item.Key == "wo_spirit_key");
+
+		Assert.Equal(new[] { "False", "You don't have enough crowns." }, Await(completed => Globals.ConnectionMgr.BuyItem("market_spirit_key", completed)));
+		Globals.ConnectionMgr.RefreshPlayerDescription();
+		RunFramesUntil(() => Globals.ConnectionMgr.PlayerDescription.NumGems == 20);
+	}
+
+	// A new world, launched as the main menu does: the room makes it and runs the game's server side; the client gets it
+	// and plays the prince in it. Left, the room saves it, and the next launch goes on from the save.
+	[Fact]
+	public void WorldIsPlayedInARoom()
+	{
+		Register();
+		PrinceDescription prince = Globals.ConnectionMgr.PlayerDescription.PrinceDescriptions[0];
+		GameDescription[] found = null;
+		Globals.ConnectionMgr.FindGames(prince, (games, error) => found = games);
+		Assert.NotEmpty(found);
+
+		Connection connection = null;
+		Globals.ConnectionMgr.LaunchGame(prince, found[0].GameID, (c, result, reason) => connection = c ?? throw new Exception(reason));
+		RunFramesUntil(() => connection != null);
+		Assert.Equal(found[0].GameID, Globals.GameInstance.Game.GameDescription.GameID);
+		Assert.Equal(prince.PrinceID, Globals.GameInstance.LocalPlayer.PrinceID);
+
+		Globals.ConnectionMgr.ReturnToTopMenu();
+		RunFramesUntil(() => !connection.Connected);
+		prince = Globals.ConnectionMgr.PlayerDescription.GetPrinceDescriptionByID(prince.PrinceID);
+		Assert.Equal(found[0].GameID, prince.GameID);
+		DatabaseObject save = null;
+		RunFramesUntil(() =>
+		{
+			Globals.ConnectionMgr.Client.BigDB.Load("GameSaves", found[0].GameID, obj => save = obj);
+			Thread.Sleep(50);
+			return save != null;
+		});
+
+		connection = null;
+		Globals.ConnectionMgr.LaunchGame(prince, prince.GameID, (c, result, reason) => connection = c ?? throw new Exception(reason));
+		RunFramesUntil(() => connection != null);
+		Assert.Equal(prince.PrinceID, Globals.GameInstance.LocalPlayer.PrinceID);
+	}
+}
