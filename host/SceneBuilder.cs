@@ -118,6 +118,11 @@ namespace LanleVoHost
 				prototype.AddComponent<UIListItemContainer>();
 				Child(prototype, "Text").AddComponent<SpriteText>();
 			}
+			// The crown packs' list entries: a BuyGemsEntry in a list item, over its "Back".
+			GameObject gemsEntry = windowMgr.WindowTemplates.Find(window => window.name == "AddGems").GetComponent<BuyGemsPanel>().EntryPrototype;
+			gemsEntry.AddComponent<UIListItemContainer>();
+			Child(gemsEntry, "Back").AddComponent<BTButton>();
+			Placeholders(gemsEntry.AddComponent<BuyGemsEntry>(), 0);
 			foreach (GameObject root in _roots)
 			{
 				if (root.transform != _prefabs)
@@ -159,7 +164,7 @@ namespace LanleVoHost
 					continue;
 				}
 				GameObject go = new GameObject(field.Name);
-				go.transform.parent = field.Name.Contains("Prefab") ? _prefabs : component.transform;
+				go.transform.parent = field.Name.EndsWith("Prefab") ? _prefabs : component.transform;
 				if (type == typeof(GameObject))
 					field.SetValue(component, go);
 				else if (type == typeof(Transform))

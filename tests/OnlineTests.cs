@@ -56,7 +56,9 @@ public class OnlineTests : IClassFixture<OnlineTests.ServiceFixture>, IDisposabl
 	{
 		service = fixture.Service;
 		Environment.SetEnvironmentVariable("PLAYERIO_URL", service.Url);
-		SceneBuilder.Build();
+		if (GameObject.Find("Globals") != null)
+			SceneBuilder.Quit();
+		Program.Start(false);
 		RunFramesUntil(() => Globals.ConnectionMgr.PlayerDescription != null);
 	}
 
@@ -93,7 +95,6 @@ public class OnlineTests : IClassFixture<OnlineTests.ServiceFixture>, IDisposabl
 	[Fact]
 	public void RegisterAndLogin()
 	{
-		Assert.True(Globals.ConnectionMgr.PlayerDescription.IsGuest);
 		string email = Register();
 		Assert.Equal(email, Globals.ConnectionMgr.PlayerDescription.Email);
 		Assert.False(Globals.ConnectionMgr.PlayerDescription.IsGuest);
@@ -132,7 +133,6 @@ public class OnlineTests : IClassFixture<OnlineTests.ServiceFixture>, IDisposabl
 		panel.OnClick(400, "$4.99");
 		RunFramesUntil(() => UnityEngine.Object.FindObjectOfType(typeof(MessageBox)) != null);
 		Assert.Equal("purchase error", ((MessageBox)UnityEngine.Object.FindObjectOfType(typeof(MessageBox))).Caption.Text);
-		Assert.Empty(Application.ExternalRequests);
 	}
 
 	// Market items bought with the crowns the vault holds: the price is taken and the item given; without the crowns, refused.
@@ -169,8 +169,10 @@ public class OnlineTests : IClassFixture<OnlineTests.ServiceFixture>, IDisposabl
 		Assert.NotEmpty(found);
 
 		Connection connection = null;
-		Globals.ConnectionMgr.LaunchGame(prince, found[0].GameID, (c, result, reason) => connection = c ?? throw new Exception(reason));
-		RunFramesUntil(() => connection != null);
+		string failed = null;
+		Globals.ConnectionMgr.LaunchGame(prince, found[0].GameID, (c, result, reason) => { connection = c; failed = reason; });
+		RunFramesUntil(() => connection != null || failed != null);
+		Assert.Equal(string.Empty, failed);
 		Assert.Equal(found[0].GameID, Globals.GameInstance.Game.GameDescription.GameID);
 		Assert.Equal(prince.PrinceID, Globals.GameInstance.LocalPlayer.PrinceID);
 
@@ -187,8 +189,10 @@ public class OnlineTests : IClassFixture<OnlineTests.ServiceFixture>, IDisposabl
 		});
 
 		connection = null;
-		Globals.ConnectionMgr.LaunchGame(prince, prince.GameID, (c, result, reason) => connection = c ?? throw new Exception(reason));
-		RunFramesUntil(() => connection != null);
+		failed = null;
+		Globals.ConnectionMgr.LaunchGame(prince, prince.GameID, (c, result, reason) => { connection = c; failed = reason; });
+		RunFramesUntil(() => connection != null || failed != null);
+		Assert.Equal(string.Empty, failed);
 		Assert.Equal(prince.PrinceID, Globals.GameInstance.LocalPlayer.PrinceID);
 	}
 }

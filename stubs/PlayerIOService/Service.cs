@@ -96,8 +96,21 @@ namespace PlayerIOService
 				context.Response.StatusCode = 404;
 				answer = new byte[0];
 			}
-			context.Response.OutputStream.Write(answer, 0, answer.Length);
-			context.Response.Close();
+			catch (Exception error)
+			{
+				Console.Error.WriteLine(path + " failed: " + error);
+				context.Response.StatusCode = 500;
+				answer = new byte[0];
+			}
+			try
+			{
+				context.Response.OutputStream.Write(answer, 0, answer.Length);
+				context.Response.Close();
+			}
+			catch (Exception error) when (error is HttpListenerException || error is ObjectDisposedException)
+			{
+				// The caller went, or the service stopped, while the answer was made.
+			}
 		}
 
 		// ---- API calls: 002's messages. The answer: a token flag (and token), a success flag, then the output or an ApiError.

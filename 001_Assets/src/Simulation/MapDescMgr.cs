@@ -34,8 +34,10 @@ namespace LanleVo.Simulation
             MapDifficulties = new Dictionary<int, string> { { 0, "Intro" }, { 1, "Easy" }, { 8, "Medium" }, { 13, "Hard" }, { 20, "Expert" } };
             foreach (XmlNode mapXml in mapsXml == null ? new XmlDocument().ChildNodes : mapsXml.SelectNodes("MAP"))
             {
+                // The map as a new one is made (its players, boss and goals: the map games are made from), under the config's name and level.
                 DatabaseObject obj = new DatabaseObject();
-                obj.Set("Key", HelperFunctions.GetStringValueInElement(mapXml, "Key", "Unknown", configSet));
+                new MapShortDesc(new MapDesc(HelperFunctions.GetStringValueInElement(mapXml, "Key", "Unknown", configSet), MapSize.Small, false, "default")).SaveToDB(obj);
+                obj.Set("MapState", MapState.Live.ToString());
                 obj.Set("DisplayName", HelperFunctions.GetStringValueInElement(mapXml, "DisplayName", "Unknown Display Name", configSet));
                 obj.Set("Level", HelperFunctions.GetIntValueInElement(mapXml, "Level", 0, configSet));
                 MapShortDesc map = new MapShortDesc(obj);
