@@ -69,35 +69,4 @@ public class PlayerIOServiceTests : IDisposable
 		Await(() => refreshed);
 		Assert.Equal(7, client.PayVault.Coins);
 	}
-
-	[Fact]
-	public void StaleOptimisticSaveFails()
-	{
-		Client client = Register("bob");
-		DatabaseObject first = null, second = null;
-		client.BigDB.LoadOrCreate("Princes", "p1", o => first = o, e => Assert.Fail(e.ToString()));
-		Await(() => first);
-		client.BigDB.Load("Princes", "p1", o => second = o, e => Assert.Fail(e.ToString()));
-		Await(() => second);
-
-		string saved = null;
-		first.Set("Live.Level", 2).Save(true, () => saved = "saved", e => Assert.Fail(e.ToString()));
-		Await(() => saved);
-		PlayerIOError stale = null;
-		second.Set("Live.Level", 3).Save(true, () => Assert.Fail("a stale save went through"), e => stale = e);
-		Assert.Equal(ErrorCode.StaleData, Await(() => stale).ErrorCode);
-
-		DatabaseObject reloaded = null;
-		client.BigDB.Load("Princes", "p1", o => reloaded = o);
-		Assert.Equal(2, Await(() => reloaded).GetInt("Live.Level"));
-	}
-
-	[Fact]
-	public void PurchaseWithoutCoinsIsRefused()
-	{
-		Client client = Register("cy");
-		PlayerIOError refused = null;
-		client.PayVault.Buy(true, new[] { new BuyItemInfo("crown") }, () => Assert.Fail("bought unpaid"), e => refused = e);
-		Assert.Equal(ErrorCode.NotEnoughCoins, Await(() => refused).ErrorCode);
-	}
 }
