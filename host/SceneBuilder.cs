@@ -30,6 +30,33 @@ namespace LanleVoHost
 			Template<TutorialWindow>("TutorialWindow"),
 		};
 
+		// The controls the scene wired to a script's method by name (EZ GUI's methodToInvoke): the control's path from a
+		// scene root ("Prefabs/<template>" for a window) and the method, on the nearest script above it that has it. A
+		// UIButton stands where the scene had a control the scripts have no field for.
+		private static readonly string[,] Wiring =
+		{
+			{ "Prefabs/MainMenu/LogoutButtonPlacement", "OnLogout" }, { "Prefabs/MainMenu/AddGemsButton", "OnAddGemsClicked" },
+			{ "Prefabs/MainMenu/LibraryButton", "OnLibraryClicked" }, { "Prefabs/MainMenu/AudioButton", "OnAudio" },
+			{ "Prefabs/MainMenu/FullscreenButton", "OnFullscreen" }, { "Prefabs/MainMenu/OptionsButton", "OnOptions" },
+			{ "Prefabs/MainMenu/ForumButton", "OnVeldeNia" }, { "Prefabs/MainMenu/StudioButton", "OnJalmera" },
+			{ "Prefabs/Register/TermsButton", "OnViewTerms" }, { "Prefabs/Register/PrivacyButton", "OnViewPrivacy" },
+			{ "Prefabs/AddGems/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/Market/DoneButton", "OnDoneButtonClicked" },
+			{ "Prefabs/OptionsWin/OKButton", "OnOKClicked" }, { "Globals/NavPanel/BuyGems", "OnAddGemsClicked" },
+			{ "Globals/NavPanel/NavPanelTab/Options", "OnOptionsClicked" },
+		};
+
+		// The texts the scene gave controls that the scripts read back as their defaults (the forms' warnings).
+		private static readonly string[,] Texts =
+		{
+			{ "Prefabs/Register/EmailWarning", "please enter a valid email address" },
+			{ "Prefabs/Register/PasswordWarning", "your password must be at least 6 characters" },
+			{ "Prefabs/Register/RetypePasswordWarning", "the passwords do not match" },
+			{ "Prefabs/Register/TermsWarning", "please accept the terms of service" },
+			{ "Prefabs/ForgotPassword/EmailWarning", "please enter a valid email address" },
+			{ "Prefabs/ChangePassword/NewPasswordError", "your password must be at least 6 characters" },
+			{ "Prefabs/ChangePassword/RetypePasswordError", "the passwords do not match" },
+		};
+
 		private static Transform _prefabs;
 		private static GameObject _gameInstance;
 		private static readonly List<GameObject> _roots = new List<GameObject>();
@@ -124,6 +151,11 @@ namespace LanleVoHost
 			gemsEntry.AddComponent<UIListItemContainer>();
 			Child(gemsEntry, "Back").AddComponent<BTButton>();
 			Placeholders(gemsEntry.AddComponent<BuyGemsEntry>(), 0);
+			windowMgr.WindowTemplates.Find(window => window.name == "Register").GetComponent<RegistrationPanel>().MinPasswordLength = 6;
+			for (int i = 0; i < Wiring.GetLength(0); i++)
+				Wire(Wiring[i, 0], Wiring[i, 1]);
+			for (int i = 0; i < Texts.GetLength(0); i++)
+				Find(Texts[i, 0]).GetComponent<SpriteText>().Text = Texts[i, 1];
 			foreach (GameObject root in _roots)
 			{
 				if (root.transform != _prefabs)
@@ -178,6 +210,33 @@ namespace LanleVoHost
 			}
 			foreach (Component placeholder in added)
 				Placeholders(placeholder, depth + 1);
+		}
+
+		// The object at the path from a scene root; a missing last part is made.
+		private static Transform Find(string path)
+		{
+			int split = path.IndexOf('/');
+			Transform root = _roots.Find(candidate => candidate.name == path.Substring(0, split)).transform;
+			Transform found = root.Find(path.Substring(split + 1));
+			if (found != null)
+				return found;
+			int last = path.LastIndexOf('/');
+			return Child(Find(path.Substring(0, last)).gameObject, path.Substring(last + 1)).transform;
+		}
+
+		private static void Wire(string path, string method)
+		{
+			Transform at = Find(path);
+			AutoSpriteControlBase control = at.GetComponent<AutoSpriteControlBase>() ?? at.gameObject.AddComponent<UIButton>();
+			for (Transform script = at; control.scriptWithMethodToInvoke == null; script = script.parent)
+			{
+				foreach (MonoBehaviour candidate in script.gameObject.GetComponents<MonoBehaviour>())
+				{
+					if (control.scriptWithMethodToInvoke == null && candidate.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
+						control.scriptWithMethodToInvoke = candidate;
+				}
+			}
+			control.methodToInvoke = method;
 		}
 
 		// The GameInstance prefab's own component of that type, or one of its managers'.
