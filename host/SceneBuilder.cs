@@ -151,6 +151,23 @@ namespace LanleVoHost
 			gemsEntry.AddComponent<UIListItemContainer>();
 			Child(gemsEntry, "Back").AddComponent<BTButton>();
 			Placeholders(gemsEntry.AddComponent<BuyGemsEntry>(), 0);
+			// The market's and the boss list's entries: the entry's script in a list item, over the parts it finds by name.
+			GameObject storeEntry = windowMgr.WindowTemplates.Find(window => window.name == "Market").GetComponent<MarketStock>().Stock.EntryPrototype;
+			foreach (string part in new[] { "Back", "BuyButton", "Highlight" })
+				Child(storeEntry, part).AddComponent<BTButton>();
+			foreach (string part in new[] { "DescLabel", "CostLabel", "Num", "Discount", "Inventory" })
+				Child(storeEntry, part).AddComponent<SpriteText>();
+			Child(storeEntry, "CurrencyIcon").AddComponent<PackedSprite>();
+			Child(storeEntry, "BlueprintBack");
+			storeEntry.AddComponent<UIListItemContainer>();
+			Placeholders(storeEntry.AddComponent<LibraryStoreEntry>(), 0);
+			SelectBossPanel selectBoss = windowMgr.WindowTemplates.Find(window => window.name == "SelectBoss").GetComponent<SelectBossPanel>();
+			foreach (GameObject prototype in new[] { selectBoss.EntryPrototype, selectBoss.InvitePrototype, selectBoss.BossMapPrototype })
+			{
+				prototype.AddComponent<UIListItemContainer>();
+				Child(prototype, "Back").AddComponent<BTButton>();
+				Placeholders(prototype.AddComponent<SelectBossEntry>(), 0);
+			}
 			windowMgr.WindowTemplates.Find(window => window.name == "Register").GetComponent<RegistrationPanel>().MinPasswordLength = 6;
 			for (int i = 0; i < Wiring.GetLength(0); i++)
 				Wire(Wiring[i, 0], Wiring[i, 1]);
