@@ -31,7 +31,8 @@ public class OnlineTests : IClassFixture<OnlineTests.ServiceFixture>, IDisposabl
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
 			Directory.CreateDirectory(Path.Combine(data, "gamefs"));
-			File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "Config.xml"), Path.Combine(data, "gamefs", "Config.xml"));
+			foreach (string file in new[] { "Config.xml", "News.xml" })
+				File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", file), Path.Combine(data, "gamefs", file));
 			Service = new PlayerIOService.Service(port, data);
 			new Thread(Service.Run) { IsBackground = true }.Start();
 		}

@@ -5,8 +5,9 @@ using UnityEngine;
 /// <summary>
 /// Shows the client's windows from their templates, found by name: one main window ("MainMenu", "Game"),
 /// over it at most one sub-window ("Login", "Court", ...), and over everything the popups PopupManager
-/// queues, one at a time, highest priority first. A window made from a template is kept to be shown again
-/// until it releases itself or ClearAllInstances drops them all.
+/// queues, one at a time, highest priority first. A sub-window's OnShow comes at the end of the frame, once the
+/// caller that showed it has set it up (SelectBossPanel.Setup). A window made from a template is kept to be
+/// shown again until it releases itself or ClearAllInstances drops them all.
 /// </summary>
 public class WindowMgr : MonoBehaviour
 {
@@ -44,6 +45,7 @@ public class WindowMgr : MonoBehaviour
     private GameObject _shownPopup;
     private string _mainWindowTemplateName;
     private SubWindow _currSubWindow;
+    private readonly List<Window> _toShow = new List<Window>();
 
     /// While set, ShowSubWindow shows nothing.
     public bool DisallowSubWindows { get; set; }
@@ -65,6 +67,20 @@ public class WindowMgr : MonoBehaviour
     {
         // The menu reads the player's browser settings, so it comes once they have been read.
         Globals.BrowserBasedPrefs.Init(loaded => SetMainWindow("MainMenu"));
+    }
+
+    [UsedImplicitly]
+    private void LateUpdate()
+    {
+        List<Window> toShow = new List<Window>(_toShow);
+        _toShow.Clear();
+        foreach (Window window in toShow)
+        {
+            if (window != null && !window.Released && window.gameObject.activeSelf)
+            {
+                window.OnShow();
+            }
+        }
     }
 
     [UsedImplicitly]
@@ -156,7 +172,7 @@ public class WindowMgr : MonoBehaviour
         }
 
         _currSubWindow = new SubWindow(templateName, window);
-        Show(window, window.gameObject);
+        Show(window, window.gameObject, true);
         return window;
     }
 
@@ -170,7 +186,10 @@ public class WindowMgr : MonoBehaviour
         }
 
         _currSubWindow = null;
-        curr.Window.OnHide();
+        if (!_toShow.Remove(curr.Window))
+        {
+            curr.Window.OnHide();
+        }
         curr.GameObject.SetActive(false);
         return true;
     }
@@ -285,7 +304,7 @@ public class WindowMgr : MonoBehaviour
         _instances.Remove(templateName);
     }
 
-    private void Show(Window window, GameObject go)
+    private void Show(Window window, GameObject go, bool afterSetup = false)
     {
         if (window != null)
         {
@@ -293,7 +312,11 @@ public class WindowMgr : MonoBehaviour
         }
         go.SetActive(true);
         SetRenderCameras(go);
-        if (window != null)
+        if (window != null && afterSetup)
+        {
+            _toShow.Add(window);
+        }
+        else if (window != null)
         {
             window.OnShow();
         }
