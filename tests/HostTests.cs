@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using LanleVoHost;
 using Xunit;
 
@@ -14,6 +11,13 @@ namespace LanleVo.Tests
 	[Collection("Engine")]
 	public class HostTests
 	{
+		private readonly PlayerIOService.Service _service;
+
+		public HostTests(OnlineTests.ServiceFixture fixture)
+		{
+			_service = fixture.Service;
+		}
+
 		private static bool PrincesShown()
 		{
 			return Program.Screen().Contains("NewGamePanelPrefab(Clone)/Name: Prince ");
@@ -43,21 +47,8 @@ namespace LanleVo.Tests
 		[Fact]
 		public void OnlineShowsMainMenuAsGuest()
 		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			// Kept beside the PlayerPrefs file: the guest the client registered once is found again, as on the real service.
-			string data = Path.Combine(AppContext.BaseDirectory, "playerio-host-test");
-			Directory.CreateDirectory(Path.Combine(data, "gamefs"));
-			foreach (string file in new[] { "Config.xml", "News.xml" })
-				File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", file), Path.Combine(data, "gamefs", file), true);
-			using (PlayerIOService.Service service = new PlayerIOService.Service(port, data))
-			{
-				new System.Threading.Thread(service.Run) { IsBackground = true }.Start();
-				Environment.SetEnvironmentVariable("PLAYERIO_URL", service.Url);
-				StartUntilMainMenu(false);
-			}
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", _service.Url);
+			StartUntilMainMenu(false);
 		}
 	}
 }

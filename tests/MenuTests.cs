@@ -7,10 +7,17 @@ namespace LanleVo.Tests
 	using Xunit;
 	using Assert = Xunit.Assert;
 
+	// The tests that run the engine run one at a time and share one service stand-in: the guest a client registered
+	// (kept in the PlayerPrefs) is found again by the next.
+	[CollectionDefinition("Engine")]
+	public class EngineCollection : ICollectionFixture<OnlineTests.ServiceFixture>
+	{
+	}
+
 	// The main menu's jobs as the player does them: the client started as the host starts it (online against the
 	// service stand-in, as a guest; or Standalone), its windows' controls pressed and typed into by their paths.
 	[Collection("Engine")]
-	public class MenuTests : IClassFixture<OnlineTests.ServiceFixture>, IDisposable
+	public class MenuTests : IDisposable
 	{
 		private const string Logout = "press MainMenu/LogoutButtonPlacement";
 
@@ -21,15 +28,14 @@ namespace LanleVo.Tests
 			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
 		}
 
-		// The next client starts as a guest again, whichever test starts it.
 		public void Dispose()
 		{
 			SceneBuilder.Quit();
-			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
 		}
 
 		private static void Start(bool standalone)
 		{
+			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
 			Program.Start(standalone);
 			Until("Name: Prince ");
 		}

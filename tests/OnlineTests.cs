@@ -15,9 +15,9 @@ using Xunit;
 using Assert = Xunit.Assert;
 
 // The game online as the client plays it: ConnectionMgr in the host's scene, through the PlayerIO client, against
-// the service stand-in on 127.0.0.1 (one for the class; each test signs up its own player).
+// the service stand-in on 127.0.0.1 (one for the tests that run the engine; each test signs up its own player).
 [Collection("Engine")]
-public class OnlineTests : IClassFixture<OnlineTests.ServiceFixture>, IDisposable
+public class OnlineTests : IDisposable
 {
 	public class ServiceFixture : IDisposable
 	{
