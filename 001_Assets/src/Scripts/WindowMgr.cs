@@ -5,8 +5,9 @@ using UnityEngine;
 /// <summary>
 /// Shows the client's windows from their templates, found by name: one main window ("MainMenu", "Game"),
 /// over it at most one sub-window ("Login", "Court", ...), and over everything the popups PopupManager
-/// queues, one at a time, highest priority first. A window made from a template is kept to be shown again
-/// until it releases itself or ClearAllInstances drops them all.
+/// queues, one at a time, highest priority first. A window's OnShow comes at the end of the frame, once the
+/// caller that showed it has set it up (SelectBossPanel.Setup, GameUI.SetShowRecipediaOnceOnShow). A window made
+/// from a template is kept to be shown again until it releases itself or ClearAllInstances drops them all.
 /// </summary>
 public class WindowMgr : MonoBehaviour
 {
@@ -44,7 +45,7 @@ public class WindowMgr : MonoBehaviour
     private GameObject _shownPopup;
     private string _mainWindowTemplateName;
     private SubWindow _currSubWindow;
-    private readonly List<Window> _showing = new List<Window>();
+    private readonly List<Window> _toShow = new List<Window>();
 
     /// While set, ShowSubWindow shows nothing.
     public bool DisallowSubWindows { get; set; }
@@ -69,19 +70,22 @@ public class WindowMgr : MonoBehaviour
     }
 
     [UsedImplicitly]
-    private void Update()
+    private void LateUpdate()
     {
-        // A window is told it shows on the frame after it was asked for: its caller sets it up first (SelectBossPanel.Setup, TutorialWindow.Setup).
-        List<Window> showing = new List<Window>(_showing);
-        _showing.Clear();
-        foreach (Window window in showing)
+        List<Window> toShow = new List<Window>(_toShow);
+        _toShow.Clear();
+        foreach (Window window in toShow)
         {
-            if (window != null && window.gameObject.activeSelf && !window.Released)
+            if (window != null && !window.Released && window.gameObject.activeSelf)
             {
                 window.OnShow();
             }
         }
+    }
 
+    [UsedImplicitly]
+    private void Update()
+    {
         if (_shownPopup != null && !IsGone(_shownPopup))
         {
             return;
@@ -111,7 +115,10 @@ public class WindowMgr : MonoBehaviour
         HideAllSubWindows();
         if (mainWindow != null)
         {
-            mainWindow.OnHide();
+            if (!_toShow.Remove(mainWindow))
+            {
+                mainWindow.OnHide();
+            }
             mainWindow.gameObject.SetActive(false);
         }
         if (recreate)
@@ -182,7 +189,10 @@ public class WindowMgr : MonoBehaviour
         }
 
         _currSubWindow = null;
-        curr.Window.OnHide();
+        if (!_toShow.Remove(curr.Window))
+        {
+            curr.Window.OnHide();
+        }
         curr.GameObject.SetActive(false);
         return true;
     }
@@ -244,7 +254,7 @@ public class WindowMgr : MonoBehaviour
     {
         HideAllSubWindows();
         Window mainWindow = GetMainWindow();
-        if (mainWindow != null)
+        if (mainWindow != null && !_toShow.Remove(mainWindow))
         {
             mainWindow.OnHide();
         }
@@ -307,7 +317,7 @@ public class WindowMgr : MonoBehaviour
         SetRenderCameras(go);
         if (window != null)
         {
-            _showing.Add(window);
+            _toShow.Add(window);
         }
     }
 
