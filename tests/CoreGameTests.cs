@@ -6,6 +6,7 @@ using Xunit;
 
 // The simulation core (issue 6): a game made from the XML config and a map description, run by the server's
 // processing through full day and night cycles, saved and loaded back.
+[Collection("Engine")]
 public class CoreGameTests
 {
 	private static Config LoadConfig()
