@@ -200,6 +200,15 @@ namespace LanleVoHost
 					Controls(window.transform, window.name, screen);
 				}
 			}
+			// The prompts the tutorial and the hints show over the world, and the tutorial's info at the top.
+			foreach (Type shown in new[] { typeof(HintPrompt), typeof(TutorialStaticInfoDisplay) })
+			{
+				foreach (MonoBehaviour prompt in UnityEngine.Object.FindObjectsOfType(shown))
+				{
+					screen.AppendLine("prompt " + prompt.name + " (" + shown.Name + ")");
+					Controls(prompt.transform, prompt.name, screen);
+				}
+			}
 			if (Globals.GameInstance != null && Globals.GameInstance.Game != null)
 			{
 				Game game = Globals.GameInstance.Game;

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Xml.Serialization;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -131,6 +132,7 @@ namespace LanleVoHost
 			connectionMgr.GameInstancePrefab = _gameInstance;
 			string config = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Config.xml"));
 			connectionMgr.TutorialBundle = new TutorialBundle { ConfigXmlFile = new TextAsset(config) };
+			TutorialParts(connectionMgr.TutorialBundle, _gameInstance.GetComponent<GameInstance>());
 
 			foreach (GameObject root in _roots)
 			{
@@ -273,6 +275,33 @@ namespace LanleVoHost
 				back.transform.localPosition = new Vector3(slot % 3 * 40f, -slot / 3 * 40f, 0f);
 				resources.GameObjectBacks.Add(back.AddComponent<PackedSprite>());
 			}
+		}
+
+		// The tutorial bundle's script (Data/TutorialBundle.xml, each event as its asset held it), and the prompts the tutorial
+		// and the hints show: the GameInstance's hint prompt prefab, whose back and close button the player clicks.
+		private static void TutorialParts(TutorialBundle bundle, GameInstance game)
+		{
+			Type[] entries = Array.FindAll(typeof(TutorialEntry).Assembly.GetTypes(), type => typeof(TutorialEntry).IsAssignableFrom(type) && !type.IsAbstract);
+			// Unity keeps an asset's fields, not its properties.
+			XmlAttributeOverrides fieldsOnly = new XmlAttributeOverrides();
+			HashSet<Type> done = new HashSet<Type>();
+			foreach (Type entry in entries)
+			{
+				for (Type type = entry; type != null && done.Add(type); type = type.BaseType)
+				{
+					foreach (PropertyInfo property in type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+						fieldsOnly.Add(type, property.Name, new XmlAttributes { XmlIgnore = true });
+				}
+			}
+			using (FileStream file = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Data", "TutorialBundle.xml")))
+				bundle.Events = (List<TutorialEvent>)new XmlSerializer(typeof(List<TutorialEvent>), fieldsOnly, entries, null, null).Deserialize(file);
+			foreach (string style in new[] { "standard", "ant" })
+			{
+				game.TutorialMgrPrefab.GetComponent<TutorialMgr>().HintPromptPrefabs.Add(new HintPromptPrefabEntry { Key = style, Prefab = game.HintPromptPrefab });
+				game.HintMgr.HintPromptPrefabs.Add(new HintPromptPrefabEntry { Key = style, Prefab = game.HintPromptPrefab });
+			}
+			Wire("Prefabs/HintPromptPrefab/Back", "OnClicked");
+			Wire("Prefabs/HintPromptPrefab/CloseButton", "OnCloseClicked");
 		}
 
 		// The object at the path from a scene root; a missing last part is made.
