@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using LanleVoHost;
 using PlayerIOClient;
@@ -15,14 +14,15 @@ using Xunit;
 using Assert = Xunit.Assert;
 
 // The game online as the client plays it: ConnectionMgr in the host's scene, through the PlayerIO client, against
-// the service stand-in on 127.0.0.1 (one for the class; each test signs up its own player).
+// the service stand-in on 127.0.0.1 (one for the class; each test signs up its own player). Its data is kept beside
+// the PlayerPrefs file, as HostTests keeps it, so the guest and login the client remembers are found again.
 [Collection("Engine")]
 public class OnlineTests : IClassFixture<OnlineTests.ServiceFixture>, IDisposable
 {
 	public class ServiceFixture : IDisposable
 	{
 		public readonly PlayerIOService.Service Service;
-		private readonly string data = Path.Combine(Path.GetTempPath(), "playerio-online-" + Guid.NewGuid().ToString("N"));
+		private readonly string data = Path.Combine(AppContext.BaseDirectory, "playerio-host-test");
 
 		public ServiceFixture()
 		{
@@ -31,7 +31,7 @@ public class OnlineTests : IClassFixture<OnlineTests.ServiceFixture>, IDisposabl
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
 			Directory.CreateDirectory(Path.Combine(data, "gamefs"));
-			File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "Config.xml"), Path.Combine(data, "gamefs", "Config.xml"));
+			File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "Config.xml"), Path.Combine(data, "gamefs", "Config.xml"), true);
 			Service = new PlayerIOService.Service(port, data);
 			new Thread(Service.Run) { IsBackground = true }.Start();
 		}
@@ -39,15 +39,7 @@ public class OnlineTests : IClassFixture<OnlineTests.ServiceFixture>, IDisposabl
 		public void Dispose()
 		{
 			Service.Dispose();
-			Directory.Delete(data, true);
 		}
-	}
-
-	// The tests' PlayerPrefs start empty, not from the file a run before left.
-	[ModuleInitializer]
-	internal static void FreshPlayerPrefs()
-	{
-		Environment.SetEnvironmentVariable("LANLEVO_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "lanlevo-prefs-" + Guid.NewGuid().ToString("N") + ".json"));
 	}
 
 	private readonly PlayerIOService.Service service;
@@ -62,9 +54,12 @@ public class OnlineTests : IClassFixture<OnlineTests.ServiceFixture>, IDisposabl
 		RunFramesUntil(() => Globals.ConnectionMgr.PlayerDescription != null);
 	}
 
+	// The client goes back to its guest, as logging out does, so that the next start is a guest's again.
 	public void Dispose()
 	{
+		string[] guest = Await(completed => Globals.ConnectionMgr.BecomeGuest(completed));
 		SceneBuilder.Quit();
+		Assert.Equal("True", guest[0]);
 	}
 
 	private static void RunFramesUntil(Func<bool> done)
@@ -109,6 +104,7 @@ public class OnlineTests : IClassFixture<OnlineTests.ServiceFixture>, IDisposabl
 	[Fact]
 	public void StaleSaveIsMadeAgain()
 	{
+		Register();
 		PrinceDescription prince = Globals.ConnectionMgr.PlayerDescription.PrinceDescriptions[0];
 		string[] first = null, second = null;
 		Globals.ConnectionMgr.RequestInventoryChange(prince.PrinceID, new List<InventoryItem> { new InventoryItem("wo_spirit_key") }, new List<string>(), (s, m) => first = new[] { s.ToString(), m });
