@@ -49,12 +49,16 @@ public class LanleVoGameServer : ServerMessageDaemon
     public bool GameHasClosed { get; private set; }
     public Random Random { get; private set; }
 
-    public static Game CreateGame(Config config, GameDescription gameDescription, MapDesc mapDesc, ErrorLog errorLog)
+    public static Game CreateGame(Config config, GameDescription gameDescription, ErrorLog errorLog)
     {
         // A new world starts now, under the rules of the config it is made with.
         gameDescription.SetStartTime();
         gameDescription.SetRulesVersion(config.RulesVersion);
-        return new Game(GameUseFlags.IsServer, gameDescription, config, mapDesc, errorLog);
+        // Its map takes the map editor's defaults, and from the map's listing whether it shows hints.
+        DatabaseObject mapObj = new DatabaseObject();
+        new MapDesc(gameDescription.MapShortDesc.Key, MapSize.Small, false, "default").SaveToDB(mapObj);
+        mapObj.Set("ShowHints", gameDescription.MapShortDesc.ShowHints);
+        return new Game(GameUseFlags.IsServer, gameDescription, config, new MapDesc(mapObj), errorLog);
     }
 
     /// <summary> Loads a game saved by Save: the save version, the config, then the game. </summary>

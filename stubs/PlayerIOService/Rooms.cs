@@ -219,7 +219,7 @@ namespace PlayerIOService
 			}
 		}
 
-		// The world as it was saved, else a new one from its description (a new map takes the map editor's defaults).
+		// The world as it was saved, else a new one from its description.
 		private Game LoadGame(string gameID)
 		{
 			DatabaseObject save;
@@ -234,8 +234,7 @@ namespace PlayerIOService
 			if (description == null)
 				throw new PlayerIOError(ErrorCode.UnknownRoom, "No world " + gameID);
 			GameDescription gameDesc = new GameDescription(description, Config.MapDescMgr);
-			MapDesc mapDesc = new MapDesc(gameDesc.MapShortDesc.Key, MapSize.Small, false, "default");
-			return LanleVoGameServer.CreateGame(Config, gameDesc, mapDesc, null);
+			return LanleVoGameServer.CreateGame(Config, gameDesc, null);
 		}
 
 		private void SaveGame(Room room)

@@ -49,10 +49,8 @@ public class ConnectionStandalone : MonoBehaviour
         }
         else
         {
-            // A new map description takes the map editor's defaults.
-            MapDesc mapDesc = new MapDesc(mapShortDesc.Key, MapSize.Small, false, "default");
             GameDescription gameDesc = new GameDescription(Guid.NewGuid().ToString(), playerDesc.PopulationSegment, mapShortDesc, seed);
-            game = LanleVoGameServer.CreateGame(Globals.ConnectionMgr.LibraryConfig, gameDesc, mapDesc, null);
+            game = LanleVoGameServer.CreateGame(Globals.ConnectionMgr.LibraryConfig, gameDesc, null);
         }
 
         _toClient.Clear();

@@ -40,6 +40,7 @@ namespace LanleVo.Simulation
                 obj.Set("MapState", MapState.Live.ToString());
                 obj.Set("DisplayName", HelperFunctions.GetStringValueInElement(mapXml, "DisplayName", "Unknown Display Name", configSet));
                 obj.Set("Level", HelperFunctions.GetIntValueInElement(mapXml, "Level", 0, configSet));
+                obj.Set("ShowHints", HelperFunctions.GetBoolValueInElement(mapXml, "ShowHints", false, configSet));
                 // Its players are those of the map the editor makes by default, as worlds are made from it.
                 DatabaseArray playerCreationTypes = new DatabaseArray();
                 foreach (MapShortDesc.PlayerCreationType type in new MapShortDesc(new MapDesc(obj.GetString("Key"), MapSize.Small, false, "default")).PlayerCreationTypes)

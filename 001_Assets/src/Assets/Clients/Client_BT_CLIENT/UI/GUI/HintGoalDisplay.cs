@@ -27,7 +27,7 @@ public class HintGoalDisplay : MonoBehaviour
 	private DateTime _nextBounceTime = DateTime.MaxValue;
 	private List<EZAnimation> _runningAnims = new List<EZAnimation>();
 
-	void Start()
+	void Awake()
 	{
         this.HintButton.AddInputDelegate( OnHintButton );
 		this.GoalText.gameObject.SetActive( false );
