@@ -67,7 +67,8 @@ namespace UnityEngine
 			DestroyQueued();
 		}
 
-		// Ends the game: OnApplicationQuit to the scripts of active objects, then the scene is unloaded (every object destroyed).
+		// Ends the game: OnApplicationQuit to the scripts of active objects, then the scene is unloaded: as in Unity, every
+		// script is disabled (OnDisable) before any is destroyed (OnDestroy), so none finds another's object gone.
 		public static void Quit()
 		{
 			foreach (Behaviour behaviour in _behaviours.ToArray())
@@ -75,6 +76,8 @@ namespace UnityEngine
 				if (!behaviour._destroyed && behaviour._gameObject.activeInHierarchy)
 					Call(behaviour, "OnApplicationQuit");
 			}
+			foreach (Behaviour behaviour in _behaviours.ToArray())
+				behaviour.Deactivate();
 			foreach (GameObject go in Objects.ToArray())
 			{
 				if (go.transform.parent is null)
