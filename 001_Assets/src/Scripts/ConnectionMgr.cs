@@ -877,21 +877,23 @@ public class ConnectionMgr : MonoBehaviour
         error => done(null, JoinGameResult.Unknown, error.Message));
     }
 
-    // Asks the game's server for the game; it comes as GAMEINIT, and the new GameInstance gets it.
+    // Asks the game's server for the game; it comes as GAMEINIT, and a new GameInstance is made for it.
     private void RequestGameInit(Connection connection, PrinceDescription prince, bool newJoin, Action<Connection, JoinGameResult, string> completed)
     {
-        GameInstance gameInstance = CreateGameInstance();
+        bool answered = false;
         GameInstanceMessageHandler handler = new GameInstanceMessageHandler(connection);
 
         handler.BeginConnectionHandshake(message =>
         {
-            if (gameInstance == null)
+            if (answered)
             {
                 return;
             }
 
             if (message.Type == "GAMEINIT")
             {
+                answered = true;
+                GameInstance gameInstance = CreateGameInstance();
                 SMRGameInit gameInit = new SMRGameInit();
                 gameInit.process(message, gameInstance);
 
@@ -906,19 +908,17 @@ public class ConnectionMgr : MonoBehaviour
                 {
                     PlayerDescription.GameStarted();
                 }
-                gameInstance = null;
                 completed(connection, JoinGameResult.Success, string.Empty);
             }
             else if (message.Type == "GAMEINITFAILED" || message.Type == "JOINFAILED")
             {
+                answered = true;
                 ServerMessageReceive failed = ServerMsgReceiveFactory.CreateServerMessage(message);
-                failed.process(message, gameInstance);
+                failed.process(message, null);
                 JoinGameResult result = failed is SMRGameInitFailed ? ((SMRGameInitFailed)failed).Result : ((SMRJoinFailed)failed).Result;
                 string reason = failed is SMRGameInitFailed ? ((SMRGameInitFailed)failed).Reason : result.ToString();
 
                 connection.Disconnect();
-                Destroy(gameInstance.gameObject);
-                gameInstance = null;
                 completed(null, result, reason);
             }
         });
