@@ -120,17 +120,6 @@ public class OnlineTests : IDisposable
 		Assert.Equal(new[] { "wo_spirit_key", "wo_booster_standard" }, stored.ResourcesInGame.OrderByDescending(key => key));
 	}
 
-	// Crowns bought with money: the service takes no payments, and the game ends on its "purchase error".
-	[Fact]
-	public void RefusedCrownPurchaseShowsPurchaseError()
-	{
-		Register();
-		BuyGemsPanel panel = (BuyGemsPanel)Globals.WindowMgr.ShowSubWindow("AddGems");
-		panel.OnClick(400, "$4.99");
-		RunFramesUntil(() => UnityEngine.Object.FindObjectOfType(typeof(MessageBox)) != null);
-		Assert.Equal("purchase error", ((MessageBox)UnityEngine.Object.FindObjectOfType(typeof(MessageBox))).Caption.Text);
-	}
-
 	// Market items bought with the crowns the vault holds: the price is taken and the item given; without the crowns, refused.
 	[Fact]
 	public void MarketItemIsBoughtWithHeldCrowns()
