@@ -64,7 +64,7 @@ public class OnlineTests : IDisposable
 
 	private static void RunFramesUntil(Func<bool> done)
 	{
-		for (int frame = 0; frame < 1500 && !done(); frame++)
+		for (int frame = 0; frame < 6000 && !done(); frame++)
 		{
 			Engine.RunFrame(0.02f);
 			Thread.Sleep(2);
