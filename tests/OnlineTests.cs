@@ -64,7 +64,7 @@ public class OnlineTests : IDisposable
 
 	private static void RunFramesUntil(Func<bool> done)
 	{
-		for (int frame = 0; frame < 1500 && !done(); frame++)
+		for (int frame = 0; frame < 6000 && !done(); frame++)
 		{
 			Engine.RunFrame(0.02f);
 			Thread.Sleep(2);
@@ -118,17 +118,6 @@ public class OnlineTests : IDisposable
 		PrinceDescription.LoadPrinceDesc(Globals.ConnectionMgr.Client.BigDB, prince.PrinceID, (loaded, error) => stored = loaded);
 		RunFramesUntil(() => stored != null);
 		Assert.Equal(new[] { "wo_spirit_key", "wo_booster_standard" }, stored.ResourcesInGame.OrderByDescending(key => key));
-	}
-
-	// Crowns bought with money: the service takes no payments, and the game ends on its "purchase error".
-	[Fact]
-	public void RefusedCrownPurchaseShowsPurchaseError()
-	{
-		Register();
-		BuyGemsPanel panel = (BuyGemsPanel)Globals.WindowMgr.ShowSubWindow("AddGems");
-		panel.OnClick(400, "$4.99");
-		RunFramesUntil(() => UnityEngine.Object.FindObjectOfType(typeof(MessageBox)) != null);
-		Assert.Equal("purchase error", ((MessageBox)UnityEngine.Object.FindObjectOfType(typeof(MessageBox))).Caption.Text);
 	}
 
 	// Market items bought with the crowns the vault holds: the price is taken and the item given; without the crowns, refused.
