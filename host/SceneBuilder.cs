@@ -45,6 +45,17 @@ namespace LanleVoHost
 			{ "Globals/NavPanel/NavPanelTab/Options", "OnOptionsClicked" },
 		};
 
+		// The in-world screens' controls (court, vault, store, chat, report, achievements, options, help), wired as above.
+		private static readonly string[,] ScreensWiring =
+		{
+			{ "Globals/NavPanel/NavPanelTab/Chart", "OnChartClicked" }, { "Globals/NavPanel/NavPanelTab/Chat", "OnChatClicked" },
+			{ "Globals/NavPanel/NavPanelTab/Help", "OnHelpClicked" }, { "Globals/NavPanel/NavPanelTab/Home", "OnHomeClicked" },
+			{ "Globals/NavPanel/AchievementsButton", "OnAchievementsButtonClicked" }, { "Prefabs/Game/StoreButton", "ToggleStore" },
+			{ "Prefabs/Game/RecipediaButton", "ToggleRecipedia" }, { "Prefabs/Game/VaultButton", "ToggleVault" },
+			{ "Prefabs/Achievements/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/Store/DoneButton", "OnDoneButtonClicked" },
+			{ "Prefabs/RoyalReport/HideButton", "OnHideClicked" },
+		};
+
 		// The texts the scene gave controls that the scripts read back as their defaults (the forms' warnings).
 		private static readonly string[,] Texts =
 		{
@@ -172,6 +183,8 @@ namespace LanleVoHost
 			windowMgr.WindowTemplates.Find(window => window.name == "Register").GetComponent<RegistrationPanel>().MinPasswordLength = 6;
 			for (int i = 0; i < Wiring.GetLength(0); i++)
 				Wire(Wiring[i, 0], Wiring[i, 1]);
+			for (int i = 0; i < ScreensWiring.GetLength(0); i++)
+				Wire(ScreensWiring[i, 0], ScreensWiring[i, 1]);
 			for (int i = 0; i < Texts.GetLength(0); i++)
 				Find(Texts[i, 0]).GetComponent<SpriteText>().Text = Texts[i, 1];
 			foreach (GameObject root in _roots)

@@ -1,0 +1,80 @@
+using System;
+using LanleVoHost;
+using UnityEngine;
+
+namespace LanleVo.Tests
+{
+	using Xunit;
+	using Assert = Xunit.Assert;
+
+	// The in-world screens as the player reaches them: a Standalone world launched from the main menu, then the
+	// Game window's and the nav panel's controls pressed by their paths.
+	[Collection("Engine")]
+	public class ScreensTests : IDisposable
+	{
+		public ScreensTests(OnlineTests.ServiceFixture fixture)
+		{
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
+		}
+
+		public void Dispose()
+		{
+			SceneBuilder.Quit();
+		}
+
+		private static void StartWorld(bool standalone = true)
+		{
+			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
+			Program.Start(standalone);
+			Until("Name: Prince ");
+			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+			Until("window Game (GameUI)");
+		}
+
+		// Runs frames until the screen shows the text.
+		private static void Until(string text)
+		{
+			for (int frame = 0; frame < 600 && !Program.Screen().Contains(text); frame++)
+				Program.Frames(1);
+			Assert.Contains(text, Program.Screen());
+		}
+
+		private static void Do(params string[] commands)
+		{
+			foreach (string command in commands)
+				Assert.True(Program.Run(command));
+		}
+
+		[Fact]
+		public void OptionsTabTurnsSoundOffInAWorld()
+		{
+			StartWorld();
+			Do("press Globals/NavPanel/NavPanelTab/Options");
+			Until("text OptionsWin/SoundText: Sound: On");
+			Do("press OptionsWin/SoundCheckbox", "frames 2");
+			Assert.Contains("text OptionsWin/SoundText: Sound: Off", Program.Screen());
+			Do("press OptionsWin/OKButton", "frames 2");
+			Assert.DoesNotContain("window OptionsWin", Program.Screen());
+		}
+
+		[Fact]
+		public void AchievementsOpenAndClose()
+		{
+			StartWorld();
+			Do("press Globals/NavPanel/AchievementsButton");
+			Until("window Achievements (AchievementPanel)");
+			Do("press Achievements/DoneButton", "frames 2");
+			Assert.DoesNotContain("window Achievements", Program.Screen());
+		}
+
+		[Fact]
+		public void StoreOpensFromTheGameWindowAndCloses()
+		{
+			StartWorld();
+			Do("press Game/StoreButton");
+			Until("window Store (Store)");
+			Do("press Store/DoneButton", "frames 2");
+			Assert.DoesNotContain("window Store", Program.Screen());
+		}
+	}
+}
