@@ -76,5 +76,16 @@ namespace LanleVo.Tests
 			Do("press Store/DoneButton", "frames 2");
 			Assert.DoesNotContain("window Store", Program.Screen());
 		}
+
+		[Fact]
+		public void ChartTabShowsTheRoyalReportOfThePrince()
+		{
+			StartWorld();
+			Do("press Globals/NavPanel/NavPanelTab/Chart");
+			Until("text RoyalReport/PrinceLevelBar/Text: 0 of 100 xp");
+			Assert.Contains("text RoyalReport/PrinceLevel: Level 1", Program.Screen());
+			Do("press RoyalReport/HideButton", "frames 2");
+			Assert.DoesNotContain("window RoyalReport", Program.Screen());
+		}
 	}
 }
