@@ -53,7 +53,9 @@ namespace LanleVoHost
 			{ "Globals/NavPanel/AchievementsButton", "OnAchievementsButtonClicked" }, { "Prefabs/Game/StoreButton", "ToggleStore" },
 			{ "Prefabs/Game/RecipediaButton", "ToggleRecipedia" }, { "Prefabs/Game/VaultButton", "ToggleVault" },
 			{ "Prefabs/Achievements/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/Store/DoneButton", "OnDoneButtonClicked" },
-			{ "Prefabs/RoyalReport/HideButton", "OnHideClicked" },
+			{ "Prefabs/RoyalReport/HideButton", "OnHideClicked" }, { "Prefabs/Court/CraftersButton", "OnCraftersButtonClicked" },
+			{ "Prefabs/Court/UpgradesButton", "OnUpgradesButtonClicked" }, { "Prefabs/Court/PrinceStatusButton", "OnVaultButtonClicked" },
+			{ "Prefabs/Court/HideButton", "OnHideButtonClicked" },
 		};
 
 		// The texts the scene gave controls that the scripts read back as their defaults (the forms' warnings).
@@ -134,6 +136,9 @@ namespace LanleVoHost
 				windowMgr.WindowTemplates.Add(window);
 			}
 			GameObject gameUI = windowMgr.WindowTemplates.Find(window => window.name == "Game");
+			Court court = windowMgr.WindowTemplates.Find(window => window.name == "Court").GetComponent<Court>();
+			foreach (Type menu in new[] { typeof(CourtWindowLayout), typeof(StatusMenu), typeof(CrafterMenu), typeof(FilteredCrafterMenu), typeof(DetailedCrafterMenu), typeof(UpgradeMenu), typeof(VaultContainer) })
+				court.gameObject.AddComponent(menu);
 			gameUI.tag = "GameUI";
 			GameObject mapEditorDisplay = Root("MapEditorDisplay");
 			mapEditorDisplay.tag = "MapEditorDisplay";
@@ -149,6 +154,7 @@ namespace LanleVoHost
 					Placeholders(component, 0);
 			}
 			gameUI.GetComponent<GameUI>().ResourcePanel.gameObject.tag = "ResourcesPanel";
+			CourtParts(court, goods);
 			GameParts(_gameInstance.GetComponent<GameInstance>(), gameUI.GetComponent<GameUI>().ResourcePanel);
 			_gameInstance.GetComponent<GameInstance>().MainGameCamera.gameObject.AddComponent<Camera>();
 			// The news panel's list entries: a text in a list item.
@@ -285,6 +291,31 @@ namespace LanleVoHost
 				GameObject back = Child(resources.gameObject, "Back" + slot);
 				back.transform.localPosition = new Vector3(slot % 3 * 40f, -slot / 3 * 40f, 0f);
 				resources.GameObjectBacks.Add(back.AddComponent<PackedSprite>());
+			}
+		}
+
+		// The court's menus sit on the Court window itself, where it finds them (Court.Awake); each menu's list entry
+		// carries its entry script in a list item.
+		private static void CourtParts(Court court, GoodsPrefabContainer goods)
+		{
+			court.GetComponent<CourtWindowLayout>().GameGuiSkin = new GUISkin();
+			// Art the build does not have: every good is drawn by the blank prefab kept for goods without their own ("multi").
+			GameObject good = Prefab("GoodPrefab", typeof(GoodIconSprite), typeof(GoodProxy), typeof(GoodRender));
+			good.AddComponent<MeshRenderer>().material = new Material("GoodPrefab");
+			GoodRender render = good.GetComponent<GoodRender>();
+			render.GoodSprite = good.GetComponent<GoodIconSprite>();
+			render.GoodProxy = good.GetComponent<GoodProxy>();
+			render.SpriteMaterial = new Material("GoodPrefab");
+			render.SpriteContainerPrefab = Prefab("SpriteContainerPrefab", typeof(PackedSprite));
+			goods.PrefabEntries.Add(new GoodsPrefabEntry { Key = "multi", Prefab = good, IconPrefab = good });
+			foreach (RecipeScrollListMenu menu in court.gameObject.GetComponents<RecipeScrollListMenu>())
+			{
+				menu.EntryPrefab.AddComponent<UIListItemContainer>();
+				Component entry = menu.EntryPrefab.AddComponent(menu is UpgradeMenu ? typeof(UpgradeEntry) : typeof(CrafterEntry));
+				Placeholders(entry, 1);
+				BTButton button = entry is UpgradeEntry ? ((UpgradeEntry)entry).TrainButton : ((CrafterEntry)entry).SetRecipeButton;
+				button.scriptWithMethodToInvoke = (MonoBehaviour)entry;
+				button.methodToInvoke = entry is UpgradeEntry ? "OnTrainButtonClicked" : "OnSetRecipeButtonClicked";
 			}
 		}
 

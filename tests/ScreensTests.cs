@@ -87,5 +87,17 @@ namespace LanleVo.Tests
 			Do("press RoyalReport/HideButton", "frames 2");
 			Assert.DoesNotContain("window RoyalReport", Program.Screen());
 		}
+
+		[Fact]
+		public void CourtListsThePrincesRecipesWithTheirCrafters()
+		{
+			StartWorld();
+			Do("press Game/RecipediaButton");
+			Until("text Court/ScrollList/EntryPrefab(Clone)/DescLabel: Berry Juice (Level 0)");
+			Assert.Contains("text Court/Title: Prince Standalone's Court", Program.Screen());
+			Assert.Contains("text Court/ScrollList/EntryPrefab(Clone)/GoldValueLabel: 30 gold", Program.Screen());
+			Do("press Court/HideButton", "frames 2");
+			Assert.DoesNotContain("window Court", Program.Screen());
+		}
 	}
 }
