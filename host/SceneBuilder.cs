@@ -317,6 +317,12 @@ namespace LanleVoHost
 				button.scriptWithMethodToInvoke = (MonoBehaviour)entry;
 				button.methodToInvoke = entry is UpgradeEntry ? "OnTrainButtonClicked" : "OnSetRecipeButtonClicked";
 			}
+			// The vault's rows: a list item of three slots.
+			VaultScrollList vaultList = court.GetComponent<VaultContainer>().VaultPrefab.gameObject.AddComponent<VaultScrollList>();
+			Placeholders(vaultList, 1);
+			vaultList.EntryPrefab.AddComponent<UIListItemContainer>();
+			for (int slot = 0; slot < 3; slot++)
+				Placeholders(Child(vaultList.EntryPrefab, "Slot" + slot).AddComponent<InventorySlot>(), 2);
 		}
 
 		// The object at the path from a scene root; a missing last part is made.
