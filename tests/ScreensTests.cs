@@ -24,6 +24,8 @@ namespace LanleVo.Tests
 
 		private static void StartWorld(bool standalone = true)
 		{
+			// A test before may have left its objects in the engine (StandaloneTests runs the game without the scene).
+			SceneBuilder.Quit();
 			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
 			Program.Start(standalone);
 			Until("Name: Prince ");
@@ -36,7 +38,7 @@ namespace LanleVo.Tests
 		{
 			for (int frame = 0; frame < 600 && !Program.Screen().Contains(text); frame++)
 				Program.Frames(1);
-			Assert.Contains(text, Program.Screen());
+			Assert.True(Program.Screen().Contains(text), Program.Screen());
 		}
 
 		private static void Do(params string[] commands)
