@@ -46,6 +46,19 @@ namespace LanleVoHost
 			{ "Globals/NavPanel/NavPanelTab/Options", "OnOptionsClicked" },
 		};
 
+		// The in-world screens' controls (court, vault, store, chat, report, achievements, options, help), wired as above.
+		private static readonly string[,] ScreensWiring =
+		{
+			{ "Globals/NavPanel/NavPanelTab/Chart", "OnChartClicked" }, { "Globals/NavPanel/NavPanelTab/Chat", "OnChatClicked" },
+			{ "Globals/NavPanel/NavPanelTab/Help", "OnHelpClicked" }, { "Globals/NavPanel/NavPanelTab/Home", "OnHomeClicked" },
+			{ "Globals/NavPanel/AchievementsButton", "OnAchievementsButtonClicked" }, { "Prefabs/Game/StoreButton", "ToggleStore" },
+			{ "Prefabs/Game/RecipediaButton", "ToggleRecipedia" }, { "Prefabs/Game/VaultButton", "ToggleVault" },
+			{ "Prefabs/Achievements/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/Store/DoneButton", "OnDoneButtonClicked" },
+			{ "Prefabs/RoyalReport/HideButton", "OnHideClicked" }, { "Prefabs/Court/CraftersButton", "OnCraftersButtonClicked" },
+			{ "Prefabs/Court/UpgradesButton", "OnUpgradesButtonClicked" }, { "Prefabs/Court/PrinceStatusButton", "OnVaultButtonClicked" },
+			{ "Prefabs/Court/HideButton", "OnHideButtonClicked" },
+		};
+
 		// The texts the scene gave controls that the scripts read back as their defaults (the forms' warnings).
 		private static readonly string[,] Texts =
 		{
@@ -124,6 +137,9 @@ namespace LanleVoHost
 				windowMgr.WindowTemplates.Add(window);
 			}
 			GameObject gameUI = windowMgr.WindowTemplates.Find(window => window.name == "Game");
+			Court court = windowMgr.WindowTemplates.Find(window => window.name == "Court").GetComponent<Court>();
+			foreach (Type menu in new[] { typeof(CourtWindowLayout), typeof(StatusMenu), typeof(CrafterMenu), typeof(FilteredCrafterMenu), typeof(DetailedCrafterMenu), typeof(UpgradeMenu), typeof(VaultContainer) })
+				court.gameObject.AddComponent(menu);
 			gameUI.tag = "GameUI";
 			GameObject mapEditorDisplay = Root("MapEditorDisplay");
 			mapEditorDisplay.tag = "MapEditorDisplay";
@@ -140,6 +156,7 @@ namespace LanleVoHost
 					Placeholders(component, 0);
 			}
 			gameUI.GetComponent<GameUI>().ResourcePanel.gameObject.tag = "ResourcesPanel";
+			CourtParts(court, goods);
 			GameParts(_gameInstance.GetComponent<GameInstance>(), gameUI.GetComponent<GameUI>().ResourcePanel);
 			_gameInstance.GetComponent<GameInstance>().MainGameCamera.gameObject.AddComponent<Camera>();
 			// The news panel's list entries: a text in a list item.
@@ -174,6 +191,8 @@ namespace LanleVoHost
 			windowMgr.WindowTemplates.Find(window => window.name == "Register").GetComponent<RegistrationPanel>().MinPasswordLength = 6;
 			for (int i = 0; i < Wiring.GetLength(0); i++)
 				Wire(Wiring[i, 0], Wiring[i, 1]);
+			for (int i = 0; i < ScreensWiring.GetLength(0); i++)
+				Wire(ScreensWiring[i, 0], ScreensWiring[i, 1]);
 			for (int i = 0; i < Texts.GetLength(0); i++)
 				Find(Texts[i, 0]).GetComponent<SpriteText>().Text = Texts[i, 1];
 			foreach (GameObject root in _roots)
@@ -275,6 +294,37 @@ namespace LanleVoHost
 				back.transform.localPosition = new Vector3(slot % 3 * 40f, -slot / 3 * 40f, 0f);
 				resources.GameObjectBacks.Add(back.AddComponent<PackedSprite>());
 			}
+		}
+
+		// The court's menus sit on the Court window itself, where it finds them (Court.Awake); each menu's list entry
+		// carries its entry script in a list item.
+		private static void CourtParts(Court court, GoodsPrefabContainer goods)
+		{
+			court.GetComponent<CourtWindowLayout>().GameGuiSkin = new GUISkin();
+			// Art the build does not have: every good is drawn by the blank prefab kept for goods without their own ("multi").
+			GameObject good = Prefab("GoodPrefab", typeof(GoodIconSprite), typeof(GoodProxy), typeof(GoodRender));
+			good.AddComponent<MeshRenderer>().material = new Material("GoodPrefab");
+			GoodRender render = good.GetComponent<GoodRender>();
+			render.GoodSprite = good.GetComponent<GoodIconSprite>();
+			render.GoodProxy = good.GetComponent<GoodProxy>();
+			render.SpriteMaterial = new Material("GoodPrefab");
+			render.SpriteContainerPrefab = Prefab("SpriteContainerPrefab", typeof(PackedSprite));
+			goods.PrefabEntries.Add(new GoodsPrefabEntry { Key = "multi", Prefab = good, IconPrefab = good });
+			foreach (RecipeScrollListMenu menu in court.gameObject.GetComponents<RecipeScrollListMenu>())
+			{
+				menu.EntryPrefab.AddComponent<UIListItemContainer>();
+				Component entry = menu.EntryPrefab.AddComponent(menu is UpgradeMenu ? typeof(UpgradeEntry) : typeof(CrafterEntry));
+				Placeholders(entry, 1);
+				BTButton button = entry is UpgradeEntry ? ((UpgradeEntry)entry).TrainButton : ((CrafterEntry)entry).SetRecipeButton;
+				button.scriptWithMethodToInvoke = (MonoBehaviour)entry;
+				button.methodToInvoke = entry is UpgradeEntry ? "OnTrainButtonClicked" : "OnSetRecipeButtonClicked";
+			}
+			// The vault's rows: a list item of three slots.
+			VaultScrollList vaultList = court.GetComponent<VaultContainer>().VaultPrefab.gameObject.AddComponent<VaultScrollList>();
+			Placeholders(vaultList, 1);
+			vaultList.EntryPrefab.AddComponent<UIListItemContainer>();
+			for (int slot = 0; slot < 3; slot++)
+				Placeholders(Child(vaultList.EntryPrefab, "Slot" + slot).AddComponent<InventorySlot>(), 2);
 		}
 
 		// The tutorial bundle's script (Data/TutorialBundle.xml, each event as its asset held it), and the prompts the tutorial
