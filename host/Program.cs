@@ -231,7 +231,11 @@ namespace LanleVoHost
 				else if (control is UITextField)
 					screen.AppendLine("  field " + path + ": " + control.Text);
 				else if (control is UIStateToggleBtn)
-					screen.AppendLine("  toggle " + path + ": " + control.Text + " [state " + ((UIStateToggleBtn)control).StateNum + "]");
+				{
+					// A book of the vault shows the item it holds as an icon: its key stands for it.
+					LibraryBook book = control.GetComponent<LibraryBook>();
+					screen.AppendLine("  toggle " + path + ": " + (book != null ? book.ItemType : control.Text) + " [state " + ((UIStateToggleBtn)control).StateNum + "]");
+				}
 				else if (control is UIRadioBtn)
 				{
 					// A button of the resources panel shows the world object it places as an icon: its key stands for it.

@@ -157,6 +157,7 @@ namespace LanleVoHost
 			}
 			gameUI.GetComponent<GameUI>().ResourcePanel.gameObject.tag = "ResourcesPanel";
 			CourtParts(court, goods);
+			VaultParts(court.GetComponent<VaultContainer>().VaultPrefab);
 			GameParts(_gameInstance.GetComponent<GameInstance>(), gameUI.GetComponent<GameUI>().ResourcePanel);
 			_gameInstance.GetComponent<GameInstance>().MainGameCamera.gameObject.AddComponent<Camera>();
 			// The news panel's list entries: a text in a list item.
@@ -230,7 +231,7 @@ namespace LanleVoHost
 				bool isComponent = typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(MonoBehaviour);
 				if (!(isComponent || type == typeof(GameObject)) || (Object)field.GetValue(component) != null)
 					continue;
-				Component manager = isComponent ? Manager(type) : null;
+				Component manager = isComponent && type != typeof(Transform) ? Manager(type) : null;
 				if (manager != null)
 				{
 					field.SetValue(component, manager);
@@ -325,6 +326,32 @@ namespace LanleVoHost
 			vaultList.EntryPrefab.AddComponent<UIListItemContainer>();
 			for (int slot = 0; slot < 3; slot++)
 				Placeholders(Child(vaultList.EntryPrefab, "Slot" + slot).AddComponent<InventorySlot>(), 2);
+		}
+
+		// The vault's panels hand clicks to the vault; each slot row numbers its slots; the prince's panel has a back for
+		// each of its slots (its basic plans, then those it may choose); the books both panels show are one prototype.
+		private static void VaultParts(Vault vault)
+		{
+			GameObject book = Prefab("BookPrototype", typeof(LibraryBook), typeof(UIStateToggleBtn));
+			book.GetComponent<LibraryBook>().Button = book.GetComponent<UIStateToggleBtn>();
+			Placeholders(book.GetComponent<LibraryBook>(), 1);
+			Placeholders(book.GetComponent<UIStateToggleBtn>(), 1);
+			vault.VaultInventoryPanel.InventoryMgr = vault;
+			vault.VaultInventoryPanel.BookPrototype = book;
+			vault.VaultInventoryPanel.BuySlotButtonPrototype = Prefab<UIButton>("BuySlotButtonPrototype");
+			vault.PrinceInventory.InventoryMgr = vault;
+			vault.PrinceInventory.BookPrototype = book;
+			for (int slot = 0; slot < 18; slot++)
+			{
+				GameObject back = Child(vault.PrinceInventory.gameObject, "Back" + slot);
+				back.transform.localPosition = new Vector3(slot % 6 * 40f, -slot / 6 * 40f, 0f);
+				vault.PrinceInventory.GameObjectBacks.Add(back.AddComponent<PackedSprite>());
+			}
+			VaultScrollList vaultList = vault.GetComponent<VaultScrollList>();
+			for (int slot = 0; slot < 3; slot++)
+				vaultList.EntryPrefab.transform.Find("Slot" + slot).GetComponent<InventorySlot>().Column = slot;
+			Wire("Prefabs/VaultPrefab/ActionButton", "OnCommitVault");
+			Wire("Prefabs/VaultPrefab/PrinceInventory/BuySlotButton", "OnInventoryPurchasedButtonClicked");
 		}
 
 		// The tutorial bundle's script (Data/TutorialBundle.xml, each event as its asset held it), and the prompts the tutorial

@@ -101,5 +101,17 @@ namespace LanleVo.Tests
 			Do("press Court/HideButton", "frames 2");
 			Assert.DoesNotContain("window Court", Program.Screen());
 		}
+
+		[Fact]
+		public void VaultTabShowsThePrincesPlansAndSendsAGuestToRegisterForASlot()
+		{
+			StartWorld();
+			Do("press Game/VaultButton");
+			Until("toggle Court/UiParent/VaultPrefab(Clone)/PrinceInventory/Back2/BookPrototype(Clone): wo_blank_recipe_altar");
+			Assert.Contains("text Court/UiParent/VaultPrefab(Clone)/PlayerName: Standalone", Program.Screen());
+			Assert.Contains("button Court/UiParent/VaultPrefab(Clone)/ActionButton: Ship to World", Program.Screen());
+			Do("press Court/UiParent/VaultPrefab(Clone)/PrinceInventory/BuySlotButton");
+			Until("text Register/Subtitle: to buy additional inventory space");
+		}
 	}
 }
