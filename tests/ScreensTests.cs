@@ -113,5 +113,23 @@ namespace LanleVo.Tests
 			Do("press Court/UiParent/VaultPrefab(Clone)/PrinceInventory/BuySlotButton");
 			Until("text Register/Subtitle: to buy additional inventory space");
 		}
+
+		// Nothing in the game marks a prince's vault as overflowing (PrinceDescription.SetVaultOverflow has no caller); the
+		// court's own switch stands for it, as its comment says.
+		[Fact]
+		public void ForcedVaultOverflowHoldsTheCourtOpenAfterTheIntro()
+		{
+			Court.FORCE_OVERFLOW_UI = true;
+			try
+			{
+				StartWorld();
+				Until("text Court/InventoryOverflowDirections: Train, ship items, or buy slots to free space before you play");
+				Assert.Contains("text Court/MiddleButtonSpriteText: Sell / Discard Items", Program.Screen());
+			}
+			finally
+			{
+				Court.FORCE_OVERFLOW_UI = false;
+			}
+		}
 	}
 }
