@@ -50,7 +50,7 @@ namespace LanleVoHost
 				}
 				catch (Exception e)
 				{
-					Console.WriteLine("command failed: " + line + ": " + e.Message);
+					Console.WriteLine("command failed: " + line + ": " + (e.InnerException ?? e).Message);
 				}
 			}
 			SceneBuilder.Quit();
@@ -94,22 +94,31 @@ namespace LanleVoHost
 					Frames(1);
 					break;
 				case "key":
-					KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), rest);
-					Input.SetKey(key, true);
+					// Keys joined by '+' are held together (LeftShift+LeftAlt+D): the last goes down once the others are held.
+					string[] keys = rest.Split('+');
+					foreach (string held in keys)
+					{
+						Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), held), true);
+						if (held != keys[keys.Length - 1])
+							Frames(1);
+					}
 					Frames(1);
-					Input.SetKey(key, false);
+					foreach (string held in keys)
+						Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), held), false);
 					Frames(1);
 					break;
 				case "mouse":
 				case "click":
+				case "rightclick":
 					Vector3 at = ScreenPoint(values);
 					Input.SetMousePosition(at.x, at.y);
 					Frames(1);
-					if (words[0] == "click")
+					if (words[0] != "mouse")
 					{
-						Input.SetMouseButton(0, true);
+						int button = words[0] == "click" ? 0 : 1;
+						Input.SetMouseButton(button, true);
 						Frames(1);
-						Input.SetMouseButton(0, false);
+						Input.SetMouseButton(button, false);
 						Frames(1);
 					}
 					break;
@@ -119,7 +128,7 @@ namespace LanleVoHost
 				case "quit":
 					return false;
 				default:
-					Console.WriteLine("unknown command: " + line + " (commands: frames N, press PATH, type PATH TEXT, key KEY, mouse X Y, click X Y, mouse world X Y|free, click world X Y|free, print, quit)");
+					Console.WriteLine("unknown command: " + line + " (commands: frames N, press PATH, type PATH TEXT, key KEY, mouse X Y, click X Y, rightclick X Y, mouse world X Y|free, click world X Y|free, rightclick world X Y, print, quit)");
 					break;
 			}
 			return true;
@@ -200,13 +209,20 @@ namespace LanleVoHost
 					Controls(window.transform, window.name, screen);
 				}
 			}
+			foreach (MouseoverDisplay tooltip in UnityEngine.Object.FindObjectsOfType(typeof(MouseoverDisplay)))
+			{
+				screen.AppendLine("tooltip " + tooltip.name);
+				Controls(tooltip.transform, "tooltip", screen);
+			}
+			foreach (string text in GUILayoutUtility.Drawn)
+				screen.AppendLine("gui: " + text.Replace("\n", " | "));
 			if (Globals.GameInstance != null && Globals.GameInstance.Game != null)
 			{
 				Game game = Globals.GameInstance.Game;
 				Player local = Globals.GameInstance.LocalPlayer;
-				screen.AppendLine("world " + game.World.XSize + "x" + game.World.YSize + ", cycle " + game.GameCycle + (local == null ? string.Empty : ", you are player " + local.PlayerIndex));
+				screen.AppendLine("world " + game.World.XSize + "x" + game.World.YSize + ", cycle " + game.GameCycle + (local == null ? string.Empty : ", you are player " + local.PlayerIndex) + ", camera on " + Globals.GameInstance.CameraController.ScreenCenter());
 				foreach (WorldObject wo in game.WorldObjectsMgr.AllWorldObjects)
-					screen.AppendLine("  " + wo.ObjectID + " " + wo.WODesc.Key + " at " + wo.Loc.X + "," + wo.Loc.Y + (wo.PlayerIndex >= 0 ? " of player " + wo.PlayerIndex : string.Empty) + (wo.IsGhost ? " (ghost)" : string.Empty));
+					screen.AppendLine("  " + wo.ObjectID + " " + wo.WODesc.Key + " at " + wo.Loc.X + "," + wo.Loc.Y + (wo.Rotation != 0 ? " turned " + wo.Rotation : string.Empty) + (wo.PlayerIndex >= 0 ? " of player " + wo.PlayerIndex : string.Empty) + (wo.IsGhost ? " (ghost)" : string.Empty));
 			}
 			return screen.ToString();
 		}

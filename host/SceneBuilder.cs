@@ -169,6 +169,7 @@ namespace LanleVoHost
 				Child(prototype, "Back").AddComponent<BTButton>();
 				Placeholders(prototype.AddComponent<SelectBossEntry>(), 0);
 			}
+			PlayParts(gameUI.GetComponent<GameUI>(), mouseoverMgr, woPrefabs.PrefabEntries[0].Prefab, globals);
 			windowMgr.WindowTemplates.Find(window => window.name == "Register").GetComponent<RegistrationPanel>().MinPasswordLength = 6;
 			for (int i = 0; i < Wiring.GetLength(0); i++)
 				Wire(Wiring[i, 0], Wiring[i, 1]);
@@ -273,6 +274,24 @@ namespace LanleVoHost
 				back.transform.localPosition = new Vector3(slot % 3 * 40f, -slot / 3 * 40f, 0f);
 				resources.GameObjectBacks.Add(back.AddComponent<PackedSprite>());
 			}
+		}
+
+		// What the in-world HUD, tooltips and debug windows carry: the clock on the timer area, the income panel on the score
+		// area, a tooltip on each world object shown by the default mouseover display, the debug settings window, the movie
+		// capture's GUI on the clear camera.
+		private static void PlayParts(GameUI gameUI, MouseoverMgr mouseoverMgr, GameObject woPrefab, GameObject globals)
+		{
+			Placeholders(gameUI.TimerArea.AddComponent<Timer>(), 1);
+			Child(gameUI.ScoreArea, "Label").AddComponent<SpriteText>();
+			Child(Child(gameUI.ScoreArea, "Bar"), "Text").AddComponent<SpriteText>();
+			gameUI.ScoreArea.AddComponent<PlayerIncomePanel>();
+			woPrefab.AddComponent<MouseoverWO>().WorldObjectProxy = woPrefab.GetComponent<WorldObjectProxy>();
+			GameObject display = Prefab("MouseoverDisplayPrefab", typeof(MouseoverDisplayBasic));
+			Placeholders(display.GetComponent<MouseoverDisplayBasic>(), 1);
+			display.GetComponent<MouseoverDisplayBasic>().MouseoverBack.gameObject.AddComponent<BTButton>();
+			mouseoverMgr.DisplayPrefabs.Add(new MouseoverDisplayEntry { Key = "default", Prefab = display });
+			Placeholders(Child(globals, "DebugSettingsWin").AddComponent<DebugSettingsWin>(), 1);
+			Find("UI/Clear Camera").gameObject.AddComponent<MovieCaptureGUI>();
 		}
 
 		// The object at the path from a scene root; a missing last part is made.

@@ -55,6 +55,7 @@ namespace UnityEngine
 				if (!(camera is null) && camera._running)
 					camera.Render();
 			}
+			GUILayoutUtility.Drawn.Clear();
 			foreach (Behaviour behaviour in behaviours)
 			{
 				// Each OnGUI lays out its controls from the top left of the screen.

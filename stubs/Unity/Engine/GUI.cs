@@ -17,6 +17,7 @@ namespace UnityEngine
 
 		public static void Box(Rect position, GUIContent content)
 		{
+			GUILayoutUtility.Drawn.Add(content.text);
 		}
 
 		public static string TextArea(Rect position, string text)

@@ -62,6 +62,7 @@ namespace UnityEngine
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options)
 		{
 			Place(_toggle, text, ToggleWidth, options);
+			GUILayoutUtility.Drawn[GUILayoutUtility.Drawn.Count - 1] = (value ? "[x] " : "[ ] ") + text;
 			return value;
 		}
 
@@ -103,6 +104,7 @@ namespace UnityEngine
 
 		private static void Place(GUIStyle style, string text, float extraWidth, GUILayoutOption[] options)
 		{
+			GUILayoutUtility.Drawn.Add(text);
 			Vector2 size = style.CalcSize(new GUIContent(text));
 			GUILayoutUtility.Reserve(size.x + extraWidth, size.y, options);
 		}

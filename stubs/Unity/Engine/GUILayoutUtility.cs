@@ -44,6 +44,9 @@ namespace UnityEngine
 			public float bottom;
 		}
 
+		// The texts the OnGUI calls of the last frame showed, in order (what a person would read on the screen).
+		public static readonly List<string> Drawn = new List<string>();
+
 		private static readonly Stack<Group> _groups = new Stack<Group>();
 		private static Rect _lastRect;
 
