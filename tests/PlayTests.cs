@@ -41,6 +41,9 @@ namespace LanleVo.Tests
 
 		private static void StartWorld()
 		{
+			// A test before may have left its client running.
+			if (GameObject.Find("Globals") != null)
+				SceneBuilder.Quit();
 			Program.Start(true);
 			Until("NewGamePanelPrefab(Clone)/Name: Prince ");
 			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
