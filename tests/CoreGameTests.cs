@@ -9,6 +9,14 @@ using Xunit;
 [Collection("Engine")]
 public class CoreGameTests
 {
+	// The game's code reads the client's globals where they stand (a prince's recipes, the local game): no client of an
+	// earlier test may still run.
+	public CoreGameTests()
+	{
+		if (UnityEngine.GameObject.Find("Globals") != null)
+			LanleVoHost.SceneBuilder.Quit();
+	}
+
 	private static Config LoadConfig()
 	{
 		var config = new Config();

@@ -13,18 +13,24 @@ using Assert = Xunit.Assert;
 // The game's own offline server: a Standalone game joined through PrinceDescription.JoinStandalone and
 // Connection, as the client does when DebugMgr's "Standalone" setting is on.
 [Collection("Engine")]
-public class StandaloneTests
+public class StandaloneTests : IDisposable
 {
     const string Altar = "wo_blank_recipe_altar";
 
     // The client started as the host starts it, in Standalone mode.
     public StandaloneTests()
     {
-        if (GameObject.Find("Globals") == null)
+        if (GameObject.Find("Globals") != null)
         {
-            LanleVoHost.Program.Start(true);
+            LanleVoHost.SceneBuilder.Quit();
         }
+        LanleVoHost.Program.Start(true);
         RunFramesUntil(() => Globals.ConnectionMgr.IsConnected());
+    }
+
+    public void Dispose()
+    {
+        LanleVoHost.SceneBuilder.Quit();
     }
 
     static void RunFramesUntil(Func<bool> done)
