@@ -88,9 +88,19 @@ namespace LanleVoHost
 					break;
 				case "type":
 					int split = rest.IndexOf(' ');
-					UITextField field = Control<UITextField>(split < 0 ? rest : rest.Substring(0, split));
+					string typed = split < 0 ? string.Empty : rest.Substring(split + 1);
+					SpriteRoot area = Control<SpriteRoot>(split < 0 ? rest : rest.Substring(0, split));
 					int insert = 0;
-					field.SetInputText(split < 0 ? string.Empty : rest.Substring(split + 1), ref insert);
+					if (area is UITextField)
+						((UITextField)area).SetInputText(typed, ref insert);
+					else
+					{
+						// A text control the game draws with GUI over the sprite: a click in the sprite's middle gives it the
+						// keyboard focus, then the keys are typed. One UI unit is one pixel from the screen's middle.
+						Vector3 middle = area.transform.position + area.GetCenterPoint();
+						Run("click " + (middle.x + UnityEngine.Screen.width / 2f).ToString(CultureInfo.InvariantCulture) + " " + (middle.y + UnityEngine.Screen.height / 2f).ToString(CultureInfo.InvariantCulture));
+						Input.Type(typed);
+					}
 					Frames(1);
 					break;
 				case "key":
@@ -119,7 +129,7 @@ namespace LanleVoHost
 				case "quit":
 					return false;
 				default:
-					Console.WriteLine("unknown command: " + line + " (commands: frames N, press PATH, type PATH TEXT, key KEY, mouse X Y, click X Y, mouse world X Y|free, click world X Y|free, print, quit)");
+					Console.WriteLine("unknown command: " + line + " (commands: frames N, press PATH, type PATH TEXT (a text field, or a sprite a GUI text control is drawn over), key KEY, mouse X Y, click X Y, mouse world X Y|free, click world X Y|free, print, quit)");
 					break;
 			}
 			return true;
@@ -262,9 +272,11 @@ namespace LanleVoHost
 			{
 			}
 			string data = Environment.GetEnvironmentVariable("PLAYERIO_DATA") ?? Path.Combine(Directory.GetCurrentDirectory(), "playerio-data");
-			Directory.CreateDirectory(Path.Combine(data, "gamefs"));
-			foreach (string file in new[] { "Config.xml", "News.xml" })
+			foreach (string file in new[] { "Config.xml", "News.xml", "Help/contents.xml" })
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, "gamefs", file)));
 				File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", file), Path.Combine(data, "gamefs", file), true);
+			}
 			ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "PlayerIOService.dll"));
 			start.Environment["PLAYERIO_PORT"] = port;
 			start.Environment["PLAYERIO_DATA"] = data;

@@ -157,6 +157,7 @@ namespace LanleVoHost
 			}
 			gameUI.GetComponent<GameUI>().ResourcePanel.gameObject.tag = "ResourcesPanel";
 			CourtParts(court, goods);
+			ChatAndHelpParts(gameUI.GetComponent<GameUI>());
 			GameParts(_gameInstance.GetComponent<GameInstance>(), gameUI.GetComponent<GameUI>().ResourcePanel);
 			_gameInstance.GetComponent<GameInstance>().MainGameCamera.gameObject.AddComponent<Camera>();
 			// The news panel's list entries: a text in a list item.
@@ -325,6 +326,42 @@ namespace LanleVoHost
 			vaultList.EntryPrefab.AddComponent<UIListItemContainer>();
 			for (int slot = 0; slot < 3; slot++)
 				Placeholders(Child(vaultList.EntryPrefab, "Slot" + slot).AddComponent<InventorySlot>(), 2);
+		}
+
+		// The chat and help windows the Game window makes from its prefabs once a game runs (GameUI.Update), so the scene
+		// left its fields for them empty. The chat's list entries: a heading text, and a ChatItem for a name, a text or a
+		// location; its text entry, a sprite the layout draws its GUI text area over. The help's entries: a HelpItem's text.
+		private static void ChatAndHelpParts(GameUI gameUI)
+		{
+			Object.DestroyImmediate(gameUI.ChatGlobalWindow.gameObject);
+			Object.DestroyImmediate(gameUI.HelpWindow.gameObject);
+			gameUI.ChatGlobalWindow = null;
+			gameUI.HelpWindow = null;
+			ChatGlobalWindow chat = gameUI.GlobalChatPrefab.AddComponent<ChatGlobalWindow>();
+			Placeholders(chat, 1);
+			ChatGlobalWindowLayout layout = gameUI.GlobalChatPrefab.AddComponent<ChatGlobalWindowLayout>();
+			layout.ChatGlobalWindow = chat;
+			layout.Back = chat.Back;
+			layout.ScrollArea = chat.ScrollList;
+			layout.Slider = chat.Slider;
+			Placeholders(layout, 1);
+			chat.Back.SetSizeOnScreen(300f, 0f);
+			layout.TextEntryArea.SetAnchor(SpriteRoot.ANCHOR_METHOD.UPPER_LEFT);
+			layout.TextEntryArea.SetSize(280f, 40f);
+			chat.ChatHeadingPrototype.AddComponent<UIListItemContainer>();
+			Child(chat.ChatHeadingPrototype, "Text").AddComponent<SpriteText>();
+			foreach (GameObject prototype in new[] { chat.ChatNamePrototype, chat.ChatTextPrototype, chat.ChatLocationPrototype })
+			{
+				prototype.AddComponent<UIListItemContainer>();
+				Placeholders(prototype.AddComponent<ChatItem>(), 2);
+			}
+			HelpWindow help = gameUI.HelpPrefab.AddComponent<HelpWindow>();
+			Placeholders(help, 1);
+			foreach (GameObject prototype in new[] { help.TitlePrototype, help.ParagraphPrototype, help.LinkPrototype })
+			{
+				prototype.AddComponent<UIListItemContainer>();
+				prototype.AddComponent<HelpItem>().Text = Child(prototype, "Text").AddComponent<SpriteText>();
+			}
 		}
 
 		// The tutorial bundle's script (Data/TutorialBundle.xml, each event as its asset held it), and the prompts the tutorial

@@ -1,5 +1,6 @@
 // Stands in for the Unity engine: UnityEngine.Input. The host feeds keys, mouse buttons and the mouse position;
-// a press or release shows as GetKeyDown/GetKeyUp (GetMouseButtonDown/Up) for the one frame that follows it.
+// a press or release shows as GetKeyDown/GetKeyUp (GetMouseButtonDown/Up) for the one frame that follows it, and
+// typed characters as inputString.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -16,8 +17,12 @@ namespace UnityEngine
 		private static readonly bool[] _buttonsReleased = new bool[3];
 		private static readonly bool[] _buttonsDown = new bool[3];
 		private static readonly bool[] _buttonsUp = new bool[3];
+		private static string _typed = string.Empty;
 
 		public static Vector3 mousePosition { get; private set; }
+
+		// The characters typed since the frame before.
+		public static string inputString { get; private set; } = string.Empty;
 
 		public static bool GetKey(KeyCode key)
 		{
@@ -84,6 +89,12 @@ namespace UnityEngine
 			mousePosition = new Vector3(x, y, 0f);
 		}
 
+		// Feed: characters typed on the keyboard.
+		public static void Type(string text)
+		{
+			_typed += text;
+		}
+
 		// Called by Time.NextFrame: what was fed since the last frame becomes this frame's edges.
 		internal static void NextFrame()
 		{
@@ -99,6 +110,8 @@ namespace UnityEngine
 			_keysUp.Clear();
 			_keysUp.UnionWith(_keysReleased);
 			_keysReleased.Clear();
+			inputString = _typed;
+			_typed = string.Empty;
 			for (int i = 0; i < _buttonsHeld.Length; i++)
 			{
 				_buttonsDown[i] = _buttonsPressed[i];

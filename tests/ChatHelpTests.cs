@@ -1,0 +1,64 @@
+using System;
+using LanleVoHost;
+using UnityEngine;
+
+namespace LanleVo.Tests
+{
+	using Xunit;
+	using Assert = Xunit.Assert;
+
+	// The nav panel's Chat and Help tabs in a world launched from the main menu: a chat line typed and sent from the
+	// chat window, and the help pages read from the service's file store.
+	[Collection("Engine")]
+	public class ChatHelpTests : IDisposable
+	{
+		public ChatHelpTests(OnlineTests.ServiceFixture fixture)
+		{
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
+		}
+
+		public void Dispose()
+		{
+			SceneBuilder.Quit();
+		}
+
+		private static void StartWorld(bool standalone)
+		{
+			SceneBuilder.Quit();
+			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
+			Program.Start(standalone);
+			Until("Name: Prince ");
+			Assert.True(Program.Run("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton"));
+			Until("window Game (GameUI)");
+		}
+
+		// Runs frames until the screen shows the text.
+		private static void Until(string text)
+		{
+			for (int frame = 0; frame < 600 && !Program.Screen().Contains(text); frame++)
+				Program.Frames(1);
+			Assert.True(Program.Screen().Contains(text), Program.Screen());
+		}
+
+		[Fact]
+		public void ChatLineTypedInTheChatWindowShowsInIt()
+		{
+			StartWorld(true);
+			Assert.True(Program.Run("press Globals/NavPanel/NavPanelTab/Chat"));
+			Until("text Game/GlobalChatPrefab(Clone)/ScrollList/ChatNamePrototype(Clone)/Text: Standalone:");
+			Assert.True(Program.Run("type Game/GlobalChatPrefab(Clone)/TextEntryArea Hello kingdom"));
+			Assert.True(Program.Run("key Return"));
+			Until("text Game/GlobalChatPrefab(Clone)/ScrollList/ChatTextPrototype(Clone)/Text: Hello kingdom");
+		}
+
+		[Fact]
+		public void HelpTabShowsTheHelpContentsOnline()
+		{
+			StartWorld(false);
+			Assert.True(Program.Run("press Globals/NavPanel/NavPanelTab/Help"));
+			// The window shows one page item a frame.
+			Until("text Game/HelpPrefab(Clone)/ScrollList/ParagraphPrototype(Clone)/Text: Pick a resource");
+			Assert.Contains("text Game/HelpPrefab(Clone)/ScrollList/TitlePrototype(Clone)/Text: LanleVo Help", Program.Screen());
+		}
+	}
+}
