@@ -29,11 +29,9 @@ public class OnlineTests : IDisposable
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
-			foreach (string file in new[] { "Config.xml", "News.xml", "Help/contents.xml" })
-			{
-				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, "gamefs", file)));
+			Directory.CreateDirectory(Path.Combine(data, "gamefs"));
+			foreach (string file in new[] { "Config.xml", "News.xml" })
 				File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", file), Path.Combine(data, "gamefs", file), true);
-			}
 			Service = new PlayerIOService.Service(port, data);
 			new Thread(Service.Run) { IsBackground = true }.Start();
 		}

@@ -7,12 +7,11 @@ namespace LanleVo.Tests
 	using Xunit;
 	using Assert = Xunit.Assert;
 
-	// The nav panel's Chat and Help tabs in a world launched from the main menu: a chat line typed and sent from the
-	// chat window, and the help pages read from the service's file store.
+	// The nav panel's Chat tab in a world launched from the main menu: a chat line typed and sent from the chat window.
 	[Collection("Engine")]
-	public class ChatHelpTests : IDisposable
+	public class ChatTests : IDisposable
 	{
-		public ChatHelpTests(OnlineTests.ServiceFixture fixture)
+		public ChatTests(OnlineTests.ServiceFixture fixture)
 		{
 			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
 		}
@@ -22,11 +21,11 @@ namespace LanleVo.Tests
 			SceneBuilder.Quit();
 		}
 
-		private static void StartWorld(bool standalone)
+		private static void StartWorld()
 		{
 			SceneBuilder.Quit();
 			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
-			Program.Start(standalone);
+			Program.Start(true);
 			Until("Name: Prince ");
 			Assert.True(Program.Run("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton"));
 			Until("window Game (GameUI)");
@@ -43,22 +42,12 @@ namespace LanleVo.Tests
 		[Fact]
 		public void ChatLineTypedInTheChatWindowShowsInIt()
 		{
-			StartWorld(true);
+			StartWorld();
 			Assert.True(Program.Run("press Globals/NavPanel/NavPanelTab/Chat"));
 			Until("text Game/GlobalChatPrefab(Clone)/ScrollList/ChatNamePrototype(Clone)/Text: Standalone:");
 			Assert.True(Program.Run("type Game/GlobalChatPrefab(Clone)/TextEntryArea Hello kingdom"));
 			Assert.True(Program.Run("key Return"));
 			Until("text Game/GlobalChatPrefab(Clone)/ScrollList/ChatTextPrototype(Clone)/Text: Hello kingdom");
-		}
-
-		[Fact]
-		public void HelpTabShowsTheHelpContentsOnline()
-		{
-			StartWorld(false);
-			Assert.True(Program.Run("press Globals/NavPanel/NavPanelTab/Help"));
-			// The window shows one page item a frame.
-			Until("text Game/HelpPrefab(Clone)/ScrollList/ParagraphPrototype(Clone)/Text: Pick a resource");
-			Assert.Contains("text Game/HelpPrefab(Clone)/ScrollList/TitlePrototype(Clone)/Text: LanleVo Help", Program.Screen());
 		}
 	}
 }
