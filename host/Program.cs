@@ -200,8 +200,8 @@ namespace LanleVoHost
 					Controls(window.transform, window.name, screen);
 				}
 			}
-			// The prompts the tutorial and the hints show over the world, and the tutorial's info at the top.
-			foreach (Type shown in new[] { typeof(HintPrompt), typeof(TutorialStaticInfoDisplay) })
+			// The prompts the tutorial and the hints show over the world, the tutorial's info at the top, and a recipe altar's prompt.
+			foreach (Type shown in new[] { typeof(HintPrompt), typeof(TutorialStaticInfoDisplay), typeof(RecipeAltarPrompt) })
 			{
 				foreach (MonoBehaviour prompt in UnityEngine.Object.FindObjectsOfType(shown))
 				{
@@ -215,9 +215,16 @@ namespace LanleVoHost
 				Player local = Globals.GameInstance.LocalPlayer;
 				screen.AppendLine("world " + game.World.XSize + "x" + game.World.YSize + ", cycle " + game.GameCycle + (local == null ? string.Empty : ", you are player " + local.PlayerIndex));
 				foreach (WorldObject wo in game.WorldObjectsMgr.AllWorldObjects)
-					screen.AppendLine("  " + wo.ObjectID + " " + wo.WODesc.Key + " at " + wo.Loc.X + "," + wo.Loc.Y + (wo.PlayerIndex >= 0 ? " of player " + wo.PlayerIndex : string.Empty) + (wo.IsGhost ? " (ghost)" : string.Empty));
+					screen.AppendLine("  " + wo.ObjectID + " " + wo.WODesc.Key + " at " + wo.Loc.X + "," + wo.Loc.Y + (wo.PlayerIndex >= 0 ? " of player " + wo.PlayerIndex : string.Empty) + (wo.IsGhost ? " (ghost)" : string.Empty) + Recipe(wo));
 			}
 			return screen.ToString();
+		}
+
+		// What a recipe altar makes, once its recipe is set.
+		private static string Recipe(WorldObject wo)
+		{
+			WORecipeAltar altar = wo as WORecipeAltar;
+			return altar != null && altar.HasValidRecipe() ? " making " + altar.GetOutputGoodKey() + " level " + altar.GetOutputGoodLevel() : string.Empty;
 		}
 
 		private static void Controls(Transform at, string path, StringBuilder screen)

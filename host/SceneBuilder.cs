@@ -57,6 +57,7 @@ namespace LanleVoHost
 			{ "Prefabs/RoyalReport/HideButton", "OnHideClicked" }, { "Prefabs/Court/CraftersButton", "OnCraftersButtonClicked" },
 			{ "Prefabs/Court/UpgradesButton", "OnUpgradesButtonClicked" }, { "Prefabs/Court/PrinceStatusButton", "OnVaultButtonClicked" },
 			{ "Prefabs/Court/HideButton", "OnHideButtonClicked" },
+			{ "Prefabs/RecipeAltarPromptPrefab/ChangeRecipeButton", "OnChangeRecipeClicked" }, { "Prefabs/Court/SetRecipeButton", "OnSetRecipeButtonClicked" },
 		};
 
 		// The texts the scene gave controls that the scripts read back as their defaults (the forms' warnings).

@@ -1,0 +1,79 @@
+using System;
+using System.Globalization;
+using System.IO;
+using LanleVo.Simulation;
+using LanleVoHost;
+using UnityEngine;
+
+namespace LanleVo.Tests
+{
+	using Xunit;
+	using Assert = Xunit.Assert;
+
+	// A recipe altar (a shop) in a Standalone world launched from the main menu: placed from the resources panel, its recipe
+	// chosen in the court, and changed again through the prompt the placed altar opens.
+	[Collection("Engine")]
+	public class AltarTests : IDisposable
+	{
+		public void Dispose()
+		{
+			SceneBuilder.Quit();
+		}
+
+		// The local player's altar in the game, if it stands.
+		private static WORecipeAltar Altar(Game game)
+		{
+			return game.WorldObjectsMgr.AllWorldObjects.Find(wo => wo is WORecipeAltar && !wo.IsGhost && wo.PlayerIndex == Globals.GameInstance.LocalPlayer.PlayerIndex) as WORecipeAltar;
+		}
+
+		private static void Until(Func<bool> done)
+		{
+			for (int frame = 0; frame < 600 && !done(); frame++)
+				Program.Frames(1);
+			Assert.True(done(), Program.Screen());
+		}
+
+		private static void Do(params string[] commands)
+		{
+			foreach (string command in commands)
+				Assert.True(Program.Run(command));
+		}
+
+		// A blank altar clicked opens the court to pick its recipe; once set, a click opens the altar's prompt, whose change
+		// recipe button shows the court again on the altar's crafter, ready to pick.
+		[Fact]
+		public void PlacedAltarTakesItsRecipeFromTheCourtAndOpensItsPrompt()
+		{
+			SceneBuilder.Quit();
+			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
+			Program.Start(true);
+			Until(() => Program.Screen().Contains("Name: Prince "));
+			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+			Until(() => Program.Screen().Contains("radio Game/ResourcePanel/ResourceEntryPrefab(Clone): wo_blank_recipe_altar [False]"));
+			Do("key Alpha3", "click world free");
+			Until(() => Altar(Globals.GameInstance.Game) != null);
+			WorldLoc loc = Altar(Globals.GameInstance.Game).Loc;
+			string click = string.Format(CultureInfo.InvariantCulture, "click world {0} {1}", loc.X + 0.5f, loc.Y + 0.5f);
+			Do(click);
+			Until(() => Program.Screen().Contains("text Court/ScrollList/EntryPrefab(Clone)/DescLabel: Berry Juice (Level 0)"));
+			Do("press Court/ScrollList/EntryPrefab(Clone)/SetRecipeButton");
+			Game server = null;
+			Until(() =>
+			{
+				Globals.GameInstance.Connection.SaveForStandalone("AltarTestWorld");
+				server = LanleVoGameServer.LoadGame(File.ReadAllBytes(Path.Combine("Saves", "AltarTestWorld.sav")));
+				return Altar(server).HasValidRecipe();
+			});
+			Assert.Equal("good_juice", Altar(server).GetOutputGoodKey());
+			Assert.Contains(" making good_juice level 0", Program.Screen());
+			Assert.DoesNotContain("window Court", Program.Screen());
+
+			Do(click);
+			Until(() => Program.Screen().Contains("button RecipeAltarPromptPrefab(Clone)/ChangeRecipeButton"));
+			Do("press RecipeAltarPromptPrefab(Clone)/ChangeRecipeButton");
+			Until(() => Program.Screen().Contains("text Court/TitleLabel: Mrs. Berry Juice"));
+			Assert.Contains("button Court/SetRecipeButton", Program.Screen());
+			Assert.DoesNotContain("prompt RecipeAltarPromptPrefab(Clone)", Program.Screen());
+		}
+	}
+}
