@@ -15,6 +15,11 @@ namespace LanleVo.Tests
 	[Collection("Engine")]
 	public class AltarTests : IDisposable
 	{
+		public AltarTests(OnlineTests.ServiceFixture fixture)
+		{
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
+		}
+
 		public void Dispose()
 		{
 			SceneBuilder.Quit();
@@ -39,15 +44,20 @@ namespace LanleVo.Tests
 				Assert.True(Program.Run(command));
 		}
 
+		private static void Start(bool standalone)
+		{
+			SceneBuilder.Quit();
+			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
+			Program.Start(standalone);
+			Until(() => Program.Screen().Contains("Name: Prince "));
+		}
+
 		// A blank altar clicked opens the court to pick its recipe; once set, a click opens the altar's prompt, whose change
 		// recipe button shows the court again on the altar's crafter, ready to pick.
 		[Fact]
 		public void PlacedAltarTakesItsRecipeFromTheCourtAndOpensItsPrompt()
 		{
-			SceneBuilder.Quit();
-			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
-			Program.Start(true);
-			Until(() => Program.Screen().Contains("Name: Prince "));
+			Start(true);
 			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
 			Until(() => Program.Screen().Contains("radio Game/ResourcePanel/ResourceEntryPrefab(Clone): wo_blank_recipe_altar [False]"));
 			Do("key Alpha3", "click world free");
