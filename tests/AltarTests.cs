@@ -8,6 +8,7 @@ using UnityEngine;
 namespace LanleVo.Tests
 {
 	using Xunit;
+	using static ScreensTests;
 	using Assert = Xunit.Assert;
 
 	// A recipe altar (a shop) in a Standalone world launched from the main menu: placed from the resources panel, its recipe
@@ -29,19 +30,6 @@ namespace LanleVo.Tests
 		private static WORecipeAltar Altar(Game game)
 		{
 			return game.WorldObjectsMgr.AllWorldObjects.Find(wo => wo is WORecipeAltar && !wo.IsGhost && wo.PlayerIndex == Globals.GameInstance.LocalPlayer.PlayerIndex) as WORecipeAltar;
-		}
-
-		private static void Until(Func<bool> done)
-		{
-			for (int frame = 0; frame < 600 && !done(); frame++)
-				Program.Frames(1);
-			Assert.True(done(), Program.Screen());
-		}
-
-		private static void Do(params string[] commands)
-		{
-			foreach (string command in commands)
-				Assert.True(Program.Run(command));
 		}
 
 		private static void Start(bool standalone)

@@ -5,6 +5,7 @@ using UnityEngine;
 namespace LanleVo.Tests
 {
 	using Xunit;
+	using static ScreensTests;
 	using Assert = Xunit.Assert;
 
 	// The nav panel's Chat tab in a world launched from the main menu: a chat line typed and sent from the chat window.
@@ -19,24 +20,6 @@ namespace LanleVo.Tests
 		public void Dispose()
 		{
 			SceneBuilder.Quit();
-		}
-
-		private static void StartWorld()
-		{
-			SceneBuilder.Quit();
-			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
-			Program.Start(true);
-			Until("Name: Prince ");
-			Assert.True(Program.Run("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton"));
-			Until("window Game (GameUI)");
-		}
-
-		// Runs frames until the screen shows the text.
-		private static void Until(string text)
-		{
-			for (int frame = 0; frame < 600 && !Program.Screen().Contains(text); frame++)
-				Program.Frames(1);
-			Assert.True(Program.Screen().Contains(text), Program.Screen());
 		}
 
 		[Fact]

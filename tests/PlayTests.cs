@@ -5,6 +5,7 @@ using UnityEngine;
 namespace LanleVo.Tests
 {
 	using Xunit;
+	using static ScreensTests;
 	using Assert = Xunit.Assert;
 
 	// The jobs of a player in a world: a Standalone world launched from the main menu as the player does, then the
@@ -19,24 +20,6 @@ namespace LanleVo.Tests
 		public void Dispose()
 		{
 			SceneBuilder.Quit();
-		}
-
-		private static void Until(string text)
-		{
-			Until(() => Program.Screen().Contains(text));
-		}
-
-		private static void Until(Func<bool> done)
-		{
-			for (int frame = 0; frame < 900 && !done(); frame++)
-				Program.Frames(1);
-			Assert.True(done(), Program.Screen());
-		}
-
-		private static void Do(params string[] commands)
-		{
-			foreach (string command in commands)
-				Assert.True(Program.Run(command));
 		}
 
 		private static void StartWorld()

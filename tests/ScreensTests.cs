@@ -22,7 +22,8 @@ namespace LanleVo.Tests
 			SceneBuilder.Quit();
 		}
 
-		private static void StartWorld(bool standalone = true)
+		// Shared with the other in-world tests (using static).
+		internal static void StartWorld(bool standalone = true)
 		{
 			// A test before may have left its objects in the engine (StandaloneTests runs the game without the scene).
 			SceneBuilder.Quit();
@@ -34,14 +35,19 @@ namespace LanleVo.Tests
 		}
 
 		// Runs frames until the screen shows the text.
-		private static void Until(string text)
+		internal static void Until(string text)
 		{
-			for (int frame = 0; frame < 600 && !Program.Screen().Contains(text); frame++)
-				Program.Frames(1);
-			Assert.True(Program.Screen().Contains(text), Program.Screen());
+			Until(() => Program.Screen().Contains(text));
 		}
 
-		private static void Do(params string[] commands)
+		internal static void Until(Func<bool> done)
+		{
+			for (int frame = 0; frame < 900 && !done(); frame++)
+				Program.Frames(1);
+			Assert.True(done(), Program.Screen());
+		}
+
+		internal static void Do(params string[] commands)
 		{
 			foreach (string command in commands)
 				Assert.True(Program.Run(command));
