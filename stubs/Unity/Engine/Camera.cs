@@ -20,21 +20,6 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 5f;
 		public RenderTexture targetTexture { get; set; }
 
-		// The enabled camera tagged MainCamera.
-		public static Camera main
-		{
-			get
-			{
-				foreach (GameObject go in Engine.Objects)
-				{
-					Camera camera = go.GetComponent<Camera>();
-					if (go.tag == "MainCamera" && !(camera is null) && camera._running)
-						return camera;
-				}
-				return null;
-			}
-		}
-
 		public void Render()
 		{
 			foreach (Component component in gameObject._components.ToArray())
@@ -56,25 +41,6 @@ namespace UnityEngine
 				return new Ray(at.position + rotation * new Vector3(offset.x * orthographicSize, offset.y * orthographicSize, 0f), rotation * Vector3.forward);
 			float slope = (float)Math.Tan(FieldOfView * Mathf.Deg2Rad / 2f);
 			return new Ray(at.position, rotation * new Vector3(offset.x * slope, offset.y * slope, 1f));
-		}
-
-		// The world point at the screen position, position.z units in front of the camera.
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			Ray ray = ScreenPointToRay(position);
-			Vector3 forward = transform.rotation * Vector3.forward;
-			float along = ray.direction.x * forward.x + ray.direction.y * forward.y + ray.direction.z * forward.z;
-			return ray.origin + ray.direction * (position.z / along);
-		}
-
-		// The screen position of a world point, z being its distance in front of the camera.
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			Quaternion rotation = transform.rotation;
-			Vector3 relative = new Quaternion(-rotation.x, -rotation.y, -rotation.z, rotation.w) * (position - transform.position);
-			float scale = orthographic ? orthographicSize : relative.z * (float)Math.Tan(FieldOfView * Mathf.Deg2Rad / 2f);
-			float halfHeight = Screen.height / 2f;
-			return new Vector3(Screen.width / 2f + relative.x / scale * halfHeight, halfHeight + relative.y / scale * halfHeight, relative.z);
 		}
 
 		// The screen point's offset from the centre, in half screen heights.

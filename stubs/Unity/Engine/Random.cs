@@ -3,14 +3,7 @@ namespace UnityEngine
 {
 	public sealed class Random
 	{
-		private static int _seed = System.Environment.TickCount;
-		private static System.Random _random = new System.Random(_seed);
-
-		public static int seed
-		{
-			get { return _seed; }
-			set { _seed = value; _random = new System.Random(value); }
-		}
+		private static System.Random _random = new System.Random();
 
 		public static float Range(float min, float max)
 		{
