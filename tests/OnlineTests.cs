@@ -29,9 +29,11 @@ public class OnlineTests : IDisposable
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
-			Directory.CreateDirectory(Path.Combine(data, "gamefs"));
-			foreach (string file in new[] { "Config.xml", "News.xml" })
+			foreach (string file in new[] { "Config.xml", "News.xml", "Help/contents.xml" })
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, "gamefs", file)));
 				File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", file), Path.Combine(data, "gamefs", file), true);
+			}
 			Service = new PlayerIOService.Service(port, data);
 			new Thread(Service.Run) { IsBackground = true }.Start();
 		}

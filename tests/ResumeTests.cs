@@ -1,0 +1,72 @@
+using System;
+using LanleVoHost;
+using UnityEngine;
+
+namespace LanleVo.Tests
+{
+	using Xunit;
+	using static ScreensTests;
+	using Assert = Xunit.Assert;
+
+	// Online, with a player of the test's own (so that the shared guest's princes stay free for the other tests): a world
+	// resumed from the prince's panel in the main menu, and the nav panel's Help tab reading the help from the service.
+	[Collection("Engine")]
+	public class ResumeTests : IDisposable
+	{
+		public ResumeTests(OnlineTests.ServiceFixture fixture)
+		{
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
+		}
+
+		// The client goes back to its guest, as logging out does, so that the next start is a guest's again.
+		public void Dispose()
+		{
+			bool? guest = null;
+			Globals.ConnectionMgr.BecomeGuest((success, message) => guest = success);
+			Until(() => guest != null);
+			SceneBuilder.Quit();
+			Assert.True(guest);
+		}
+
+		// Starts online, signs up a new player and launches a new world for its first prince from the main menu.
+		private static void StartOnlineWorld()
+		{
+			SceneBuilder.Quit();
+			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
+			Program.Start(false);
+			Until(() => Globals.ConnectionMgr.PlayerDescription != null);
+			string email = Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org";
+			bool? registered = null;
+			Globals.ConnectionMgr.Register(email, "secret", (success, message) => registered = success);
+			Until("Logged in as ");
+			Assert.True(registered);
+			Until("Name: Prince ");
+			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+			Until("window Game (GameUI)");
+		}
+
+		[Fact]
+		public void WorldIsResumedFromThePrincesPanel()
+		{
+			StartOnlineWorld();
+			string gameID = Globals.GameInstance.Game.GameDescription.GameID;
+			Globals.GameInstance.ReturnToMainMenu(leaving => { });
+			Until("Caption: Return to lobby?");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			Until("InGamePanelPrefab(Clone)");
+			Do("press MainMenu/Princes/InGamePanelPrefab(Clone)/ActionButton");
+			Until("window Game (GameUI)");
+			Assert.Equal(gameID, Globals.GameInstance.Game.GameDescription.GameID);
+		}
+
+		[Fact]
+		public void HelpTabShowsTheHelpContentsOnline()
+		{
+			StartOnlineWorld();
+			Do("press Globals/NavPanel/NavPanelTab/Help");
+			// The window shows one page item a frame.
+			Until("text Game/HelpPrefab(Clone)/ScrollList/ParagraphPrototype(Clone)/Text: Pick a resource");
+			Assert.Contains("text Game/HelpPrefab(Clone)/ScrollList/TitlePrototype(Clone)/Text: LanleVo Help", Program.Screen());
+		}
+	}
+}
