@@ -272,7 +272,8 @@ public class EZAnimator : MonoBehaviour
 	}
 }
 
-public class AnimatePosition : EZAnimation
+// What AnimatePosition and AnimateScale share: a transform's vector moved from its start by a delta.
+public abstract class AnimateTransformVector : EZAnimation
 {
 	protected GameObject subject;
 	protected Vector3 start;
@@ -281,6 +282,40 @@ public class AnimatePosition : EZAnimation
 	public override object GetSubject()
 	{
 		return subject;
+	}
+
+	protected abstract Vector3 Current { get; set; }
+
+	// begin counts only FromTo; dest is the end point, or the offset for By.
+	public void Start(GameObject sub, ANIM_MODE mode, Vector3 begin, Vector3 dest, Interpolator interp, float dur, float delay, CompletionDelegate startDel, CompletionDelegate del)
+	{
+		subject = sub;
+		m_mode = mode;
+		start = mode == ANIM_MODE.FromTo ? begin : Current;
+		delta = mode == ANIM_MODE.By ? dest : dest - start;
+		interpolator = interp;
+		duration = dur;
+		m_wait = delay;
+		startDelegate = startDel;
+		completedDelegate = del;
+		if (mode == ANIM_MODE.FromTo && delay == 0)
+			Current = start;
+		StartCommon();
+		EZAnimator.instance.AddAnimation(this);
+	}
+
+	protected override void DoAnim()
+	{
+		Current = Interpolate(interpolator, timeElapsed, start, delta, interval);
+	}
+}
+
+public class AnimatePosition : AnimateTransformVector
+{
+	protected override Vector3 Current
+	{
+		get { return subject.transform.localPosition; }
+		set { subject.transform.localPosition = value; }
 	}
 
 	public static AnimatePosition Do(GameObject sub, ANIM_MODE mode, Vector3 begin, Vector3 dest, Interpolator interp, float dur, float delay, CompletionDelegate startDel, CompletionDelegate del)
@@ -294,40 +329,14 @@ public class AnimatePosition : EZAnimation
 	{
 		return Do(sub, mode, sub.transform.localPosition, dest, interp, dur, delay, startDel, onCompleted);
 	}
-
-	// begin counts only FromTo; dest is the end point, or the offset for By.
-	public void Start(GameObject sub, ANIM_MODE mode, Vector3 begin, Vector3 dest, Interpolator interp, float dur, float delay, CompletionDelegate startDel, CompletionDelegate del)
-	{
-		subject = sub;
-		m_mode = mode;
-		start = mode == ANIM_MODE.FromTo ? begin : sub.transform.localPosition;
-		delta = mode == ANIM_MODE.By ? dest : dest - start;
-		interpolator = interp;
-		duration = dur;
-		m_wait = delay;
-		startDelegate = startDel;
-		completedDelegate = del;
-		if (mode == ANIM_MODE.FromTo && delay == 0)
-			sub.transform.localPosition = start;
-		StartCommon();
-		EZAnimator.instance.AddAnimation(this);
-	}
-
-	protected override void DoAnim()
-	{
-		subject.transform.localPosition = Interpolate(interpolator, timeElapsed, start, delta, interval);
-	}
 }
 
-public class AnimateScale : EZAnimation
+public class AnimateScale : AnimateTransformVector
 {
-	protected GameObject subject;
-	protected Vector3 start;
-	protected Vector3 delta;
-
-	public override object GetSubject()
+	protected override Vector3 Current
 	{
-		return subject;
+		get { return subject.transform.localScale; }
+		set { subject.transform.localScale = value; }
 	}
 
 	public static AnimateScale Do(GameObject sub, ANIM_MODE mode, Vector3 begin, Vector3 dest, Interpolator interp, float dur, float delay = 0, CompletionDelegate startDel = null, CompletionDelegate onCompleted = null)
@@ -340,28 +349,6 @@ public class AnimateScale : EZAnimation
 	public static AnimateScale Do(GameObject sub, ANIM_MODE mode, Vector3 dest, Interpolator interp, float dur, float delay = 0, CompletionDelegate startDel = null, CompletionDelegate onCompleted = null)
 	{
 		return Do(sub, mode, sub.transform.localScale, dest, interp, dur, delay, startDel, onCompleted);
-	}
-
-	public void Start(GameObject sub, ANIM_MODE mode, Vector3 begin, Vector3 dest, Interpolator interp, float dur, float delay, CompletionDelegate startDel, CompletionDelegate del)
-	{
-		subject = sub;
-		m_mode = mode;
-		start = mode == ANIM_MODE.FromTo ? begin : sub.transform.localScale;
-		delta = mode == ANIM_MODE.By ? dest : dest - start;
-		interpolator = interp;
-		duration = dur;
-		m_wait = delay;
-		startDelegate = startDel;
-		completedDelegate = del;
-		if (mode == ANIM_MODE.FromTo && delay == 0)
-			sub.transform.localScale = start;
-		StartCommon();
-		EZAnimator.instance.AddAnimation(this);
-	}
-
-	protected override void DoAnim()
-	{
-		subject.transform.localScale = Interpolate(interpolator, timeElapsed, start, delta, interval);
 	}
 }
 
