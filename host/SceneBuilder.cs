@@ -193,6 +193,10 @@ namespace LanleVoHost
 			}
 			PlayParts(gameUI.GetComponent<GameUI>(), mouseoverMgr, woPrefabs.PrefabEntries[0].Prefab, globals);
 			windowMgr.WindowTemplates.Find(window => window.name == "Register").GetComponent<RegistrationPanel>().MinPasswordLength = 6;
+			// The booster window's places for the blueprints it unwraps, one a second (a booster holds three).
+			UnwrapBoosterPanel unwrap = windowMgr.WindowTemplates.Find(window => window.name == "UnwrapBooster").GetComponent<UnwrapBoosterPanel>();
+			unwrap.AwardLocations = new[] { Child(unwrap.gameObject, "Award0").transform, Child(unwrap.gameObject, "Award1").transform, Child(unwrap.gameObject, "Award2").transform };
+			unwrap.TimeBetweenAwards = 1f;
 			for (int i = 0; i < Wiring.GetLength(0); i++)
 				Wire(Wiring[i, 0], Wiring[i, 1]);
 			for (int i = 0; i < ScreensWiring.GetLength(0); i++)

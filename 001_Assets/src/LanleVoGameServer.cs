@@ -146,9 +146,18 @@ public class LanleVoGameServer : ServerMessageDaemon
         }
     }
 
+    /// <summary> Loads a player's description as stored now (a room's BigDB); none in Standalone, where the server holds the client's own. </summary>
+    public Func<string, PlayerDescription> PlayerDescriptionLoader { private get; set; }
+
     public void ReloadPlayerDescription(string playerId, Action completed)
     {
-        // The player's description is the one it joined with; nothing newer to load.
+        // Asked with a prince's id too (PlayerActionUpdateResources): its player's description is loaded again.
+        PrinceDescription princeDesc = FindPrinceDescription(playerId);
+        string id = princeDesc != null ? princeDesc.PlayerID : playerId;
+        if (PlayerDescriptionLoader != null && _playerDescriptions.ContainsKey(id))
+        {
+            _playerDescriptions[id] = PlayerDescriptionLoader(id);
+        }
         completed();
     }
 

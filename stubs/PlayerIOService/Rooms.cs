@@ -77,6 +77,7 @@ namespace PlayerIOService
 					room.Server = new LanleVoGameServer(LoadGame(roomId), MapDescMode.Live,
 						(playerID, message) => ToPlayer(room, playerID, message),
 						(playerID, reason) => Disconnected(room, playerID, reason));
+					room.Server.PlayerDescriptionLoader = LoadPlayerDescription;
 					rooms[roomId] = room;
 				}
 

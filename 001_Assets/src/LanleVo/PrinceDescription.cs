@@ -143,7 +143,7 @@ public class PrinceDescription
 
 		_skillPointsGranted = obj.Contains("SkillPointsGranted") ? obj.GetInt("SkillPointsGranted") : 1;
 
-		InventorySlots = StartingNonBasicInventorySlots;
+		InventorySlots = obj.Contains("InventorySlots") ? obj.GetInt("InventorySlots") : StartingNonBasicInventorySlots;
 
 		if (obj.Contains("GameHistory"))
 		{

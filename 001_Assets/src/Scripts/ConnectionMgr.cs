@@ -430,6 +430,8 @@ public class ConnectionMgr : MonoBehaviour
 
                     playerObj.Set("NumGems", Client.PayVault.Coins);
                     PlayerDescription playerDescription = new PlayerDescription(LibraryConfig, playerObj, supplemental);
+                    // A prince's inventory slot costs what the game asks of every player (as its other descriptions have it).
+                    playerDescription.SetNextPrinceInventorySlotPrice(700, 40);
                     FillInventory(playerDescription);
 
                     LoadPrinces(playerDescription, princesError =>
@@ -1209,13 +1211,34 @@ public class ConnectionMgr : MonoBehaviour
 
         Client.PayVault.Debit((uint)PlayerDescription.NextPrinceInventorySlotCost, "InventorySlot_" + princeID, () =>
         {
-            UpdatePlayerObject(playerDescription => playerDescription.AddVaultSlot(), (success, error) =>
+            AddPrinceInventorySlot(princeID, (success, error) =>
             {
                 RefreshPlayerDescription();
                 completed(success, error);
             });
         },
         error => completed(false, "You don't have enough crowns."));
+    }
+
+    // The prince's stored description gets the slot (optimistically, again when it was changed meanwhile).
+    private void AddPrinceInventorySlot(string princeID, Action<bool, string> completed)
+    {
+        BigDB.Load(PrinceTable, princeID, princeObj =>
+        {
+            new PrinceDescription(princeObj).AddSlots(1);
+            princeObj.Save(true, () => completed(true, string.Empty), error =>
+            {
+                if (error.ErrorCode == ErrorCode.StaleData)
+                {
+                    AddPrinceInventorySlot(princeID, completed);
+                }
+                else
+                {
+                    completed(false, error.Message);
+                }
+            });
+        },
+        error => completed(false, error.Message));
     }
 
     // Crowns are bought with money through the payment provider, which answers with the page to pay on.

@@ -1,0 +1,148 @@
+using System;
+using LanleVoHost;
+using PlayerIOClient;
+using UnityEngine;
+
+namespace LanleVo.Tests
+{
+	using Xunit;
+	using static ScreensTests;
+	using Assert = Xunit.Assert;
+
+	// Online, a registered player of the test's own with crowns the test credits: the vault in a world, the market in the main menu.
+	[Collection("Engine")]
+	public class VaultTests : IDisposable
+	{
+		private readonly PlayerIOService.Service _service;
+
+		public VaultTests(OnlineTests.ServiceFixture fixture)
+		{
+			_service = fixture.Service;
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
+		}
+
+		// The client goes back to its guest, as logging out does, so that the next start is a guest's again.
+		public void Dispose()
+		{
+			bool? guest = null;
+			Globals.ConnectionMgr.BecomeGuest((success, message) => guest = success);
+			Until(() => guest != null);
+			SceneBuilder.Quit();
+			Assert.True(guest);
+		}
+
+		// Starts online and signs up a new player; the service sells the vault's items at the prices given (its PayVaultItems
+		// table) and the test credits the player's crowns.
+		private void StartRegistered(int crowns, params object[] prices)
+		{
+			SceneBuilder.Quit();
+			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
+			Program.Start(false);
+			Until(() => Globals.ConnectionMgr.PlayerDescription != null);
+			ConnectionMgr connectionMgr = Globals.ConnectionMgr;
+			bool? registered = null;
+			connectionMgr.Register(Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org", "secret", (success, message) => registered = success);
+			Until("Logged in as ");
+			Assert.True(registered);
+			int saved = 0;
+			for (int i = 0; i < prices.Length; i += 2)
+			{
+				int price = (int)prices[i + 1];
+				connectionMgr.Client.BigDB.LoadOrCreate("PayVaultItems", (string)prices[i], item => item.Set("PriceCoins", price).Save(false, () => saved++, null), null);
+			}
+			Until(() => saved == prices.Length / 2);
+			_service.Credit(connectionMgr.Client.ConnectUserId, crowns);
+			connectionMgr.RefreshPlayerDescription();
+			Until(() => connectionMgr.PlayerDescription.NumGems == crowns);
+			Until("Name: Prince ");
+		}
+
+		private const string Vault = "Court/UiParent/VaultPrefab(Clone)/";
+
+		// The court held open on the vault (the court's own switch stands for an overflowing vault, as in ScreensTests): a
+		// plan sold, the other shipped to the world and placed there, and a prince's inventory slot bought with held crowns.
+		[Fact]
+		public void VaultItemsAreSoldShippedToTheWorldAndASlotIsBought()
+		{
+			Court.FORCE_OVERFLOW_UI = true;
+			try
+			{
+				StartRegistered(1000, "wo_totem_smelting", 0, "wo_altar_kitchen", 0);
+				bool? bought = null;
+				Globals.ConnectionMgr.Client.PayVault.Buy(true, new[] { new BuyItemInfo("wo_totem_smelting"), new BuyItemInfo("wo_altar_kitchen") }, () => bought = true, error => bought = false);
+				Until(() => bought != null);
+				Assert.True(bought);
+				Globals.ConnectionMgr.RefreshPlayerDescription();
+				Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+				Until("MiddleButtonSpriteText: Sell / Discard Items");
+				Do("press Court/CraftersButton", "press " + Vault + "ScrollList/EntryPrefab(Clone)/Slot0/BookPrototype(Clone)", "press " + Vault + "ActionButton");
+				Until("Body: Do you want to sell these items and receive 1 crown?");
+				Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+				Until(() => !Program.Screen().Contains("wo_altar_kitchen"));
+
+				Court.FORCE_OVERFLOW_UI = false;
+				Do("press Court/HideButton", "press Game/VaultButton", "press " + Vault + "ScrollList/EntryPrefab(Clone)/Slot0/BookPrototype(Clone)", "press " + Vault + "ActionButton");
+				Until("Caption: Are you sure?");
+				Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+				Until(() => Globals.ConnectionMgr.PlayerDescription.GetPrinceDescriptionByID(Globals.GameInstance.LocalPlayer.PrinceID).ResourcesInGame.Contains("wo_totem_smelting"));
+
+				Do("press " + Vault + "PrinceInventory/BuySlotButton");
+				Until("Caption: purchase more storage space?");
+				Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+				Until("Caption: purchase complete!");
+				Until(() => Globals.ConnectionMgr.PlayerDescription.NumGems == 300);
+				Assert.Equal(4, Globals.ConnectionMgr.PlayerDescription.GetPrinceDescriptionByID(Globals.GameInstance.LocalPlayer.PrinceID).InventorySlots);
+				Do("press MessageBoxPrefab(Clone)/Back");
+
+				// Placed from the resources panel (its seventh entry, key A): the world's server has the shipped plan too.
+				Do("press Court/HideButton", "key A", "click world free");
+				Until("GoldLabel: 199,940");
+				Do("frames 60");
+				Assert.Contains(" wo_totem_smelting at ", Program.Screen());
+				Assert.Contains("GoldLabel: 199,940", Program.Screen());
+			}
+			finally
+			{
+				Court.FORCE_OVERFLOW_UI = false;
+			}
+		}
+
+		// The market lists its entries under one name: the one showing the item's name is pressed.
+		private static void PressMarketEntry(string name)
+		{
+			foreach (LibraryStoreEntry entry in UnityEngine.Object.FindObjectsOfType(typeof(LibraryStoreEntry)))
+			{
+				if (entry.transform.Find("DescLabel").GetComponent<SpriteText>().Text == name)
+					UIManager.instance.Press(entry.transform.Find("BuyButton").GetComponent<BTButton>());
+			}
+			Program.Frames(1);
+		}
+
+		// A market item tried for free, and a booster pack bought with held crowns and unwrapped into blueprints for the vault.
+		[Fact]
+		public void MarketItemIsTriedAndABoosterIsBoughtAndUnwrapped()
+		{
+			StartRegistered(100, "wo_booster_standard", 100, "wo_totem_harvest", 0, "wo_crafting_station", 0, "wo_altar_kitchen", 0, "wo_totem_smelting", 0, "wo_spirit_key", 0);
+			Do("press MainMenu/LibraryButton");
+			Until("Num: Free to try until ");
+			PressMarketEntry("Harvest Totem");
+			Until("Caption: try Harvest Totem?");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			Until("Caption: Harvest Totem trial started!");
+			Do("press MessageBoxPrefab(Clone)/Back");
+			PressMarketEntry("Booster Pack");
+			Until("Caption: buy Booster Pack?");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			Until("Caption: Booster Pack purchased!");
+			Do("press MessageBoxPrefab(Clone)/Back");
+			Until("window UnwrapBooster (UnwrapBoosterPanel)");
+			// The window shows the three blueprints one after another.
+			Until(() => GameObject.Find("UnwrapBooster/Award2").GetComponent<MouseoverUI>() != null);
+			PlayerDescription player = Globals.ConnectionMgr.PlayerDescription;
+			Assert.Equal(0, player.NumGems);
+			Assert.Equal(4, player.Inventory.Count);
+			Assert.DoesNotContain(player.Inventory, item => item.Key == "wo_booster_standard");
+			Assert.Equal(2100, player.Inventory.Find(item => item.Key == "wo_totem_harvest").ExpirationDate.Year);
+		}
+	}
+}
