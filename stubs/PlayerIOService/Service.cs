@@ -148,9 +148,10 @@ namespace PlayerIOService
 			}
 		}
 
+		// The client sends an empty message as one zero byte (a web request has a body).
 		private static T Read<T>(byte[] body) where T : identifier658, new()
 		{
-			return identifier685.Deserialize<T>(new MemoryStream(body));
+			return identifier685.Deserialize<T>(new MemoryStream(body.Length == 1 && body[0] == 0 ? new byte[0] : body));
 		}
 
 		private static byte[] Ok(string token, identifier658 output)
