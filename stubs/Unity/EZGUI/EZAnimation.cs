@@ -352,80 +352,87 @@ public class AnimateScale : AnimateTransformVector
 	}
 }
 
-public class FadeSpriteAlpha : EZAnimation
+// What FadeSpriteAlpha and FadeTextAlpha share: a colour moved from its start by a delta.
+public abstract class FadeColor : EZAnimation
 {
-	protected SpriteRoot sprite;
 	protected Color start;
 	protected Color delta;
+
+	protected abstract Color Current { get; set; }
+
+	// begin counts only FromTo; dest is the end colour, or the offset for By.
+	public void Start(ANIM_MODE mode, Color begin, Color dest, Interpolator interp, float dur, float delay, CompletionDelegate startDel, CompletionDelegate onCompleted)
+	{
+		m_mode = mode;
+		start = mode == ANIM_MODE.FromTo ? begin : Current;
+		delta = mode == ANIM_MODE.By ? dest : Difference(dest, start);
+		interpolator = interp;
+		duration = dur;
+		m_wait = delay;
+		startDelegate = startDel;
+		completedDelegate = onCompleted;
+		if (mode == ANIM_MODE.FromTo && delay == 0)
+			Current = start;
+		StartCommon();
+		EZAnimator.instance.AddAnimation(this);
+	}
+
+	protected override void DoAnim()
+	{
+		Current = Interpolate(interpolator, timeElapsed, start, delta, interval);
+	}
+}
+
+public class FadeSpriteAlpha : FadeColor
+{
+	protected SpriteRoot sprite;
 
 	public override object GetSubject()
 	{
 		return sprite;
 	}
 
+	protected override Color Current
+	{
+		get { return sprite.Color; }
+		set { sprite.SetColor(value); }
+	}
+
 	public static FadeSpriteAlpha Do(SpriteRoot sprite, ANIM_MODE mode, Color begin, Color dest, Interpolator interp, float dur, float delay = 0, CompletionDelegate startDel = null, CompletionDelegate onCompleted = null)
 	{
 		var anim = (FadeSpriteAlpha)EZAnimator.instance.GetAnimation(ANIM_TYPE.FadeSpriteAlpha);
 		anim.sprite = sprite;
-		anim.m_mode = mode;
-		anim.start = mode == ANIM_MODE.FromTo ? begin : sprite.Color;
-		anim.delta = mode == ANIM_MODE.By ? dest : Difference(dest, anim.start);
-		anim.interpolator = interp;
-		anim.duration = dur;
-		anim.m_wait = delay;
-		anim.startDelegate = startDel;
-		anim.completedDelegate = onCompleted;
-		if (mode == ANIM_MODE.FromTo && delay == 0)
-			sprite.SetColor(anim.start);
-		anim.StartCommon();
-		EZAnimator.instance.AddAnimation(anim);
+		anim.Start(mode, begin, dest, interp, dur, delay, startDel, onCompleted);
 		return anim;
-	}
-
-	protected override void DoAnim()
-	{
-		sprite.SetColor(Interpolate(interpolator, timeElapsed, start, delta, interval));
 	}
 }
 
-public class FadeTextAlpha : EZAnimation
+public class FadeTextAlpha : FadeColor
 {
 	protected SpriteText text;
-	protected Color start;
-	protected Color delta;
 
 	public override object GetSubject()
 	{
 		return text;
 	}
 
+	protected override Color Current
+	{
+		get { return text.Color; }
+		set { text.SetColor(value); }
+	}
+
 	public static FadeTextAlpha Do(SpriteText text, ANIM_MODE mode, Color begin, Color dest, Interpolator interp, float dur, float delay = 0, CompletionDelegate startDel = null, CompletionDelegate onCompleted = null)
 	{
 		var anim = (FadeTextAlpha)EZAnimator.instance.GetAnimation(ANIM_TYPE.FadeTextAlpha);
 		anim.text = text;
-		anim.m_mode = mode;
-		anim.start = mode == ANIM_MODE.FromTo ? begin : text.Color;
-		anim.delta = mode == ANIM_MODE.By ? dest : Difference(dest, anim.start);
-		anim.interpolator = interp;
-		anim.duration = dur;
-		anim.m_wait = delay;
-		anim.startDelegate = startDel;
-		anim.completedDelegate = onCompleted;
-		if (mode == ANIM_MODE.FromTo && delay == 0)
-			text.SetColor(anim.start);
-		anim.StartCommon();
-		EZAnimator.instance.AddAnimation(anim);
+		anim.Start(mode, begin, dest, interp, dur, delay, startDel, onCompleted);
 		return anim;
 	}
 
 	public static FadeTextAlpha Do(SpriteText text, ANIM_MODE mode, Color dest, Interpolator interp, float dur, float delay = 0, CompletionDelegate startDel = null, CompletionDelegate onCompleted = null)
 	{
 		return Do(text, mode, text.Color, dest, interp, dur, delay, startDel, onCompleted);
-	}
-
-	protected override void DoAnim()
-	{
-		text.SetColor(Interpolate(interpolator, timeElapsed, start, delta, interval));
 	}
 }
 
