@@ -120,7 +120,7 @@ namespace LanleVoHost
 				case "mouse":
 				case "click":
 				case "rightclick":
-					Vector3 at = ScreenPoint(values);
+					Vector3 at = values[0] == "gui" ? GuiPoint(rest.Substring(4)) : ScreenPoint(values);
 					Input.SetMousePosition(at.x, at.y);
 					Frames(1);
 					if (words[0] != "mouse")
@@ -138,7 +138,7 @@ namespace LanleVoHost
 				case "quit":
 					return false;
 				default:
-					Console.WriteLine("unknown command: " + line + " (commands: frames N, press PATH, type PATH TEXT (a text field, or a sprite a GUI text control is drawn over), key KEY, mouse X Y, click X Y, rightclick X Y, mouse world X Y|free, click world X Y|free, rightclick world X Y, print, quit)");
+					Console.WriteLine("unknown command: " + line + " (commands: frames N, press PATH, type PATH TEXT (a text field, or a sprite a GUI text control is drawn over), key KEY, mouse X Y, click X Y, rightclick X Y, mouse world X Y|free, click world X Y|free, rightclick world X Y, mouse gui TEXT, click gui TEXT, print, quit)");
 					break;
 			}
 			return true;
@@ -169,6 +169,17 @@ namespace LanleVoHost
 			// The game's own mapping (GameInputMgr.ScreenToWorld) turned round: the point's place on the whole map, less the camera's.
 			Vector3 global = CameraController.WorldToGlobalScreen(point) - Globals.GameInstance.CameraController.transform.position;
 			return new Vector3(global.x + UnityEngine.Screen.width / 2f, global.y + UnityEngine.Screen.height / 2f, 0f);
+		}
+
+		// The middle of the GUI control that drew the text (as print shows it after "gui: ") in the last frame; GUI points
+		// are counted from the top left of the screen.
+		private static Vector3 GuiPoint(string text)
+		{
+			int drawn = GUILayoutUtility.Drawn.FindIndex(shown => shown.Replace("\n", " | ") == text);
+			if (drawn < 0)
+				throw new ArgumentException("no GUI control shows " + text);
+			Vector2 middle = GUILayoutUtility.DrawnAt[drawn].center;
+			return new Vector3(middle.x, UnityEngine.Screen.height - middle.y, 0f);
 		}
 
 		// The game builds its worlds at random: the tile is found with the game's own placement rule (Player.CanPlaceResource).

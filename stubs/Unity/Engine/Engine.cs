@@ -56,6 +56,7 @@ namespace UnityEngine
 					camera.Render();
 			}
 			GUILayoutUtility.Drawn.Clear();
+			GUILayoutUtility.DrawnAt.Clear();
 			foreach (Behaviour behaviour in behaviours)
 			{
 				// Each OnGUI lays out its controls from the top left of the screen.

@@ -1,5 +1,6 @@
-// Stands in for the Unity engine: UnityEngine.GUI. Nothing is drawn; controls hand back the value they were given, but a
-// text control with the keyboard focus (the one the left mouse button last went down in) takes the typed characters.
+// Stands in for the Unity engine: UnityEngine.GUI. Nothing is drawn. A left click reaches the control the button went down
+// and up in (GUILayout's: a button returns true, a toggle flips, a grid cell is selected); a text control with the keyboard
+// focus (the one the left mouse button last went down in) takes the typed characters.
 namespace UnityEngine
 {
 	public class GUI
@@ -19,7 +20,7 @@ namespace UnityEngine
 
 		public static void Box(Rect position, GUIContent content)
 		{
-			GUILayoutUtility.Drawn.Add(content.text);
+			GUILayoutUtility.Draw(content.text, position);
 		}
 
 		public static string TextArea(Rect position, string text)
@@ -37,12 +38,29 @@ namespace UnityEngine
 
 		private static string Typed(Rect position, string text)
 		{
-			// GUI points are counted from the top left of the screen, the mouse from the bottom left.
-			if (Input.GetMouseButtonDown(0))
-				_focus = new Vector3(Input.mousePosition.x, Screen.height - Input.mousePosition.y, 0f);
-			if (_focus == null || !position.Contains(_focus.Value))
+			if (!Focused(position))
 				return text;
 			return text + Input.inputString;
+		}
+
+		// A left click on the control: the button goes up over it this frame, having gone down in it.
+		internal static bool Clicked(Rect position)
+		{
+			return Focused(position) && Input.GetMouseButtonUp(0) && position.Contains(MousePoint());
+		}
+
+		// Whether the left mouse button last went down in the control.
+		private static bool Focused(Rect position)
+		{
+			if (Input.GetMouseButtonDown(0))
+				_focus = MousePoint();
+			return _focus != null && position.Contains(_focus.Value);
+		}
+
+		// GUI points are counted from the top left of the screen, the mouse from the bottom left.
+		private static Vector3 MousePoint()
+		{
+			return new Vector3(Input.mousePosition.x, Screen.height - Input.mousePosition.y, 0f);
 		}
 	}
 }

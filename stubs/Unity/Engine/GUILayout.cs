@@ -1,5 +1,6 @@
-// Stands in for the Unity engine: UnityEngine.GUILayout. Nothing is drawn and no control is ever clicked: buttons
-// return false and the others hand back the value they were given. Controls are placed (see GUILayoutUtility).
+// Stands in for the Unity engine: UnityEngine.GUILayout. Nothing is drawn. Controls are placed (see GUILayoutUtility);
+// a left click at a control's place (see GUI) presses a button, flips a toggle or selects a grid's cell, and text fields
+// hand back the text they were given.
 namespace UnityEngine
 {
 	public class GUILayout
@@ -55,13 +56,13 @@ namespace UnityEngine
 
 		public static bool Button(string text, params GUILayoutOption[] options)
 		{
-			Place(_button, text, 0f, options);
-			return false;
+			return GUI.Clicked(Place(_button, text, 0f, options));
 		}
 
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options)
 		{
-			Place(_toggle, text, ToggleWidth, options);
+			if (GUI.Clicked(Place(_toggle, text, ToggleWidth, options)))
+				value = !value;
 			GUILayoutUtility.Drawn[GUILayoutUtility.Drawn.Count - 1] = (value ? "[x] " : "[ ] ") + text;
 			return value;
 		}
@@ -86,7 +87,7 @@ namespace UnityEngine
 			return SelectionGrid(selected, contents, xCount, options);
 		}
 
-		// One cell per content, xCount to a row, each cell as big as the biggest content.
+		// One cell per content, xCount to a row, each cell as big as the biggest content (the grid's width shared out).
 		public static int SelectionGrid(int selected, GUIContent[] contents, int xCount, params GUILayoutOption[] options)
 		{
 			Vector2 cell = Vector2.zero;
@@ -98,15 +99,24 @@ namespace UnityEngine
 			}
 			int columns = Mathf.Max(1, xCount);
 			int rows = (contents.Length + columns - 1) / columns;
-			GUILayoutUtility.Reserve(Mathf.Min(columns, contents.Length) * cell.x, rows * cell.y, options);
+			Rect position = GUILayoutUtility.Reserve(Mathf.Min(columns, contents.Length) * cell.x, rows * cell.y, options);
+			cell = new Vector2(position.width / Mathf.Min(columns, contents.Length), position.height / rows);
+			for (int i = 0; i < contents.Length; i++)
+			{
+				Rect place = new Rect(position.x + i % columns * cell.x, position.y + i / columns * cell.y, cell.x, cell.y);
+				GUILayoutUtility.Draw(contents[i].text, place);
+				if (GUI.Clicked(place))
+					selected = i;
+			}
 			return selected;
 		}
 
-		private static void Place(GUIStyle style, string text, float extraWidth, GUILayoutOption[] options)
+		private static Rect Place(GUIStyle style, string text, float extraWidth, GUILayoutOption[] options)
 		{
-			GUILayoutUtility.Drawn.Add(text);
 			Vector2 size = style.CalcSize(new GUIContent(text));
-			GUILayoutUtility.Reserve(size.x + extraWidth, size.y, options);
+			Rect position = GUILayoutUtility.Reserve(size.x + extraWidth, size.y, options);
+			GUILayoutUtility.Draw(text, position);
+			return position;
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stands in for the Unity engine: UnityEngine.GUILayoutUtility and GUILayoutOption. Nothing is drawn, but GUILayout
 // controls are still placed one after another (down a vertical group, across a horizontal one), each sized to its text,
-// so GetLastRect tells where the last control or group went.
+// so GetLastRect tells where the last control or group went, and a click at a control's place reaches it (see GUI).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -44,8 +44,10 @@ namespace UnityEngine
 			public float bottom;
 		}
 
-		// The texts the OnGUI calls of the last frame showed, in order (what a person would read on the screen).
+		// The texts the OnGUI calls of the last frame showed, in order (what a person would read on the screen), and where
+		// each was shown (GUI points, from the top left of the screen).
 		public static readonly List<string> Drawn = new List<string>();
+		public static readonly List<Rect> DrawnAt = new List<Rect>();
 
 		private static readonly Stack<Group> _groups = new Stack<Group>();
 		private static Rect _lastRect;
@@ -60,6 +62,12 @@ namespace UnityEngine
 		{
 			_groups.Clear();
 			_groups.Push(NewGroup(false, 0f, 0f, 0f, null, false));
+		}
+
+		internal static void Draw(string text, Rect position)
+		{
+			Drawn.Add(text);
+			DrawnAt.Add(position);
 		}
 
 		internal static Rect Reserve(float width, float height, GUILayoutOption[] options)
