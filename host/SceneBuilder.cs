@@ -144,7 +144,7 @@ namespace LanleVoHost
 			gameUI.tag = "GameUI";
 			GameObject mapEditorDisplay = Root("MapEditorDisplay");
 			mapEditorDisplay.tag = "MapEditorDisplay";
-			mapEditorDisplay.AddComponent<MapEditorDisplay>();
+			Placeholders(mapEditorDisplay.AddComponent<MapEditorDisplay>(), 1);
 
 			connectionMgr.GameInstancePrefab = _gameInstance;
 			string config = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Config.xml"));

@@ -49,17 +49,26 @@ namespace LanleVo.Tests
 				playerObj.Save(true, () => saved = true, error => saved = false);
 			});
 			Until(() => saved != null);
+			// Its first prince becomes its editor prince, the one the map-desc menu launches worlds with.
+			saved = null;
+			Globals.ConnectionMgr.Client.BigDB.Load("Princes", Globals.ConnectionMgr.PlayerDescription.PrinceDescriptions[0].PrinceID, princeObj =>
+			{
+				princeObj.Set("IsEditorPrince", true);
+				princeObj.Save(true, () => saved = true, error => saved = false);
+			});
+			Until(() => saved != null);
 			Globals.ConnectionMgr.RefreshPlayerDescription();
 			Until(() => Globals.ConnectionMgr.PlayerDescription.IsEditor);
 		}
 
-		// Shift+Alt+D and the debug settings' "Edit" mode: the main menu shows the map-desc menu in place of the princes;
-		// a new map description committed from its Create page is acknowledged and listed.
-		[Fact]
-		public void MapDescIsCreatedInTheEditModesMenu()
+		// Shift+Alt+D and the debug settings' "Edit" mode: the main menu shows the map-desc menu in place of the princes. A
+		// new map is committed from its Create page (its key: the Clear button's "default" and the typed rest), and listed.
+		// The list is filtered to it.
+		private static string CommitMap(bool savedWorld)
 		{
-			// The list's filter of maps without population segments starts unticked, as for a new editor.
-			PlayerPrefs.SetInt("MapEditor_MapsFilter_PopSeg_None", 0);
+			string key = "default_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			PlayerPrefs.SetString("MapEditor_MapsFilter", key);
+			PlayerPrefs.SetInt("MapEditor_MapsFilter_PopSeg_None", 1);
 			StartAsEditor();
 			Until("Name: Prince ");
 			Do("key LeftShift+LeftAlt+D");
@@ -67,10 +76,38 @@ namespace LanleVo.Tests
 			Do("click gui [ ] Edit");
 			Until("gui: Create");
 			Assert.DoesNotContain("MainMenu/Princes", Program.Screen());
-			Do("click gui Create", "click gui Clear", "click gui [ ] UseSavedWorld", "click gui Commit");
-			Until("gui: Committed default");
-			Do("click gui List", "click gui [ ] None");
-			Until("gui: default  (default)");
+			// A click shows in the frame after it.
+			Do("click gui Create", "click gui Clear", "frames 1", "click gui default");
+			Input.Type(key.Substring("default".Length));
+			Do("frames 1");
+			if (savedWorld)
+				Do("click gui [ ] UseSavedWorld");
+			Do("click gui Commit");
+			Until("gui: Committed " + key);
+			Do("click gui List");
+			Until("(" + key + ")");
+			return key;
+		}
+
+		[Fact]
+		public void MapDescIsCreatedInTheEditModesMenu()
+		{
+			CommitMap(false);
+			Assert.DoesNotContain("gui: Launch World", Program.Screen());
+		}
+
+		// A map's world launched from the map-desc menu is an edit game: the in-world editor shows, and taking the map's
+		// ownership is an edit the world's server makes.
+		[Fact]
+		public void MapWorldIsEditedInTheInWorldEditor()
+		{
+			string key = CommitMap(true);
+			Do("click gui Launch World");
+			// The editor hides the Game window while the map is not being tested.
+			Until("gui: Owner: <none>");
+			Assert.Contains("gui: " + key, Program.Screen());
+			Do("click gui Take Ownership");
+			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
 		}
 	}
 }

@@ -1,7 +1,7 @@
 // Stands in for the PlayerIO service's multiplayer rooms. A "Game" room runs the game's own server side for the
 // world its id names, as ConnectionStandalone does (LanleVoGameServer through ServerMessageDaemon): the world comes
-// from the service's BigDB (its save in GameSaves, else its description in GameDescriptions, with the config from
-// gamefs/Config.xml), a joining user's player and prince descriptions from its PlayerObjects, PlayerDescriptions
+// from the service's BigDB (its save in GameSaves, else its description in GameDescriptions, or for a map editor's world
+// the map description in MapDescs, with the config from gamefs/Config.xml), a joining user's player and prince descriptions from its PlayerObjects, PlayerDescriptions
 // and Princes; the world is saved back when its last player leaves. Messages come in by rooms/send, go out by
 // rooms/receive (which waits a little for them) and rooms/leave ends a join (see PlayerIOClient.Connection).
 // All rooms run on one timer, under one lock, so the game's code never runs on two threads at once.
@@ -74,7 +74,8 @@ namespace PlayerIOService
 					if (args.identifier175 != GameRoomType)
 						throw new PlayerIOError(ErrorCode.UnknownRoom, "No room type " + args.identifier175);
 					room = new Room { Id = roomId, RoomType = args.identifier175, Visible = args.identifier176, RoomData = ToDictionary(args.identifier177) };
-					room.Server = new LanleVoGameServer(LoadGame(roomId), MapDescMode.Live,
+					Game game = LoadGame(roomId);
+					room.Server = new LanleVoGameServer(game, game.IsEditMode ? MapDescMode.Edit : MapDescMode.Live,
 						(playerID, message) => ToPlayer(room, playerID, message),
 						(playerID, reason) => Disconnected(room, playerID, reason));
 					rooms[roomId] = room;
@@ -231,10 +232,28 @@ namespace PlayerIOService
 			}
 			if (save != null)
 				return LanleVoGameServer.LoadGame(save.GetBytes("Binary"));
+			if (description == null && gameID.StartsWith("Map_"))
+				return LoadMapForEdit(gameID.Substring(4));
 			if (description == null)
 				throw new PlayerIOError(ErrorCode.UnknownRoom, "No world " + gameID);
 			GameDescription gameDesc = new GameDescription(description, Config.MapDescMgr);
 			return LanleVoGameServer.CreateGame(Config, gameDesc, null);
+		}
+
+		// A map editor's world ("Map_" and the map's key, as MapEditorMainMenu launches it): a new world of the map description
+		// the editor committed, in the population segment "Map" that makes a game an edit game (Game.IsEditMode).
+		private Game LoadMapForEdit(string mapKey)
+		{
+			DatabaseObject mapObj;
+			lock (service.sync)
+				mapObj = service.LoadObject("MapDescs", mapKey);
+			if (mapObj == null)
+				throw new PlayerIOError(ErrorCode.UnknownRoom, "No map " + mapKey);
+			MapDesc mapDesc = new MapDesc(mapObj);
+			GameDescription gameDesc = new GameDescription("Map_" + mapKey, "Map", new MapShortDesc(mapDesc), new Random().Next());
+			gameDesc.SetStartTime();
+			gameDesc.SetRulesVersion(Config.RulesVersion);
+			return new Game(GameUseFlags.IsServer, gameDesc, Config, mapDesc, null);
 		}
 
 		private void SaveGame(Room room)

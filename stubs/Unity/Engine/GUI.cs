@@ -1,6 +1,6 @@
 // Stands in for the Unity engine: UnityEngine.GUI. Nothing is drawn. A left click reaches the control the button went down
 // and up in (GUILayout's: a button returns true, a toggle flips, a grid cell is selected); a text control with the keyboard
-// focus (the one the left mouse button last went down in) takes the typed characters.
+// focus (the one the left mouse button last went down in, GUILayout's too) takes the typed characters.
 namespace UnityEngine
 {
 	public class GUI
@@ -36,7 +36,7 @@ namespace UnityEngine
 			return text;
 		}
 
-		private static string Typed(Rect position, string text)
+		internal static string Typed(Rect position, string text)
 		{
 			if (!Focused(position))
 				return text;

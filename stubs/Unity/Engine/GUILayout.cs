@@ -1,6 +1,6 @@
 // Stands in for the Unity engine: UnityEngine.GUILayout. Nothing is drawn. Controls are placed (see GUILayoutUtility);
-// a left click at a control's place (see GUI) presses a button, flips a toggle or selects a grid's cell, and text fields
-// hand back the text they were given.
+// a left click at a control's place (see GUI) presses a button, flips a toggle or selects a grid's cell, and gives a text
+// field the keyboard focus: it takes the typed characters.
 namespace UnityEngine
 {
 	public class GUILayout
@@ -69,14 +69,12 @@ namespace UnityEngine
 
 		public static string TextField(string text, params GUILayoutOption[] options)
 		{
-			Place(_textField, text, 0f, options);
-			return text;
+			return GUI.Typed(Place(_textField, text, 0f, options), text);
 		}
 
 		public static string TextArea(string text, params GUILayoutOption[] options)
 		{
-			Place(_textField, text, 0f, options);
-			return text;
+			return GUI.Typed(Place(_textField, text, 0f, options), text);
 		}
 
 		public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options)
