@@ -1,0 +1,113 @@
+using System;
+using LanleVoHost;
+using PlayerIOClient;
+using UnityEngine;
+
+namespace LanleVo.Tests
+{
+	using Xunit;
+	using static ScreensTests;
+	using Assert = Xunit.Assert;
+
+	// The map editor's admin menu, online (its edit lobby is the service's map descriptions; Standalone has none), with an
+	// editor of the test's own, clicked through Unity's immediate-mode GUI as the game draws it.
+	[Collection("Engine")]
+	public class EditorTests : IDisposable
+	{
+		public EditorTests(OnlineTests.ServiceFixture fixture)
+		{
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
+		}
+
+		// The client goes back to its guest, as logging out does, so that the next start is a guest's again.
+		public void Dispose()
+		{
+			bool? guest = null;
+			Globals.ConnectionMgr.BecomeGuest((success, message) => guest = success);
+			Until(() => guest != null);
+			SceneBuilder.Quit();
+			Assert.True(guest);
+		}
+
+		// Starts online and signs up a new player, which an administrator makes an admin and editor in its record; the
+		// client reads the record again.
+		private static void StartAsEditor()
+		{
+			SceneBuilder.Quit();
+			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
+			Program.Start(false);
+			Until(() => Globals.ConnectionMgr.PlayerDescription != null);
+			bool? registered = null;
+			Globals.ConnectionMgr.Register(Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org", "secret", (success, message) => registered = success);
+			Until("Logged in as ");
+			Assert.True(registered);
+			bool? saved = null;
+			Globals.ConnectionMgr.Client.BigDB.Load("PlayerObjects", Globals.ConnectionMgr.Client.ConnectUserId, playerObj =>
+			{
+				playerObj.Set("IsAdmin", true);
+				playerObj.Set("IsEditor", true);
+				playerObj.Save(true, () => saved = true, error => saved = false);
+			});
+			Until(() => saved != null);
+			// Its first prince becomes its editor prince, the one the map-desc menu launches worlds with.
+			saved = null;
+			Globals.ConnectionMgr.Client.BigDB.Load("Princes", Globals.ConnectionMgr.PlayerDescription.PrinceDescriptions[0].PrinceID, princeObj =>
+			{
+				princeObj.Set("IsEditorPrince", true);
+				princeObj.Save(true, () => saved = true, error => saved = false);
+			});
+			Until(() => saved != null);
+			Globals.ConnectionMgr.RefreshPlayerDescription();
+			Until(() => Globals.ConnectionMgr.PlayerDescription.IsEditor);
+		}
+
+		// Shift+Alt+D and the debug settings' "Edit" mode: the main menu shows the map-desc menu in place of the princes. A
+		// new map is committed from its Create page (its key: the Clear button's "default" and the typed rest), and listed.
+		// The list is filtered to it.
+		private static string CommitMap(bool savedWorld)
+		{
+			string key = "default_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			PlayerPrefs.SetString("MapEditor_MapsFilter", key);
+			PlayerPrefs.SetInt("MapEditor_MapsFilter_PopSeg_None", 1);
+			StartAsEditor();
+			Until("Name: Prince ");
+			Do("key LeftShift+LeftAlt+D");
+			Until("gui: [ ] Edit");
+			Do("click gui [ ] Edit");
+			Until("gui: Create");
+			Assert.DoesNotContain("MainMenu/Princes", Program.Screen());
+			// A click shows in the frame after it.
+			Do("click gui Create", "click gui Clear", "frames 1", "click gui default");
+			Input.Type(key.Substring("default".Length));
+			Do("frames 1");
+			if (savedWorld)
+				Do("click gui [ ] UseSavedWorld");
+			Do("click gui Commit");
+			Until("gui: Committed " + key);
+			Do("click gui List");
+			Until("(" + key + ")");
+			return key;
+		}
+
+		[Fact]
+		public void MapDescIsCreatedInTheEditModesMenu()
+		{
+			CommitMap(false);
+			Assert.DoesNotContain("gui: Launch World", Program.Screen());
+		}
+
+		// A map's world launched from the map-desc menu is an edit game: the in-world editor shows, and taking the map's
+		// ownership is an edit the world's server makes.
+		[Fact]
+		public void MapWorldIsEditedInTheInWorldEditor()
+		{
+			string key = CommitMap(true);
+			Do("click gui Launch World");
+			// The editor hides the Game window while the map is not being tested.
+			Until("gui: Owner: <none>");
+			Assert.Contains("gui: " + key, Program.Screen());
+			Do("click gui Take Ownership");
+			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
+		}
+	}
+}
