@@ -77,8 +77,10 @@ namespace LanleVo.Tests
 				Until("MiddleButtonSpriteText: Sell / Discard Items");
 				Do("press Court/CraftersButton", "press " + Vault + "ScrollList/EntryPrefab(Clone)/Slot0/BookPrototype(Clone)", "press " + Vault + "ActionButton");
 				Until("Body: Do you want to sell these items and receive 1 crown?");
+				PlayerDescription beforeSale = Globals.ConnectionMgr.PlayerDescription;
 				Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
-				Until(() => !Program.Screen().Contains("wo_altar_kitchen"));
+				// The sale ends with the player's description loaded again; the vault goes on from that one.
+				Until(() => Globals.ConnectionMgr.PlayerDescription != beforeSale && !Program.Screen().Contains("wo_altar_kitchen"));
 
 				Court.FORCE_OVERFLOW_UI = false;
 				Do("press Court/HideButton", "press Game/VaultButton", "press " + Vault + "ScrollList/EntryPrefab(Clone)/Slot0/BookPrototype(Clone)", "press " + Vault + "ActionButton");
