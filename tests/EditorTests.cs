@@ -1,6 +1,7 @@
 using System;
 using LanleVoHost;
 using PlayerIOClient;
+using LanleVo.Simulation;
 using UnityEngine;
 
 namespace LanleVo.Tests
@@ -108,6 +109,27 @@ namespace LanleVo.Tests
 			Assert.Contains("gui: " + key, Program.Screen());
 			Do("click gui Take Ownership");
 			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
+			// The owner clears the harvestables and saves the map; its world launched again is the one saved.
+			Assert.Contains(Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects, wo => wo is WOHarvestable);
+			Do("click gui Misc", "frames 1", "click gui Clear All Harvestables", "frames 1");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			Until(() => !Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Exists(wo => wo is WOHarvestable));
+			Do("click gui Save");
+			// The save is the map's Binary, from which the map-desc menu's resource test builds the world.
+			MapDescResourceData_GUI resources = new MapDescResourceData_GUI(Globals.GameInstance.Game.MapDesc, Globals.ConnectionMgr.LibraryConfig) { Response = "Map not saved?" };
+			Until(() =>
+			{
+				if (resources.Response == "Map not saved?")
+					resources.GenerateData();
+				return resources.Response == "Success";
+			});
+			Globals.GameInstance.ReturnToMainMenu(leaving => { });
+			Until("Caption: Return to lobby?");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			Until("gui: Launch World");
+			Do("click gui Launch World");
+			Until("gui: Owner: <none>");
+			Assert.DoesNotContain(Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects, wo => wo is WOHarvestable);
 		}
 	}
 }

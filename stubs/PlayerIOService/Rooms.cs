@@ -1,7 +1,7 @@
 // Stands in for the PlayerIO service's multiplayer rooms. A "Game" room runs the game's own server side for the
 // world its id names, as ConnectionStandalone does (LanleVoGameServer through ServerMessageDaemon): the world comes
 // from the service's BigDB (its save in GameSaves, else its description in GameDescriptions, or for a map editor's world
-// the map description in MapDescs, with the config from gamefs/Config.xml), a joining user's player and prince descriptions from its PlayerObjects, PlayerDescriptions
+// the map description in MapDescs, where the editor's saves go, with the config from gamefs/Config.xml), a joining user's player and prince descriptions from its PlayerObjects, PlayerDescriptions
 // and Princes; the world is saved back when its last player leaves. Messages come in by rooms/send, go out by
 // rooms/receive (which waits a little for them) and rooms/leave ends a join (see PlayerIOClient.Connection).
 // All rooms run on one timer, under one lock, so the game's code never runs on two threads at once.
@@ -79,6 +79,7 @@ namespace PlayerIOService
 						(playerID, message) => ToPlayer(room, playerID, message),
 						(playerID, reason) => Disconnected(room, playerID, reason));
 					room.Server.PlayerDescriptionLoader = LoadPlayerDescription;
+					game.AddMapEditRequestedEvent((playerDisplayName, request) => MapEditRequested(game, request));
 					rooms[roomId] = room;
 				}
 
@@ -192,7 +193,7 @@ namespace PlayerIOService
 					member.DisconnectReason = reason;
 		}
 
-		// A join ends; with the last one the room saves its world and closes.
+		// A join ends; with the last one the room saves its world (an edit game's is the editor's to save) and closes.
 		private void Leave(Room room, Member member)
 		{
 			foreach (KeyValuePair<string, Member> joined in new List<KeyValuePair<string, Member>>(room.Members))
@@ -202,7 +203,7 @@ namespace PlayerIOService
 				room.Server.RemovePlayer(member.Player);
 			if (room.Members.Count > 0)
 				return;
-			if (room.Server.IsReady)
+			if (room.Server.IsReady && !room.Server.Game.IsEditMode)
 				SaveGame(room);
 			room.Server.Close();
 			rooms.Remove(room.Id);
@@ -241,8 +242,9 @@ namespace PlayerIOService
 			return LanleVoGameServer.CreateGame(Config, gameDesc, null);
 		}
 
-		// A map editor's world ("Map_" and the map's key, as MapEditorMainMenu launches it): a new world of the map description
-		// the editor committed, in the population segment "Map" that makes a game an edit game (Game.IsEditMode).
+		// A map editor's world ("Map_" and the map's key, as MapEditorMainMenu launches it): the map description the editor
+		// committed, its world the one last saved when the map uses a saved world, else a new one; in the population segment
+		// "Map" that makes a game an edit game (Game.IsEditMode).
 		private Game LoadMapForEdit(string mapKey)
 		{
 			DatabaseObject mapObj;
@@ -254,7 +256,49 @@ namespace PlayerIOService
 			GameDescription gameDesc = new GameDescription("Map_" + mapKey, "Map", new MapShortDesc(mapDesc), new Random().Next());
 			gameDesc.SetStartTime();
 			gameDesc.SetRulesVersion(Config.RulesVersion);
+			if (mapDesc.UseSavedWorld && mapObj.Contains("Binary"))
+			{
+				// The world as the editor saved it (MapEditRequested): past the config and the map to the world's own bytes.
+				ByteSerializer serializer = new ByteSerializer(mapObj.GetBytes("Binary"), false);
+				serializer.SaveVersion = (SaveVersion)serializer.GetInt();
+				serializer.GetSubBytes();
+				new MapDesc(serializer);
+				if (serializer.GetBoolean())
+				{
+					SaveVersion worldVersion = (SaveVersion)serializer.GetInt();
+					ByteSerializer world = new ByteSerializer(serializer.GetSubBytes(), false) { SaveVersion = worldVersion };
+					return new Game(GameUseFlags.IsServer, gameDesc, Config, mapDesc, world, true, null);
+				}
+			}
 			return new Game(GameUseFlags.IsServer, gameDesc, Config, mapDesc, null);
+		}
+
+		// The in-world editor's save (PlayerActionEdit): the map description in MapDescs with its "Binary" as
+		// MapDescResourceData_GUI reads it: the config, the map and, when the map uses a saved world, the world (Game.SaveForMap).
+		private void MapEditRequested(Game game, string request)
+		{
+			if (request != "save" && request != "save_auto")
+				return;
+			game.MapDesc.UpdateLastSaveTime();
+			ByteSerializer serializer = new ByteSerializer();
+			serializer.Add((int)SaveVersion.Latest);
+			serializer.Add(Config.SaveToBytes(game.Config, Config.SaveType.Full, false));
+			game.MapDesc.Save(serializer, Config.SaveType.Full);
+			serializer.Add(game.MapDesc.UseSavedWorld);
+			if (game.MapDesc.UseSavedWorld)
+			{
+				ByteSerializer world = new ByteSerializer();
+				game.SaveForMap(world);
+				serializer.Add((int)SaveVersion.Latest);
+				serializer.Add(world.GetBytes(false));
+			}
+			lock (service.sync)
+			{
+				DatabaseObject mapObj = service.LoadObject("MapDescs", game.MapDesc.Key) ?? new DatabaseObject();
+				game.MapDesc.SaveToDB(mapObj);
+				mapObj.Set("Binary", serializer.GetBytes(false));
+				service.SaveObject("MapDescs", game.MapDesc.Key, mapObj, null);
+			}
 		}
 
 		private void SaveGame(Room room)
