@@ -90,11 +90,15 @@ namespace LanleVo.Tests
 			return key;
 		}
 
+		// Promoted to test, the listed map shows that test has its latest save.
 		[Fact]
-		public void MapDescIsCreatedInTheEditModesMenu()
+		public void MapDescIsCreatedAndPromotedInTheEditModesMenu()
 		{
-			CommitMap(false);
+			string key = CommitMap(false);
 			Assert.DoesNotContain("gui: Launch World", Program.Screen());
+			Do("click gui [ ] Test has latest");
+			Until(() => Program.Screen().Contains("| Promoted " + key + " to Test"));
+			Until("gui: [x] Test has latest");
 		}
 
 		// A map's world launched from the map-desc menu is an edit game: the in-world editor shows, and taking the map's

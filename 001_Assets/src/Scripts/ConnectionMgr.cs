@@ -1550,7 +1550,8 @@ public class ConnectionMgr : MonoBehaviour
         {
             DateTime now = DateTime.UtcNow;
             mapDesc.SaveToDB(mapObj);
-            mapObj.Set("Last" + mode + "Promote", now);
+            // The promote holds the map as last saved: the map list shows it as latest while nothing is saved after it.
+            mapObj.Set("Last" + mode + "Promote", mapDesc.LastSaveTime);
             mapObj.Save(false, () =>
             {
                 BigDB.LoadOrCreate(PromoteHistoryTable, mapDesc.Key + "_" + now.Ticks, historyObj =>
