@@ -13,35 +13,17 @@ namespace LanleVo.Tests
 	// The map editor's admin menu, online (its edit lobby is the service's map descriptions; Standalone has none), with an
 	// editor of the test's own, clicked through Unity's immediate-mode GUI as the game draws it.
 	[Collection("Engine")]
-	public class EditorTests : IDisposable
+	public class EditorTests : OwnPlayerTests
 	{
-		public EditorTests(OnlineTests.ServiceFixture fixture)
+		public EditorTests(OnlineTests.ServiceFixture fixture) : base(fixture)
 		{
-			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
-		}
-
-		// The client goes back to its guest, as logging out does, so that the next start is a guest's again.
-		public void Dispose()
-		{
-			bool? guest = null;
-			Globals.ConnectionMgr.BecomeGuest((success, message) => guest = success);
-			Until(() => guest != null);
-			SceneBuilder.Quit();
-			Assert.True(guest);
 		}
 
 		// Starts online and signs up a new player, which an administrator makes an admin and editor in its record; the
 		// client reads the record again.
 		private static void StartAsEditor()
 		{
-			SceneBuilder.Quit();
-			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
-			Program.Start(false);
-			Until(() => Globals.ConnectionMgr.PlayerDescription != null);
-			bool? registered = null;
-			Globals.ConnectionMgr.Register(Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org", "secret", (success, message) => registered = success);
-			Until("Logged in as ");
-			Assert.True(registered);
+			StartAsNewPlayer();
 			bool? saved = null;
 			Globals.ConnectionMgr.Client.BigDB.Load("PlayerObjects", Globals.ConnectionMgr.Client.ConnectUserId, playerObj =>
 			{

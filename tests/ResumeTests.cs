@@ -11,35 +11,16 @@ namespace LanleVo.Tests
 	// Online, with a player of the test's own (so that the shared guest's princes stay free for the other tests): a world
 	// resumed from the prince's panel in the main menu, and the nav panel's Help tab reading the help from the service.
 	[Collection("Engine")]
-	public class ResumeTests : IDisposable
+	public class ResumeTests : OwnPlayerTests
 	{
-		public ResumeTests(OnlineTests.ServiceFixture fixture)
+		public ResumeTests(OnlineTests.ServiceFixture fixture) : base(fixture)
 		{
-			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
-		}
-
-		// The client goes back to its guest, as logging out does, so that the next start is a guest's again.
-		public void Dispose()
-		{
-			bool? guest = null;
-			Globals.ConnectionMgr.BecomeGuest((success, message) => guest = success);
-			Until(() => guest != null);
-			SceneBuilder.Quit();
-			Assert.True(guest);
 		}
 
 		// Starts online, signs up a new player and launches a new world for its first prince from the main menu.
 		private static void StartOnlineWorld()
 		{
-			SceneBuilder.Quit();
-			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
-			Program.Start(false);
-			Until(() => Globals.ConnectionMgr.PlayerDescription != null);
-			string email = Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org";
-			bool? registered = null;
-			Globals.ConnectionMgr.Register(email, "secret", (success, message) => registered = success);
-			Until("Logged in as ");
-			Assert.True(registered);
+			StartAsNewPlayer();
 			Until("Name: Prince ");
 			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
 			Until("window Game (GameUI)");

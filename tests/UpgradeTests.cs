@@ -12,34 +12,16 @@ namespace LanleVo.Tests
 	// A recipe trained in the court's Upgrades tab, online, by a player of the test's own whose stored data (kept by the
 	// service) holds what the upgrade needs: a level-two prince with its skill point, and two golden planks popped.
 	[Collection("Engine")]
-	public class UpgradeTests : IDisposable
+	public class UpgradeTests : OwnPlayerTests
 	{
-		public UpgradeTests(OnlineTests.ServiceFixture fixture)
+		public UpgradeTests(OnlineTests.ServiceFixture fixture) : base(fixture)
 		{
-			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
-		}
-
-		// The client goes back to its guest, as logging out does, so that the next start is a guest's again.
-		public void Dispose()
-		{
-			bool? guest = null;
-			Globals.ConnectionMgr.BecomeGuest((success, message) => guest = success);
-			Until(() => guest != null);
-			SceneBuilder.Quit();
-			Assert.True(guest);
 		}
 
 		[Fact]
 		public void PlankIsTrainedInTheUpgradesTab()
 		{
-			SceneBuilder.Quit();
-			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
-			Program.Start(false);
-			Until(() => Globals.ConnectionMgr.PlayerDescription != null);
-			bool? registered = null;
-			Globals.ConnectionMgr.Register(Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org", "secret", (success, message) => registered = success);
-			Until("Logged in as ");
-			Assert.True(registered);
+			StartAsNewPlayer();
 			ConnectionMgr connectionMgr = Globals.ConnectionMgr;
 			BigDB bigDB = connectionMgr.Client.BigDB;
 			string princeID = connectionMgr.PlayerDescription.PrinceDescriptions[0].PrinceID;

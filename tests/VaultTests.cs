@@ -11,39 +11,18 @@ namespace LanleVo.Tests
 
 	// Online, a registered player of the test's own with crowns the test credits: the vault in a world, the market in the main menu.
 	[Collection("Engine")]
-	public class VaultTests : IDisposable
+	public class VaultTests : OwnPlayerTests
 	{
-		private readonly PlayerIOService.Service _service;
-
-		public VaultTests(OnlineTests.ServiceFixture fixture)
+		public VaultTests(OnlineTests.ServiceFixture fixture) : base(fixture)
 		{
-			_service = fixture.Service;
-			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
-		}
-
-		// The client goes back to its guest, as logging out does, so that the next start is a guest's again.
-		public void Dispose()
-		{
-			bool? guest = null;
-			Globals.ConnectionMgr.BecomeGuest((success, message) => guest = success);
-			Until(() => guest != null);
-			SceneBuilder.Quit();
-			Assert.True(guest);
 		}
 
 		// Starts online and signs up a new player; the service sells the vault's items at the prices given (its PayVaultItems
 		// table) and the test credits the player's crowns.
 		private void StartRegistered(int crowns, params object[] prices)
 		{
-			SceneBuilder.Quit();
-			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
-			Program.Start(false);
-			Until(() => Globals.ConnectionMgr.PlayerDescription != null);
+			StartAsNewPlayer();
 			ConnectionMgr connectionMgr = Globals.ConnectionMgr;
-			bool? registered = null;
-			connectionMgr.Register(Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org", "secret", (success, message) => registered = success);
-			Until("Logged in as ");
-			Assert.True(registered);
 			int saved = 0;
 			for (int i = 0; i < prices.Length; i += 2)
 			{
@@ -51,7 +30,7 @@ namespace LanleVo.Tests
 				connectionMgr.Client.BigDB.LoadOrCreate("PayVaultItems", (string)prices[i], item => item.Set("PriceCoins", price).Save(false, () => saved++, null), null);
 			}
 			Until(() => saved == prices.Length / 2);
-			_service.Credit(connectionMgr.Client.ConnectUserId, crowns);
+			Service.Credit(connectionMgr.Client.ConnectUserId, crowns);
 			connectionMgr.RefreshPlayerDescription();
 			Until(() => connectionMgr.PlayerDescription.NumGems == crowns);
 			Until("Name: Prince ");

@@ -1,0 +1,45 @@
+using System;
+using LanleVoHost;
+using UnityEngine;
+
+namespace LanleVo.Tests
+{
+	using Xunit;
+	using static ScreensTests;
+	using Assert = Xunit.Assert;
+
+	// Online tests with a player of the test's own (so that the shared guest's princes stay free for the other tests).
+	public abstract class OwnPlayerTests : IDisposable
+	{
+		protected OwnPlayerTests(OnlineTests.ServiceFixture fixture)
+		{
+			Service = fixture.Service;
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
+		}
+
+		protected PlayerIOService.Service Service { get; }
+
+		// The client goes back to its guest, as logging out does, so that the next start is a guest's again.
+		public void Dispose()
+		{
+			bool? guest = null;
+			Globals.ConnectionMgr.BecomeGuest((success, message) => guest = success);
+			Until(() => guest != null);
+			SceneBuilder.Quit();
+			Assert.True(guest);
+		}
+
+		// Starts online and signs up a new player.
+		protected static void StartAsNewPlayer()
+		{
+			SceneBuilder.Quit();
+			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
+			Program.Start(false);
+			Until(() => Globals.ConnectionMgr.PlayerDescription != null);
+			bool? registered = null;
+			Globals.ConnectionMgr.Register(Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org", "secret", (success, message) => registered = success);
+			Until("Logged in as ");
+			Assert.True(registered);
+		}
+	}
+}
