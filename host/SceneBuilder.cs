@@ -57,6 +57,7 @@ namespace LanleVoHost
 			{ "Prefabs/RoyalReport/HideButton", "OnHideClicked" }, { "Prefabs/Court/CraftersButton", "OnCraftersButtonClicked" },
 			{ "Prefabs/Court/UpgradesButton", "OnUpgradesButtonClicked" }, { "Prefabs/Court/PrinceStatusButton", "OnVaultButtonClicked" },
 			{ "Prefabs/Court/HideButton", "OnHideButtonClicked" },
+			{ "Prefabs/ExitGameWin/ExitButton", "OnExitClicked" }, { "Prefabs/ExitGameWin/CancelButton", "OnCancelClicked" },
 			{ "Prefabs/RecipeAltarPromptPrefab/ChangeRecipeButton", "OnChangeRecipeClicked" }, { "Prefabs/Court/SetRecipeButton", "OnSetRecipeButtonClicked" },
 		};
 

@@ -75,6 +75,20 @@ namespace LanleVo.Tests
 			Assert.DoesNotContain("window Achievements", Program.Screen());
 		}
 
+		// The home tab asks whether to leave the world; its exit goes back to the lobby.
+		[Fact]
+		public void HomeTabLeavesTheWorldForTheLobby()
+		{
+			StartWorld();
+			Do("press Globals/NavPanel/NavPanelTab/Home");
+			Until("window ExitGameWin (ExitGameWin)");
+			Do("press ExitGameWin/ExitButton");
+			Until("Return to lobby?");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			Until("window MainMenu (MainMenu)");
+			Assert.DoesNotContain("window ExitGameWin", Program.Screen());
+		}
+
 		[Fact]
 		public void StoreOpensFromTheGameWindowAndCloses()
 		{

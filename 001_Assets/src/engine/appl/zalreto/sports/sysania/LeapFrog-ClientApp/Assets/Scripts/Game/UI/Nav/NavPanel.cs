@@ -275,7 +275,7 @@ public class NavPanel : MonoBehaviour
 
     private void CheckExitGameVisibility()
     {
-        if (NavPanelTab.NavPanelTabSelection != NavPanelTabSelection.ExitGame)
+        if (NavPanelTab.NavPanelTabSelection != NavPanelTabSelection.Home)
         {
             if (_exitGameWin == null)
             {
@@ -298,7 +298,7 @@ public class NavPanel : MonoBehaviour
             {
                 _exitGameWin.Setup(delegate()
                 {
-                    if (NavPanelTab.NavPanelTabSelection == NavPanelTabSelection.ExitGame)
+                    if (NavPanelTab.NavPanelTabSelection == NavPanelTabSelection.Home)
                     {
                         NavPanelTab.ClearSelection();
                     }
