@@ -100,6 +100,16 @@ namespace LanleVo.Tests
 		}
 
 		[Fact]
+		public void ChatLineTypedInTheChatWindowShowsInIt()
+		{
+			StartWorld();
+			Do("press Globals/NavPanel/NavPanelTab/Chat");
+			Until("text Game/GlobalChatPrefab(Clone)/ScrollList/ChatNamePrototype(Clone)/Text: Standalone:");
+			Do("type Game/GlobalChatPrefab(Clone)/TextEntryArea Hello kingdom", "key Return");
+			Until("text Game/GlobalChatPrefab(Clone)/ScrollList/ChatTextPrototype(Clone)/Text: Hello kingdom");
+		}
+
+		[Fact]
 		public void ChartTabShowsTheRoyalReportOfThePrince()
 		{
 			StartWorld();
