@@ -120,8 +120,8 @@ namespace LanleVo.Tests
 			Until("text Register/Subtitle: to buy additional inventory space");
 		}
 
-		// Nothing in the game marks a prince's vault as overflowing (PrinceDescription.SetVaultOverflow has no caller); the
-		// court's own switch stands for it, as its comment says.
+		// Standalone has no vault to overflow (VaultTests has loot mark a prince online); the court's own switch stands for
+		// it, as its comment says.
 		[Fact]
 		public void ForcedVaultOverflowHoldsTheCourtOpenAfterTheIntro()
 		{

@@ -88,6 +88,52 @@ namespace LanleVo.Tests
 			}
 		}
 
+		// Loot gained for a world (the reward its server keeps for the prince at the world's end, stored here, as no world
+		// ends online) while the vault is over its limit, thirteen popped golden goods in twelve slots (the loot itself comes
+		// as a treasure, counted once popped): entering the world again holds the court open on the vault.
+		[Fact]
+		public void LootGainedOverTheVaultLimitHoldsTheCourtOpenInTheWorld()
+		{
+			StartAsNewPlayer();
+			Until("Name: Prince ");
+			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+			Until("window Game (GameUI)");
+			string gameID = Globals.GameInstance.Game.GameDescription.GameID;
+			Globals.GameInstance.ReturnToMainMenu(leaving => { });
+			Until("Caption: Return to lobby?");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			Until("InGamePanelPrefab(Clone)");
+
+			ConnectionMgr connectionMgr = Globals.ConnectionMgr;
+			BigDB bigDB = connectionMgr.Client.BigDB;
+			int stored = 0;
+			for (int index = 0; index < 13; index++)
+			{
+				PlayerGoldenGoodReward good = new PlayerGoldenGoodReward("VaultTest", index, "good_plank", DateTime.UtcNow);
+				good.SetPopped();
+				bigDB.LoadOrCreate("GoldenGoodRewards", good.DbKey, obj =>
+				{
+					good.SaveToDb(obj, connectionMgr.PlayerDescription.PlayerID);
+					obj.Save(true, () => stored++, null);
+				}, null);
+			}
+			DatabaseObject reward = new DatabaseObject().Set("PrinceID", connectionMgr.PlayerDescription.PrinceDescriptions[0].PrinceID)
+				.Set("XP", 0).Set("Stars", 0).Set("RewardKey", 1).Set("Loot", new DatabaseArray().Add("wo_totem_smelting"));
+			bigDB.Load("GameDescriptions", gameID, world => world.Set("Rewards", new DatabaseArray().Add(reward)).Save(false, () => stored++, null), null);
+			Until(() => stored == 14);
+			bool? gained = null;
+			connectionMgr.GainLootForGame(gameID, 1, (success, message) => gained = success);
+			Until(() => gained != null);
+			Assert.True(gained);
+
+			Do("press MainMenu/Princes/InGamePanelPrefab(Clone)/ActionButton");
+			Until("text Court/InventoryOverflowDirections: Train, ship items, or buy slots to free space before you play");
+			Assert.Contains("text Court/InventoryOverflowCurrent: 13", Program.Screen());
+			// The court's Hide button is off until the vault is under its limit.
+			Do("press Court/HideButton", "frames 2");
+			Assert.Contains("window Court", Program.Screen());
+		}
+
 		// The market lists its entries under one name: the one showing the item's name is pressed.
 		private static void PressMarketEntry(string name)
 		{

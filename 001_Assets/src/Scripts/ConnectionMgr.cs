@@ -1081,7 +1081,17 @@ public class ConnectionMgr : MonoBehaviour
                 return;
             }
 
-            AddGoldenGoods(gameID + "_" + rewardKey, reward.LootAwarded, 0, completed);
+            // Loot that leaves the vault over its limit holds the prince's next entry to its world in the court.
+            AddGoldenGoods(gameID + "_" + rewardKey, reward.LootAwarded, 0, (success, error) =>
+            {
+                if (success && PlayerDescription.IsOverVaultLimit(PlayerGoldenGoodsRewardTable, LibraryConfig))
+                {
+                    prince.VaultOverflow = true;
+                    PrinceDescription.SetVaultOverflow(BigDB, prince.PrinceID, true, completed);
+                    return;
+                }
+                completed(success, error);
+            });
         },
         error => completed(false, error.Message));
     }
@@ -1090,8 +1100,7 @@ public class ConnectionMgr : MonoBehaviour
     {
         if (index >= goods.Count)
         {
-            RequestGoldenGoodTableUpdate();
-            completed(true, string.Empty);
+            RequestGoldenGoodTableUpdate(() => completed(true, string.Empty));
             return;
         }
 
@@ -1110,7 +1119,7 @@ public class ConnectionMgr : MonoBehaviour
         error => completed(false, error.Message));
     }
 
-    public void RequestGoldenGoodTableUpdate()
+    public void RequestGoldenGoodTableUpdate(Action updated = null)
     {
         if (IsStandalone)
         {
@@ -1122,6 +1131,10 @@ public class ConnectionMgr : MonoBehaviour
             if (table != null)
             {
                 PlayerGoldenGoodsRewardTable = table;
+            }
+            if (updated != null)
+            {
+                updated();
             }
         });
     }
