@@ -44,6 +44,7 @@ namespace LanleVoHost
 			{ "Prefabs/AddGems/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/Market/DoneButton", "OnDoneButtonClicked" },
 			{ "Prefabs/OptionsWin/OKButton", "OnOKClicked" }, { "Globals/NavPanel/BuyGems", "OnAddGemsClicked" },
 			{ "Globals/NavPanel/NavPanelTab/Options", "OnOptionsClicked" },
+			{ "Prefabs/MapEditorPrefab/RegenerateButton", "OnRegenerateButtonClicked" },
 		};
 
 		// The in-world screens' controls (court, vault, store, chat, report, achievements, options, help), wired as above.

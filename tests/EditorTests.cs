@@ -116,6 +116,59 @@ namespace LanleVo.Tests
 			Do("click gui Launch World");
 			Until("gui: Owner: <none>");
 			Assert.DoesNotContain(Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects, wo => wo is WOHarvestable);
+			// The editor's Regen makes the map's world anew on its server (the palaces, the boss's ice fortress, the
+			// harvestables); the editor joins it again.
+			GameInstance saved = Globals.GameInstance;
+			Do("press MapEditorPrefab(Clone)/RegenerateButton");
+			Until(() => Globals.GameInstance != null && Globals.GameInstance != saved && Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Exists(wo => wo is WOHarvestable));
+			Until("wo_icefortress at ");
+		}
+
+		// A dialog added in the in-world editor's Dialogs mode, saved, and the map promoted to live from its Deployment mode
+		// (the map is a copy of the committed one, under a live map's key): a player's new world on that map shows it.
+		[Fact]
+		public void IntroDialogPromotedFromTheInWorldEditorShowsInANewWorld()
+		{
+			string key = CommitMap(true);
+			Globals.ConnectionMgr.SendMapDescCopyRequest(key, "map_hills");
+			Until("| Copied " + key + " to map_hills");
+			PlayerPrefs.SetString("MapEditor_MapsFilter", "map_hills");
+			Until("(map_hills)");
+			Do("click gui Launch World");
+			Until("gui: Owner: <none>");
+			Do("click gui Take Ownership");
+			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
+			Do("click gui Dialogs", "frames 1", "click gui Add", "frames 1");
+			// The new dialog's body, an empty text area: clicked after its label, as it shows no text to click by.
+			Rect body = GUILayoutUtility.DrawnAt[GUILayoutUtility.Drawn.LastIndexOf("Body") + 1];
+			Do("click " + (int)body.center.x + " " + (int)(Screen.height - body.center.y));
+			Input.Type("The hills await.");
+			Do("frames 1", "click gui Save", "click gui Deployment", "frames 1", "click gui Promote To Live");
+			Until("Caption: Are you sure?");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			// The map's promote history, as the map-desc menu shows it, holds the editor's promote to live.
+			string editor = Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle;
+			MapDescPromoteHistoryEntry[] history = new MapDescPromoteHistoryEntry[0];
+			Until(() =>
+			{
+				if (history == null || Array.Exists(history, entry => entry.PromoteMode == "Live" && entry.PromotedBy == editor))
+					return history != null;
+				history = null;
+				Globals.ConnectionMgr.RequestMapDescPromoteHistory("map_hills", entries => history = entries);
+				return false;
+			});
+			// A level 2 prince of a new player plays the map.
+			StartAsNewPlayer();
+			bool? set = null;
+			PrinceDescription.SetAbsoluteXPForPrince(Globals.ConnectionMgr.Client.BigDB, Globals.ConnectionMgr.LibraryConfig, Globals.ConnectionMgr.Client.ErrorLog,
+				Globals.ConnectionMgr.PlayerDescription.PrinceDescriptions[0].PrinceID, 100, done => set = done);
+			Until(() => set != null);
+			Globals.ConnectionMgr.RefreshPlayerDescription();
+			Until("LevelText: 2");
+			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+			Until("BossName: Hills");
+			Do("press SelectBoss/ScrollList/EntryPrototype(Clone)/Button");
+			Until("The hills await.");
 		}
 	}
 }

@@ -1,9 +1,11 @@
 // Stands in for the PlayerIO service's multiplayer rooms. A "Game" room runs the game's own server side for the
 // world its id names, as ConnectionStandalone does (LanleVoGameServer through ServerMessageDaemon): the world comes
-// from the service's BigDB (its save in GameSaves, else its description in GameDescriptions, or for a map editor's world
-// the map description in MapDescs, where the editor's saves go, with the config from gamefs/Config.xml), a joining user's player and prince descriptions from its PlayerObjects, PlayerDescriptions
-// and Princes; the world is saved back when its last player leaves. Messages come in by rooms/send, go out by
-// rooms/receive (which waits a little for them) and rooms/leave ends a join (see PlayerIOClient.Connection).
+// from the service's BigDB (its save in GameSaves, else its description in GameDescriptions, made on the map last promoted
+// to live in MapDescPromoteHistory if there is one, or for a map editor's world the map description in MapDescs, where the
+// editor's saves and promotes go and which its Regen makes anew, with the config from gamefs/Config.xml), a joining user's
+// player and prince descriptions from its PlayerObjects, PlayerDescriptions and Princes; the world is saved back when its
+// last player leaves. Messages come in by rooms/send, go out by rooms/receive (which waits a little for them) and
+// rooms/leave ends a join (see PlayerIOClient.Connection).
 // All rooms run on one timer, under one lock, so the game's code never runs on two threads at once.
 using System;
 using System.Collections.Generic;
@@ -74,12 +76,7 @@ namespace PlayerIOService
 					if (args.identifier175 != GameRoomType)
 						throw new PlayerIOError(ErrorCode.UnknownRoom, "No room type " + args.identifier175);
 					room = new Room { Id = roomId, RoomType = args.identifier175, Visible = args.identifier176, RoomData = ToDictionary(args.identifier177) };
-					Game game = LoadGame(roomId);
-					room.Server = new LanleVoGameServer(game, game.IsEditMode ? MapDescMode.Edit : MapDescMode.Live,
-						(playerID, message) => ToPlayer(room, playerID, message),
-						(playerID, reason) => Disconnected(room, playerID, reason));
-					room.Server.PlayerDescriptionLoader = LoadPlayerDescription;
-					game.AddMapEditRequestedEvent((playerDisplayName, request) => MapEditRequested(game, request));
+					Serve(room, LoadGame(roomId));
 					rooms[roomId] = room;
 				}
 
@@ -178,6 +175,16 @@ namespace PlayerIOService
 			}
 		}
 
+		// The room's game, run by the game's own server side.
+		private void Serve(Room room, Game game)
+		{
+			room.Server = new LanleVoGameServer(game, game.IsEditMode ? MapDescMode.Edit : MapDescMode.Live,
+				(playerID, message) => ToPlayer(room, playerID, message),
+				(playerID, reason) => Disconnected(room, playerID, reason));
+			room.Server.PlayerDescriptionLoader = LoadPlayerDescription;
+			game.AddMapEditRequestedEvent((playerDisplayName, request) => MapEditRequested(room, game, playerDisplayName, request));
+		}
+
 		private static void ToPlayer(Room room, string playerID, Message message)
 		{
 			foreach (Member member in room.Members.Values)
@@ -222,7 +229,8 @@ namespace PlayerIOService
 			}
 		}
 
-		// The world as it was saved, else a new one from its description.
+		// The world as it was saved, else a new one from its description: on the map last promoted to live for its map's
+		// key (MapDescPromoteHistory) when there is one, else on the map's defaults.
 		private Game LoadGame(string gameID)
 		{
 			DatabaseObject save;
@@ -239,12 +247,29 @@ namespace PlayerIOService
 			if (description == null)
 				throw new PlayerIOError(ErrorCode.UnknownRoom, "No world " + gameID);
 			GameDescription gameDesc = new GameDescription(description, Config.MapDescMgr);
-			return LanleVoGameServer.CreateGame(Config, gameDesc, null);
+			DatabaseObject live = LoadLiveMap(gameDesc.MapShortDesc.Key);
+			if (live == null)
+				return LanleVoGameServer.CreateGame(Config, gameDesc, null);
+			gameDesc.SetStartTime();
+			gameDesc.SetRulesVersion(Config.RulesVersion);
+			return MapGame(gameDesc, new MapDesc(live.GetObject("MapDesc")), live, false);
 		}
 
-		// A map editor's world ("Map_" and the map's key, as MapEditorMainMenu launches it): the map description the editor
-		// committed, its world the one last saved when the map uses a saved world, else a new one; in the population segment
-		// "Map" that makes a game an edit game (Game.IsEditMode).
+		private DatabaseObject LoadLiveMap(string mapKey)
+		{
+			DatabaseObject live = null;
+			lock (service.sync)
+				foreach (JsonObject promoteObj in service.LoadRange("MapDescPromoteHistory", "MapKey", new JsonArray(PlainForm.ValueToJson(mapKey)), null, null, int.MaxValue))
+				{
+					DatabaseObject promote = PlainForm.FromJson(promoteObj);
+					if (promote.GetString("PromoteMode") == "Live" && (live == null || promote.GetDateTime("PromoteTime") > live.GetDateTime("PromoteTime")))
+						live = promote;
+				}
+			return live;
+		}
+
+		// A map editor's world ("Map_" and the map's key, as MapEditorMainMenu launches it): from the map description the
+		// editor committed, in the population segment "Map" that makes a game an edit game (Game.IsEditMode).
 		private Game LoadMapForEdit(string mapKey)
 		{
 			DatabaseObject mapObj;
@@ -256,6 +281,12 @@ namespace PlayerIOService
 			GameDescription gameDesc = new GameDescription("Map_" + mapKey, "Map", new MapShortDesc(mapDesc), new Random().Next());
 			gameDesc.SetStartTime();
 			gameDesc.SetRulesVersion(Config.RulesVersion);
+			return MapGame(gameDesc, mapDesc, mapObj, true);
+		}
+
+		// A world of the map: the one last saved with it (its "Binary") when the map uses a saved world, else a new one.
+		private Game MapGame(GameDescription gameDesc, MapDesc mapDesc, DatabaseObject mapObj, bool forEdit)
+		{
 			if (mapDesc.UseSavedWorld && mapObj.Contains("Binary"))
 			{
 				// The world as the editor saved it (MapEditRequested): past the config and the map to the world's own bytes.
@@ -267,16 +298,40 @@ namespace PlayerIOService
 				{
 					SaveVersion worldVersion = (SaveVersion)serializer.GetInt();
 					ByteSerializer world = new ByteSerializer(serializer.GetSubBytes(), false) { SaveVersion = worldVersion };
-					return new Game(GameUseFlags.IsServer, gameDesc, Config, mapDesc, world, true, null);
+					return new Game(GameUseFlags.IsServer, gameDesc, Config, mapDesc, world, forEdit, null);
 				}
 			}
 			return new Game(GameUseFlags.IsServer, gameDesc, Config, mapDesc, null);
 		}
 
-		// The in-world editor's save (PlayerActionEdit): the map description in MapDescs with its "Binary" as
-		// MapDescResourceData_GUI reads it: the config, the map and, when the map uses a saved world, the world (Game.SaveForMap).
-		private void MapEditRequested(Game game, string request)
+		// The in-world editor's requests (PlayerActionEdit). Save: the map description in MapDescs with its "Binary" as
+		// MapDescResourceData_GUI reads it: the config, the map and, when the map uses a saved world, the world
+		// (Game.SaveForMap). Regen: the room's game is made anew from its map (World.BuildWorld places the players'
+		// palaces, the bosses and the harvestables), which its players get as they join again. Promote: as the map-desc
+		// menu promotes (ConnectionMgr.SetPromoted).
+		private void MapEditRequested(Room room, Game game, string playerDisplayName, string request)
 		{
+			if (request == "regen")
+			{
+				room.Server.Close();
+				Serve(room, new Game(GameUseFlags.IsServer, game.GameDescription, game.Config, game.MapDesc, null));
+				foreach (Member member in room.Members.Values)
+					room.Server.AddPlayer(member.Player, LoadPlayerDescription(member.UserId));
+				return;
+			}
+			if (request == "promoteToTest" || request == "promoteToLive")
+			{
+				DateTime now = DateTime.UtcNow;
+				lock (service.sync)
+				{
+					DatabaseObject mapObj = service.LoadObject("MapDescs", game.MapDesc.Key) ?? new DatabaseObject();
+					DatabaseObject promoteObj = new DatabaseObject();
+					ConnectionMgr.SetPromoted(game.MapDesc, request == "promoteToLive" ? "Live" : "Test", playerDisplayName, now, mapObj, promoteObj);
+					service.SaveObject("MapDescs", game.MapDesc.Key, mapObj, null);
+					service.SaveObject("MapDescPromoteHistory", game.MapDesc.Key + "_" + now.Ticks, promoteObj, null);
+				}
+				return;
+			}
 			if (request != "save" && request != "save_auto")
 				return;
 			game.MapDesc.UpdateLastSaveTime();

@@ -1549,21 +1549,11 @@ public class ConnectionMgr : MonoBehaviour
         BigDB.LoadOrCreate(MapDescTable, mapDesc.Key, mapObj =>
         {
             DateTime now = DateTime.UtcNow;
-            mapDesc.SaveToDB(mapObj);
-            // The promote holds the map as last saved: the map list shows it as latest while nothing is saved after it.
-            mapObj.Set("Last" + mode + "Promote", mapDesc.LastSaveTime);
-            mapObj.Save(false, () =>
+            BigDB.LoadOrCreate(PromoteHistoryTable, mapDesc.Key + "_" + now.Ticks, historyObj =>
             {
-                BigDB.LoadOrCreate(PromoteHistoryTable, mapDesc.Key + "_" + now.Ticks, historyObj =>
+                SetPromoted(mapDesc, mode, PlayerDescription.DisplayName, now, mapObj, historyObj);
+                mapObj.Save(false, () =>
                 {
-                    DatabaseObject snapshot = new DatabaseObject();
-                    mapDesc.SaveToDB(snapshot);
-                    historyObj.Set("MapKey", mapDesc.Key);
-                    historyObj.Set("PromoteTime", now);
-                    historyObj.Set("PromotedBy", PlayerDescription.DisplayName);
-                    historyObj.Set("PromoteMode", mode);
-                    historyObj.Set("PromoteReason", string.Empty);
-                    historyObj.Set("MapDesc", snapshot);
                     historyObj.Save(false, () =>
                     {
                         Ack("Promoted " + mapDesc.Key + " to " + mode);
@@ -1571,11 +1561,33 @@ public class ConnectionMgr : MonoBehaviour
                     },
                     error => Ack("Promote history failed: " + error.Message));
                 },
-                error => Ack("Promote history failed: " + error.Message));
+                error => Ack("Promote of " + mapDesc.Key + " failed: " + error.Message));
             },
-            error => Ack("Promote of " + mapDesc.Key + " failed: " + error.Message));
+            error => Ack("Promote history failed: " + error.Message));
         },
         error => Ack("Promote of " + mapDesc.Key + " failed: " + error.Message));
+    }
+
+    // A promote's records, as the menu and an edit world's server (the in-world editor) make them: the map, with the time
+    // of its save that the mode now has; its history entry, with the map as promoted and its saved world (a new world of
+    // the map's key is made from the map last promoted to live).
+    public static void SetPromoted(MapDesc mapDesc, string mode, string promotedBy, DateTime now, DatabaseObject mapObj, DatabaseObject historyObj)
+    {
+        mapDesc.SaveToDB(mapObj);
+        // The promote holds the map as last saved: the map list shows it as latest while nothing is saved after it.
+        mapObj.Set("Last" + mode + "Promote", mapDesc.LastSaveTime);
+        DatabaseObject snapshot = new DatabaseObject();
+        mapDesc.SaveToDB(snapshot);
+        historyObj.Set("MapKey", mapDesc.Key);
+        historyObj.Set("PromoteTime", now);
+        historyObj.Set("PromotedBy", promotedBy);
+        historyObj.Set("PromoteMode", mode);
+        historyObj.Set("PromoteReason", string.Empty);
+        historyObj.Set("MapDesc", snapshot);
+        if (mapObj.Contains("Binary"))
+        {
+            historyObj.Set("Binary", mapObj.GetBytes("Binary"));
+        }
     }
 
     private static DateTime PromoteTime(DatabaseObject mapObj, string name)

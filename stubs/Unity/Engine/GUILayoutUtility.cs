@@ -64,9 +64,10 @@ namespace UnityEngine
 			_groups.Push(NewGroup(false, 0f, 0f, 0f, null, false));
 		}
 
+		// A control drawn with no text (null) shows none.
 		internal static void Draw(string text, Rect position)
 		{
-			Drawn.Add(text);
+			Drawn.Add(text ?? string.Empty);
 			DrawnAt.Add(position);
 		}
 

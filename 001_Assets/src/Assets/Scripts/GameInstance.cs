@@ -385,6 +385,15 @@ public class GameInstance : MonoBehaviour
     }
   }
 
+  // The editor's Regen made the map's world anew on the server: the game is joined again for it.
+  private void OnMapEditRequested( string playerDisplayName, string request )
+  {
+    if (request == "regen")
+    {
+      RestartGameInstance( NavPanelTabSelection.None );
+    }
+  }
+
   public void SetupForConnection( GameInstanceMessageHandler gameInstanceMessageHandler, Connection connection, PrinceDescription princeDescription, Game game, bool winState = false, bool newJoin = false )
   {
     Assert.Test(IsTutorial == false);
@@ -419,6 +428,7 @@ public class GameInstance : MonoBehaviour
     Game.AddOnGameLeftHandler( OnGameLeft );
     Game.AddOnPrinceKickedHandler( OnPrinceKicked );
     Game.AddMapTestToggled( OnMapTestToggled );
+    Game.AddMapEditRequestedEvent( OnMapEditRequested );
 
     Game.AddOnFillResourcesFromPrinceDesc( ( player, resources ) =>
     { 
