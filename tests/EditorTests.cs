@@ -116,12 +116,28 @@ namespace LanleVo.Tests
 			Do("click gui Launch World");
 			Until("gui: Owner: <none>");
 			Assert.DoesNotContain(Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects, wo => wo is WOHarvestable);
-			// The editor's Regen makes the map's world anew on its server (the palaces, the boss's ice fortress, the
-			// harvestables); the editor joins it again.
+			// The boss gets a miniboss of difficulty 1 (Config.xml's snowman); the editor's Regen makes the map's world anew on
+			// its server (the palaces, the boss's ice fortress, the miniboss's ice fort with its totems, the harvestables), and
+			// the editor joins it again.
+			Do("click gui Bosses", "frames 1", "click gui Add MiniBoss Description", "frames 1");
+			TypeAfter("Number", 1, "1");
+			TypeAfter("    Difficulty Range: ", 2, "1");
+			TypeAfter("    Difficulty Range: ", 4, "1");
 			GameInstance saved = Globals.GameInstance;
 			Do("press MapEditorPrefab(Clone)/RegenerateButton");
 			Until(() => Globals.GameInstance != null && Globals.GameInstance != saved && Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Exists(wo => wo is WOHarvestable));
 			Until("wo_icefortress at ");
+			Assert.Contains("wo_icefort at ", Program.Screen());
+			Assert.Contains("wo_icetotem at ", Program.Screen());
+		}
+
+		// Types into the GUI text field drawn that many controls after the label (an empty one shows no text to click by).
+		private static void TypeAfter(string label, int after, string text)
+		{
+			Rect field = GUILayoutUtility.DrawnAt[GUILayoutUtility.Drawn.LastIndexOf(label) + after];
+			Do("click " + (int)field.center.x + " " + (int)(Screen.height - field.center.y));
+			Input.Type(text);
+			Do("frames 1");
 		}
 
 		// A dialog added in the in-world editor's Dialogs mode, saved, and the map promoted to live from its Deployment mode
@@ -139,11 +155,8 @@ namespace LanleVo.Tests
 			Do("click gui Take Ownership");
 			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
 			Do("click gui Dialogs", "frames 1", "click gui Add", "frames 1");
-			// The new dialog's body, an empty text area: clicked after its label, as it shows no text to click by.
-			Rect body = GUILayoutUtility.DrawnAt[GUILayoutUtility.Drawn.LastIndexOf("Body") + 1];
-			Do("click " + (int)body.center.x + " " + (int)(Screen.height - body.center.y));
-			Input.Type("The hills await.");
-			Do("frames 1", "click gui Save", "click gui Deployment", "frames 1", "click gui Promote To Live");
+			TypeAfter("Body", 1, "The hills await.");
+			Do("click gui Save", "click gui Deployment", "frames 1", "click gui Promote To Live");
 			Until("Caption: Are you sure?");
 			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
 			// The map's promote history, as the map-desc menu shows it, holds the editor's promote to live.
