@@ -116,6 +116,72 @@ namespace LanleVo.Tests
 			Do("click gui Launch World");
 			Until("gui: Owner: <none>");
 			Assert.DoesNotContain(Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects, wo => wo is WOHarvestable);
+			// The boss gets a miniboss of difficulty 1 (Config.xml's snowman); the editor's Regen makes the map's world anew on
+			// its server (the palaces, the boss's ice fortress, the miniboss's ice fort with its totems, the harvestables), and
+			// the editor joins it again.
+			Do("click gui Bosses", "frames 1", "click gui Add MiniBoss Description", "frames 1");
+			TypeAfter("Number", 1, "1");
+			TypeAfter("    Difficulty Range: ", 2, "1");
+			TypeAfter("    Difficulty Range: ", 4, "1");
+			GameInstance saved = Globals.GameInstance;
+			Do("press MapEditorPrefab(Clone)/RegenerateButton");
+			Until(() => Globals.GameInstance != null && Globals.GameInstance != saved && Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Exists(wo => wo is WOHarvestable));
+			Until("wo_icefortress at ");
+			Assert.Contains("wo_icefort at ", Program.Screen());
+			Assert.Contains("wo_icetotem at ", Program.Screen());
+		}
+
+		// Types into the GUI text field drawn that many controls after the label (an empty one shows no text to click by).
+		private static void TypeAfter(string label, int after, string text)
+		{
+			Rect field = GUILayoutUtility.DrawnAt[GUILayoutUtility.Drawn.LastIndexOf(label) + after];
+			Do("click " + (int)field.center.x + " " + (int)(Screen.height - field.center.y));
+			Input.Type(text);
+			Do("frames 1");
+		}
+
+		// A dialog added in the in-world editor's Dialogs mode, saved, and the map promoted to live from its Deployment mode
+		// (the map is a copy of the committed one, under a live map's key): a player's new world on that map shows it.
+		[Fact]
+		public void IntroDialogPromotedFromTheInWorldEditorShowsInANewWorld()
+		{
+			string key = CommitMap(true);
+			Globals.ConnectionMgr.SendMapDescCopyRequest(key, "map_hills");
+			Until("| Copied " + key + " to map_hills");
+			PlayerPrefs.SetString("MapEditor_MapsFilter", "map_hills");
+			Until("(map_hills)");
+			Do("click gui Launch World");
+			Until("gui: Owner: <none>");
+			Do("click gui Take Ownership");
+			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
+			Do("click gui Dialogs", "frames 1", "click gui Add", "frames 1");
+			TypeAfter("Body", 1, "The hills await.");
+			Do("click gui Save", "click gui Deployment", "frames 1", "click gui Promote To Live");
+			Until("Caption: Are you sure?");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			// The map's promote history, as the map-desc menu shows it, holds the editor's promote to live.
+			string editor = Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle;
+			MapDescPromoteHistoryEntry[] history = new MapDescPromoteHistoryEntry[0];
+			Until(() =>
+			{
+				if (history == null || Array.Exists(history, entry => entry.PromoteMode == "Live" && entry.PromotedBy == editor))
+					return history != null;
+				history = null;
+				Globals.ConnectionMgr.RequestMapDescPromoteHistory("map_hills", entries => history = entries);
+				return false;
+			});
+			// A level 2 prince of a new player plays the map.
+			StartAsNewPlayer();
+			bool? set = null;
+			PrinceDescription.SetAbsoluteXPForPrince(Globals.ConnectionMgr.Client.BigDB, Globals.ConnectionMgr.LibraryConfig, Globals.ConnectionMgr.Client.ErrorLog,
+				Globals.ConnectionMgr.PlayerDescription.PrinceDescriptions[0].PrinceID, 100, done => set = done);
+			Until(() => set != null);
+			Globals.ConnectionMgr.RefreshPlayerDescription();
+			Until("LevelText: 2");
+			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+			Until("BossName: Hills");
+			Do("press SelectBoss/ScrollList/EntryPrototype(Clone)/Button");
+			Until("The hills await.");
 		}
 	}
 }
