@@ -47,7 +47,7 @@ namespace LanleVoHost
 			{ "Prefabs/MapEditorPrefab/RegenerateButton", "OnRegenerateButtonClicked" },
 		};
 
-		// The in-world screens' controls (court, vault, store, chat, report, achievements, options, help), wired as above.
+		// The in-world screens' controls (court, vault, store, chat, report, achievements, options, help, defeat), wired as above.
 		private static readonly string[,] ScreensWiring =
 		{
 			{ "Globals/NavPanel/NavPanelTab/Chart", "OnChartClicked" }, { "Globals/NavPanel/NavPanelTab/Chat", "OnChatClicked" },
@@ -60,9 +60,11 @@ namespace LanleVoHost
 			{ "Prefabs/Court/HideButton", "OnHideButtonClicked" },
 			{ "Prefabs/ExitGameWin/ExitButton", "OnExitClicked" }, { "Prefabs/ExitGameWin/CancelButton", "OnCancelClicked" },
 			{ "Prefabs/RecipeAltarPromptPrefab/ChangeRecipeButton", "OnChangeRecipeClicked" }, { "Prefabs/Court/SetRecipeButton", "OnSetRecipeButtonClicked" },
+			{ "Prefabs/Defeat/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/RoyalReport/ContinueButton", "OnContinueClicked" },
 		};
 
-		// The texts the scene gave controls that the scripts read back as their defaults (the forms' warnings).
+		// The texts the scene gave controls that the scripts read back as their defaults (the forms' warnings, the
+		// defeat's subtitle).
 		private static readonly string[,] Texts =
 		{
 			{ "Prefabs/Register/EmailWarning", "please enter a valid email address" },
@@ -72,6 +74,7 @@ namespace LanleVoHost
 			{ "Prefabs/ForgotPassword/EmailWarning", "please enter a valid email address" },
 			{ "Prefabs/ChangePassword/NewPasswordError", "your password must be at least 6 characters" },
 			{ "Prefabs/ChangePassword/RetypePasswordError", "the passwords do not match" },
+			{ "Prefabs/Defeat/Subtitle", "time ran out to defeat #" },
 		};
 
 		private static Transform _prefabs;

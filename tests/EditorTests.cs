@@ -47,7 +47,7 @@ namespace LanleVo.Tests
 		// Shift+Alt+D and the debug settings' "Edit" mode: the main menu shows the map-desc menu in place of the princes. A
 		// new map is committed from its Create page (its key: the Clear button's "default" and the typed rest), and listed.
 		// The list is filtered to it.
-		private static string CommitMap(bool savedWorld)
+		internal static string CommitMap(bool savedWorld)
 		{
 			string key = "default_" + Guid.NewGuid().ToString("N").Substring(0, 8);
 			PlayerPrefs.SetString("MapEditor_MapsFilter", key);
@@ -132,7 +132,7 @@ namespace LanleVo.Tests
 		}
 
 		// Types into the GUI text field drawn that many controls after the label (an empty one shows no text to click by).
-		private static void TypeAfter(string label, int after, string text)
+		internal static void TypeAfter(string label, int after, string text)
 		{
 			Rect field = GUILayoutUtility.DrawnAt[GUILayoutUtility.Drawn.LastIndexOf(label) + after];
 			Do("click " + (int)field.center.x + " " + (int)(Screen.height - field.center.y));

@@ -21,10 +21,16 @@ public class OnlineTests : IDisposable
 	public class ServiceFixture : IDisposable
 	{
 		public readonly PlayerIOService.Service Service;
-		private readonly string data = Path.Combine(AppContext.BaseDirectory, "playerio-host-test");
+		internal readonly string Data;
 
-		public ServiceFixture()
+		public ServiceFixture() : this(Path.Combine(AppContext.BaseDirectory, "playerio-host-test"))
 		{
+		}
+
+		// A service of a test's own, with its data in that folder.
+		internal ServiceFixture(string data)
+		{
+			Data = data;
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;

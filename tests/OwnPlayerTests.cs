@@ -30,7 +30,7 @@ namespace LanleVo.Tests
 		}
 
 		// Starts online and signs up a new player.
-		protected static void StartAsNewPlayer()
+		internal static void StartAsNewPlayer()
 		{
 			SceneBuilder.Quit();
 			PlayerPrefs.SetString("LastLoginEmail", string.Empty);

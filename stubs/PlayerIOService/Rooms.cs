@@ -1,11 +1,11 @@
 // Stands in for the PlayerIO service's multiplayer rooms. A "Game" room runs the game's own server side for the
 // world its id names, as ConnectionStandalone does (LanleVoGameServer through ServerMessageDaemon): the world comes
 // from the service's BigDB (its save in GameSaves, else its description in GameDescriptions, made on the map last promoted
-// to live in MapDescPromoteHistory if there is one, or for a map editor's world the map description in MapDescs, where the
-// editor's saves and promotes go and which its Regen makes anew, with the config from gamefs/Config.xml), a joining user's
-// player and prince descriptions from its PlayerObjects, PlayerDescriptions and Princes; the world is saved back when its
-// last player leaves. Messages come in by rooms/send, go out by rooms/receive (which waits a little for them) and
-// rooms/leave ends a join (see PlayerIOClient.Connection).
+// to live in MapDescPromoteHistory, for as long as that map says, if there is one, or for a map editor's world the map
+// description in MapDescs, where the editor's saves and promotes go and which its Regen makes anew, with the config from
+// gamefs/Config.xml), a joining user's player and prince descriptions from its PlayerObjects, PlayerDescriptions and
+// Princes; the world is saved back when it ends and when its last player leaves. Messages come in by rooms/send, go out
+// by rooms/receive (which waits a little for them) and rooms/leave ends a join (see PlayerIOClient.Connection).
 // All rooms run on one timer, under one lock, so the game's code never runs on two threads at once.
 using System;
 using System.Collections.Generic;
@@ -157,7 +157,11 @@ namespace PlayerIOService
 				{
 					try
 					{
+						bool over = room.Server.Game.GameIsOver;
 						room.Server.Process();
+						// A world that has just ended is saved with its rewards, which its players' princes are then given.
+						if (!over && room.Server.Game.GameIsOver && !room.Server.Game.IsEditMode)
+							SaveGame(room);
 						while (room.Server.IsReady && room.FromPlayers.Count > 0)
 						{
 							KeyValuePair<Member, Message> received = room.FromPlayers[0];
@@ -250,9 +254,12 @@ namespace PlayerIOService
 			DatabaseObject live = LoadLiveMap(gameDesc.MapShortDesc.Key);
 			if (live == null)
 				return LanleVoGameServer.CreateGame(Config, gameDesc, null);
+			// The world lasts as long as the promoted map says, as the map's listing would.
+			MapDesc liveMap = new MapDesc(live.GetObject("MapDesc"));
+			gameDesc.GameLength = liveMap.GameLength;
 			gameDesc.SetStartTime();
 			gameDesc.SetRulesVersion(Config.RulesVersion);
-			return MapGame(gameDesc, new MapDesc(live.GetObject("MapDesc")), live, false);
+			return MapGame(gameDesc, liveMap, live, false);
 		}
 
 		private DatabaseObject LoadLiveMap(string mapKey)

@@ -20,7 +20,8 @@ public class SpriteText : MonoBehaviour, IUseCamera
 	public Color outlineColor = Color.black;
 	public float maxWidth;
 
-	protected string text = "";
+	// Saved with the object, as EZ GUI has it: a copy of a prefab shows the prefab's text.
+	public string text = "";
 	protected Anchor_Pos anchor = Anchor_Pos.Upper_Left;
 	protected Camera renderCamera;
 	protected bool m_hidden;

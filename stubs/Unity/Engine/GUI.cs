@@ -1,6 +1,7 @@
 // Stands in for the Unity engine: UnityEngine.GUI. Nothing is drawn. A left click reaches the control the button went down
 // and up in (GUILayout's: a button returns true, a toggle flips, a grid cell is selected); a text control with the keyboard
-// focus (the one the left mouse button last went down in, GUILayout's too) takes the typed characters.
+// focus (the one the left mouse button last went down in, GUILayout's too) takes the typed characters (a backspace
+// takes one back).
 namespace UnityEngine
 {
 	public class GUI
@@ -40,7 +41,11 @@ namespace UnityEngine
 		{
 			if (!Focused(position))
 				return text;
-			return text + Input.inputString;
+			// A backspace ('\b', as Unity's inputString has it) takes back the character before it.
+			text = text ?? string.Empty;
+			foreach (char typed in Input.inputString)
+				text = typed == '\b' ? text.Substring(0, System.Math.Max(0, text.Length - 1)) : text + typed;
+			return text;
 		}
 
 		// A left click on the control: the button goes up over it this frame, having gone down in it.
