@@ -72,6 +72,11 @@ public class CoreGameTests
 		// Player 1's palace stands at 9.5,9.5 (cells 8..11); the road runs along its top side, past a berry bush.
 		Game game = NewGameWithFreeRow(config, 12, 5, 12);
 		Player player = game.Players[1];
+		// The bush is the world's only harvestable, so that the ants carry nothing else (as the editor clears them).
+		foreach (WOHarvestable harvestable in game.WorldObjectsMgr.AllWorldObjects.OfType<WOHarvestable>().ToList())
+		{
+			harvestable.Die(game);
+		}
 		var bush = (TerrainObject)game.WorldObjectsMgr.CreateWorldObject(game.World, config, "wo_berry_bush", null, -1, -3, 0, false);
 		bush.SetLoc(game.World, new WorldLoc(7, 13));
 		player.PlaceResource(game, new WorldLoc(5, 12), "wo_house", null, -3, game.GameCycle);
