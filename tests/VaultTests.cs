@@ -61,8 +61,9 @@ namespace LanleVo.Tests
 				// The sale ends with the player's description loaded again; the vault goes on from that one.
 				Until(() => Globals.ConnectionMgr.PlayerDescription != beforeSale && !Program.Screen().Contains("wo_altar_kitchen"));
 
+				// The court lets itself be hidden once a frame has seen its switch off.
 				Court.FORCE_OVERFLOW_UI = false;
-				Do("press Court/HideButton", "press Game/VaultButton", "press " + Vault + "ScrollList/EntryPrefab(Clone)/Slot0/BookPrototype(Clone)", "press " + Vault + "ActionButton");
+				Do("frames 2", "press Court/HideButton", "press Game/VaultButton", "press " + Vault + "ScrollList/EntryPrefab(Clone)/Slot0/BookPrototype(Clone)", "press " + Vault + "ActionButton");
 				Until("Caption: Are you sure?");
 				Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
 				Until(() => Globals.ConnectionMgr.PlayerDescription.GetPrinceDescriptionByID(Globals.GameInstance.LocalPlayer.PrinceID).ResourcesInGame.Contains("wo_totem_smelting"));
