@@ -63,7 +63,11 @@ namespace LanleVo.Tests
 
 				// The court lets itself be hidden once a frame has seen its switch off.
 				Court.FORCE_OVERFLOW_UI = false;
-				Do("frames 2", "press Court/HideButton", "press Game/VaultButton", "press " + Vault + "ScrollList/EntryPrefab(Clone)/Slot0/BookPrototype(Clone)", "press " + Vault + "ActionButton");
+				PlayerDescription beforeVault = Globals.ConnectionMgr.PlayerDescription;
+				Do("frames 2", "press Court/HideButton", "press Game/VaultButton");
+				// The vault button loads the player's description again, and the vault starts over from the new one.
+				Until(() => Globals.ConnectionMgr.PlayerDescription != beforeVault);
+				Do("frames 1", "press " + Vault + "ScrollList/EntryPrefab(Clone)/Slot0/BookPrototype(Clone)", "press " + Vault + "ActionButton");
 				Until("Caption: Are you sure?");
 				Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
 				Until(() => Globals.ConnectionMgr.PlayerDescription.GetPrinceDescriptionByID(Globals.GameInstance.LocalPlayer.PrinceID).ResourcesInGame.Contains("wo_totem_smelting"));
