@@ -119,7 +119,8 @@ namespace LanleVo.Tests
 			// The boss gets a miniboss of difficulty 1 (Config.xml's snowman); the editor's Regen makes the map's world anew on
 			// its server (the palaces, the boss's ice fortress, the miniboss's ice fort with its totems, the harvestables), and
 			// the editor joins it again.
-			Do("click gui Bosses", "frames 1", "click gui Add MiniBoss Description", "frames 1");
+			ClickUntil("Bosses", "gui: Add MiniBoss Description");
+			ClickUntil("Add MiniBoss Description", "gui: Number");
 			TypeAfter("Number", 1, "1");
 			TypeAfter("    Difficulty Range: ", 2, "1");
 			TypeAfter("    Difficulty Range: ", 4, "1");
@@ -131,9 +132,30 @@ namespace LanleVo.Tests
 			Assert.Contains("wo_icetotem at ", Program.Screen());
 		}
 
+		// A map committed as CommitMap does, copied by the map-desc menu's own copy onto a live map's key (the Create page
+		// makes keys that start with "default" only), and the list filtered to the copy.
+		internal static void CommitMapAs(string liveKey, bool savedWorld)
+		{
+			string key = CommitMap(savedWorld);
+			Globals.ConnectionMgr.SendMapDescCopyRequest(key, liveKey);
+			Until("| Copied " + key + " to " + liveKey);
+			PlayerPrefs.SetString("MapEditor_MapsFilter", liveKey);
+			Until("(" + liveKey + ")");
+		}
+
+		// Clicks the GUI control until what it shows is drawn: a redraw after a late answer of the service may have moved the
+		// control between the frame it was found in and the click.
+		internal static void ClickUntil(string control, string shows)
+		{
+			for (int tries = 0; tries < 5 && !Program.Screen().Contains(shows); tries++)
+				Do("click gui " + control, "frames 1");
+			Until(shows);
+		}
+
 		// Types into the GUI text field drawn that many controls after the label (an empty one shows no text to click by).
 		internal static void TypeAfter(string label, int after, string text)
 		{
+			Until("gui: " + label);
 			Rect field = GUILayoutUtility.DrawnAt[GUILayoutUtility.Drawn.LastIndexOf(label) + after];
 			Do("click " + (int)field.center.x + " " + (int)(Screen.height - field.center.y));
 			Input.Type(text);
@@ -145,16 +167,13 @@ namespace LanleVo.Tests
 		[Fact]
 		public void IntroDialogPromotedFromTheInWorldEditorShowsInANewWorld()
 		{
-			string key = CommitMap(true);
-			Globals.ConnectionMgr.SendMapDescCopyRequest(key, "map_hills");
-			Until("| Copied " + key + " to map_hills");
-			PlayerPrefs.SetString("MapEditor_MapsFilter", "map_hills");
-			Until("(map_hills)");
+			CommitMapAs("map_hills", true);
 			Do("click gui Launch World");
 			Until("gui: Owner: <none>");
 			Do("click gui Take Ownership");
 			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
-			Do("click gui Dialogs", "frames 1", "click gui Add", "frames 1");
+			ClickUntil("Dialogs", "Hide Game UI During Intros");
+			ClickUntil("Add", "gui: Body");
 			TypeAfter("Body", 1, "The hills await.");
 			Do("click gui Save", "click gui Deployment", "frames 1", "click gui Promote To Live");
 			Until("Caption: Are you sure?");

@@ -41,5 +41,22 @@ namespace LanleVo.Tests
 			Until("Logged in as ");
 			Assert.True(registered);
 		}
+
+		// Golden goods of the player's, popped (as a treasure opened in a world leaves them), stored as the game stores them;
+		// each stored one is counted.
+		internal static void StorePoppedGoldenGoods(string dropID, int count, string goodKey, Action stored)
+		{
+			ConnectionMgr connectionMgr = Globals.ConnectionMgr;
+			for (int index = 0; index < count; index++)
+			{
+				PlayerGoldenGoodReward good = new PlayerGoldenGoodReward(dropID, index, goodKey, DateTime.UtcNow);
+				good.SetPopped();
+				connectionMgr.Client.BigDB.LoadOrCreate("GoldenGoodRewards", good.DbKey, obj =>
+				{
+					good.SaveToDb(obj, connectionMgr.PlayerDescription.PlayerID);
+					obj.Save(true, () => stored(), null);
+				}, null);
+			}
+		}
 	}
 }

@@ -52,12 +52,9 @@ namespace LanleVo.Tests
 		[Fact]
 		public void WorldOfATimedLiveMapEndsInDefeatAndItsRewardsAreGiven()
 		{
-			string key = CommitMap(false);
-			Globals.ConnectionMgr.SendMapDescCopyRequest(key, "map_meadow");
-			Until("| Copied " + key + " to map_meadow");
-			PlayerPrefs.SetString("MapEditor_MapsFilter", "map_meadow");
-			Until("(map_meadow)");
-			Do("click gui Edit", "frames 1", "click gui [ ] Timed Game", "frames 1");
+			CommitMapAs("map_meadow", false);
+			ClickUntil("Edit", "gui: [ ] Timed Game");
+			ClickUntil("[ ] Timed Game", "gui: [x] Timed Game");
 			TypeAfter("GameLength:", 1, new string('\b', 10) + "00:00:15");
 			Do("click gui Commit");
 			Until("| Committed map_meadow");

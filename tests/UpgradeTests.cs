@@ -28,16 +28,7 @@ namespace LanleVo.Tests
 			int done = 0;
 			PrinceDescription.SetAbsoluteXPForPrince(bigDB, connectionMgr.LibraryConfig, connectionMgr.Client.ErrorLog, princeID, 100,
 				set => PrinceDescription.SetSkillPointsForPrince(bigDB, connectionMgr.LibraryConfig, connectionMgr.Client.ErrorLog, princeID, granted => done++));
-			for (int index = 0; index < 2; index++)
-			{
-				PlayerGoldenGoodReward reward = new PlayerGoldenGoodReward("UpgradeTest", index, "good_plank", DateTime.UtcNow);
-				reward.SetPopped();
-				bigDB.LoadOrCreate("GoldenGoodRewards", reward.DbKey, obj =>
-				{
-					reward.SaveToDb(obj, connectionMgr.PlayerDescription.PlayerID);
-					obj.Save(true, () => done++, null);
-				}, null);
-			}
+			StorePoppedGoldenGoods("UpgradeTest", 2, "good_plank", () => done++);
 			Until(() => done == 3);
 			connectionMgr.RefreshPlayerDescription();
 			Until("LevelText: 2");

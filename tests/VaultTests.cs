@@ -112,16 +112,7 @@ namespace LanleVo.Tests
 			ConnectionMgr connectionMgr = Globals.ConnectionMgr;
 			BigDB bigDB = connectionMgr.Client.BigDB;
 			int stored = 0;
-			for (int index = 0; index < 13; index++)
-			{
-				PlayerGoldenGoodReward good = new PlayerGoldenGoodReward("VaultTest", index, "good_plank", DateTime.UtcNow);
-				good.SetPopped();
-				bigDB.LoadOrCreate("GoldenGoodRewards", good.DbKey, obj =>
-				{
-					good.SaveToDb(obj, connectionMgr.PlayerDescription.PlayerID);
-					obj.Save(true, () => stored++, null);
-				}, null);
-			}
+			StorePoppedGoldenGoods("VaultTest", 13, "good_plank", () => stored++);
 			DatabaseObject reward = new DatabaseObject().Set("PrinceID", connectionMgr.PlayerDescription.PrinceDescriptions[0].PrinceID)
 				.Set("XP", 0).Set("Stars", 0).Set("RewardKey", 1).Set("Loot", new DatabaseArray().Add("wo_totem_smelting"));
 			bigDB.Load("GameDescriptions", gameID, world => world.Set("Rewards", new DatabaseArray().Add(reward)).Save(false, () => stored++, null), null);
