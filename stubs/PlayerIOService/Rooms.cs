@@ -257,8 +257,6 @@ namespace PlayerIOService
 			// The world lasts as long as the promoted map says, as the map's listing would.
 			MapDesc liveMap = new MapDesc(live.GetObject("MapDesc"));
 			gameDesc.GameLength = liveMap.GameLength;
-			gameDesc.SetStartTime();
-			gameDesc.SetRulesVersion(Config.RulesVersion);
 			return MapGame(gameDesc, liveMap, live, false);
 		}
 
@@ -286,14 +284,15 @@ namespace PlayerIOService
 				throw new PlayerIOError(ErrorCode.UnknownRoom, "No map " + mapKey);
 			MapDesc mapDesc = new MapDesc(mapObj);
 			GameDescription gameDesc = new GameDescription("Map_" + mapKey, "Map", new MapShortDesc(mapDesc), new Random().Next());
-			gameDesc.SetStartTime();
-			gameDesc.SetRulesVersion(Config.RulesVersion);
 			return MapGame(gameDesc, mapDesc, mapObj, true);
 		}
 
-		// A world of the map: the one last saved with it (its "Binary") when the map uses a saved world, else a new one.
+		// A world of the map, starting now under the config's rules: the one last saved with it (its "Binary") when the map
+		// uses a saved world, else a new one.
 		private Game MapGame(GameDescription gameDesc, MapDesc mapDesc, DatabaseObject mapObj, bool forEdit)
 		{
+			gameDesc.SetStartTime();
+			gameDesc.SetRulesVersion(Config.RulesVersion);
 			if (mapDesc.UseSavedWorld && mapObj.Contains("Binary"))
 			{
 				// The world as the editor saved it (MapEditRequested): past the config and the map to the world's own bytes.
