@@ -48,7 +48,8 @@ namespace LanleVo.Tests
 
 		// The map a new player's first world is on, made a timed game of seconds in the map-desc menu's Basics (the length's
 		// text taken back and typed anew), committed and promoted to live: the world ends in defeat; the royal report then
-		// gives the prince the world's rewards, and the player leaves the world for the main menu.
+		// gives the prince the world's rewards. Another required map is left for the prince (map_hills, not yet earned), so
+		// the report continues instead of offering to leave: the prince leaves the world and is launched into a new one.
 		[Fact]
 		public void WorldOfATimedLiveMapEndsInDefeatAndItsRewardsAreGiven()
 		{
@@ -72,11 +73,12 @@ namespace LanleVo.Tests
 			Assert.Contains("text Defeat/Subtitle: time ran out to defeat Random Henchman", Program.Screen());
 			Do("press Defeat/DoneButton");
 			// Its button shows once the prince has its XP and the player its loot.
-			Until("button RoyalReport/ContinueButton: Exit Game");
+			Until("button RoyalReport/ContinueButton: Continue");
 			Do("press RoyalReport/ContinueButton");
-			Until("Caption: leave forever?");
-			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
-			Until("NewGamePanelPrefab(Clone)");
+			// The new world is FindGames' first required map the prince has not earned: after a defeat, the meadow again
+			// (the report asks for a required map besides the one it is on; FindGames is given no map to pass over).
+			Until(() => Globals.GameInstance != null && Globals.GameInstance.Game != null && Globals.GameInstance.Game.GameDescription.GameID != gameID);
+			Until("window Game (GameUI)");
 			Assert.Contains(Globals.ConnectionMgr.PlayerDescription.PrinceDescriptions[0].GameHistory, game => game.GameId == gameID);
 		}
 	}
