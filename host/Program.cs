@@ -2,6 +2,7 @@
 // (standard input, or a script file) and prints the screen. Online by default, against the PlayerIO service
 // stand-in (started here when nothing answers on its port); --standalone plays with the game's own server.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -132,13 +133,24 @@ namespace LanleVoHost
 						Frames(1);
 					}
 					break;
+				case "observe":
+					// Follows an observer link, as GameInputMgr copies it, as its page does: the client is handed the player and
+					// the place to watch (the observer string) and observes the world from the main menu.
+					Dictionary<string, string> query = new Dictionary<string, string>();
+					foreach (string pair in rest.Substring(rest.IndexOf('?') + 1).Split('&'))
+						query[pair.Split('=')[0]] = pair.Substring(pair.IndexOf('=') + 1);
+					Globals.DebugMgr.UseObserverString = true;
+					Globals.DebugMgr.ForcedObserverString = query["player"] + "," + query["x"] + "," + query["y"];
+					((MainMenu)Globals.WindowMgr.GetMainWindow()).LaunchObserver(query["observe"], () => { });
+					Frames(1);
+					break;
 				case "print":
 					Console.Write(Screen());
 					break;
 				case "quit":
 					return false;
 				default:
-					Console.WriteLine("unknown command: " + line + " (commands: frames N, press PATH, type PATH TEXT (a text field, or a sprite a GUI text control is drawn over), key KEY, mouse X Y, click X Y, rightclick X Y, mouse world X Y|free, click world X Y|free, rightclick world X Y, mouse gui TEXT, click gui TEXT, print, quit)");
+					Console.WriteLine("unknown command: " + line + " (commands: frames N, press PATH, type PATH TEXT (a text field, or a sprite a GUI text control is drawn over), key KEY, mouse X Y, click X Y, rightclick X Y, mouse world X Y|free, click world X Y|free, rightclick world X Y, mouse gui TEXT, click gui TEXT, observe LINK, print, quit)");
 					break;
 			}
 			return true;

@@ -9,7 +9,8 @@ namespace LanleVo.Tests
 	using Assert = Xunit.Assert;
 
 	// Online, with a player of the test's own (so that the shared guest's princes stay free for the other tests): a world
-	// resumed from the prince's panel in the main menu, and the nav panel's Help tab reading the help from the service.
+	// resumed from the prince's panel in the main menu, observed from its link, and the nav panel's Help tab reading the help
+	// from the service.
 	[Collection("Engine")]
 	public class ResumeTests : OwnPlayerTests
 	{
@@ -38,6 +39,32 @@ namespace LanleVo.Tests
 			Do("press MainMenu/Princes/InGamePanelPrefab(Clone)/ActionButton");
 			Until("window Game (GameUI)");
 			Assert.Equal(gameID, Globals.GameInstance.Game.GameDescription.GameID);
+		}
+
+		// The world's observer link (Ctrl+C in the world), followed once the player has left it as its page does: the client
+		// watches the world, as last saved, from an observer server, with no prince and none of a player's buttons.
+		[Fact]
+		public void WorldIsObservedFromItsLink()
+		{
+			StartOnlineWorld();
+			string gameID = Globals.GameInstance.Game.GameDescription.GameID;
+			LanleVo.Simulation.WorldLoc palace = Globals.GameInstance.LocalPlayer.GetBaseLoc(Globals.GameInstance.Game);
+			Func<bool> onPalace = () => Math.Abs(Globals.GameInstance.CameraController.ScreenCenter().X - palace.X) < 2 && Math.Abs(Globals.GameInstance.CameraController.ScreenCenter().Y - palace.Y) < 2;
+			Until(onPalace);
+			Assert.Contains("Game/VaultButton", Program.Screen());
+			Do("key LeftControl+C");
+			string link = TextEditor.CopyBuffer;
+			Assert.StartsWith("http://observe.example/index.html?observe=" + gameID + "&player=1&x=", link);
+			Globals.GameInstance.ReturnToMainMenu(leaving => { });
+			Until("Caption: Return to lobby?");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			Until("InGamePanelPrefab(Clone)");
+			Do("observe " + link);
+			Until("window Game (GameUI)");
+			Assert.True(Globals.GameInstance.IsObserver);
+			Assert.Equal(gameID, Globals.GameInstance.Game.GameDescription.GameID);
+			Until(onPalace);
+			Assert.DoesNotContain("Game/VaultButton", Program.Screen());
 		}
 
 		[Fact]

@@ -45,7 +45,8 @@ public class LanleVoGameServer : ServerMessageDaemon
     public bool IsReady { get; private set; }
 
     public MapDescMode MapDescMode { get; private set; }
-    public bool IsObserver { get { return false; } }
+    // An observer server lets in players with no prince, who watch the world.
+    public bool IsObserver { get; set; }
     public bool GameHasClosed { get; private set; }
     public Random Random { get; private set; }
 

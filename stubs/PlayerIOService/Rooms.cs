@@ -1,5 +1,6 @@
 // Stands in for the PlayerIO service's multiplayer rooms. A "Game" room runs the game's own server side for the
-// world its id names, as ConnectionStandalone does (LanleVoGameServer through ServerMessageDaemon): the world comes
+// world its id names, as ConnectionStandalone does (LanleVoGameServer through ServerMessageDaemon); an "Observer" room is
+// an observer server (IsObserver) for the world, which it runs apart from the players' room and never saves. The world comes
 // from the service's BigDB (its save in GameSaves, else its description in GameDescriptions, made on the map last promoted
 // to live in MapDescPromoteHistory, for as long as that map says, if there is one, or for a map editor's world the map
 // description in MapDescs, where the editor's saves and promotes go and which its Regen makes anew, with the config from
@@ -22,6 +23,7 @@ namespace PlayerIOService
 	public class Rooms : IDisposable
 	{
 		private const string GameRoomType = "Game";
+		private const string ObserverRoomType = "Observer";
 		private const int ReceiveWaitMilliseconds = 500;
 
 		private class Member
@@ -69,14 +71,17 @@ namespace PlayerIOService
 				if (!string.IsNullOrEmpty(princeID) && playerDescription.GetPrinceDescriptionByID(princeID) == null)
 					throw new PlayerIOError(ErrorCode.AccessDenied, "The prince " + princeID + " is not the player's");
 
-				string roomId = string.IsNullOrEmpty(args.identifier174) ? Guid.NewGuid().ToString("N") : args.identifier174;
+				string gameID = string.IsNullOrEmpty(args.identifier174) ? Guid.NewGuid().ToString("N") : args.identifier174;
+				// An observer server runs the world as it was last saved, in a room of its own beside its players' room.
+				string roomId = args.identifier175 == ObserverRoomType ? ObserverRoomType + "_" + gameID : gameID;
 				Room room;
 				if (!rooms.TryGetValue(roomId, out room))
 				{
-					if (args.identifier175 != GameRoomType)
+					if (args.identifier175 != GameRoomType && args.identifier175 != ObserverRoomType)
 						throw new PlayerIOError(ErrorCode.UnknownRoom, "No room type " + args.identifier175);
 					room = new Room { Id = roomId, RoomType = args.identifier175, Visible = args.identifier176, RoomData = ToDictionary(args.identifier177) };
-					Serve(room, LoadGame(roomId));
+					Serve(room, LoadGame(gameID));
+					room.Server.IsObserver = args.identifier175 == ObserverRoomType;
 					rooms[roomId] = room;
 				}
 
@@ -160,7 +165,7 @@ namespace PlayerIOService
 						bool over = room.Server.Game.GameIsOver;
 						room.Server.Process();
 						// A world that has just ended is saved with its rewards, which its players' princes are then given.
-						if (!over && room.Server.Game.GameIsOver && !room.Server.Game.IsEditMode)
+						if (!over && room.Server.Game.GameIsOver && !room.Server.Game.IsEditMode && !room.Server.IsObserver)
 							SaveGame(room);
 						while (room.Server.IsReady && room.FromPlayers.Count > 0)
 						{
@@ -214,7 +219,7 @@ namespace PlayerIOService
 				room.Server.RemovePlayer(member.Player);
 			if (room.Members.Count > 0)
 				return;
-			if (room.Server.IsReady && !room.Server.Game.IsEditMode)
+			if (room.Server.IsReady && !room.Server.Game.IsEditMode && !room.Server.IsObserver)
 				SaveGame(room);
 			room.Server.Close();
 			rooms.Remove(room.Id);

@@ -17,6 +17,8 @@ public class ConnectionMgr : MonoBehaviour
 {
     public const string GameId = "lanlevo";
     public const string GameRoomType = "Game";
+    // An observer (no prince) watches a world from an observer server: the game's server side, as in Game rooms, with IsObserver.
+    public const string ObserverRoomType = "Observer";
 
     private const string PlayerTable = "PlayerObjects";
     private const string PrinceTable = "Princes";
@@ -844,7 +846,7 @@ public class ConnectionMgr : MonoBehaviour
 
         Dictionary<string, string> joinData = new Dictionary<string, string>();
         joinData["PrinceID"] = princeID ?? string.Empty;
-        Client.Multiplayer.CreateJoinRoom(gameID, GameRoomType, true, null, joinData, roomConnection =>
+        Client.Multiplayer.CreateJoinRoom(gameID, prince == null ? ObserverRoomType : GameRoomType, true, null, joinData, roomConnection =>
         {
             Connection connection = new Connection(roomConnection);
             connection.AddOnMessage((sender, message) =>
@@ -902,7 +904,7 @@ public class ConnectionMgr : MonoBehaviour
                 gameInstance.SetupForConnection(handler, connection, prince, gameInit.Game, false, newJoin);
                 if (prince == null)
                 {
-                    string[] observe = (Globals.DebugMgr.ForcedObserverString ?? string.Empty).Split(',');
+                    string[] observe = (Globals.DebugMgr.UseObserverString ? Globals.DebugMgr.ForcedObserverString ?? string.Empty : string.Empty).Split(',');
                     gameInstance.SetupObserver(observe[0], observe.Length > 1 ? observe[1] : string.Empty, observe.Length > 2 ? observe[2] : string.Empty);
                 }
                 handler.StartGameInstanceProcessing();
