@@ -48,8 +48,8 @@ namespace LanleVo.Tests
 
 		// The map a new player's first world is on, made a timed game of seconds in the map-desc menu's Basics (the length's
 		// text taken back and typed anew), committed and promoted to live: the world ends in defeat; the royal report then
-		// gives the prince the world's rewards. Another required map is left for the prince (map_hills, not yet earned), so
-		// the report continues instead of offering to leave: the prince leaves the world and is launched into a new one.
+		// gives the prince the world's rewards. Another required map is left for the prince (map_glade), so the report
+		// continues instead of offering to leave: the prince leaves the world and is launched into the next required one.
 		[Fact]
 		public void WorldOfATimedLiveMapEndsInDefeatAndItsRewardsAreGiven()
 		{
@@ -75,10 +75,10 @@ namespace LanleVo.Tests
 			// Its button shows once the prince has its XP and the player its loot.
 			Until("button RoyalReport/ContinueButton: Continue");
 			Do("press RoyalReport/ContinueButton");
-			// The new world is FindGames' first required map the prince has not earned: after a defeat, the meadow again
-			// (the report asks for a required map besides the one it is on; FindGames is given no map to pass over).
+			// The next required world is on the first required map the prince has not earned: after a defeat, the meadow again.
 			Until(() => Globals.GameInstance != null && Globals.GameInstance.Game != null && Globals.GameInstance.Game.GameDescription.GameID != gameID);
 			Until("window Game (GameUI)");
+			Assert.Equal("map_meadow", Globals.GameInstance.Game.MapDesc.Key);
 			Assert.Contains(Globals.ConnectionMgr.PlayerDescription.PrinceDescriptions[0].GameHistory, game => game.GameId == gameID);
 		}
 	}
