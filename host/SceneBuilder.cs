@@ -196,6 +196,12 @@ namespace LanleVoHost
 				Child(prototype, "Back").AddComponent<BTButton>();
 				Placeholders(prototype.AddComponent<SelectBossEntry>(), 0);
 			}
+			// The royal report's rows: a line's ReportItem, and the loot's ReportLootItem, in a list item.
+			RoyalReport report = windowMgr.WindowTemplates.Find(window => window.name == "RoyalReport").GetComponent<RoyalReport>();
+			report.ListItemPrefab.AddComponent<UIListItemContainer>();
+			Placeholders(report.ListItemPrefab.AddComponent<ReportItem>(), 0);
+			report.ListItemLootPrefab.AddComponent<UIListItemContainer>();
+			report.ListItemLootPrefab.AddComponent<ReportLootItem>();
 			PlayParts(gameUI.GetComponent<GameUI>(), mouseoverMgr, woPrefabs.PrefabEntries[0].Prefab, globals);
 			windowMgr.WindowTemplates.Find(window => window.name == "Register").GetComponent<RegistrationPanel>().MinPasswordLength = 6;
 			// The booster window's places for the blueprints it unwraps, one a second (a booster holds three).

@@ -74,6 +74,7 @@ namespace LanleVo.Tests
 			Do("press Defeat/DoneButton");
 			// Its button shows once the prince has its XP and the player its loot.
 			Until("button RoyalReport/ContinueButton: Continue");
+			Assert.Contains("text RoyalReport/ScrollList/ListItemPrefab(Clone)/LeftText: No loot this time!", Program.Screen());
 			Do("press RoyalReport/ContinueButton");
 			// The next required world is on the first required map the prince has not earned: after a defeat, the meadow again.
 			Until(() => Globals.GameInstance != null && Globals.GameInstance.Game != null && Globals.GameInstance.Game.GameDescription.GameID != gameID);
