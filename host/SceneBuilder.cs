@@ -301,6 +301,11 @@ namespace LanleVoHost
 			}
 			game.MasterRenderMgr.TerrainRenderMgr.TerrainObjectPrefab = terrain;
 			Child(game.MasterRenderMgr.CostButton.gameObject, "cost_text").AddComponent<SpriteText>();
+			// The chest an unopened golden good waits in for its player, with the beam over it.
+			TreasureChest chest = game.GameInputMgr.TreasurePrefabMgr.TreasurePrefab.AddComponent<TreasureChest>();
+			chest.Beam = Prefab("BeamPrefab", typeof(BeamRender));
+			Placeholders(chest, 1);
+			Placeholders(chest.Beam.GetComponent<BeamRender>(), 1);
 			// The resources panel: a back for each slot (the six basic resources, then the prince's inventory) in rows
 			// of three; each entry is a radio button that picks the resource to place.
 			GameObject entry = resources.ResourceEntryPrefab;

@@ -42,15 +42,16 @@ namespace LanleVo.Tests
 			Assert.True(registered);
 		}
 
-		// Golden goods of the player's, popped (as a treasure opened in a world leaves them), stored as the game stores them;
-		// each stored one is counted.
-		internal static void StorePoppedGoldenGoods(string dropID, int count, string goodKey, Action stored)
+		// Golden goods of the player's, popped (as a treasure opened in a world leaves them) or not yet, stored as the game
+		// stores them; each stored one is counted.
+		internal static void StoreGoldenGoods(string dropID, int count, string goodKey, bool popped, Action stored)
 		{
 			ConnectionMgr connectionMgr = Globals.ConnectionMgr;
 			for (int index = 0; index < count; index++)
 			{
 				PlayerGoldenGoodReward good = new PlayerGoldenGoodReward(dropID, index, goodKey, DateTime.UtcNow);
-				good.SetPopped();
+				if (popped)
+					good.SetPopped();
 				connectionMgr.Client.BigDB.LoadOrCreate("GoldenGoodRewards", good.DbKey, obj =>
 				{
 					good.SaveToDb(obj, connectionMgr.PlayerDescription.PlayerID);

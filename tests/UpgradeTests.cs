@@ -28,7 +28,7 @@ namespace LanleVo.Tests
 			int done = 0;
 			PrinceDescription.SetAbsoluteXPForPrince(bigDB, connectionMgr.LibraryConfig, connectionMgr.Client.ErrorLog, princeID, 100,
 				set => PrinceDescription.SetSkillPointsForPrince(bigDB, connectionMgr.LibraryConfig, connectionMgr.Client.ErrorLog, princeID, granted => done++));
-			StorePoppedGoldenGoods("UpgradeTest", 2, "good_plank", () => done++);
+			StoreGoldenGoods("UpgradeTest", 2, "good_plank", true, () => done++);
 			Until(() => done == 3);
 			connectionMgr.RefreshPlayerDescription();
 			Until("LevelText: 2");

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using LanleVoHost;
 using PlayerIOClient;
 using UnityEngine;
@@ -9,7 +10,8 @@ namespace LanleVo.Tests
 	using static ScreensTests;
 	using Assert = Xunit.Assert;
 
-	// Online, a registered player of the test's own with crowns the test credits: the vault in a world, the market in the main menu.
+	// Online, a registered player of the test's own with crowns the test credits: the vault and a golden good's chest in a world,
+	// the market in the main menu.
 	[Collection("Engine")]
 	public class VaultTests : OwnPlayerTests
 	{
@@ -112,7 +114,7 @@ namespace LanleVo.Tests
 			ConnectionMgr connectionMgr = Globals.ConnectionMgr;
 			BigDB bigDB = connectionMgr.Client.BigDB;
 			int stored = 0;
-			StorePoppedGoldenGoods("VaultTest", 13, "good_plank", () => stored++);
+			StoreGoldenGoods("VaultTest", 13, "good_plank", true, () => stored++);
 			DatabaseObject reward = new DatabaseObject().Set("PrinceID", connectionMgr.PlayerDescription.PrinceDescriptions[0].PrinceID)
 				.Set("XP", 0).Set("Stars", 0).Set("RewardKey", 1).Set("Loot", new DatabaseArray().Add("wo_totem_smelting"));
 			bigDB.Load("GameDescriptions", gameID, world => world.Set("Rewards", new DatabaseArray().Add(reward)).Save(false, () => stored++, null), null);
@@ -128,6 +130,30 @@ namespace LanleVo.Tests
 			// The court's Hide button is off until the vault is under its limit.
 			Do("press Court/HideButton", "frames 2");
 			Assert.Contains("window Court", Program.Screen());
+		}
+
+		// A golden good not yet opened (as a world's loot comes) waits in a chest in the player's land; a click on the chest
+		// opens it: the good is popped, as the player's golden goods table keeps it.
+		[Fact]
+		public void UnopenedGoldenGoodIsOpenedFromItsChestInTheWorld()
+		{
+			StartAsNewPlayer();
+			int stored = 0;
+			StoreGoldenGoods("ChestTest", 1, "good_plank", false, () => stored++);
+			Until(() => stored == 1);
+			Globals.ConnectionMgr.RequestGoldenGoodTableUpdate(() => stored++);
+			Until(() => stored == 2);
+			Until("Name: Prince ");
+			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+			Until("window Game (GameUI)");
+			TreasureChest chest = null;
+			Until(() => (chest = Globals.GameInstance.GameInputMgr.TreasurePrefabMgr.GetComponentsInChildren<TreasureChest>(false).FirstOrDefault()) != null && chest.CurrLoc != null);
+			Do("click world " + (int)chest.CurrLoc.X + " " + (int)chest.CurrLoc.Y);
+			Until(() => Globals.ConnectionMgr.PlayerGoldenGoodsRewardTable.GoldenGoodRewards.Values.Single().HasBeenPopped);
+			// The table read anew from the service holds it popped.
+			Globals.ConnectionMgr.RequestGoldenGoodTableUpdate(() => stored++);
+			Until(() => stored == 3);
+			Assert.True(Globals.ConnectionMgr.PlayerGoldenGoodsRewardTable.GoldenGoodRewards.Values.Single().HasBeenPopped);
 		}
 
 		// The market lists its entries under one name: the one showing the item's name is pressed.
