@@ -156,7 +156,11 @@ namespace PlayerIOService
 		// Runs every room's game, then hands it what its players sent.
 		private void Tick(object state)
 		{
-			lock (rooms)
+			// A tick that finds the lock taken is skipped, so that ticks do not pile up on the thread pool waiting for it
+			// (the requests' answers would wait behind them).
+			if (!Monitor.TryEnter(rooms))
+				return;
+			try
 			{
 				foreach (Room room in new List<Room>(rooms.Values))
 				{
@@ -181,6 +185,10 @@ namespace PlayerIOService
 					}
 				}
 				Monitor.PulseAll(rooms);
+			}
+			finally
+			{
+				Monitor.Exit(rooms);
 			}
 		}
 

@@ -44,7 +44,17 @@ namespace PlayerIOService
 				try { context = listener.GetContext(); }
 				catch (HttpListenerException) { return; }
 				catch (ObjectDisposedException) { return; }
-				ThreadPool.QueueUserWorkItem(_ => Answer(context));
+				ThreadPool.QueueUserWorkItem(_ =>
+				{
+					try
+					{
+						Answer(context);
+					}
+					catch (Exception error) when (error is HttpListenerException || error is ObjectDisposedException)
+					{
+						// The caller went, or the service stopped, while the answer was made.
+					}
+				});
 			}
 		}
 
@@ -102,15 +112,8 @@ namespace PlayerIOService
 				context.Response.StatusCode = 500;
 				answer = new byte[0];
 			}
-			try
-			{
-				context.Response.OutputStream.Write(answer, 0, answer.Length);
-				context.Response.Close();
-			}
-			catch (Exception error) when (error is HttpListenerException || error is ObjectDisposedException)
-			{
-				// The caller went, or the service stopped, while the answer was made.
-			}
+			context.Response.OutputStream.Write(answer, 0, answer.Length);
+			context.Response.Close();
 		}
 
 		// ---- API calls: 002's messages. The answer: a token flag (and token), a success flag, then the output or an ApiError.
