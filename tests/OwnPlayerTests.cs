@@ -42,6 +42,15 @@ namespace LanleVo.Tests
 			Assert.True(registered);
 		}
 
+		// The player leaves its world for the lobby ("Return to lobby?"), where the prince's panel shows the world it is in.
+		internal static void LeaveTheWorldForTheLobby()
+		{
+			Globals.GameInstance.ReturnToMainMenu(leaving => { });
+			Until("Caption: Return to lobby?");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			Until("InGamePanelPrefab(Clone)");
+		}
+
 		// Golden goods of the player's, popped (as a treasure opened in a world leaves them) or not yet, stored as the game
 		// stores them; each stored one is counted.
 		internal static void StoreGoldenGoods(string dropID, int count, string goodKey, bool popped, Action stored)

@@ -80,11 +80,7 @@ namespace LanleVo.Tests
 		{
 			StartWorld();
 			LanleVo.Simulation.WorldLoc palace = Globals.GameInstance.LocalPlayer.GetBaseLoc(Globals.GameInstance.Game);
-			Func<bool> onPalace = () =>
-			{
-				LanleVo.Simulation.WorldLoc center = Globals.GameInstance.CameraController.ScreenCenter();
-				return Math.Abs(center.X - palace.X) < 2 && Math.Abs(center.Y - palace.Y) < 2;
-			};
+			Func<bool> onPalace = CameraOn(palace);
 			Assert.True(onPalace(), Program.Screen());
 			Do("key LeftShift+LeftAlt+Alpha0");
 			Until(() => !onPalace());

@@ -32,10 +32,7 @@ namespace LanleVo.Tests
 		{
 			StartOnlineWorld();
 			string gameID = Globals.GameInstance.Game.GameDescription.GameID;
-			Globals.GameInstance.ReturnToMainMenu(leaving => { });
-			Until("Caption: Return to lobby?");
-			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
-			Until("InGamePanelPrefab(Clone)");
+			LeaveTheWorldForTheLobby();
 			Do("press MainMenu/Princes/InGamePanelPrefab(Clone)/ActionButton");
 			Until("window Game (GameUI)");
 			Assert.Equal(gameID, Globals.GameInstance.Game.GameDescription.GameID);
@@ -49,16 +46,13 @@ namespace LanleVo.Tests
 			StartOnlineWorld();
 			string gameID = Globals.GameInstance.Game.GameDescription.GameID;
 			LanleVo.Simulation.WorldLoc palace = Globals.GameInstance.LocalPlayer.GetBaseLoc(Globals.GameInstance.Game);
-			Func<bool> onPalace = () => Math.Abs(Globals.GameInstance.CameraController.ScreenCenter().X - palace.X) < 2 && Math.Abs(Globals.GameInstance.CameraController.ScreenCenter().Y - palace.Y) < 2;
+			Func<bool> onPalace = CameraOn(palace);
 			Until(onPalace);
 			Assert.Contains("Game/VaultButton", Program.Screen());
 			Do("key LeftControl+C");
 			string link = TextEditor.CopyBuffer;
 			Assert.StartsWith("http://observe.example/index.html?observe=" + gameID + "&player=1&x=", link);
-			Globals.GameInstance.ReturnToMainMenu(leaving => { });
-			Until("Caption: Return to lobby?");
-			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
-			Until("InGamePanelPrefab(Clone)");
+			LeaveTheWorldForTheLobby();
 			Do("observe " + link);
 			Until("window Game (GameUI)");
 			Assert.True(Globals.GameInstance.IsObserver);

@@ -47,6 +47,16 @@ namespace LanleVo.Tests
 			Assert.True(done(), Program.Screen());
 		}
 
+		// Whether the game's camera looks at the place (within two tiles).
+		internal static Func<bool> CameraOn(LanleVo.Simulation.WorldLoc place)
+		{
+			return () =>
+			{
+				LanleVo.Simulation.WorldLoc center = Globals.GameInstance.CameraController.ScreenCenter();
+				return Math.Abs(center.X - place.X) < 2 && Math.Abs(center.Y - place.Y) < 2;
+			};
+		}
+
 		internal static void Do(params string[] commands)
 		{
 			foreach (string command in commands)

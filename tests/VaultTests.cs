@@ -106,10 +106,7 @@ namespace LanleVo.Tests
 			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
 			Until("window Game (GameUI)");
 			string gameID = Globals.GameInstance.Game.GameDescription.GameID;
-			Globals.GameInstance.ReturnToMainMenu(leaving => { });
-			Until("Caption: Return to lobby?");
-			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
-			Until("InGamePanelPrefab(Clone)");
+			LeaveTheWorldForTheLobby();
 
 			ConnectionMgr connectionMgr = Globals.ConnectionMgr;
 			BigDB bigDB = connectionMgr.Client.BigDB;
