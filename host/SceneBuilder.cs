@@ -61,10 +61,11 @@ namespace LanleVoHost
 			{ "Prefabs/ExitGameWin/ExitButton", "OnExitClicked" }, { "Prefabs/ExitGameWin/CancelButton", "OnCancelClicked" },
 			{ "Prefabs/RecipeAltarPromptPrefab/ChangeRecipeButton", "OnChangeRecipeClicked" }, { "Prefabs/Court/SetRecipeButton", "OnSetRecipeButtonClicked" },
 			{ "Prefabs/Defeat/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/RoyalReport/ContinueButton", "OnContinueClicked" },
+			{ "Prefabs/Victory/DoneButton", "OnDoneButtonClicked" },
 		};
 
 		// The texts the scene gave controls that the scripts read back as their defaults (the forms' warnings, the
-		// defeat's subtitle).
+		// defeat's and the victory's subtitles).
 		private static readonly string[,] Texts =
 		{
 			{ "Prefabs/Register/EmailWarning", "please enter a valid email address" },
@@ -75,6 +76,7 @@ namespace LanleVoHost
 			{ "Prefabs/ChangePassword/NewPasswordError", "your password must be at least 6 characters" },
 			{ "Prefabs/ChangePassword/RetypePasswordError", "the passwords do not match" },
 			{ "Prefabs/Defeat/Subtitle", "time ran out to defeat #" },
+			{ "Prefabs/Victory/Subtitle", "you defeated #" },
 		};
 
 		private static Transform _prefabs;
@@ -90,7 +92,11 @@ namespace LanleVoHost
 			Placeholders(_gameInstance.GetComponent<GameInstance>(), 0);
 
 			GameObject ui = Root("UI");
+			// The UI camera looks at the GUI's pixels: a point's x from the screen's left, its y downward from the top as negative.
 			Camera uiCamera = Child(ui, "UICamera").AddComponent<Camera>();
+			uiCamera.orthographic = true;
+			uiCamera.orthographicSize = Screen.height / 2f;
+			uiCamera.transform.position = new Vector3(Screen.width / 2f, -Screen.height / 2f, 0f);
 			Child(ui, "Clear Camera").AddComponent<Camera>();
 
 			GameObject uiManagerObj = Root("UIManager");
@@ -258,7 +264,7 @@ namespace LanleVoHost
 				GameObject go = new GameObject(field.Name);
 				go.transform.parent = field.Name.EndsWith("Prefab") ? _prefabs : component.transform;
 				// A prefab named after one of the game's scripts carries it.
-				Type script = type == typeof(GameObject) ? typeof(GameInstance).Assembly.GetType(field.Name.Replace("Prefab", string.Empty)) : null;
+				Type script = type == typeof(GameObject) ? typeof(GameInstance).Assembly.GetType(field.Name.EndsWith("Prefab") ? field.Name.Substring(0, field.Name.Length - "Prefab".Length) : field.Name) : null;
 				if (script != null && typeof(Component).IsAssignableFrom(script))
 				{
 					added.Add(go.AddComponent(script));

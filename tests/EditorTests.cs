@@ -162,6 +162,29 @@ namespace LanleVo.Tests
 			Do("frames 1");
 		}
 
+		// The map's promote history, as the map-desc menu shows it, holds the in-world editor's promote to live.
+		internal static void UntilPromotedToLive(string mapKey)
+		{
+			string editor = Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle;
+			MapDescPromoteHistoryEntry[] history = new MapDescPromoteHistoryEntry[0];
+			Until(() =>
+			{
+				if (history == null || Array.Exists(history, entry => entry.PromoteMode == "Live" && entry.PromotedBy == editor))
+					return history != null;
+				history = null;
+				Globals.ConnectionMgr.RequestMapDescPromoteHistory(mapKey, entries => history = entries);
+				return false;
+			});
+		}
+
+		// The in-world editor's Placement mode: the item picked from its list, put on the world's tile (for the player the
+		// editor has selected, player 1 by default).
+		internal static void Place(string item, int x, int y)
+		{
+			Do("click gui " + item, "frames 1", "click world " + (x + 0.5f) + " " + (y + 0.5f));
+			Until(() => Globals.GameInstance.Game.World.GetTerrainObject(new WorldLoc(x, y)) != null);
+		}
+
 		// A dialog added in the in-world editor's Dialogs mode, saved, and the map promoted to live from its Deployment mode
 		// (the map is a copy of the committed one, under a live map's key): a player's new world on that map shows it.
 		[Fact]
@@ -178,17 +201,7 @@ namespace LanleVo.Tests
 			Do("click gui Save", "click gui Deployment", "frames 1", "click gui Promote To Live");
 			Until("Caption: Are you sure?");
 			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
-			// The map's promote history, as the map-desc menu shows it, holds the editor's promote to live.
-			string editor = Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle;
-			MapDescPromoteHistoryEntry[] history = new MapDescPromoteHistoryEntry[0];
-			Until(() =>
-			{
-				if (history == null || Array.Exists(history, entry => entry.PromoteMode == "Live" && entry.PromotedBy == editor))
-					return history != null;
-				history = null;
-				Globals.ConnectionMgr.RequestMapDescPromoteHistory("map_hills", entries => history = entries);
-				return false;
-			});
+			UntilPromotedToLive("map_hills");
 			// A level 2 prince of a new player plays the map.
 			StartAsNewPlayer();
 			bool? set = null;

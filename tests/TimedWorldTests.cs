@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using LanleVoHost;
+using LanleVo.Simulation;
 using UnityEngine;
 
 namespace LanleVo.Tests
@@ -11,8 +12,8 @@ namespace LanleVo.Tests
 	using static ScreensTests;
 	using Assert = Xunit.Assert;
 
-	// The end of a world: its map promoted to live as a timed game, in a service of the test's own (so that the shared
-	// service's worlds on the map stay as the other tests play them).
+	// The end of a world, on a map promoted to live (made a timed game, or given a fortress the player can beat), in a
+	// service of the test's own (so that the shared service's worlds on the map stay as the other tests play them).
 	[Collection("Engine")]
 	public class TimedWorldTests : IDisposable
 	{
@@ -81,6 +82,47 @@ namespace LanleVo.Tests
 			Until("window Game (GameUI)");
 			Assert.Equal("map_meadow", Globals.GameInstance.Game.MapDesc.Key);
 			Assert.Contains(Globals.ConnectionMgr.PlayerDescription.PrinceDescriptions[0].GameHistory, game => game.GameId == gameID);
+		}
+
+		// The map a new player's first world is on, edited in the in-world editor (its world saved with the map): beside the
+		// palace, an ice totem that wants water, linked to the boss's fortress, and an ant's house with a road between two
+		// ponds (so that the ant takes water first, whatever the world grows) to the totem; saved and promoted to live. In
+		// the player's world the ant carries water to the totem, which defeats the fortress: the Victory window opens, then
+		// the royal report.
+		[Fact]
+		public void FortressIsDefeatedWhenTheAntsFeedItsTotem()
+		{
+			CommitMapAs("map_meadow", true);
+			Do("click gui Launch World");
+			Until("gui: Owner: <none>");
+			Do("click gui Take Ownership");
+			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
+			Do("click gui Misc", "frames 1", "click gui Clear All Harvestables", "frames 1");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			Until(() => !Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Exists(wo => wo is WOHarvestable));
+			// On the screen's side away from the editor's menu.
+			ClickUntil("Placement", "gui: Selected: ");
+			Place("Pond", 14, 17);
+			Place("Pond", 14, 19);
+			Place("Ice Totem", 17, 19);
+			Place("Ant House", 13, 18);
+			for (int x = 14; x <= 17; x++)
+				Place("Road", x, 18);
+			Do("click gui Selection", "frames 1", "click world 17.5 19.5");
+			TypeAfter("Required Good:", 1, "good_water");
+			TypeAfter("Loc Tag: ", 1, string.Empty);
+			Do("click gui Boss_0", "frames 1", "click gui Save", "click gui Deployment", "frames 1", "click gui Promote To Live");
+			Until("Caption: Are you sure?");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			UntilPromotedToLive("map_meadow");
+
+			StartAsNewPlayer();
+			Until("Name: Prince ");
+			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+			Until("window Victory");
+			Assert.Contains("text Victory/Subtitle: you defeated Random Henchman", Program.Screen());
+			Do("press Victory/DoneButton");
+			Until("window RoyalReport");
 		}
 	}
 }
