@@ -112,6 +112,9 @@ namespace PlayerIOService
 				context.Response.StatusCode = 500;
 				answer = new byte[0];
 			}
+			// Each answer ends its connection: a request sent on a kept-alive one was now and then never read by the listener,
+			// and the client, waiting for its answer, sent and received nothing more.
+			context.Response.KeepAlive = false;
 			context.Response.OutputStream.Write(answer, 0, answer.Length);
 			context.Response.Close();
 		}
