@@ -97,9 +97,7 @@ namespace LanleVo.Tests
 			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
 			// The owner clears the harvestables and saves the map; its world launched again is the one saved.
 			Assert.Contains(Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects, wo => wo is WOHarvestable);
-			Do("click gui Misc", "frames 1", "click gui Clear All Harvestables", "frames 1");
-			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
-			Until(() => !Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Exists(wo => wo is WOHarvestable));
+			ClearAllHarvestables();
 			Do("click gui Save");
 			// The save is the map's Binary, from which the map-desc menu's resource test builds the world.
 			MapDescResourceData_GUI resources = new MapDescResourceData_GUI(Globals.GameInstance.Game.MapDesc, Globals.ConnectionMgr.LibraryConfig) { Response = "Map not saved?" };
@@ -162,9 +160,30 @@ namespace LanleVo.Tests
 			Do("frames 1");
 		}
 
-		// The map's promote history, as the map-desc menu shows it, holds the in-world editor's promote to live.
-		internal static void UntilPromotedToLive(string mapKey)
+		// The map-desc menu's Launch World: the map's world, whose ownership its editor then takes.
+		internal static void LaunchMapWorldAsOwner()
 		{
+			Do("click gui Launch World");
+			Until("gui: Owner: <none>");
+			Do("click gui Take Ownership");
+			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
+		}
+
+		// The in-world editor's Misc mode: every harvestable taken from the world.
+		internal static void ClearAllHarvestables()
+		{
+			Do("click gui Misc", "frames 1", "click gui Clear All Harvestables", "frames 1");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			Until(() => !Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Exists(wo => wo is WOHarvestable));
+		}
+
+		// The in-world editor's Save, then its Deployment mode's Promote To Live, until the map's promote history, as the
+		// map-desc menu shows it, holds the editor's promote to live.
+		internal static void SaveAndPromoteToLive(string mapKey)
+		{
+			Do("click gui Save", "click gui Deployment", "frames 1", "click gui Promote To Live");
+			Until("Caption: Are you sure?");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
 			string editor = Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle;
 			MapDescPromoteHistoryEntry[] history = new MapDescPromoteHistoryEntry[0];
 			Until(() =>
@@ -191,17 +210,11 @@ namespace LanleVo.Tests
 		public void IntroDialogPromotedFromTheInWorldEditorShowsInANewWorld()
 		{
 			CommitMapAs("map_hills", true);
-			Do("click gui Launch World");
-			Until("gui: Owner: <none>");
-			Do("click gui Take Ownership");
-			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
+			LaunchMapWorldAsOwner();
 			ClickUntil("Dialogs", "Hide Game UI During Intros");
 			ClickUntil("Add", "gui: Body");
 			TypeAfter("Body", 1, "The hills await.");
-			Do("click gui Save", "click gui Deployment", "frames 1", "click gui Promote To Live");
-			Until("Caption: Are you sure?");
-			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
-			UntilPromotedToLive("map_hills");
+			SaveAndPromoteToLive("map_hills");
 			// A level 2 prince of a new player plays the map.
 			StartAsNewPlayer();
 			bool? set = null;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using LanleVoHost;
-using LanleVo.Simulation;
 using UnityEngine;
 
 namespace LanleVo.Tests
@@ -93,13 +92,8 @@ namespace LanleVo.Tests
 		public void FortressIsDefeatedWhenTheAntsFeedItsTotem()
 		{
 			CommitMapAs("map_meadow", true);
-			Do("click gui Launch World");
-			Until("gui: Owner: <none>");
-			Do("click gui Take Ownership");
-			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
-			Do("click gui Misc", "frames 1", "click gui Clear All Harvestables", "frames 1");
-			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
-			Until(() => !Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Exists(wo => wo is WOHarvestable));
+			LaunchMapWorldAsOwner();
+			ClearAllHarvestables();
 			// On the screen's side away from the editor's menu.
 			ClickUntil("Placement", "gui: Selected: ");
 			Place("Pond", 14, 17);
@@ -111,10 +105,8 @@ namespace LanleVo.Tests
 			Do("click gui Selection", "frames 1", "click world 17.5 19.5");
 			TypeAfter("Required Good:", 1, "good_water");
 			TypeAfter("Loc Tag: ", 1, string.Empty);
-			Do("click gui Boss_0", "frames 1", "click gui Save", "click gui Deployment", "frames 1", "click gui Promote To Live");
-			Until("Caption: Are you sure?");
-			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
-			UntilPromotedToLive("map_meadow");
+			Do("click gui Boss_0", "frames 1");
+			SaveAndPromoteToLive("map_meadow");
 
 			StartAsNewPlayer();
 			Until("Name: Prince ");
