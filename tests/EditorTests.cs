@@ -111,8 +111,9 @@ namespace LanleVo.Tests
 			Until("Caption: Return to lobby?");
 			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
 			Until("gui: Launch World");
+			// The room may not have closed yet (the leave and the join race to the service): its owner is then still set.
 			Do("click gui Launch World");
-			Until("gui: Owner: <none>");
+			Until("gui: Take Ownership");
 			Assert.DoesNotContain(Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects, wo => wo is WOHarvestable);
 			// The boss gets a miniboss of difficulty 1 (Config.xml's snowman); the editor's Regen makes the map's world anew on
 			// its server (the palaces, the boss's ice fortress, the miniboss's ice fort with its totems, the harvestables), and

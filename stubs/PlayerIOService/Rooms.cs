@@ -326,17 +326,18 @@ namespace PlayerIOService
 		// The in-world editor's requests (PlayerActionEdit). Save: the map description in MapDescs with its "Binary" as
 		// MapDescResourceData_GUI reads it: the config, the map and, when the map uses a saved world, the world
 		// (Game.SaveForMap). Regen: the room's game is made anew from its map (World.BuildWorld places the players'
-		// palaces, the bosses and the harvestables), which its players get as they join again. Promote: as the map-desc
-		// menu promotes (ConnectionMgr.SetPromoted).
+		// palaces, the bosses and the harvestables) and saved as Save does, which its players get as they join again
+		// (GameInstance.RestartGameInstance: when a player's leave comes before its join, the room opens again on the save).
+		// Promote: as the map-desc menu promotes (ConnectionMgr.SetPromoted).
 		private void MapEditRequested(Room room, Game game, string playerDisplayName, string request)
 		{
 			if (request == "regen")
 			{
 				room.Server.Close();
-				Serve(room, new Game(GameUseFlags.IsServer, game.GameDescription, game.Config, game.MapDesc, null));
+				game = new Game(GameUseFlags.IsServer, game.GameDescription, game.Config, game.MapDesc, null);
+				Serve(room, game);
 				foreach (Member member in room.Members.Values)
 					room.Server.AddPlayer(member.Player, LoadPlayerDescription(member.UserId));
-				return;
 			}
 			if (request == "promoteToTest" || request == "promoteToLive")
 			{
@@ -351,7 +352,7 @@ namespace PlayerIOService
 				}
 				return;
 			}
-			if (request != "save" && request != "save_auto")
+			if (request != "save" && request != "save_auto" && request != "regen")
 				return;
 			game.MapDesc.UpdateLastSaveTime();
 			ByteSerializer serializer = new ByteSerializer();
