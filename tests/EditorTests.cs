@@ -89,12 +89,9 @@ namespace LanleVo.Tests
 		public void MapWorldIsEditedInTheInWorldEditor()
 		{
 			string key = CommitMap(true);
-			Do("click gui Launch World");
 			// The editor hides the Game window while the map is not being tested.
-			Until("gui: Owner: <none>");
+			LaunchMapWorldAsOwner();
 			Assert.Contains("gui: " + key, Program.Screen());
-			Do("click gui Take Ownership");
-			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
 			// The owner clears the harvestables and saves the map; its world launched again is the one saved.
 			Assert.Contains(Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects, wo => wo is WOHarvestable);
 			ClearAllHarvestables();
