@@ -61,7 +61,7 @@ namespace LanleVoHost
 			{ "Prefabs/ExitGameWin/ExitButton", "OnExitClicked" }, { "Prefabs/ExitGameWin/CancelButton", "OnCancelClicked" },
 			{ "Prefabs/RecipeAltarPromptPrefab/ChangeRecipeButton", "OnChangeRecipeClicked" }, { "Prefabs/Court/SetRecipeButton", "OnSetRecipeButtonClicked" },
 			{ "Prefabs/Defeat/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/RoyalReport/ContinueButton", "OnContinueClicked" },
-			{ "Prefabs/Victory/DoneButton", "OnDoneButtonClicked" },
+			{ "Prefabs/Victory/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/BossLootNotice/DoneButton", "OnDoneButtonClicked" },
 		};
 
 		// The texts the scene gave controls that the scripts read back as their defaults (the forms' warnings, the

@@ -115,14 +115,7 @@ namespace LanleVo.Tests
 			// The boss gets a miniboss of difficulty 1 (Config.xml's snowman); the editor's Regen makes the map's world anew on
 			// its server (the palaces, the boss's ice fortress, the miniboss's ice fort with its totems, the harvestables), and
 			// the editor joins it again.
-			ClickUntil("Bosses", "gui: Add MiniBoss Description");
-			ClickUntil("Add MiniBoss Description", "gui: Number");
-			TypeAfter("Number", 1, "1");
-			TypeAfter("    Difficulty Range: ", 2, "1");
-			TypeAfter("    Difficulty Range: ", 4, "1");
-			GameInstance saved = Globals.GameInstance;
-			Do("press MapEditorPrefab(Clone)/RegenerateButton");
-			Until(() => Globals.GameInstance != null && Globals.GameInstance != saved && Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Exists(wo => wo is WOHarvestable));
+			RegenWithAMiniboss();
 			Until("wo_icefortress at ");
 			Assert.Contains("wo_icefort at ", Program.Screen());
 			Assert.Contains("wo_icetotem at ", Program.Screen());
@@ -156,6 +149,21 @@ namespace LanleVo.Tests
 			Do("click " + (int)field.center.x + " " + (int)(Screen.height - field.center.y));
 			Input.Type(text);
 			Do("frames 1");
+		}
+
+		// The boss given a miniboss of difficulty 1 (Config.xml's snowman, whose totems want water and wood) in the in-world
+		// editor's Bosses mode, and the Regen, whose world the editor joins again and shows.
+		internal static void RegenWithAMiniboss()
+		{
+			ClickUntil("Bosses", "gui: Add MiniBoss Description");
+			ClickUntil("Add MiniBoss Description", "gui: Number");
+			TypeAfter("Number", 1, "1");
+			TypeAfter("    Difficulty Range: ", 2, "1");
+			TypeAfter("    Difficulty Range: ", 4, "1");
+			GameInstance saved = Globals.GameInstance;
+			Do("press MapEditorPrefab(Clone)/RegenerateButton");
+			Until(() => Globals.GameInstance != null && Globals.GameInstance != saved && Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Exists(wo => wo is WOHarvestable));
+			Until("gui: Misc");
 		}
 
 		// The map-desc menu's Launch World: the map's world, whose ownership its editor then takes.

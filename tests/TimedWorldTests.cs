@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using LanleVoHost;
+using LanleVo.Simulation;
 using UnityEngine;
 
 namespace LanleVo.Tests
@@ -44,6 +45,24 @@ namespace LanleVo.Tests
 				return;
 			Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(to, user)));
 			File.Copy(Path.Combine(from, user), Path.Combine(to, user));
+		}
+
+		// In the in-world editor's Placement mode, in the palace's reach: an ant's house at the place, a road from it between
+		// two of the harvestables (so that the ant takes that good first, whatever the world grows) to an ice totem that wants
+		// the good, linked to the fort(ress) at the tag; the Placement mode is selected again.
+		private static void PlaceFedTotem(string harvestable, string good, int x, int y, string fortTag)
+		{
+			Place(harvestable, x + 1, y - 1);
+			Place(harvestable, x + 1, y + 1);
+			Place("Ice Totem", x + 4, y + 1);
+			Place("Ant House", x, y);
+			for (int road = x + 1; road <= x + 4; road++)
+				Place("Road", road, y);
+			Do("click gui Selection", "frames 1", "click world " + (x + 4.5f) + " " + (y + 1.5f));
+			TypeAfter("Required Good:", 1, good);
+			TypeAfter("Loc Tag: ", 1, string.Empty);
+			Do("click gui " + fortTag, "frames 1");
+			ClickUntil("Placement", "gui: Selected: ");
 		}
 
 		// The map a new player's first world is on, made a timed game of seconds in the map-desc menu's Basics (the length's
@@ -96,16 +115,7 @@ namespace LanleVo.Tests
 			ClearAllHarvestables();
 			// On the screen's side away from the editor's menu.
 			ClickUntil("Placement", "gui: Selected: ");
-			Place("Pond", 14, 17);
-			Place("Pond", 14, 19);
-			Place("Ice Totem", 17, 19);
-			Place("Ant House", 13, 18);
-			for (int x = 14; x <= 17; x++)
-				Place("Road", x, 18);
-			Do("click gui Selection", "frames 1", "click world 17.5 19.5");
-			TypeAfter("Required Good:", 1, "good_water");
-			TypeAfter("Loc Tag: ", 1, string.Empty);
-			Do("click gui Boss_0", "frames 1");
+			PlaceFedTotem("Pond", "good_water", 13, 18, "Boss_0");
 			SaveAndPromoteToLive("map_meadow");
 
 			StartAsNewPlayer();
@@ -115,6 +125,37 @@ namespace LanleVo.Tests
 			Assert.Contains("text Victory/Subtitle: you defeated Random Henchman", Program.Screen());
 			Do("press Victory/DoneButton");
 			Until("window RoyalReport");
+		}
+
+		// As the Victory's map, with a miniboss given to the boss and the map's world made anew (the editor's Regen): two
+		// totems beside the palace, one fed water and one wood as the Victory's, linked to the miniboss's ice fort by the
+		// tag of its location. In the player's world the ants feed both, which defeats the fort: its loot's notice opens.
+		[Fact]
+		public void MinibossFortIsDefeatedWhenTheAntsFeedItsTotems()
+		{
+			CommitMapAs("map_meadow", true);
+			LaunchMapWorldAsOwner();
+			RegenWithAMiniboss();
+			// The Regen's world is a new game, which no editor owns yet.
+			Do("click gui Take Ownership");
+			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
+			ClearAllHarvestables();
+			WorldLoc fort = Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Find(wo => wo is WOIceFort).Loc;
+			ClickUntil("Placement", "gui: Selected: ");
+			PlaceFedTotem("Pond", "good_water", 13, 18, "Loc_" + fort.X + "_" + fort.Y);
+			PlaceFedTotem("Tree", "good_wood", 13, 7, "Loc_" + fort.X + "_" + fort.Y);
+			SaveAndPromoteToLive("map_meadow");
+
+			StartAsNewPlayer();
+			Until("Name: Prince ");
+			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+			Until("Caption: Snowman defeated!");
+			Do("press MessageBoxPrefab(Clone)/Back");
+			// The snowman's loot is its gold (Config.xml): the notice shows no other.
+			Until("text BossLootNotice/SlotTitle0: 50 Gold");
+			Do("press BossLootNotice/DoneButton");
+			Until(() => Globals.GameInstance.LocalPlayer.GetNextPlayerEvent() == null);
+			Assert.DoesNotContain("window BossLootNotice", Program.Screen());
 		}
 	}
 }
