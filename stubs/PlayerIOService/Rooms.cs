@@ -56,9 +56,14 @@ namespace PlayerIOService
 			timer = new System.Threading.Timer(Tick, null, 50, 50);
 		}
 
+		// Stops the ticks, once the one under way has run.
 		public void Dispose()
 		{
-			timer.Dispose();
+			using (ManualResetEvent stopped = new ManualResetEvent(false))
+			{
+				if (timer.Dispose(stopped))
+					stopped.WaitOne();
+			}
 		}
 
 		public identifier12.identifier180 CreateJoin(identifier12.identifier173 args, string userId)

@@ -22,6 +22,7 @@ namespace PlayerIOService
 		private readonly string dataDir;
 		private readonly Dictionary<string, string> userByToken = new Dictionary<string, string>();
 		private readonly Rooms rooms;
+		private int answering;
 		internal readonly object sync = new object();
 
 		public Service(int port, string dataDir)
@@ -44,6 +45,7 @@ namespace PlayerIOService
 				try { context = listener.GetContext(); }
 				catch (HttpListenerException) { return; }
 				catch (ObjectDisposedException) { return; }
+				Interlocked.Increment(ref answering);
 				ThreadPool.QueueUserWorkItem(_ =>
 				{
 					try
@@ -54,16 +56,22 @@ namespace PlayerIOService
 					{
 						// The caller went, or the service stopped, while the answer was made.
 					}
+					finally
+					{
+						Interlocked.Decrement(ref answering);
+					}
 				});
 			}
 		}
 
 		internal string DataDir { get { return dataDir; } }
 
+		// Stops, once the answers under way are made (a leave that closes its room saves its world), so that the data may go.
 		public void Dispose()
 		{
 			rooms.Dispose();
 			listener.Close();
+			SpinWait.SpinUntil(() => Volatile.Read(ref answering) == 0);
 		}
 
 		// A test's own credit: the only way coins come into a vault.
