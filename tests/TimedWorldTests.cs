@@ -12,7 +12,7 @@ namespace LanleVo.Tests
 	using static ScreensTests;
 	using Assert = Xunit.Assert;
 
-	// The end of a world, on a map promoted to live (made a timed game, or given a fortress the player can beat), in a
+	// The end of a world, on a map promoted to live (made a timed game, or given a fort(ress) the player can beat), in a
 	// service of the test's own (so that the shared service's worlds on the map stay as the other tests play them).
 	[Collection("Engine")]
 	public class TimedWorldTests : IDisposable
