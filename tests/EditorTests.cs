@@ -170,6 +170,12 @@ namespace LanleVo.Tests
 		internal static void LaunchMapWorldAsOwner()
 		{
 			Do("click gui Launch World");
+			TakeOwnership();
+		}
+
+		// The in-world editor's Take Ownership, in a world no editor owns.
+		internal static void TakeOwnership()
+		{
 			Until("gui: Owner: <none>");
 			Do("click gui Take Ownership");
 			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);

@@ -137,13 +137,14 @@ namespace LanleVo.Tests
 			LaunchMapWorldAsOwner();
 			RegenWithAMiniboss();
 			// The Regen's world is a new game, which no editor owns yet.
-			Do("click gui Take Ownership");
-			Until("gui: Owner: " + Globals.GameInstance.LocalPlayer.DisplayNameWithoutTitle);
+			TakeOwnership();
 			ClearAllHarvestables();
+			// The tag the Regen gave the fort's location (MapTagManager.AddAutoTaggedLoc).
 			WorldLoc fort = Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Find(wo => wo is WOIceFort).Loc;
+			string fortTag = "Loc_" + fort.X + "_" + fort.Y;
 			ClickUntil("Placement", "gui: Selected: ");
-			PlaceFedTotem("Pond", "good_water", 13, 18, "Loc_" + fort.X + "_" + fort.Y);
-			PlaceFedTotem("Tree", "good_wood", 13, 7, "Loc_" + fort.X + "_" + fort.Y);
+			PlaceFedTotem("Pond", "good_water", 13, 18, fortTag);
+			PlaceFedTotem("Tree", "good_wood", 13, 7, fortTag);
 			SaveAndPromoteToLive("map_meadow");
 
 			StartAsNewPlayer();
