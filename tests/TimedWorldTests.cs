@@ -129,7 +129,8 @@ namespace LanleVo.Tests
 
 		// As the Victory's map, with a miniboss given to the boss and the map's world made anew (the editor's Regen): two
 		// totems beside the palace, one fed water and one wood as the Victory's, linked to the miniboss's ice fort by the
-		// tag of its location. In the player's world the ants feed both, which defeats the fort: its loot's notice opens.
+		// tag of its location. In the player's world the ants feed both, which defeats the fort: its loot's notice opens, and
+		// its Done gives the player the gold.
 		[Fact]
 		public void MinibossFortIsDefeatedWhenTheAntsFeedItsTotems()
 		{
@@ -154,9 +155,12 @@ namespace LanleVo.Tests
 			Do("press MessageBoxPrefab(Clone)/Back");
 			// The snowman's loot is its gold (Config.xml): the notice shows no other.
 			Until("text BossLootNotice/SlotTitle0: 50 Gold");
+			int gold = Globals.GameInstance.LocalPlayer.CurrencySetPlayer.ActualGold;
 			Do("press BossLootNotice/DoneButton");
 			Until(() => Globals.GameInstance.LocalPlayer.GetNextPlayerEvent() == null);
 			Assert.DoesNotContain("window BossLootNotice", Program.Screen());
+			// Its gold reaches the player (the server's goal-rewarded hook).
+			Until(() => Globals.GameInstance.LocalPlayer.CurrencySetPlayer.ActualGold == gold + 50);
 		}
 	}
 }

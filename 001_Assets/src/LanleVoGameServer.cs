@@ -34,6 +34,7 @@ public class LanleVoGameServer : ServerMessageDaemon
         game.AddOnFillResourcesFromPrinceDesc(FillResourcesFromPrinceDesc);
         game.AddOnPrinceKickedHandler(OnPrinceKicked);
         game.AddGoldenGoodDropHandler(OnGoldenGoodDrop);
+        game.AddGoalRewardedHandler(OnGoalRewarded);
 
         GameProcessing = new GameProcessingServer(this, game);
     }
@@ -314,5 +315,20 @@ public class LanleVoGameServer : ServerMessageDaemon
         message.Add(goodKey);
         message.Add(dropIndex);
         _sendToPlayer(princeDesc.PlayerID, message);
+    }
+
+    void OnGoalRewarded(string princeID, string[] playerRewards, int goldReward)
+    {
+        // The gold reaches the player as the server's own action, done here and sent to the clients.
+        Player player = Game.GetPlayerByPrinceID(princeID);
+        if (player == null)
+        {
+            return;
+        }
+
+        PlayerActionGoalRewarded action = new PlayerActionGoalRewarded(player, goldReward);
+        action.MarkAsAuthorized(player);
+        action.DoAction(Game, false);
+        SendPlayerAction(action);
     }
 }
