@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using LanleVoHost;
 using UnityEngine;
 
@@ -42,13 +43,16 @@ namespace LanleVo.Tests
 			Assert.True(registered);
 		}
 
-		// The player leaves its world for the lobby ("Return to lobby?"), where the prince's panel shows the world it is in.
+		// The player leaves its world for the lobby ("Return to lobby?"), where the prince's panel shows the world it is in;
+		// leaving logs no error (the world's pieces run until the frame's end).
 		internal static void LeaveTheWorldForTheLobby()
 		{
 			Globals.GameInstance.ReturnToMainMenu(leaving => { });
 			Until("Caption: Return to lobby?");
+			int errors = Log.LogEntries.Count(entry => entry.LogType <= Log.LogType.Error);
 			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
 			Until("InGamePanelPrefab(Clone)");
+			Assert.Equal(errors, Log.LogEntries.Count(entry => entry.LogType <= Log.LogType.Error));
 		}
 
 		// Golden goods of the player's, popped (as a treasure opened in a world leaves them) or not yet, stored as the game

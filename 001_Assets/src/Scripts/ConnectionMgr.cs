@@ -994,13 +994,14 @@ public class ConnectionMgr : MonoBehaviour
         });
     }
 
+    // The GameInstance, destroyed by its caller, stays Globals.GameInstance until the frame's end: the world's pieces
+    // still run until then.
     public void ReturnToTopMenu()
     {
         HideWaiting();
         if (Globals.GameInstance != null)
         {
             Globals.GameInstance.Disconnect();
-            Globals.GameInstance = null;
         }
         RefreshPlayerDescription();
     }
