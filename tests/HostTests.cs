@@ -87,6 +87,52 @@ namespace LanleVo.Tests
 			}
 		}
 
+		// The world left for the lobby is saved as "SaveGame"; the next prince's panel (Princess, prince 0's seat in the
+		// game "SaveGame") opens it with the building placed.
+		[Fact]
+		public void StandaloneWorldLeftIsResumedByTheNextPrince()
+		{
+			Program.Start(true);
+			try
+			{
+				RunUntil(PrincesShown);
+				Program.Run("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+				RunUntil(() => Program.Screen().Contains("radio Game/ResourcePanel/ResourceEntryPrefab(Clone): wo_house [False]"));
+				Program.Run("press Game/ResourcePanel/ResourceEntryPrefab(Clone)");
+				Program.Run("click world free");
+				// The client sends its actions to the server at most 0.75 s (game time) after they are made.
+				Program.Run("frames 30");
+				WorldLoc house = House(Globals.GameInstance.Game).Loc;
+				OwnPlayerTests.LeaveTheWorldForTheLobby();
+				Program.Run("press MainMenu/Princes/InGamePanelPrefab(Clone)/ActionButton");
+				RunUntil(() => Program.Screen().Contains("window Game (GameUI)"));
+				Assert.Equal(house, House(Globals.GameInstance.Game).Loc);
+			}
+			finally
+			{
+				SceneBuilder.Quit();
+			}
+		}
+
+		// With no save, the next prince's panel ends on the game's failure to make the world.
+		[Fact]
+		public void StandaloneNextPrinceWithoutASaveFails()
+		{
+			if (File.Exists(Path.Combine("Saves", "SaveGame.sav")))
+				File.Delete(Path.Combine("Saves", "SaveGame.sav"));
+			Program.Start(true);
+			try
+			{
+				RunUntil(PrincesShown);
+				Program.Run("press MainMenu/Princes/InGamePanelPrefab(Clone)/ActionButton");
+				RunUntil(() => Program.Screen().Contains("The world could not be made."));
+			}
+			finally
+			{
+				SceneBuilder.Quit();
+			}
+		}
+
 		[Fact]
 		public void OnlineShowsMainMenuAsGuest()
 		{

@@ -110,6 +110,12 @@ public class ConnectionMgr : MonoBehaviour
     }
 
     [UsedImplicitly]
+    private void OnApplicationQuit()
+    {
+        SaveStandaloneWorld();
+    }
+
+    [UsedImplicitly]
     private void Update()
     {
         if (_newsRequestTime > 0f && Time.time - _newsRequestTime > NewsFeed.TimeoutSeconds)
@@ -774,7 +780,7 @@ public class ConnectionMgr : MonoBehaviour
     {
         if (prince == null || IsStandalone || prince.GameID == gameID)
         {
-            SetupGameServer(gameID, prince == null ? null : prince.PrinceID, NavPanelTabSelection.None, completed);
+            SetupGameServer(gameID, prince == null ? null : prince.PrinceID, NavPanelTabSelection.None, completed, prince);
             return;
         }
 
@@ -804,7 +810,8 @@ public class ConnectionMgr : MonoBehaviour
         });
     }
 
-    public void SetupGameServer(string gameID, string princeID, NavPanelTabSelection navPanelTabSelection, Action<Connection, JoinGameResult, string> completed)
+    // The prince launched is the one that joins: a Standalone player's princes 0 and 1 share their id.
+    public void SetupGameServer(string gameID, string princeID, NavPanelTabSelection navPanelTabSelection, Action<Connection, JoinGameResult, string> completed, PrinceDescription launched = null)
     {
         if (Globals.GameInstance != null)
         {
@@ -812,7 +819,7 @@ public class ConnectionMgr : MonoBehaviour
             Globals.GameInstance = null;
         }
 
-        PrinceDescription prince = princeID == null ? null : PlayerDescription.GetPrinceDescriptionByID(princeID);
+        PrinceDescription prince = launched ?? (princeID == null ? null : PlayerDescription.GetPrinceDescriptionByID(princeID));
         Action<Connection, JoinGameResult, string> done = (connection, result, reason) =>
         {
             HideWaiting();
@@ -1001,9 +1008,20 @@ public class ConnectionMgr : MonoBehaviour
         HideWaiting();
         if (Globals.GameInstance != null)
         {
+            SaveStandaloneWorld();
             Globals.GameInstance.Disconnect();
         }
         RefreshPlayerDescription();
+    }
+
+    // A Standalone world is saved as "SaveGame" when its player leaves it or the game quits: the princes in the game
+    // "SaveGame" (PrinceDescription.JoinStandalone) load it from there.
+    private void SaveStandaloneWorld()
+    {
+        if (IsStandalone && Globals.GameInstance != null && Globals.GameInstance.Connection != null && Globals.GameInstance.Connection.Connected)
+        {
+            Globals.GameInstance.Connection.SaveForStandalone("SaveGame");
+        }
     }
 
     public void Disconnect()
