@@ -164,7 +164,8 @@ namespace LanleVo.Tests
 			Program.Frames(1);
 		}
 
-		// A market item tried for free, and a booster pack bought with held crowns and unwrapped into blueprints for the vault.
+		// A market item tried for free, once only, and a booster pack bought with held crowns and unwrapped into blueprints for
+		// the vault.
 		[Fact]
 		public void MarketItemIsTriedAndABoosterIsBoughtAndUnwrapped()
 		{
@@ -175,6 +176,9 @@ namespace LanleVo.Tests
 			Until("Caption: try Harvest Totem?");
 			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
 			Until("Caption: Harvest Totem trial started!");
+			Do("press MessageBoxPrefab(Clone)/Back");
+			PressMarketEntry("Harvest Totem");
+			Until("Caption: you've already got one");
 			Do("press MessageBoxPrefab(Clone)/Back");
 			PressMarketEntry("Booster Pack");
 			Until("Caption: buy Booster Pack?");
