@@ -133,12 +133,7 @@ public class OnlineTests : IDisposable
 	public void MarketItemIsBoughtWithHeldCrowns()
 	{
 		Register();
-		DatabaseObject price = null;
-		Globals.ConnectionMgr.Client.BigDB.LoadOrCreate("PayVaultItems", "wo_spirit_key", obj => price = obj.Set("PriceCoins", 30), null);
-		RunFramesUntil(() => price != null);
-		string saved = null;
-		price.Save(false, () => saved = "saved", null);
-		RunFramesUntil(() => saved != null);
+		service.SetPrice("wo_spirit_key", 30);
 		service.Credit(Globals.ConnectionMgr.Client.ConnectUserId, 50);
 
 		Assert.Equal("True", Await(completed => Globals.ConnectionMgr.BuyItem("market_spirit_key", completed))[0]);

@@ -64,6 +64,13 @@ public class PlayerIOServiceTests : IDisposable
 		Assert.Equal("simpleann", Await(() => client).ConnectUserId);
 
 		service.Credit("simpleann", 7);
+		// The tables the service keeps vaults, prices and users in are not the client's: it can neither load nor make them.
+		foreach (string table in new[] { "PayVault", "PayVaultItems", "Users" })
+		{
+			PlayerIOError denied = null;
+			client.BigDB.LoadOrCreate(table, "simpleann", o => Assert.Fail(table), e => denied = e);
+			Assert.Equal(ErrorCode.AccessDenied, Await(() => denied).ErrorCode);
+		}
 		string refreshed = null;
 		client.PayVault.Refresh(() => refreshed = "done", e => Assert.Fail(e.ToString()));
 		Await(() => refreshed);

@@ -19,19 +19,14 @@ namespace LanleVo.Tests
 		{
 		}
 
-		// Starts online and signs up a new player; the service sells the vault's items at the prices given (its PayVaultItems
-		// table) and the test credits the player's crowns.
+		// Starts online and signs up a new player; the service sells the vault's items at the prices given, over the config's,
+		// and the test credits the player's crowns.
 		private void StartRegistered(int crowns, params object[] prices)
 		{
 			StartAsNewPlayer();
 			ConnectionMgr connectionMgr = Globals.ConnectionMgr;
-			int saved = 0;
 			for (int i = 0; i < prices.Length; i += 2)
-			{
-				int price = (int)prices[i + 1];
-				connectionMgr.Client.BigDB.LoadOrCreate("PayVaultItems", (string)prices[i], item => item.Set("PriceCoins", price).Save(false, () => saved++, null), null);
-			}
-			Until(() => saved == prices.Length / 2);
+				Service.SetPrice((string)prices[i], (int)prices[i + 1]);
 			Service.Credit(connectionMgr.Client.ConnectUserId, crowns);
 			connectionMgr.RefreshPlayerDescription();
 			Until(() => connectionMgr.PlayerDescription.NumGems == crowns);
@@ -164,12 +159,12 @@ namespace LanleVo.Tests
 			Program.Frames(1);
 		}
 
-		// A market item tried for free, once only, and a booster pack bought with held crowns and unwrapped into blueprints for
-		// the vault.
+		// A market item tried for free, once only, and a booster pack bought with held crowns at the config's prices and
+		// unwrapped into blueprints for the vault (the blueprints cost nothing).
 		[Fact]
 		public void MarketItemIsTriedAndABoosterIsBoughtAndUnwrapped()
 		{
-			StartRegistered(100, "wo_booster_standard", 100, "wo_totem_harvest", 0, "wo_crafting_station", 0, "wo_altar_kitchen", 0, "wo_totem_smelting", 0, "wo_spirit_key", 0);
+			StartRegistered(100, "wo_crafting_station", 0, "wo_altar_kitchen", 0, "wo_totem_smelting", 0, "wo_spirit_key", 0);
 			Do("press MainMenu/LibraryButton");
 			Until("Num: Free to try until ");
 			PressMarketEntry("Harvest Totem");

@@ -238,16 +238,21 @@ namespace PlayerIOService
 			rooms.Remove(room.Id);
 		}
 
-		private Config Config
+		// The config the service serves, for the worlds and for the PayVault's prices; loaded under the rooms' lock, as the
+		// game's code runs on one thread at a time.
+		internal Config Config
 		{
 			get
 			{
-				if (config == null)
+				lock (rooms)
 				{
-					config = new Config();
-					config.LoadFromXml(File.ReadAllText(Path.Combine(service.DataDir, "gamefs", "Config.xml")), (float)new Random().NextDouble());
+					if (config == null)
+					{
+						config = new Config();
+						config.LoadFromXml(File.ReadAllText(Path.Combine(service.DataDir, "gamefs", "Config.xml")), (float)new Random().NextDouble());
+					}
+					return config;
 				}
-				return config;
 			}
 		}
 

@@ -1,7 +1,7 @@
 // Stands in for the PlayerIO service: authentication (simple users, guests, partner sign-ins), BigDB kept in files,
-// a PayVault that answers unpaid, GameFS from local files, the error log appended to a file, and the game's rooms
-// (Rooms). API calls come as 002's messages on the wire; BigDB and the rest in the plain form the client library
-// shares (PlainForm).
+// a PayVault that answers unpaid and sells at the prices of the market items of the config it serves, GameFS from local
+// files, the error log appended to a file, and the game's rooms (Rooms). API calls come as 002's messages on the wire;
+// BigDB and the rest in the plain form the client library shares (PlainForm).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -83,6 +83,13 @@ namespace PlayerIOService
 				vault.Set("Coins", (vault.Contains("Coins") ? vault.GetInt("Coins") : 0) + coins);
 				SaveObject("PayVault", userId, vault, null);
 			}
+		}
+
+		// A test's own price for an item, over the config's.
+		public void SetPrice(string itemKey, int coins)
+		{
+			lock (sync)
+				SaveObject("PayVaultItems", itemKey, new DatabaseObject().Set("PriceCoins", coins), null);
 		}
 
 		private void Answer(HttpListenerContext context)
@@ -275,20 +282,24 @@ namespace PlayerIOService
 			return new identifier12.identifier404 { identifier405 = stored == null ? "0" : (string)stored["version"], identifier406 = coins, identifier407 = items };
 		}
 
-		// Buying with the vault's coins at the prices of the PayVaultItems table; any other provider is money, and unpaid.
+		// Buying with the vault's coins at the prices a test set (the PayVaultItems table), else at the price of the config's
+		// market item that holds the item, nothing while it is free to try; any other provider is money, and unpaid. The config
+		// is had before the BigDB lock, as the rooms take their lock first.
 		private byte[] Buy(string userId, identifier12.BuyItemInput args)
 		{
 			if (args.Provider != "coins")
 				return Fail(ErrorCode.UnknownPayVaultProvider, "Not paid: no payment provider takes payments here");
+			List<MarketItem> market = rooms.Config.MarketItemMgr.MarketItems;
 			lock (sync)
 			{
 				int price = 0;
 				foreach (identifier12.Msg_KeyValuePair item in args.Items)
 				{
-					DatabaseObject forSale = LoadObject("PayVaultItems", item.ItemKey);
-					if (forSale == null)
+					DatabaseObject priced = LoadObject("PayVaultItems", item.ItemKey);
+					MarketItem forSale = market.Find(m => m.SubItems.Exists(sub => sub.Key == item.ItemKey));
+					if (priced == null && forSale == null)
 						return Fail(ErrorCode.VaultItemNotFound, "No item " + item.ItemKey + " is for sale");
-					price += forSale.Contains("PriceCoins") ? forSale.GetInt("PriceCoins") : 0;
+					price += priced != null ? priced.GetInt("PriceCoins") : forSale.IsFree ? 0 : forSale.Price;
 				}
 				DatabaseObject vault = LoadObject("PayVault", userId) ?? new DatabaseObject();
 				int coins = vault.Contains("Coins") ? vault.GetInt("Coins") : 0;
@@ -362,9 +373,14 @@ namespace PlayerIOService
 			}
 		}
 
+		// The tables the service keeps its users, vaults and prices in: no client reads or writes them.
+		private static readonly string[] OwnTables = { "Users", "PayVault", "PayVaultItems" };
+
 		private JsonNode PlainCall(string path, JsonObject args, string userId)
 		{
-			string table = (string)args["table"];
+			string table = (string)(args["table"] ?? args["object"]?["table"]);
+			if (Array.IndexOf(OwnTables, table) >= 0)
+				throw new PlayerIOError(ErrorCode.AccessDenied, "The table " + table + " is the service's own");
 			switch (path)
 			{
 				case "bigdb/load":
