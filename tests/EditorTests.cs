@@ -72,7 +72,8 @@ namespace LanleVo.Tests
 			return key;
 		}
 
-		// Promoted to test, the listed map shows that test has its latest save.
+		// Promoted to test, the listed map shows that test has its latest save; committed again from its Edit page, it is a
+		// new save that test has not, until the next promote.
 		[Fact]
 		public void MapDescIsCreatedAndPromotedInTheEditModesMenu()
 		{
@@ -81,6 +82,11 @@ namespace LanleVo.Tests
 			Do("click gui [ ] Test has latest");
 			Until(() => Program.Screen().Contains("| Promoted " + key + " to Test"));
 			Until("gui: [x] Test has latest");
+			ClickUntil("Edit", "gui: Done");
+			Do("click gui Commit");
+			Until("| Committed " + key);
+			Do("click gui Done");
+			Until("gui: [ ] Test has latest");
 		}
 
 		// A map's world launched from the map-desc menu is an edit game: the in-world editor shows, and taking the map's

@@ -1475,6 +1475,8 @@ public class ConnectionMgr : MonoBehaviour
     {
         BigDB.LoadOrCreate(MapDescTable, mapDesc.Key, mapObj =>
         {
+            // A commit is a new save of the map: the promoted modes no longer have its latest.
+            mapDesc.UpdateLastSaveTime();
             mapDesc.SaveToDB(mapObj);
             mapObj.Save(false, () =>
             {
