@@ -9,14 +9,22 @@ public class AudioMgr : MonoBehaviour {
 	public string GameMusic = "GameMusic";
 
 	private string _playing;
+	private bool _requested;
+
+	// Once asked for, the music follows the sound and music switches as they change.
+	private void Update() {
+		if (_requested) RequestMusic();
+	}
 
 	public void RequestMusic() {
+		_requested = true;
 		bool musicOn = Globals.BrowserBasedPrefs.GetBool(BrowserPref.AudioOn, true)
 			&& Globals.BrowserBasedPrefs.GetBool(BrowserPref.AudioMusicOn, true);
 		string music = musicOn ? (Globals.GameInstance != null ? GameMusic : MenuMusic) : null;
 		if (music == _playing) return;
 
 		_playing = music;
-		if (music != null) AudioController.Play(music);
+		if (music != null) AudioController.PlayMusic(music);
+		else AudioController.StopMusic();
 	}
 }
