@@ -65,22 +65,27 @@ namespace LanleVo.Tests
 			ClickUntil("Placement", "gui: Selected: ");
 		}
 
-		// The map a new player's first world is on, made a timed game of seconds in the map-desc menu's Basics (the length's
-		// text taken back and typed anew), committed and promoted to live: the world ends in defeat; the royal report then
-		// gives the prince the world's rewards. Another required map is left for the prince (map_glade), so the report
-		// continues instead of offering to leave: the prince leaves the world and is launched into the next required one.
-		[Fact]
-		public void WorldOfATimedLiveMapEndsInDefeatAndItsRewardsAreGiven()
+		// The map a new player's first world is on, made a timed game of the length in the map-desc menu's Basics (the
+		// length's text taken back and typed anew), committed and promoted to live.
+		private static void PromoteTimedMeadow(string length)
 		{
 			CommitMapAs("map_meadow", false);
 			ClickUntil("Edit", "gui: [ ] Timed Game");
 			ClickUntil("[ ] Timed Game", "gui: [x] Timed Game");
-			TypeAfter("GameLength:", 1, new string('\b', 10) + "00:00:15");
+			TypeAfter("GameLength:", 1, new string('\b', 10) + length);
 			Do("click gui Commit");
 			Until("| Committed map_meadow");
 			Do("click gui Done", "frames 1", "click gui [ ] Live has latest");
 			Until("| Promoted map_meadow to Live");
+		}
 
+		// A new player's world on the timed map ends in defeat; the royal report then gives the prince the world's rewards.
+		// Another required map is left for the prince (map_glade), so the report continues instead of offering to leave: the
+		// prince leaves the world and is launched into the next required one.
+		[Fact]
+		public void WorldOfATimedLiveMapEndsInDefeatAndItsRewardsAreGiven()
+		{
+			PromoteTimedMeadow("00:00:15");
 			StartAsNewPlayer();
 			Until("Name: Prince ");
 			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
@@ -100,6 +105,38 @@ namespace LanleVo.Tests
 			Until("window Game (GameUI)");
 			Assert.Equal("map_meadow", Globals.GameInstance.Game.MapDesc.Key);
 			Assert.Contains(Globals.ConnectionMgr.PlayerDescription.PrinceDescriptions[0].GameHistory, game => game.GameId == gameID);
+		}
+
+		// The player leaves its world on the timed map for the lobby before the world's end and comes back after it: the
+		// Defeat window shows, and its Done leads on to the royal report. The room's server takes the Done with no client's
+		// world beside it too, as it does in the host's service, a process of its own: the world as saved at its end.
+		[Fact]
+		public void TimedWorldThatEndedWhileItsPlayerWasAwayShowsItsRoyalReport()
+		{
+			PromoteTimedMeadow("00:00:20");
+			StartAsNewPlayer();
+			Until("Name: Prince ");
+			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+			Until("window Game (GameUI)");
+			GameDescription world = Globals.GameInstance.Game.GameDescription;
+			LeaveTheWorldForTheLobby();
+			Until(() => DateTime.UtcNow > world.StartTime + world.GameLength);
+			Do("press MainMenu/Princes/InGamePanelPrefab(Clone)/ActionButton");
+			Until("window Defeat");
+			byte[] ended = null;
+			Globals.ConnectionMgr.Client.BigDB.Load("GameSaves", world.GameID, save => ended = save.GetBytes("Binary"));
+			Until(() => ended != null);
+			Do("press Defeat/DoneButton");
+			Until("button RoyalReport/ContinueButton: Continue");
+
+			SceneBuilder.Quit();
+			Globals.GameInstance = null;
+			Game game = LanleVoGameServer.LoadGame(ended);
+			Player player = Array.Find(game.Players, p => p.IsActiveHuman);
+			PlayerActionPlayerEventProcessed done = new PlayerActionPlayerEventProcessed(player, player.GetNextPlayerEvent());
+			done.MarkAsAuthorized(player);
+			done.DoAction(game, false);
+			Assert.IsType<PlayerEventXpReward>(player.GetNextPlayerEvent());
 		}
 
 		// The map a new player's first world is on, edited in the in-world editor (its world saved with the map): beside the

@@ -643,7 +643,8 @@ namespace LanleVo.Simulation
 
             // Also if its a goal event, its only gauranteed to have the supreme player in the 
             // supreme player's cache and the winning player in the winning player's cache
-            bool localEvent = this.PlayerIndex == Globals.GameInstance.LocalPlayer.PlayerIndex;
+            // The server keeps every player's events (a room's server, run apart from the client, has no local player).
+            bool localEvent = game.IsServer || this.PlayerIndex == Globals.GameInstance.LocalPlayer.PlayerIndex;
             if (!localEvent && playerEvent == null)
             {
                 return;
