@@ -62,6 +62,11 @@ namespace LanleVoHost
 			{ "Prefabs/RecipeAltarPromptPrefab/ChangeRecipeButton", "OnChangeRecipeClicked" }, { "Prefabs/Court/SetRecipeButton", "OnSetRecipeButtonClicked" },
 			{ "Prefabs/Defeat/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/RoyalReport/ContinueButton", "OnContinueClicked" },
 			{ "Prefabs/Victory/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/BossLootNotice/DoneButton", "OnDoneButtonClicked" },
+			{ "Prefabs/RecipeAltarPromptPrefab/RotateButton", "OnRotateClicked" }, { "Prefabs/RecipeAltarPromptPrefab/PickupButton", "OnPickupClicked" },
+			{ "Prefabs/GlobalChatPrefab/SendButton", "OnSendButtonClicked" }, { "Prefabs/GlobalChatPrefab/PingButton", "OnPingClicked" },
+			{ "Prefabs/GlobalChatPrefab/ForumsButton", "OnForumsButtonClicked" }, { "Prefabs/RoyalReport/PostGameChatButton", "OnPostGameChatClicked" },
+			{ "Prefabs/TipWindow/OKButton", "OnOKButtonClicked" }, { "Prefabs/TipWindow/NextButton", "OnNextButtonClicked" },
+			{ "Globals/NavPanel/PlayNow", "OnPlayNowClicked" }, { "Globals/LogDisplay/ToggleButton", "OnToggleButtonClicked" },
 		};
 
 		// The texts the scene gave controls that the scripts read back as their defaults (the forms' warnings, the
@@ -119,6 +124,8 @@ namespace LanleVoHost
 			GameObject navPanel = Child(globals, "NavPanel");
 			navPanel.tag = "NavPanel";
 			navPanel.AddComponent<NavPanel>();
+			// Shows the game's log and hands each logged error to the service's ErrorLog.
+			Child(globals, "LogDisplay").AddComponent<LogDisplay>();
 
 			PopupManager popupManager = Root("PopupManager").AddComponent<PopupManager>();
 			popupManager.UICamera = uiCamera;
@@ -209,6 +216,7 @@ namespace LanleVoHost
 			report.ListItemLootPrefab.AddComponent<UIListItemContainer>();
 			report.ListItemLootPrefab.AddComponent<ReportLootItem>();
 			PlayParts(gameUI.GetComponent<GameUI>(), mouseoverMgr, woPrefabs.PrefabEntries[0].Prefab, globals);
+			RendererParts(woPrefabs);
 			windowMgr.WindowTemplates.Find(window => window.name == "Register").GetComponent<RegistrationPanel>().MinPasswordLength = 6;
 			// The booster window's places for the blueprints it unwraps, one a second (a booster holds three).
 			UnwrapBoosterPanel unwrap = windowMgr.WindowTemplates.Find(window => window.name == "UnwrapBooster").GetComponent<UnwrapBoosterPanel>();
@@ -330,7 +338,11 @@ namespace LanleVoHost
 		// carries its entry script in a list item.
 		private static void CourtParts(Court court, GoodsPrefabContainer goods)
 		{
-			court.GetComponent<CourtWindowLayout>().GameGuiSkin = new GUISkin();
+			CourtWindowLayout layout = court.GetComponent<CourtWindowLayout>();
+			layout.GameGuiSkin = new GUISkin();
+			// The filter's text entry, a sprite the layout draws its GUI text area over.
+			layout.TextEntryArea.SetAnchor(SpriteRoot.ANCHOR_METHOD.UPPER_LEFT);
+			layout.TextEntryArea.SetSize(200f, 30f);
 			// Art the build does not have: every good is drawn by the blank prefab kept for goods without their own ("multi").
 			GameObject good = Prefab("GoodPrefab", typeof(GoodIconSprite), typeof(GoodProxy), typeof(GoodRender));
 			good.AddComponent<MeshRenderer>().material = new Material("GoodPrefab");
@@ -348,6 +360,16 @@ namespace LanleVoHost
 				BTButton button = entry is UpgradeEntry ? ((UpgradeEntry)entry).TrainButton : ((CrafterEntry)entry).SetRecipeButton;
 				button.scriptWithMethodToInvoke = (MonoBehaviour)entry;
 				button.methodToInvoke = entry is UpgradeEntry ? "OnTrainButtonClicked" : "OnSetRecipeButtonClicked";
+				// Each menu's list button goes back from a crafter's page to the list (the court's); the crafter's page's back
+				// and forward buttons go through the pages seen.
+				menu.ListButton.scriptWithMethodToInvoke = court;
+				menu.ListButton.methodToInvoke = "OnListButtonClicked";
+				if (menu is DetailedCrafterMenu)
+				{
+					menu.BackButton.scriptWithMethodToInvoke = menu.ForwardButton.scriptWithMethodToInvoke = menu;
+					menu.BackButton.methodToInvoke = "OnBackButtonClicked";
+					menu.ForwardButton.methodToInvoke = "OnForwardButtonClicked";
+				}
 			}
 			// The vault's rows: a list item of three slots.
 			VaultScrollList vaultList = court.GetComponent<VaultContainer>().VaultPrefab.gameObject.AddComponent<VaultScrollList>();
@@ -399,6 +421,21 @@ namespace LanleVoHost
 			mouseoverMgr.DisplayPrefabs.Add(new MouseoverDisplayEntry { Key = "default", Prefab = display });
 			Placeholders(Child(globals, "DebugSettingsWin").AddComponent<DebugSettingsWin>(), 1);
 			Find("UI/Clear Camera").gameObject.AddComponent<MovieCaptureGUI>();
+		}
+
+		// The kinds whose renderers the game messages get a prefab of their own that carries them, beside the blank one: an
+		// ant's renderer takes the moves its ant sends it (AddMoveDesc). The renderer and the tooltip read the prefab's own
+		// proxy and parts, as Unity's Reset set them.
+		private static void RendererParts(WOPrefabContainer woPrefabs)
+		{
+			GameObject ant = Prefab("WOAntPrefab", typeof(WorldObjectProxy), typeof(MouseoverWO), typeof(AnimPackage), typeof(WORenderAnt));
+			WORenderAnt render = ant.GetComponent<WORenderAnt>();
+			render.WorldObjectProxy = ant.GetComponent<MouseoverWO>().WorldObjectProxy = ant.GetComponent<WorldObjectProxy>();
+			render.AnimPackage = ant.GetComponent<AnimPackage>();
+			render.Mouseover = ant.GetComponent<MouseoverWO>();
+			foreach (Component part in ant.GetComponents<Component>())
+				Placeholders(part, 1);
+			woPrefabs.PrefabEntries.Add(new WOPrefabEntry { Key = "wo_ant", Prefab = ant, IconPrefab = woPrefabs.PrefabEntries[0].IconPrefab });
 		}
 
 		// The chat and help windows the Game window makes from its prefabs once a game runs (GameUI.Update), so the scene

@@ -12,7 +12,7 @@ namespace LanleVo.Tests
 	using Assert = Xunit.Assert;
 
 	// A recipe altar (a shop) in a Standalone world launched from the main menu: placed from the resources panel, its recipe
-	// chosen in the court, and changed again through the prompt the placed altar opens.
+	// chosen in the court, changed again through the prompt the placed altar opens, and turned and picked up through it.
 	[Collection("Engine")]
 	public class AltarTests : IDisposable
 	{
@@ -41,7 +41,7 @@ namespace LanleVo.Tests
 		}
 
 		// A blank altar clicked opens the court to pick its recipe; once set, a click opens the altar's prompt, whose change
-		// recipe button shows the court again on the altar's crafter, ready to pick.
+		// recipe button shows the court again on the altar's crafter, ready to pick; its rotate and pickup buttons act on the altar.
 		[Fact]
 		public void PlacedAltarTakesItsRecipeFromTheCourtAndOpensItsPrompt()
 		{
@@ -72,6 +72,18 @@ namespace LanleVo.Tests
 			Until(() => Program.Screen().Contains("text Court/TitleLabel: Mrs. Berry Juice"));
 			Assert.Contains("button Court/SetRecipeButton", Program.Screen());
 			Assert.DoesNotContain("prompt RecipeAltarPromptPrefab(Clone)", Program.Screen());
+			// The court's list button goes back from the crafter's page to the list.
+			Do("press Court/ListButton");
+			Until(() => Program.Screen().Contains("text Court/ScrollList/EntryPrefab(Clone)/DescLabel: Berry Juice (Level 0)"));
+
+			// The prompt's rotate button turns the altar; its pickup button takes it up, to be placed again.
+			Do("press Court/HideButton", "frames 2", click);
+			Until(() => Program.Screen().Contains("button RecipeAltarPromptPrefab(Clone)/RotateButton"));
+			int rotation = Altar(Globals.GameInstance.Game).Rotation;
+			Do("press RecipeAltarPromptPrefab(Clone)/RotateButton");
+			Until(() => Altar(Globals.GameInstance.Game).Rotation != rotation);
+			Do("press RecipeAltarPromptPrefab(Clone)/PickupButton");
+			Until(() => Altar(Globals.GameInstance.Game) == null);
 		}
 	}
 }

@@ -51,10 +51,12 @@ public class OnlineTests : IDisposable
 	}
 
 	private readonly PlayerIOService.Service service;
+	private readonly string data;
 
 	public OnlineTests(ServiceFixture fixture)
 	{
 		service = fixture.Service;
+		data = fixture.Data;
 		Environment.SetEnvironmentVariable("PLAYERIO_URL", service.Url);
 		if (GameObject.Find("Globals") != null)
 			SceneBuilder.Quit();
@@ -151,7 +153,8 @@ public class OnlineTests : IDisposable
 	}
 
 	// A new world, launched as the main menu does: the room makes it and runs the game's server side; the client gets it
-	// and plays the prince in it. Left, the room saves it, and the next launch goes on from the save.
+	// and plays the prince in it, its logged errors going to the service's ErrorLog. Left, the room saves it, and the next
+	// launch goes on from the save.
 	[Fact]
 	public void WorldIsPlayedInARoom()
 	{
@@ -168,6 +171,11 @@ public class OnlineTests : IDisposable
 		Assert.Equal(string.Empty, failed);
 		Assert.Equal(found[0].GameID, Globals.GameInstance.Game.GameDescription.GameID);
 		Assert.Equal(prince.PrinceID, Globals.GameInstance.LocalPlayer.PrinceID);
+
+		// An error logged in the world goes to the service's ErrorLog (the scene's LogDisplay sends it), with the world's ID.
+		string error = "Error: No ants for " + prince.PrinceID;
+		Log.LogError(LogCategory.Game, error.Substring("Error: ".Length));
+		RunFramesUntil(() => File.Exists(Path.Combine(data, "errorlog.txt")) && File.ReadAllLines(Path.Combine(data, "errorlog.txt")).Any(line => line.Contains(error) && line.Contains(found[0].GameID)));
 
 		Globals.ConnectionMgr.ReturnToTopMenu();
 		RunFramesUntil(() => !connection.Connected);

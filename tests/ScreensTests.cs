@@ -117,6 +117,9 @@ namespace LanleVo.Tests
 			Until("text Game/GlobalChatPrefab(Clone)/ScrollList/ChatNamePrototype(Clone)/Text: Standalone:");
 			Do("type Game/GlobalChatPrefab(Clone)/TextEntryArea Hello kingdom", "key Return");
 			Until("text Game/GlobalChatPrefab(Clone)/ScrollList/ChatTextPrototype(Clone)/Text: Hello kingdom");
+			// Its send button sends the line as Return does.
+			Do("type Game/GlobalChatPrefab(Clone)/TextEntryArea Goodbye kingdom", "press Game/GlobalChatPrefab(Clone)/SendButton");
+			Until("text Game/GlobalChatPrefab(Clone)/ScrollList/ChatTextPrototype(Clone)/Text: Goodbye kingdom");
 		}
 
 		[Fact]
