@@ -87,6 +87,11 @@ namespace LanleVoHost
 					UIManager.instance.Press(Control<IUIObject>(rest));
 					Frames(1);
 					break;
+				case "type" when rest.StartsWith("gui "):
+					// Keys typed into the GUI text control that has the keyboard focus (a click in it gave it).
+					Input.Type(rest.Substring(4));
+					Frames(1);
+					break;
 				case "type":
 					int split = rest.IndexOf(' ');
 					string typed = split < 0 ? string.Empty : rest.Substring(split + 1);
@@ -133,6 +138,16 @@ namespace LanleVoHost
 						Frames(1);
 					}
 					break;
+				case "drag":
+					// The left button goes down where the mouse is, the mouse moves to the point while held, then the button goes up.
+					Vector3 to = ScreenPoint(values);
+					Input.SetMouseButton(0, true);
+					Frames(1);
+					Input.SetMousePosition(to.x, to.y);
+					Frames(1);
+					Input.SetMouseButton(0, false);
+					Frames(1);
+					break;
 				case "observe":
 					// Follows an observer link, as GameInputMgr copies it, as its page does: the client is handed the player and
 					// the place to watch (the observer string) and observes the world from the main menu.
@@ -150,7 +165,7 @@ namespace LanleVoHost
 				case "quit":
 					return false;
 				default:
-					Console.WriteLine("unknown command: " + line + " (commands: frames N, press PATH, type PATH TEXT (a text field, or a sprite a GUI text control is drawn over), key KEY, mouse X Y, click X Y, rightclick X Y, mouse world X Y|free, click world X Y|free, rightclick world X Y, mouse gui TEXT, click gui TEXT, observe LINK, print, quit)");
+					Console.WriteLine("unknown command: " + line + " (commands: frames N, press PATH, press PATH N, type PATH TEXT (a text field, or a sprite a GUI text control is drawn over), type gui TEXT, key KEY, mouse X Y, click X Y, rightclick X Y, mouse world X Y|free, click world X Y|free, rightclick world X Y, mouse gui TEXT [+N], click gui TEXT [+N], drag X Y, drag world X Y, observe LINK, print, quit)");
 					break;
 			}
 			return true;
@@ -183,14 +198,18 @@ namespace LanleVoHost
 			return new Vector3(global.x + UnityEngine.Screen.width / 2f, global.y + UnityEngine.Screen.height / 2f, 0f);
 		}
 
-		// The middle of the GUI control that drew the text (as print shows it after "gui: ") in the last frame; GUI points
-		// are counted from the top left of the screen.
+		// The middle of the GUI control that drew the text (as print shows it after "gui: ") in the last frame, or of the one
+		// drawn N after it ("TEXT +N": an empty text field after its label); GUI points are counted from the top left of the screen.
 		private static Vector3 GuiPoint(string text)
 		{
+			int after = 0;
+			int split = text.LastIndexOf(" +", StringComparison.Ordinal);
+			if (split >= 0 && int.TryParse(text.Substring(split + 2), NumberStyles.None, CultureInfo.InvariantCulture, out after))
+				text = text.Substring(0, split);
 			int drawn = GUILayoutUtility.Drawn.FindIndex(shown => shown.Replace("\n", " | ") == text);
-			if (drawn < 0)
+			if (drawn < 0 || drawn + after >= GUILayoutUtility.Drawn.Count)
 				throw new ArgumentException("no GUI control shows " + text);
-			Vector2 middle = GUILayoutUtility.DrawnAt[drawn].center;
+			Vector2 middle = GUILayoutUtility.DrawnAt[drawn + after].center;
 			return new Vector3(middle.x, UnityEngine.Screen.height - middle.y, 0f);
 		}
 
@@ -217,9 +236,25 @@ namespace LanleVoHost
 			throw new InvalidOperationException("no free tile for " + resource);
 		}
 
+		// The control at the path; "PATH N": the Nth of the active objects at that path, in the order print lists them
+		// (GameObject.Find gives the first).
 		private static T Control<T>(string path) where T : class
 		{
-			GameObject go = GameObject.Find(path);
+			int nth;
+			int split = path.LastIndexOf(' ');
+			GameObject go;
+			if (split > 0 && int.TryParse(path.Substring(split + 1), NumberStyles.None, CultureInfo.InvariantCulture, out nth))
+			{
+				List<GameObject> found = new List<GameObject>();
+				foreach (Transform root in UnityEngine.Object.FindObjectsOfType(typeof(Transform)))
+				{
+					if (root.parent == null)
+						FindAll(root, root.name, path.Substring(0, split), found);
+				}
+				go = nth >= 1 && nth <= found.Count ? found[nth - 1] : null;
+			}
+			else
+				go = GameObject.Find(path);
 			if (go == null)
 				throw new ArgumentException("no active object " + path);
 			foreach (Component component in go.GetComponents<Component>())
@@ -228,6 +263,17 @@ namespace LanleVoHost
 					return component as T;
 			}
 			throw new ArgumentException(path + " has no " + typeof(T).Name);
+		}
+
+		private static void FindAll(Transform at, string atPath, string path, List<GameObject> found)
+		{
+			if (("/" + atPath).EndsWith("/" + path, StringComparison.Ordinal))
+				found.Add(at.gameObject);
+			foreach (Transform child in at)
+			{
+				if (child.gameObject.activeSelf)
+					FindAll(child, atPath + "/" + child.name, path, found);
+			}
 		}
 
 		// What the screen shows: each window (its texts, values and buttons by path) and the world's objects.

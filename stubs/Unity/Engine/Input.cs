@@ -1,6 +1,6 @@
 // Stands in for the Unity engine: UnityEngine.Input. The host feeds keys, mouse buttons and the mouse position;
 // a press or release shows as GetKeyDown/GetKeyUp (GetMouseButtonDown/Up) for the one frame that follows it, and
-// typed characters as inputString.
+// typed characters (and a backspace pressed) as inputString.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -63,6 +63,9 @@ namespace UnityEngine
 			{
 				_keysHeld.Add(key);
 				_keysPressed.Add(key);
+				// As in Unity, a backspace shows in inputString ('\b').
+				if (key == KeyCode.Backspace)
+					_typed += "\b";
 			}
 			else
 			{

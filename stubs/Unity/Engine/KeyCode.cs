@@ -4,6 +4,7 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		None = 0,
+		Backspace = 8,
 		Tab = 9,
 		Return = 13,
 		Escape = 27,
