@@ -54,11 +54,14 @@ namespace UnityEngine
 			return Focused(position) && Input.GetMouseButtonUp(0) && position.Contains(MousePoint());
 		}
 
-		// Whether the left mouse button last went down in the control.
+		// Whether the left mouse button last went down in the control. The focus stays with the control while its text (and
+		// so its width) changes: after the click it is held at the control's top left.
 		private static bool Focused(Rect position)
 		{
 			if (Input.GetMouseButtonDown(0))
 				_focus = MousePoint();
+			else if (_focus != null && position.Contains(_focus.Value))
+				_focus = new Vector3(position.x + 1f, position.y + 1f, 0f);
 			return _focus != null && position.Contains(_focus.Value);
 		}
 
