@@ -43,7 +43,8 @@ namespace LanleVoHost
 			{ "Prefabs/Register/TermsButton", "OnViewTerms" }, { "Prefabs/Register/PrivacyButton", "OnViewPrivacy" },
 			{ "Prefabs/AddGems/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/Market/DoneButton", "OnDoneButtonClicked" },
 			{ "Prefabs/OptionsWin/OKButton", "OnOKClicked" }, { "Globals/NavPanel/BuyGems", "OnAddGemsClicked" },
-			{ "Globals/NavPanel/NavPanelTab/Options", "OnOptionsClicked" },
+			{ "Globals/NavPanel/NavPanelTab/Options", "OnOptionsClicked" }, { "Globals/NavPanel/AudioButton", "OnAudioToggleButtonClicked" },
+			{ "Globals/NavPanel/FullscreenButton", "OnFullScreenButtonClicked" },
 			{ "Prefabs/MapEditorPrefab/RegenerateButton", "OnRegenerateButtonClicked" },
 		};
 
