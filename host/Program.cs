@@ -249,8 +249,9 @@ namespace LanleVoHost
 			}
 			foreach (string text in GUILayoutUtility.Drawn)
 				screen.AppendLine("gui: " + text.Replace("\n", " | "));
-			// The prompts the tutorial and the hints show over the world, the tutorial's info at the top, and a recipe altar's prompt.
-			foreach (Type shown in new[] { typeof(HintPrompt), typeof(TutorialStaticInfoDisplay), typeof(RecipeAltarPrompt) })
+			// The prompts the tutorial and the hints show over the world, the tutorial's info at the top, a recipe altar's prompt, and
+			// an empty seat's invite prompt or its invite pending over the palace.
+			foreach (Type shown in new[] { typeof(HintPrompt), typeof(TutorialStaticInfoDisplay), typeof(RecipeAltarPrompt), typeof(EmptyThronePrompt), typeof(InviteSentPrompt) })
 			{
 				foreach (MonoBehaviour prompt in UnityEngine.Object.FindObjectsOfType(shown))
 				{

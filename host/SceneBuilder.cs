@@ -62,6 +62,7 @@ namespace LanleVoHost
 			{ "Prefabs/RecipeAltarPromptPrefab/ChangeRecipeButton", "OnChangeRecipeClicked" }, { "Prefabs/Court/SetRecipeButton", "OnSetRecipeButtonClicked" },
 			{ "Prefabs/Defeat/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/RoyalReport/ContinueButton", "OnContinueClicked" },
 			{ "Prefabs/Victory/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/BossLootNotice/DoneButton", "OnDoneButtonClicked" },
+			{ "Prefabs/InvitePromptPrefab/InviteByNameButton", "OnInviteByNameClicked" }, { "Prefabs/InvitePromptPrefab/InviteByEmailButton", "OnInviteByEmailClicked" },
 		};
 
 		// The texts the scene gave controls that the scripts read back as their defaults (the forms' warnings, the
@@ -140,6 +141,14 @@ namespace LanleVoHost
 			woPrefabs.GoodsPrefabContainer = goods;
 			// Art the build does not have: every world object is drawn by the blank prefab kept for unknown ones.
 			woPrefabs.PrefabEntries.Add(new WOPrefabEntry { Key = "invalid", Prefab = Prefab<WorldObjectProxy>("WOPrefab"), IconPrefab = Prefab<WOIcon>("WOIconPrefab") });
+			// The palace's prefab carries its PrinceRender, which shows over an empty seat's palace the invite prompt, or the invite pending.
+			GameObject palace = Prefab("PalacePrefab", typeof(WorldObjectProxy), typeof(MouseoverWO), typeof(PrinceRender));
+			PrinceRender prince = palace.GetComponent<PrinceRender>();
+			prince.WorldObjectProxy = palace.GetComponent<MouseoverWO>().WorldObjectProxy = palace.GetComponent<WorldObjectProxy>();
+			prince.InvitePromptPrefab = Prefab<EmptyThronePrompt>("InvitePromptPrefab");
+			prince.InvitePendingPromptPrefab = Prefab<InviteSentPrompt>("InvitePendingPromptPrefab");
+			prince.InvitePendingFromMePromptPrefab = Prefab<InviteSentPrompt>("InvitePendingFromMePromptPrefab");
+			woPrefabs.PrefabEntriesByType.Add(new WOPrefabEntry { Key = "wotype_sellstore", Prefab = palace, IconPrefab = woPrefabs.PrefabEntries[0].IconPrefab });
 			goods.gameObject.tag = "GoodsPrefabContainer";
 			woPrefabs.gameObject.tag = "WOPrefabContainer";
 

@@ -159,6 +159,7 @@ public class OnlineTests : IDisposable
 		PrinceDescription prince = Globals.ConnectionMgr.PlayerDescription.PrinceDescriptions[0];
 		GameDescription[] found = null;
 		Globals.ConnectionMgr.FindGames(prince, (games, error) => found = games);
+		RunFramesUntil(() => found != null);
 		Assert.NotEmpty(found);
 
 		Connection connection = null;

@@ -11,6 +11,9 @@ using LanleVo.Simulation;
 /// </summary>
 public class LanleVoGameServer : ServerMessageDaemon
 {
+    const string PlayerTable = "PlayerObjects";
+    const string InviteTable = "GameInvites";
+
     readonly Action<string, Message> _sendToPlayer;
     readonly Action<string, string> _disconnectPlayer;
 
@@ -34,6 +37,9 @@ public class LanleVoGameServer : ServerMessageDaemon
         game.AddOnFillResourcesFromPrinceDesc(FillResourcesFromPrinceDesc);
         game.AddOnPrinceKickedHandler(OnPrinceKicked);
         game.AddGoldenGoodDropHandler(OnGoldenGoodDrop);
+        game.AddGameInviteHandler((princeID, name, index) => Invite(princeID, "DisplayName", name, name, index));
+        game.AddGameInviteByEmailHandler((princeID, email, index) => Invite(princeID, "Email", email, "A Friend", index));
+        game.AddCancelGameInviteHandler(OnCancelGameInvite);
 
         GameProcessing = new GameProcessingServer(this, game);
     }
@@ -106,6 +112,8 @@ public class LanleVoGameServer : ServerMessageDaemon
     {
         _players.Add(lanleVoPlayer);
         _playerDescriptions[lanleVoPlayer.PlayerID] = playerDescription;
+        // An invitee who declines joins the room to tell it (ConnectionMgr.RespondToInvite); the inviter, as it comes back.
+        FreeDeclinedSeats();
     }
 
     public void RemovePlayer(LanleVoPlayer lanleVoPlayer)
@@ -149,6 +157,14 @@ public class LanleVoGameServer : ServerMessageDaemon
 
     /// <summary> Loads a player's description as stored now (a room's BigDB); none in Standalone, where the server holds the client's own. </summary>
     public Func<string, PlayerDescription> PlayerDescriptionLoader { private get; set; }
+
+    /// <summary>
+    /// The room's BigDB, which its server reaches in process (none in Standalone, which has no other players): the objects of a
+    /// table whose property has the value; a new object stored under a key the database makes, answered as stored; a key deleted.
+    /// </summary>
+    public Func<string, string, object, DatabaseObject[]> DatabaseLoadRange { private get; set; }
+    public Func<string, DatabaseObject, DatabaseObject> DatabaseCreate { private get; set; }
+    public Action<string, string> DatabaseDelete { private get; set; }
 
     public void ReloadPlayerDescription(string playerId, Action completed)
     {
@@ -202,9 +218,18 @@ public class LanleVoGameServer : ServerMessageDaemon
         }
     }
 
+    // The player's accepted invite to this game answers with the seat that still waits for it.
     public void CheckForInvite(string playerID, Action<bool, int> completed)
     {
-        // A game of this server's own players has no invites waiting.
+        foreach (GameInviteDescription invite in LoadInvites("InviteePlayerID", playerID))
+        {
+            Player seat = Array.Find(Game.Players, p => p.Invitation == invite.InviteID && string.IsNullOrEmpty(p.PrinceID));
+            if (invite.GameID == Game.GameDescription.GameID && invite.Status == GameInviteDescription.InviteStatus.ACCEPTED && seat != null)
+            {
+                completed(true, seat.PlayerIndex);
+                return;
+            }
+        }
         completed(false, -1);
     }
 
@@ -314,5 +339,78 @@ public class LanleVoGameServer : ServerMessageDaemon
         message.Add(goodKey);
         message.Add(dropIndex);
         _sendToPlayer(princeDesc.PlayerID, message);
+    }
+
+    // The player named (by the property of its stored player) is invited to the seat: the invite is stored, and the seat shows
+    // it pending; a name no player has is told to the inviter.
+    void Invite(string princeID, string property, string value, string invitedName, int invitedPlayerIndex)
+    {
+        DatabaseObject[] found = LoadRange(PlayerTable, property, value);
+        if (found.Length == 0)
+        {
+            PlayerActionInviteError error = new PlayerActionInviteError(value, "We could not find a player with the " + (property == "Email" ? "email " : "name ") + value + ".", princeID);
+            error.MarkAsAuthorized(null);
+            SendPlayerAction(error);
+            return;
+        }
+
+        PlayerDescription inviter = _playerDescriptions[FindPrinceDescription(princeID).PlayerID];
+        GameInviteDescription invite = new GameInviteDescription(Game.GameDescription.GameID, inviter.PlayerID, inviter.DisplayName, found[0].Key);
+        DatabaseObject inviteObj = new DatabaseObject();
+        invite.CopyToDatabaseObject(inviteObj);
+        invite.CopyFromDatabaseObject(DatabaseCreate(InviteTable, inviteObj));
+        DoPlayerAction(new PlayerActionSetInvitation(invitedPlayerIndex, invite.InviteID, princeID, invitedName, invite.InviteExpires));
+    }
+
+    void OnCancelGameInvite(string princeID, int invitedPlayerIndex)
+    {
+        if (DatabaseDelete != null)
+        {
+            DatabaseDelete(InviteTable, Game.Players[invitedPlayerIndex].Invitation);
+        }
+        DoPlayerAction(new PlayerActionSetInvitation(invitedPlayerIndex, string.Empty, string.Empty, string.Empty, DateTime.MinValue));
+    }
+
+    // A seat whose invite was declined is free again, and its inviter told (an observer server's world only shows).
+    void FreeDeclinedSeats()
+    {
+        if (IsObserver)
+        {
+            return;
+        }
+
+        foreach (GameInviteDescription invite in LoadInvites("GameID", Game.GameDescription.GameID))
+        {
+            Player seat = Array.Find(Game.Players, p => p.Invitation == invite.InviteID);
+            if (invite.Status == GameInviteDescription.InviteStatus.DECLINED && seat != null)
+            {
+                DoPlayerAction(new PlayerActionInviteResponse(seat.PlayerIndex, false));
+            }
+        }
+    }
+
+    List<GameInviteDescription> LoadInvites(string property, string value)
+    {
+        List<GameInviteDescription> invites = new List<GameInviteDescription>();
+        foreach (DatabaseObject inviteObj in LoadRange(InviteTable, property, value))
+        {
+            GameInviteDescription invite = new GameInviteDescription();
+            invite.CopyFromDatabaseObject(inviteObj);
+            invites.Add(invite);
+        }
+        return invites;
+    }
+
+    DatabaseObject[] LoadRange(string table, string property, object value)
+    {
+        return DatabaseLoadRange == null ? new DatabaseObject[0] : DatabaseLoadRange(table, property, value);
+    }
+
+    // An action of the server's own: done in its game, as in the players', and sent to them.
+    void DoPlayerAction(PlayerAction action)
+    {
+        action.MarkAsAuthorized(null);
+        action.DoAction(Game, false);
+        SendPlayerAction(action);
     }
 }

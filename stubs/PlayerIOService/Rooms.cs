@@ -5,7 +5,8 @@
 // to live in MapDescPromoteHistory, for as long as that map says, if there is one, or for a map editor's world the map
 // description in MapDescs, where the editor's saves and promotes go and which its Regen makes anew, with the config from
 // gamefs/Config.xml), a joining user's player and prince descriptions from its PlayerObjects, PlayerDescriptions and
-// Princes; the world is saved back when it ends and when its last player leaves. Messages come in by rooms/send, go out
+// Princes; the game's server finds the players it invites in PlayerObjects and keeps its invites in GameInvites; the world
+// is saved back when it ends and when its last player leaves. Messages come in by rooms/send, go out
 // by rooms/receive (which waits a little for them) and rooms/leave ends a join (see PlayerIOClient.Connection).
 // All rooms run on one timer, under one lock, so the game's code never runs on two threads at once.
 using System;
@@ -204,6 +205,9 @@ namespace PlayerIOService
 				(playerID, message) => ToPlayer(room, playerID, message),
 				(playerID, reason) => Disconnected(room, playerID, reason));
 			room.Server.PlayerDescriptionLoader = LoadPlayerDescription;
+			room.Server.DatabaseLoadRange = LoadRange;
+			room.Server.DatabaseCreate = Create;
+			room.Server.DatabaseDelete = (table, key) => { lock (service.sync) service.DeleteObject(table, key); };
 			game.AddMapEditRequestedEvent((playerDisplayName, request) => MapEditRequested(room, game, playerDisplayName, request));
 		}
 
@@ -411,6 +415,23 @@ namespace PlayerIOService
 				foreach (JsonObject princeObj in service.LoadRange("Princes", "PlayerID", new JsonArray(PlainForm.ValueToJson(userId)), null, null, int.MaxValue))
 					playerDescription.PrinceDescriptions.Add(new PrinceDescription(PlainForm.FromJson(princeObj)));
 				return playerDescription;
+			}
+		}
+
+		// The game server's reach into BigDB (its invites, the players it invites).
+		private DatabaseObject[] LoadRange(string table, string index, object value)
+		{
+			lock (service.sync)
+				return service.LoadRange(table, index, new JsonArray(PlainForm.ValueToJson(value)), null, null, int.MaxValue).ConvertAll(PlainForm.FromJson).ToArray();
+		}
+
+		private DatabaseObject Create(string table, DatabaseObject obj)
+		{
+			string key = Guid.NewGuid().ToString("N");
+			lock (service.sync)
+			{
+				service.SaveObject(table, key, obj, null);
+				return service.LoadObject(table, key);
 			}
 		}
 

@@ -458,6 +458,11 @@ namespace PlayerIOService
 			return version;
 		}
 
+		internal void DeleteObject(string table, string key)
+		{
+			File.Delete(ObjectFile(table, key));
+		}
+
 		internal List<JsonObject> LoadRange(string table, string index, JsonArray path, JsonArray start, JsonArray stop, int limit)
 		{
 			List<KeyValuePair<IComparable, JsonObject>> hits = new List<KeyValuePair<IComparable, JsonObject>>();

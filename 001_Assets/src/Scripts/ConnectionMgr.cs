@@ -23,6 +23,7 @@ public class ConnectionMgr : MonoBehaviour
     private const string PlayerTable = "PlayerObjects";
     private const string PrinceTable = "Princes";
     private const string GameTable = "GameDescriptions";
+    private const string InviteTable = "GameInvites";
     private const string GoldenGoodTable = "GoldenGoodRewards";
     private const string MapDescTable = "MapDescs";
     private const string PromoteHistoryTable = "MapDescPromoteHistory";
@@ -680,7 +681,8 @@ public class ConnectionMgr : MonoBehaviour
         }
     }
 
-    // The worlds the prince may start: the first required map it has not done yet, else the maps of its level.
+    // The worlds the prince may start: the first required map it has not done yet, else the maps of its level; online, the
+    // worlds the player is invited to, as long as the invites are open.
     public void FindGames(PrinceDescription prince, Action<GameDescription[], string> completed)
     {
         string popSeg = GetPopSeg();
@@ -709,7 +711,50 @@ public class ConnectionMgr : MonoBehaviour
         GameDescription[] games = maps.ConvertAll(map =>
             new GameDescription(IsStandalone ? map.Key : Guid.NewGuid().ToString(), popSeg, map, UnityEngine.Random.Range(0, int.MaxValue))).ToArray();
         Array.ForEach(games, game => _foundGames[game.GameID] = game);
-        completed(mapDescMgr.PruneGameDescsByPopSeg(games, popSeg, MapDescMode), string.Empty);
+        games = mapDescMgr.PruneGameDescsByPopSeg(games, popSeg, MapDescMode);
+        if (IsStandalone)
+        {
+            completed(games, string.Empty);
+            return;
+        }
+
+        BigDB.LoadRange(InviteTable, "InviteePlayerID", new object[] { PlayerDescription.PlayerID }, null, null, 1000, inviteObjs =>
+        {
+            List<GameDescription> found = new List<GameDescription>(games);
+            AddInvitedGames(new List<DatabaseObject>(inviteObjs), found, () => completed(found.ToArray(), string.Empty));
+        },
+        error => completed(games, string.Empty));
+    }
+
+    // Each open invite's world, with the invite's details (SelectBossPanel lists them first and answers them).
+    private void AddInvitedGames(List<DatabaseObject> inviteObjs, List<GameDescription> games, Action completed)
+    {
+        if (inviteObjs.Count == 0)
+        {
+            completed();
+            return;
+        }
+
+        GameInviteDescription invite = new GameInviteDescription();
+        invite.CopyFromDatabaseObject(inviteObjs[0]);
+        inviteObjs.RemoveAt(0);
+        if (invite.Status != GameInviteDescription.InviteStatus.UNDECIDED || invite.InviteExpires < DateTime.UtcNow)
+        {
+            AddInvitedGames(inviteObjs, games, completed);
+            return;
+        }
+
+        BigDB.Load(GameTable, invite.GameID, gameObj =>
+        {
+            if (gameObj != null)
+            {
+                GameDescription game = new GameDescription(gameObj, LibraryConfig.MapDescMgr);
+                game.AddInviteInfo(invite.InviteID, invite.InviterName, invite.InviteExpires);
+                games.Add(game);
+            }
+            AddInvitedGames(inviteObjs, games, completed);
+        },
+        error => AddInvitedGames(inviteObjs, games, completed));
     }
 
     public void UseBossMap(PrinceDescription prince, string keyID, Action<GameDescription[], string> completed)
@@ -728,6 +773,8 @@ public class ConnectionMgr : MonoBehaviour
         completed(new[] { game }, string.Empty);
     }
 
+    // The answer is kept with the invite. An accepted one seats the prince as it joins the world (LanleVoGameServer.CheckForInvite);
+    // a declined one is told to the world by joining its room, whose server frees the seat and tells the inviter.
     public void RespondToInvite(string inviteID, bool accepted)
     {
         if (IsStandalone)
@@ -735,15 +782,31 @@ public class ConnectionMgr : MonoBehaviour
             return;
         }
 
-        BigDB.Load(GameTable, inviteID, inviteObj =>
+        BigDB.Load(InviteTable, inviteID, inviteObj =>
         {
             if (inviteObj == null)
             {
                 return;
             }
-            inviteObj.Set("Responded", true);
-            inviteObj.Set("Accepted", accepted);
-            inviteObj.Save(true, null, error => Log.LogWarning(LogCategory.ServerMessaging, error.ToString()));
+            GameInviteDescription invite = new GameInviteDescription();
+            invite.CopyFromDatabaseObject(inviteObj);
+            if (accepted)
+            {
+                invite.AcceptInvite();
+            }
+            else
+            {
+                invite.DeclineInvite();
+            }
+            invite.CopyToDatabaseObject(inviteObj);
+            inviteObj.Save(true, () =>
+            {
+                if (!accepted)
+                {
+                    SendMessageToRoomViaJoinData(invite.GameID, new Dictionary<string, string>());
+                }
+            },
+            error => Log.LogWarning(LogCategory.ServerMessaging, error.ToString()));
         });
     }
 

@@ -80,11 +80,23 @@ internal class SRRAddPlayer : ServerRequestReceive
 			return;
 		}
 
-        _game.AssignPlayerEverywhereButServer(_playerDesc, princeID, (newPlayer) =>
-            {
-				_server.SendServerMessageToAll(new SMSAddPlayerResult(princeID, JoinGameResult.Success));
-				_server.UpdateOnlineStatusForPlayers();
+		// An invited player takes the seat it was invited to; the players' games are told of it.
+		_server.CheckForInvite(playerID, (hasInvite, invitedIndex) =>
+		{
+			if (hasInvite)
+			{
+				var addPlayer = new PlayerActionAddPlayer(invitedIndex, princeDesc.GetDisplayName(_playerDesc), princeID);
+				addPlayer.MarkAsAuthorized(null);
+				addPlayer.DoAction(_game, false);
+				_server.SendPlayerAction(addPlayer);
 			}
-		);
+
+			_game.AssignPlayerEverywhereButServer(_playerDesc, princeID, (newPlayer) =>
+				{
+					_server.SendServerMessageToAll(new SMSAddPlayerResult(princeID, JoinGameResult.Success));
+					_server.UpdateOnlineStatusForPlayers();
+				}
+			);
+		});
 	}
 }

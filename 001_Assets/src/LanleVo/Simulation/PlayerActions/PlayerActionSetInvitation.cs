@@ -71,8 +71,8 @@ namespace LanleVo.Simulation
 			game.Players[_inviteIndex].InvitedName = _invitedName;
 			game.Players[_inviteIndex].InviteExpires = _inviteExpires;
 
-			// local player is the one that invited
-			if (_invitedBy == Globals.GameInstance.LocalPlayer.PrinceID)
+			// local player is the one that invited (told once: not by the score updater's copy, nor by the server)
+			if (!game.IsScoreUpdater && !game.IsServer && _invitedBy == Globals.GameInstance.LocalPlayer.PrinceID)
 			{
 				var inviteParams = (new KontagentApi.InviteSentParams { subtype1 = "invite", subtype2 = _invitedName == "A Friend" ? "email" : "display_name" });
 				KontagentApi.Instance.TrackInviteSent(HelperFunctions.ConvertTo16DigitHexString(_invitationID), inviteParams);

@@ -61,7 +61,8 @@ namespace LanleVo.Simulation
             base.DoAction(game, isRollback);
 			Assert.Test(this.IsServerAuthorized);
 
-            if (_princeID == Globals.GameInstance.LocalPlayer.PrinceID)
+            // Shown once: not by the score updater's copy of the game.
+            if (!game.IsScoreUpdater && _princeID == Globals.GameInstance.LocalPlayer.PrinceID)
             {
                 PopupManager.ShowMessageBox("invitation not sent", _error, delegate() { }, PopupPriority.Normal, "ok");
             }

@@ -70,7 +70,8 @@ namespace LanleVo.Simulation
                 //If declining, we need to clear the invitation.
                 game.Players[_inviteIndex].Invitation = string.Empty;
                 
-                if(game.Players[_inviteIndex].InvitedBy == Globals.GameInstance.LocalPlayer.PrinceID)
+                // The inviter is told, once: not by the score updater's copy of the game, nor by the server's.
+                if(!game.IsScoreUpdater && !game.IsServer && game.Players[_inviteIndex].InvitedBy == Globals.GameInstance.LocalPlayer.PrinceID)
     				PopupManager.ShowMessageBox("invitation declined", game.Players[_inviteIndex].InvitedName + " decided to decline your invitation.", delegate() { }, PopupPriority.High, "ok");
             }
         }
