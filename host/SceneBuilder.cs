@@ -68,6 +68,7 @@ namespace LanleVoHost
 			{ "Prefabs/GlobalChatPrefab/ForumsButton", "OnForumsButtonClicked" }, { "Prefabs/RoyalReport/PostGameChatButton", "OnPostGameChatClicked" },
 			{ "Prefabs/TipWindow/OKButton", "OnOKButtonClicked" }, { "Prefabs/TipWindow/NextButton", "OnNextButtonClicked" },
 			{ "Globals/NavPanel/PlayNow", "OnPlayNowClicked" }, { "Globals/LogDisplay/ToggleButton", "OnToggleButtonClicked" },
+			{ "Prefabs/InvitePromptPrefab/InviteByNameButton", "OnInviteByNameClicked" }, { "Prefabs/InvitePromptPrefab/InviteByEmailButton", "OnInviteByEmailClicked" },
 		};
 
 		// The texts the scene gave controls that the scripts read back as their defaults (the forms' warnings, the
@@ -148,6 +149,14 @@ namespace LanleVoHost
 			woPrefabs.GoodsPrefabContainer = goods;
 			// Art the build does not have: every world object is drawn by the blank prefab kept for unknown ones.
 			woPrefabs.PrefabEntries.Add(new WOPrefabEntry { Key = "invalid", Prefab = Prefab<WorldObjectProxy>("WOPrefab"), IconPrefab = Prefab<WOIcon>("WOIconPrefab") });
+			// The palace's prefab carries its PrinceRender, which shows over an empty seat's palace the invite prompt, or the invite pending.
+			GameObject palace = Prefab("PalacePrefab", typeof(WorldObjectProxy), typeof(MouseoverWO), typeof(PrinceRender));
+			PrinceRender prince = palace.GetComponent<PrinceRender>();
+			prince.WorldObjectProxy = palace.GetComponent<MouseoverWO>().WorldObjectProxy = palace.GetComponent<WorldObjectProxy>();
+			prince.InvitePromptPrefab = Prefab<EmptyThronePrompt>("InvitePromptPrefab");
+			prince.InvitePendingPromptPrefab = Prefab<InviteSentPrompt>("InvitePendingPromptPrefab");
+			prince.InvitePendingFromMePromptPrefab = Prefab<InviteSentPrompt>("InvitePendingFromMePromptPrefab");
+			woPrefabs.PrefabEntriesByType.Add(new WOPrefabEntry { Key = "wotype_sellstore", Prefab = palace, IconPrefab = woPrefabs.PrefabEntries[0].IconPrefab });
 			goods.gameObject.tag = "GoodsPrefabContainer";
 			woPrefabs.gameObject.tag = "WOPrefabContainer";
 
