@@ -59,6 +59,17 @@ namespace LanleVo.Tests
 			return game.WorldObjectsMgr.AllWorldObjects.Find(wo => wo.WODesc.Key == "wo_house" && !wo.IsGhost && wo.PlayerIndex == Globals.GameInstance.LocalPlayer.PlayerIndex);
 		}
 
+		// As host/scripts/standalone-build.txt does: the first prince's new world, and the ant house (the resources panel's first)
+		// clicked onto the free tile nearest the palace.
+		private static void PlaceAHouseInANewWorld()
+		{
+			RunUntil(PrincesShown);
+			Program.Run("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+			RunUntil(() => Program.Screen().Contains("radio Game/ResourcePanel/ResourceEntryPrefab(Clone): wo_house [False]"));
+			Program.Run("press Game/ResourcePanel/ResourceEntryPrefab(Clone)");
+			Program.Run("click world free");
+		}
+
 		// As host/scripts/standalone-build.txt does: a new world launched from the main menu shows the Game window; a
 		// building picked on its resources panel and clicked onto the world stands in the client's world and its server's.
 		[Fact]
@@ -67,11 +78,7 @@ namespace LanleVo.Tests
 			Program.Start(true);
 			try
 			{
-				RunUntil(PrincesShown);
-				Program.Run("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
-				RunUntil(() => Program.Screen().Contains("radio Game/ResourcePanel/ResourceEntryPrefab(Clone): wo_house [False]"));
-				Program.Run("press Game/ResourcePanel/ResourceEntryPrefab(Clone)");
-				Program.Run("click world free");
+				PlaceAHouseInANewWorld();
 				Game server = null;
 				RunUntil(() =>
 				{
@@ -95,11 +102,7 @@ namespace LanleVo.Tests
 			Program.Start(true);
 			try
 			{
-				RunUntil(PrincesShown);
-				Program.Run("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
-				RunUntil(() => Program.Screen().Contains("radio Game/ResourcePanel/ResourceEntryPrefab(Clone): wo_house [False]"));
-				Program.Run("press Game/ResourcePanel/ResourceEntryPrefab(Clone)");
-				Program.Run("click world free");
+				PlaceAHouseInANewWorld();
 				// The client sends its actions to the server at most 0.75 s (game time) after they are made.
 				Program.Run("frames 30");
 				WorldLoc house = House(Globals.GameInstance.Game).Loc;
