@@ -1,6 +1,8 @@
 // Stands in for the EZ GUI kit: panels (UIPanelBase, UIPanel, UIInteractivePanel), UIPanelManager's show
 // modes and the transitions a panel plays as it is brought in or dismissed. A transition here has no
-// animations of its own: it ends on the panel's next frame and then calls its end delegates.
+// animations of its own: it ends on the panel's next frame and then calls its end delegates. A dismissed panel's
+// transition takes it out of sight and leaves it active (its callers bring it in again or deactivate it themselves), so
+// the panel keeps whether it was last brought in or dismissed.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -55,9 +57,12 @@ public abstract class UIPanelBase : MonoBehaviour
 		return transitions[index];
 	}
 
+	public bool Dismissed { get; private set; }
+
 	public void StartTransition(UIPanelManager.SHOW_MODE mode)
 	{
-		if (mode == UIPanelManager.SHOW_MODE.BringInForward || mode == UIPanelManager.SHOW_MODE.BringInBack)
+		Dismissed = mode == UIPanelManager.SHOW_MODE.DismissForward || mode == UIPanelManager.SHOW_MODE.DismissBack;
+		if (!Dismissed)
 			gameObject.SetActive(true);
 		transitions[(int)mode].Start();
 	}
