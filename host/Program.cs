@@ -295,11 +295,14 @@ namespace LanleVoHost
 			}
 			foreach (string text in GUILayoutUtility.Drawn)
 				screen.AppendLine("gui: " + text.Replace("\n", " | "));
-			// The prompts the tutorial and the hints show over the world, the tutorial's info at the top, and a recipe altar's prompt.
-			foreach (Type shown in new[] { typeof(HintPrompt), typeof(TutorialStaticInfoDisplay), typeof(RecipeAltarPrompt) })
+			// The prompts the tutorial and the hints show over the world, the tutorial's info at the top, a recipe altar's prompt,
+			// and a world object's message while its panel is brought in.
+			foreach (Type shown in new[] { typeof(HintPrompt), typeof(TutorialStaticInfoDisplay), typeof(RecipeAltarPrompt), typeof(WORenderDialog) })
 			{
 				foreach (MonoBehaviour prompt in UnityEngine.Object.FindObjectsOfType(shown))
 				{
+					if (prompt is WORenderDialog && ((WORenderDialog)prompt).DialogPanel.Dismissed)
+						continue;
 					screen.AppendLine("prompt " + prompt.name + " (" + shown.Name + ")");
 					Controls(prompt.transform, prompt.name, screen);
 				}

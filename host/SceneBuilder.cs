@@ -436,6 +436,24 @@ namespace LanleVoHost
 			foreach (Component part in ant.GetComponents<Component>())
 				Placeholders(part, 1);
 			woPrefabs.PrefabEntries.Add(new WOPrefabEntry { Key = "wo_ant", Prefab = ant, IconPrefab = woPrefabs.PrefabEntries[0].IconPrefab });
+			// A world object's messages (a sign post's, any terrain object's the editor gave them, a lost ant's) show over it:
+			// its monitor makes the dialog prefab, whose panel holds the message's text on a back fitted to it, beside the alert.
+			GameObject dialog = Prefab("DialogPrefab", typeof(WORenderDialog));
+			WORenderDialog dialogRender = dialog.GetComponent<WORenderDialog>();
+			dialogRender.DialogGO = Child(dialog, "DialogGO");
+			dialogRender.DialogPanel = dialogRender.DialogGO.AddComponent<UIPanel>();
+			dialogRender.AutoFitBackToText = dialogRender.DialogGO.AddComponent<AutoFitBackToText>();
+			dialogRender.AutoFitBackToText.Back = Child(dialogRender.DialogGO, "Back").AddComponent<BTButton>();
+			dialogRender.AutoFitBackToText.Text = dialogRender.DialogText = Child(dialogRender.DialogGO, "DialogText").AddComponent<SpriteText>();
+			dialogRender.AlertNode = Child(dialog, "AlertNode");
+			dialogRender.AlertNode.AddComponent<Animation>();
+			foreach (GameObject prefab in new[] { woPrefabs.PrefabEntries[0].Prefab, ant })
+			{
+				WORenderDialogMonitor monitor = prefab.AddComponent<WORenderDialogMonitor>();
+				monitor.DialogPrefab = dialog;
+				monitor.WorldObjectProxy = prefab.GetComponent<WorldObjectProxy>();
+				monitor.MouseoverWO = prefab.GetComponent<MouseoverWO>();
+			}
 		}
 
 		// The chat and help windows the Game window makes from its prefabs once a game runs (GameUI.Update), so the scene

@@ -12,8 +12,9 @@ namespace LanleVo.Tests
 	using static ScreensTests;
 	using Assert = Xunit.Assert;
 
-	// The end of a world, on a map promoted to live (made a timed game, or given a fort(ress) the player can beat), in a
-	// service of the test's own (so that the shared service's worlds on the map stay as the other tests play them).
+	// The end of a world, on a map promoted to live (made a timed game, or given a fort(ress) the player can beat), and a
+	// sign post's message in such a world, in a service of the test's own (so that the shared service's worlds on the map
+	// stay as the other tests play them).
 	[Collection("Engine")]
 	public class TimedWorldTests : IDisposable
 	{
@@ -198,6 +199,37 @@ namespace LanleVo.Tests
 			Assert.DoesNotContain("window BossLootNotice", Program.Screen());
 			// Its gold reaches the player (the server's goal-rewarded hook).
 			Until(() => Globals.GameInstance.LocalPlayer.CurrencySetPlayer.ActualGold == gold + 50);
+		}
+
+		// A message given to a sign post in the in-world editor's Selection mode (shown on mouseover, the type a message
+		// first has), saved and promoted to live: in a player's world on the map it shows over the sign post while the mouse
+		// is on it, and goes when the mouse leaves.
+		[Fact]
+		public void SignPostMessageShowsOnMouseover()
+		{
+			CommitMapAs("map_meadow", true);
+			LaunchMapWorldAsOwner();
+			ClearAllHarvestables();
+			ClickUntil("Placement", "gui: Selected: ");
+			Place("Sign Post", 17, 10);
+			Do("click gui Selection", "frames 1", "click world 17.5 10.5");
+			ClickUntil("[ ] Use Dialogs", "gui: [x] ShowOnMouseover");
+			ClickUntil("Add", "gui: New Message");
+			TypeAfter("New Message", 0, new string('\b', 11) + "Ferry to the east.");
+			SaveAndPromoteToLive("map_meadow");
+
+			StartAsNewPlayer();
+			Until("Name: Prince ");
+			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+			Until("window Game (GameUI)");
+			// The camera comes on the palace, which the sign post is beside, before the mouse goes on the sign post.
+			Until(CameraOn(Globals.GameInstance.LocalPlayer.GetBaseLoc(Globals.GameInstance.Game)));
+			Assert.Contains("wo_signpost at 17,10", Program.Screen());
+			Assert.DoesNotContain("Ferry to the east.", Program.Screen());
+			Do("mouse world 17.5 10.5");
+			Until("text DialogPrefab(Clone)/DialogGO/DialogText: Ferry to the east.");
+			Do("mouse world 24.5 14.5", "frames 1");
+			Assert.DoesNotContain("Ferry to the east.", Program.Screen());
 		}
 	}
 }
