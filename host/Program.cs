@@ -295,12 +295,14 @@ namespace LanleVoHost
 			}
 			foreach (string text in GUILayoutUtility.Drawn)
 				screen.AppendLine("gui: " + text.Replace("\n", " | "));
-			// The prompts the tutorial and the hints show over the world, the tutorial's info at the top, a recipe altar's prompt, and
-			// an empty seat's invite prompt or its invite pending over the palace.
-			foreach (Type shown in new[] { typeof(HintPrompt), typeof(TutorialStaticInfoDisplay), typeof(RecipeAltarPrompt), typeof(EmptyThronePrompt), typeof(InviteSentPrompt) })
+			// The prompts the tutorial and the hints show over the world, the tutorial's info at the top, a recipe altar's prompt, an
+			// empty seat's invite prompt or its invite pending over the palace, and a world object's message while its panel is brought in.
+			foreach (Type shown in new[] { typeof(HintPrompt), typeof(TutorialStaticInfoDisplay), typeof(RecipeAltarPrompt), typeof(EmptyThronePrompt), typeof(InviteSentPrompt), typeof(WORenderDialog) })
 			{
 				foreach (MonoBehaviour prompt in UnityEngine.Object.FindObjectsOfType(shown))
 				{
+					if (prompt is WORenderDialog && ((WORenderDialog)prompt).DialogPanel.Dismissed)
+						continue;
 					screen.AppendLine("prompt " + prompt.name + " (" + shown.Name + ")");
 					Controls(prompt.transform, prompt.name, screen);
 				}
