@@ -351,10 +351,7 @@ public class LanleVoGameServer : ServerMessageDaemon
             return;
         }
 
-        PlayerActionGoalRewarded action = new PlayerActionGoalRewarded(player, goldReward);
-        action.MarkAsAuthorized(player);
-        action.DoAction(Game, false);
-        SendPlayerAction(action);
+        DoPlayerAction(new PlayerActionGoalRewarded(player, goldReward));
     }
 
     // The player named (by the property of its stored player) is invited to the seat: the invite is stored, and the seat shows

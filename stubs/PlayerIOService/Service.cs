@@ -399,7 +399,7 @@ namespace PlayerIOService
 					return SaveObject((string)obj["table"], (string)obj["key"], saved, (bool)args["optimistic"] ? (string)obj["version"] : null);
 				case "bigdb/delete":
 					foreach (JsonNode deleted in (JsonArray)args["keys"])
-						File.Delete(ObjectFile(table, (string)deleted));
+						DeleteObject(table, (string)deleted);
 					return true;
 				case "bigdb/loadrange":
 					return new JsonArray(LoadRange(table, (string)args["index"], (JsonArray)args["path"], args["start"] as JsonArray, args["stop"] as JsonArray, (int)args["limit"]).ToArray());
