@@ -371,6 +371,14 @@ namespace LanleVoHost
 			{
 			}
 			string data = Environment.GetEnvironmentVariable("PLAYERIO_DATA") ?? Path.Combine(Directory.GetCurrentDirectory(), "playerio-data");
+			return StartService(port, data);
+		}
+
+		// The service stand-in as a process of its own, from its program beside this one, serving 127.0.0.1 on the port with
+		// its data in the folder (the config, news and help it serves put in its gamefs/). Its first line says where it serves;
+		// what it writes after that is read and let go, so that it never waits on a full pipe.
+		public static Process StartService(string port, string data)
+		{
 			foreach (string file in new[] { "Config.xml", "News.xml", "Help/contents.xml" })
 			{
 				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, "gamefs", file)));
@@ -382,6 +390,7 @@ namespace LanleVoHost
 			start.RedirectStandardOutput = true;
 			Process service = Process.Start(start);
 			Console.WriteLine(service.StandardOutput.ReadLine());
+			service.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
 			return service;
 		}
 	}

@@ -18,7 +18,7 @@ namespace LanleVo.Tests
 	{
 		public AltarTests(OnlineTests.ServiceFixture fixture)
 		{
-			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Url);
 		}
 
 		public void Dispose()

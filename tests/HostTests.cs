@@ -13,11 +13,11 @@ namespace LanleVo.Tests
 	[Collection("Engine")]
 	public class HostTests
 	{
-		private readonly PlayerIOService.Service _service;
+		private readonly OnlineTests.ServiceFixture _service;
 
 		public HostTests(OnlineTests.ServiceFixture fixture)
 		{
-			_service = fixture.Service;
+			_service = fixture;
 		}
 
 		private static bool PrincesShown()

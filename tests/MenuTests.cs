@@ -25,7 +25,7 @@ namespace LanleVo.Tests
 
 		public MenuTests(OnlineTests.ServiceFixture fixture)
 		{
-			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Url);
 		}
 
 		public void Dispose()

@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using System.Threading;
 using LanleVoHost;
 using PlayerIOClient;
+using PlayerIOClient.Internal;
 using UnityEngine;
 
 namespace LanleVo.Tests;
@@ -18,10 +21,13 @@ using Assert = Xunit.Assert;
 [Collection("Engine")]
 public class OnlineTests : IDisposable
 {
+	// The service stand-in as the host runs it: a process of its own, with its own data folder, which the test writes as
+	// an administrator would (a player's crowns, an item's price).
 	public class ServiceFixture : IDisposable
 	{
-		public readonly PlayerIOService.Service Service;
+		public readonly string Url;
 		internal readonly string Data;
+		private readonly Process _process;
 
 		public ServiceFixture() : this(Path.Combine(AppContext.BaseDirectory, "playerio-host-test"))
 		{
@@ -35,27 +41,47 @@ public class OnlineTests : IDisposable
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
-			foreach (string file in new[] { "Config.xml", "News.xml", "Help/contents.xml" })
-			{
-				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, "gamefs", file)));
-				File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", file), Path.Combine(data, "gamefs", file), true);
-			}
-			Service = new PlayerIOService.Service(port, data);
-			new Thread(Service.Run) { IsBackground = true }.Start();
+			_process = Program.StartService(port.ToString(), data);
+			Url = "http://127.0.0.1:" + port;
 		}
 
 		public void Dispose()
 		{
-			Service.Dispose();
+			_process.Kill();
+			_process.WaitForExit();
+		}
+
+		// Gives the user crowns in its vault.
+		internal void Credit(string userId, int coins)
+		{
+			Write("PayVault", userId, vault => vault.Set("Coins", (vault.Contains("Coins") ? vault.GetInt("Coins") : 0) + coins));
+		}
+
+		// Sells the item at that price, over the config's.
+		internal void SetPrice(string itemKey, int coins)
+		{
+			Write("PayVaultItems", itemKey, item => item.Set("PriceCoins", coins));
+		}
+
+		// Changes the service's object in its file, as the service keeps it, with a new version.
+		private void Write(string table, string key, Action<DatabaseObject> change)
+		{
+			string file = Path.Combine(Data, "bigdb", table, key + ".json");
+			JsonObject stored = File.Exists(file) ? (JsonObject)JsonNode.Parse(File.ReadAllText(file)) : null;
+			DatabaseObject obj = stored == null ? new DatabaseObject() : PlainForm.FromJson(stored);
+			change(obj);
+			string version = ((stored == null ? 0 : long.Parse((string)stored["version"])) + 1).ToString();
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			File.WriteAllText(file, new JsonObject { ["table"] = table, ["key"] = key, ["version"] = version, ["properties"] = PlainForm.PropertiesToJson(obj) }.ToJsonString());
 		}
 	}
 
-	private readonly PlayerIOService.Service service;
+	private readonly ServiceFixture service;
 	private readonly string data;
 
 	public OnlineTests(ServiceFixture fixture)
 	{
-		service = fixture.Service;
+		service = fixture;
 		data = fixture.Data;
 		Environment.SetEnvironmentVariable("PLAYERIO_URL", service.Url);
 		if (GameObject.Find("Globals") != null)

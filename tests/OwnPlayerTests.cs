@@ -14,11 +14,11 @@ namespace LanleVo.Tests
 	{
 		protected OwnPlayerTests(OnlineTests.ServiceFixture fixture)
 		{
-			Service = fixture.Service;
-			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
+			Service = fixture;
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Url);
 		}
 
-		protected PlayerIOService.Service Service { get; }
+		protected OnlineTests.ServiceFixture Service { get; }
 
 		// The client goes back to its guest, as logging out does, so that the next start is a guest's again.
 		public void Dispose()

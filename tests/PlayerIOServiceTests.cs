@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using PlayerIOClient;
 using UnityEngine;
 
@@ -13,17 +11,12 @@ using Xunit;
 [Collection("Engine")]
 public class PlayerIOServiceTests : IDisposable
 {
-	private readonly PlayerIOService.Service service;
 	private readonly string data = Path.Combine(Path.GetTempPath(), "playerio-test-" + Guid.NewGuid().ToString("N"));
+	private readonly OnlineTests.ServiceFixture service;
 
 	public PlayerIOServiceTests()
 	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		service = new PlayerIOService.Service(port, data);
-		new System.Threading.Thread(service.Run) { IsBackground = true }.Start();
+		service = new OnlineTests.ServiceFixture(data);
 		Environment.SetEnvironmentVariable("PLAYERIO_URL", service.Url);
 		PlayerIO.UnityInit(new GameObject("PlayerIO").AddComponent<MonoBehaviour>());
 	}

@@ -14,7 +14,7 @@ namespace LanleVo.Tests
 	{
 		public ScreensTests(OnlineTests.ServiceFixture fixture)
 		{
-			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Service.Url);
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", fixture.Url);
 		}
 
 		public void Dispose()

@@ -25,7 +25,7 @@ namespace LanleVo.Tests
 		{
 			_shared = fixture;
 			ShareGuest(_shared.Data, _own.Data);
-			Environment.SetEnvironmentVariable("PLAYERIO_URL", _own.Service.Url);
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", _own.Url);
 		}
 
 		public void Dispose()
@@ -33,7 +33,7 @@ namespace LanleVo.Tests
 			SceneBuilder.Quit();
 			PlayerPrefs.SetString("LastLoginEmail", string.Empty);
 			ShareGuest(_own.Data, _shared.Data);
-			Environment.SetEnvironmentVariable("PLAYERIO_URL", _shared.Service.Url);
+			Environment.SetEnvironmentVariable("PLAYERIO_URL", _shared.Url);
 			_own.Dispose();
 			Directory.Delete(_own.Data, true);
 		}

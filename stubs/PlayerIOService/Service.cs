@@ -74,24 +74,6 @@ namespace PlayerIOService
 			SpinWait.SpinUntil(() => Volatile.Read(ref answering) == 0);
 		}
 
-		// A test's own credit: the only way coins come into a vault.
-		public void Credit(string userId, int coins)
-		{
-			lock (sync)
-			{
-				DatabaseObject vault = LoadObject("PayVault", userId) ?? new DatabaseObject();
-				vault.Set("Coins", (vault.Contains("Coins") ? vault.GetInt("Coins") : 0) + coins);
-				SaveObject("PayVault", userId, vault, null);
-			}
-		}
-
-		// A test's own price for an item, over the config's.
-		public void SetPrice(string itemKey, int coins)
-		{
-			lock (sync)
-				SaveObject("PayVaultItems", itemKey, new DatabaseObject().Set("PriceCoins", coins), null);
-		}
-
 		private void Answer(HttpListenerContext context)
 		{
 			byte[] body;
@@ -282,7 +264,7 @@ namespace PlayerIOService
 			return new identifier12.identifier404 { identifier405 = stored == null ? "0" : (string)stored["version"], identifier406 = coins, identifier407 = items };
 		}
 
-		// Buying with the vault's coins at the prices a test set (the PayVaultItems table), else at the price of the config's
+		// Buying with the vault's coins at the prices an administrator set (the PayVaultItems table), else at the price of the config's
 		// market item that holds the item, nothing while it is free to try; any other provider is money, and unpaid. The config
 		// is had before the BigDB lock, as the rooms take their lock first.
 		private byte[] Buy(string userId, identifier12.BuyItemInput args)
@@ -342,10 +324,11 @@ namespace PlayerIOService
 		{
 			lock (sync)
 			{
-				identifier12.identifier404 vault = Vault(userId);
-				if (vault.identifier406 < args.Amount)
-					return Fail(ErrorCode.NotEnoughCoins, "Not paid: the vault has " + vault.identifier406 + " coins");
-				Credit(userId, -(int)args.Amount);
+				DatabaseObject vault = LoadObject("PayVault", userId) ?? new DatabaseObject();
+				int coins = vault.Contains("Coins") ? vault.GetInt("Coins") : 0;
+				if (coins < args.Amount)
+					return Fail(ErrorCode.NotEnoughCoins, "Not paid: the vault has " + coins + " coins");
+				SaveObject("PayVault", userId, vault.Set("Coins", coins - (int)args.Amount), null);
 				return Ok(null, new identifier12.Msg_ReceiveVaultContents { VaultContents = ToPlayerObjectList(Vault(userId)) });
 			}
 		}

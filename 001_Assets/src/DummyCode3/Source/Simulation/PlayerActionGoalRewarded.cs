@@ -54,7 +54,10 @@ namespace LanleVo.Simulation
                     player.CurrencySetPlayer.AddActualGold(Gold);
                 }
             }
-            Globals.ConnectionMgr.UpdatePrinceDescription();
+            if (!game.IsServer)
+            {
+                Globals.ConnectionMgr.UpdatePrinceDescription();
+            }
         }
     }
 }
