@@ -57,8 +57,9 @@ public class PlayerIOServiceTests : IDisposable
 		Assert.Equal("simpleann", Await(() => client).ConnectUserId);
 
 		service.Credit("simpleann", 7);
-		// The tables the service keeps vaults, prices and users in are not the client's: it can neither load nor make them.
-		foreach (string table in new[] { "PayVault", "PayVaultItems", "Users" })
+		// The tables the service keeps vaults, prices and users in are not the client's: it can neither load nor make them,
+		// by their names or by any path to them or out of the service's BigDB.
+		foreach (string table in new[] { "PayVault", "PayVaultItems", "Users", "./PayVault", "PlayerObjects/../Users", "../gamefs" })
 		{
 			PlayerIOError denied = null;
 			client.BigDB.LoadOrCreate(table, "simpleann", o => Assert.Fail(table), e => denied = e);

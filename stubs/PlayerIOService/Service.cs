@@ -416,18 +416,25 @@ namespace PlayerIOService
 			return new JsonObject { ["error"] = (int)code, ["message"] = message };
 		}
 
+		// A table is a folder under bigdb/ and an object a file in it: a name that is not one plain file name (a path, or one
+		// that starts with a dot) is refused, so that no name reaches a table but its own, nor anything outside bigdb/.
+		private static string Checked(string name, ErrorCode refusal)
+		{
+			if (string.IsNullOrEmpty(name) || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || name.StartsWith("."))
+				throw new PlayerIOError(refusal, "Invalid name: " + name);
+			return name;
+		}
+
 		private string TableDir(string table)
 		{
-			string dir = Path.Combine(dataDir, "bigdb", table);
+			string dir = Path.Combine(dataDir, "bigdb", Checked(table, ErrorCode.AccessDenied));
 			Directory.CreateDirectory(dir);
 			return dir;
 		}
 
 		private string ObjectFile(string table, string key)
 		{
-			if (string.IsNullOrEmpty(key) || key.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || key.StartsWith("."))
-				throw new PlayerIOError(ErrorCode.InvalidBigDBKey, "Invalid key: " + key);
-			return Path.Combine(TableDir(table), key + ".json");
+			return Path.Combine(TableDir(table), Checked(key, ErrorCode.InvalidBigDBKey) + ".json");
 		}
 
 		// An object as it is kept: table, key, version and properties (PlainForm's form).
