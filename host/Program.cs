@@ -295,9 +295,9 @@ namespace LanleVoHost
 			}
 			foreach (string text in GUILayoutUtility.Drawn)
 				screen.AppendLine("gui: " + text.Replace("\n", " | "));
-			// The prompts the tutorial and the hints show over the world, the tutorial's info at the top, a recipe altar's prompt, an
+			// The prompts the tutorial and the hints show over the world, the tutorial's info at the top, a recipe altar's prompt, the palace's, an
 			// empty seat's invite prompt or its invite pending over the palace, and a world object's message while its panel is brought in.
-			foreach (Type shown in new[] { typeof(HintPrompt), typeof(TutorialStaticInfoDisplay), typeof(RecipeAltarPrompt), typeof(EmptyThronePrompt), typeof(InviteSentPrompt), typeof(WORenderDialog) })
+			foreach (Type shown in new[] { typeof(HintPrompt), typeof(TutorialStaticInfoDisplay), typeof(RecipeAltarPrompt), typeof(PalacePrompt), typeof(EmptyThronePrompt), typeof(InviteSentPrompt), typeof(WORenderDialog) })
 			{
 				foreach (MonoBehaviour prompt in UnityEngine.Object.FindObjectsOfType(shown))
 				{
@@ -348,7 +348,7 @@ namespace LanleVoHost
 					screen.AppendLine("  radio " + path + ": " + (resource != null ? resource.resource : control.Text) + " [" + ((UIRadioBtn)control).Value + "]");
 				}
 				else if (control != null && !control.IsHidden())
-					screen.AppendLine("  button " + path + (string.IsNullOrEmpty(control.Text) ? string.Empty : ": " + control.Text));
+					screen.AppendLine("  button " + path + (string.IsNullOrEmpty(control.Text) ? string.Empty : ": " + control.Text) + (control.controlIsEnabled ? string.Empty : " (disabled)"));
 			}
 			foreach (Transform child in at)
 			{

@@ -64,6 +64,8 @@ namespace LanleVoHost
 			{ "Prefabs/Defeat/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/RoyalReport/ContinueButton", "OnContinueClicked" },
 			{ "Prefabs/Victory/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/BossLootNotice/DoneButton", "OnDoneButtonClicked" },
 			{ "Prefabs/RecipeAltarPromptPrefab/RotateButton", "OnRotateClicked" }, { "Prefabs/RecipeAltarPromptPrefab/PickupButton", "OnPickupClicked" },
+			{ "Prefabs/PalacePromptPrefab/SaveButton", "OnSaveClicked" }, { "Prefabs/PalacePromptPrefab/RecoverButton", "OnRecoverClicked" },
+			{ "Prefabs/PalacePromptPrefab/ClearButton", "OnClearClicked" }, { "Prefabs/PalacePromptPrefab/CancelButton", "OnCancelClicked" },
 			{ "Prefabs/GlobalChatPrefab/SendButton", "OnSendButtonClicked" }, { "Prefabs/GlobalChatPrefab/PingButton", "OnPingClicked" },
 			{ "Prefabs/GlobalChatPrefab/ForumsButton", "OnForumsButtonClicked" }, { "Prefabs/RoyalReport/PostGameChatButton", "OnPostGameChatClicked" },
 			{ "Prefabs/TipWindow/OKButton", "OnOKButtonClicked" }, { "Prefabs/TipWindow/NextButton", "OnNextButtonClicked" },

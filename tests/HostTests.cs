@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using LanleVo.Simulation;
 using LanleVoHost;
@@ -6,6 +7,7 @@ using Xunit;
 
 namespace LanleVo.Tests
 {
+	using static ScreensTests;
 	// Assembly-CSharp has an Assert of its own in the global namespace.
 	using Assert = Xunit.Assert;
 
@@ -59,6 +61,12 @@ namespace LanleVo.Tests
 			return game.WorldObjectsMgr.AllWorldObjects.Find(wo => wo.WODesc.Key == "wo_house" && !wo.IsGhost && wo.PlayerIndex == Globals.GameInstance.LocalPlayer.PlayerIndex);
 		}
 
+		// Whether a road stands in the world (one picked up stays, dying, a moment).
+		private static bool Road(Game game)
+		{
+			return game.WorldObjectsMgr.AllWorldObjects.Exists(wo => wo.WODesc.Key == "wo_road");
+		}
+
 		// As host/scripts/standalone-build.txt does: the first prince's new world, and the ant house (the resources panel's first)
 		// clicked onto the free tile nearest the palace.
 		private static void PlaceAHouseInANewWorld()
@@ -110,6 +118,52 @@ namespace LanleVo.Tests
 				Program.Run("press MainMenu/Princes/InGamePanelPrefab(Clone)/ActionButton");
 				RunUntil(() => Program.Screen().Contains("window Game (GameUI)"));
 				Assert.Equal(house, House(Globals.GameInstance.Game).Loc);
+			}
+			finally
+			{
+				SceneBuilder.Quit();
+			}
+		}
+
+		// The palace's prompt saves the layout (Save, then Recover and Clear offered); the house picked up (a right click) and a
+		// road placed, Recover, its box confirmed, puts the house back and takes the road up, in the client's world and its
+		// server's; Clear, confirmed, empties the snapshot and Save is offered again.
+		[Fact]
+		public void StandalonePalaceSnapshotRecoversTheLayoutSaved()
+		{
+			Program.Start(true);
+			try
+			{
+				PlaceAHouseInANewWorld();
+				RunUntil(() => House(Globals.GameInstance.Game) != null);
+				WorldLoc house = House(Globals.GameInstance.Game).Loc;
+				WorldLoc palace = Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Find(wo => wo is WOSellStore && wo.PlayerIndex == Globals.GameInstance.LocalPlayer.PlayerIndex).Loc;
+				string clickPalace = string.Format(CultureInfo.InvariantCulture, "click world {0} {1}", palace.X, palace.Y);
+				Do(clickPalace);
+				Until("button PalacePromptPrefab(Clone)/RecoverButton (disabled)");
+				Do("press PalacePromptPrefab(Clone)/SaveButton");
+				Until("button PalacePromptPrefab(Clone)/SaveButton (disabled)");
+				Do("press PalacePromptPrefab(Clone)/CancelButton", string.Format(CultureInfo.InvariantCulture, "rightclick world {0} {1}", house.X + 0.5f, house.Y + 0.5f));
+				Until(() => House(Globals.GameInstance.Game) == null);
+				Do("key Alpha2", "click world free");
+				Until(() => Road(Globals.GameInstance.Game));
+				Do(clickPalace, "press PalacePromptPrefab(Clone)/RecoverButton");
+				Until("Caption: Recover snapshot?");
+				Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+				Game server = null;
+				Until(() =>
+				{
+					Globals.GameInstance.Connection.SaveForStandalone("HostTestWorld");
+					server = LanleVoGameServer.LoadGame(File.ReadAllBytes(Path.Combine("Saves", "HostTestWorld.sav")));
+					return House(server) != null && !Road(server) && House(Globals.GameInstance.Game) != null && !Road(Globals.GameInstance.Game);
+				});
+				Assert.Equal(house, House(server).Loc);
+				Assert.Equal(house, House(Globals.GameInstance.Game).Loc);
+
+				Do("press PalacePromptPrefab(Clone)/ClearButton");
+				Until("Caption: Clear snapshot?");
+				Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+				Until("button PalacePromptPrefab(Clone)/ClearButton (disabled)");
 			}
 			finally
 			{

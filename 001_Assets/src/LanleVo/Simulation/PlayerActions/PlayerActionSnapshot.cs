@@ -1,5 +1,7 @@
 namespace LanleVo.Simulation
 {
+	using System.Collections.Generic;
+
 	public class PlayerActionSnapshot : PlayerAction
 	{
         public enum SnapshotAction
@@ -61,6 +63,17 @@ namespace LanleVo.Simulation
             {
                 player.Snapshot.TakeScreenshot(game, player);
             }
+		}
+
+		// The server puts a recovered snapshot back: the pickups, placements and altar recipes that restore it, which it does and relays.
+		public override List<PlayerAction> DoServerAction(Game game, GameProcessingServer gameProcessing, ServerMessageDaemon server)
+		{
+			Player player = game.Players[PlayerIndex];
+			if (_action != SnapshotAction.Recover || player.Snapshot.IsEmpty())
+			{
+				return null;
+			}
+			return player.Snapshot.RecoverSnapshot(game, player);
 		}
 	}
 }
