@@ -69,11 +69,7 @@ namespace LanleVo.Simulation
 		public override List<PlayerAction> DoServerAction(Game game, GameProcessingServer gameProcessing, ServerMessageDaemon server)
 		{
 			Player player = game.Players[PlayerIndex];
-			if (_action != SnapshotAction.Recover || player.Snapshot.IsEmpty())
-			{
-				return null;
-			}
-			return player.Snapshot.RecoverSnapshot(game, player);
+			return _action == SnapshotAction.Recover ? player.Snapshot.RecoverSnapshot(game, player) : null;
 		}
 	}
 }
