@@ -521,10 +521,9 @@ namespace LanleVoHost
 			using (FileStream file = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Data", "TutorialBundle.xml")))
 				bundle.Events = (List<TutorialEvent>)new XmlSerializer(typeof(List<TutorialEvent>), fieldsOnly, entries, null, null).Deserialize(file);
 			foreach (string style in new[] { "standard", "ant" })
-			{
 				game.TutorialMgrPrefab.GetComponent<TutorialMgr>().HintPromptPrefabs.Add(new HintPromptPrefabEntry { Key = style, Prefab = game.HintPromptPrefab });
-				game.HintMgr.HintPromptPrefabs.Add(new HintPromptPrefabEntry { Key = style, Prefab = game.HintPromptPrefab });
-			}
+			// The hints' prompts are keyed by their config's display style, "Standard" where a hint gives none (HintDesc).
+			game.HintMgr.HintPromptPrefabs.Add(new HintPromptPrefabEntry { Key = "Standard", Prefab = game.HintPromptPrefab });
 			Wire("Prefabs/HintPromptPrefab/Back", "OnClicked");
 			Wire("Prefabs/HintPromptPrefab/CloseButton", "OnCloseClicked");
 		}

@@ -24,8 +24,9 @@ namespace LanleVo.Tests
 			Assert.Contains(text, Program.Screen());
 		}
 
-		// The goal panel shows the config's first goal; roads placed from the resources panel complete it (kept in the
-		// player's tutorial state) and the panel moves on to the next goal.
+		// The goal panel shows the config's first goal, and a hint of the config (its display style the default) its prompt
+		// over the resource entry it is about; roads placed from the resources panel complete the goal (kept in the player's
+		// tutorial state) and the panel moves on to the next goal.
 		[Fact]
 		public void GoalPanelShowsTheGoalsAsTheyAreMet()
 		{
@@ -34,6 +35,8 @@ namespace LanleVo.Tests
 			Assert.True(Program.Run("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton"));
 			Until("text Game/HintGoalDisplay/GoalText: Place 5 roads");
 			Assert.True(Globals.GameInstance.HintMgr.IsActive);
+			Until("text HintPromptPrefab(Clone)/LargeText: ");
+			Assert.Matches(@"text Game/ResourcePanel/ResourceEntryPrefab\(Clone\)/HintPromptPrefab\(Clone\)/LargeText: (Ant houses|Roads|Shops|Fire towers)\n", Program.Screen());
 			ResourceButton road = Array.Find(GameObject.Find("Game/ResourcePanel").GetComponentsInChildren<ResourceButton>(false), entry => entry.resource == "wo_road");
 			for (int placed = 0; placed < 5; placed++)
 			{
