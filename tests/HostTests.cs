@@ -136,6 +136,28 @@ namespace LanleVo.Tests
 			}
 		}
 
+		// The princes' ids are made anew at each start: the world saved as the game quits is resumed after a restart in its
+		// other seat, and after the next restart, its seats all taken, the join is refused with the server's answer.
+		[Fact]
+		public void StandaloneWorldWithItsSeatsTakenIsRefused()
+		{
+			try
+			{
+				for (int start = 0; start < 3; start++)
+				{
+					SceneBuilder.Quit();
+					Program.Start(true);
+					RunUntil(PrincesShown);
+					Program.Run("press MainMenu/Princes/" + (start == 0 ? "NewGamePanelPrefab" : "InGamePanelPrefab") + "(Clone)/ActionButton");
+					RunUntil(() => Program.Screen().Contains(start < 2 ? "window Game (GameUI)" : "Body: Could not join the world: GameIsFull"));
+				}
+			}
+			finally
+			{
+				SceneBuilder.Quit();
+			}
+		}
+
 		[Fact]
 		public void OnlineShowsMainMenuAsGuest()
 		{

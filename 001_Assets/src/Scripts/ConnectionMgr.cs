@@ -909,6 +909,13 @@ public class ConnectionMgr : MonoBehaviour
                     done(null, JoinGameResult.MapCreationFailed, "The world could not be made.");
                     return;
                 }
+                // The server answers a prince it refuses and disconnects it before the connection is handed on: the one
+                // refusal met here is a saved world whose seats the princes of earlier starts took (their ids are new at each).
+                if (!connection.Connected)
+                {
+                    done(null, JoinGameResult.GameIsFull, "Could not join the world: " + JoinGameResult.GameIsFull);
+                    return;
+                }
                 RequestGameInit(connection, prince, false, done);
             });
             return;
