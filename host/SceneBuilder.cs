@@ -331,9 +331,15 @@ namespace LanleVoHost
 			Placeholders(chest, 1);
 			Placeholders(chest.Beam.GetComponent<BeamRender>(), 1);
 			// The resources panel: a back for each slot (the six basic resources, then the prince's inventory) in rows
-			// of three; each entry is a radio button that picks the resource to place.
+			// of three; each entry is a radio button that picks the resource to place and tells the panel (a guest's pick of
+			// the transfer station asks it to register). The entry's prefab is the panel's, in an inactive object of it, so that
+			// the Game window's copy of the panel is the one its entries call.
 			GameObject entry = resources.ResourceEntryPrefab;
-			entry.AddComponent<UIRadioBtn>();
+			entry.transform.parent = Child(resources.gameObject, "Prototypes").transform;
+			entry.transform.parent.gameObject.SetActive(false);
+			UIRadioBtn radio = entry.AddComponent<UIRadioBtn>();
+			radio.scriptWithMethodToInvoke = resources;
+			radio.methodToInvoke = "OnEntrySelected";
 			entry.GetComponent<ResourceEntry>().ResourceButton = entry.AddComponent<ResourceButton>();
 			Placeholders(resources.PickupGO.AddComponent<ResourceEntry>(), 1);
 			for (int slot = 0; slot < 12; slot++)

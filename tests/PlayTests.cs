@@ -36,7 +36,8 @@ namespace LanleVo.Tests
 			Do("frames 60");
 		}
 
-		// The HUD shows the player's gold, income and rank, and the resources to place.
+		// The HUD shows the player's gold, income and rank, and the resources to place; the transfer station (the fifth)
+		// picked by the Standalone player, a guest, asks it to register.
 		[Fact]
 		public void GameWindowShowsGoldIncomeAndResources()
 		{
@@ -46,6 +47,8 @@ namespace LanleVo.Tests
 			Assert.Contains("text Game/ScoreArea/Label: Current Haul (", screen);
 			Assert.Contains("text Game/ScoreArea/Bar/Text: 0", screen);
 			Assert.Contains("radio Game/ResourcePanel/ResourceEntryPrefab(Clone): wo_road [False]", screen);
+			Do("press Game/ResourcePanel/ResourceEntryPrefab(Clone) 5");
+			Until("text TwoButtonMessageBoxPrefab(Clone)/Caption: you must register");
 		}
 
 		// A house placed with a left click, turned by a left click on it, picked up (its price given back) by a right click.
