@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using LanleVoHost;
 using PlayerIOClient;
 using LanleVo.Simulation;
@@ -158,7 +159,8 @@ namespace LanleVo.Tests
 		}
 
 		// The boss given a miniboss of difficulty 1 (Config.xml's snowman, whose totems want water and wood) in the in-world
-		// editor's Bosses mode, and the Regen, whose world the editor joins again and shows.
+		// editor's Bosses mode, and the Regen, whose world the editor joins again and shows; the Regen logs no error (the old
+		// world's pieces run until the frame's end).
 		internal static void RegenWithAMiniboss()
 		{
 			ClickUntil("Bosses", "gui: Add MiniBoss Description");
@@ -167,9 +169,11 @@ namespace LanleVo.Tests
 			TypeAfter("    Difficulty Range: ", 2, "1");
 			TypeAfter("    Difficulty Range: ", 4, "1");
 			GameInstance saved = Globals.GameInstance;
+			int errors = Log.LogEntries.Count(entry => entry.LogType <= Log.LogType.Error);
 			Do("press MapEditorPrefab(Clone)/RegenerateButton");
 			Until(() => Globals.GameInstance != null && Globals.GameInstance != saved && Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Exists(wo => wo is WOHarvestable));
 			Until("gui: Misc");
+			Assert.Equal(errors, Log.LogEntries.Count(entry => entry.LogType <= Log.LogType.Error));
 		}
 
 		// The map-desc menu's Launch World: the map's world, whose ownership its editor then takes.

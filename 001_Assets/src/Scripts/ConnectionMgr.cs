@@ -873,13 +873,13 @@ public class ConnectionMgr : MonoBehaviour
         });
     }
 
-    // The prince launched is the one that joins: a Standalone player's princes 0 and 1 share their id.
+    // The prince launched is the one that joins: a Standalone player's princes 0 and 1 share their id. A GameInstance
+    // still there is destroyed, and stays Globals.GameInstance until the frame's end: the world's pieces still run until then.
     public void SetupGameServer(string gameID, string princeID, NavPanelTabSelection navPanelTabSelection, Action<Connection, JoinGameResult, string> completed, PrinceDescription launched = null)
     {
         if (Globals.GameInstance != null)
         {
             Destroy(Globals.GameInstance.gameObject);
-            Globals.GameInstance = null;
         }
 
         PrinceDescription prince = launched ?? (princeID == null ? null : PlayerDescription.GetPrinceDescriptionByID(princeID));
