@@ -295,6 +295,9 @@ namespace LanleVoHost
 			}
 			foreach (string text in GUILayoutUtility.Drawn)
 				screen.AppendLine("gui: " + text.Replace("\n", " | "));
+			// What the clipboard holds (an observer link that Ctrl+C or the options' copy put there).
+			if (TextEditor.CopyBuffer != null)
+				screen.AppendLine("clipboard: " + TextEditor.CopyBuffer);
 			// The prompts the tutorial and the hints show over the world, the tutorial's info at the top, a recipe altar's prompt, an
 			// empty seat's invite prompt or its invite pending over the palace, and a world object's message while its panel is brought in.
 			foreach (Type shown in new[] { typeof(HintPrompt), typeof(TutorialStaticInfoDisplay), typeof(RecipeAltarPrompt), typeof(EmptyThronePrompt), typeof(InviteSentPrompt), typeof(WORenderDialog) })

@@ -1,6 +1,5 @@
 using System;
 using LanleVoHost;
-using UnityEngine;
 
 namespace LanleVo.Tests
 {
@@ -38,8 +37,9 @@ namespace LanleVo.Tests
 			Assert.Equal(gameID, Globals.GameInstance.Game.GameDescription.GameID);
 		}
 
-		// The world's observer link (Ctrl+C in the world), followed once the player has left it as its page does: the client
-		// watches the world, as last saved, from an observer server, with no prince and none of a player's buttons.
+		// The world's observer link (Ctrl+C in the world; the screen shows the clipboard), followed once the player has left
+		// it as its page does: the client watches the world, as last saved, from an observer server, with no prince and none
+		// of a player's buttons.
 		[Fact]
 		public void WorldIsObservedFromItsLink()
 		{
@@ -50,7 +50,7 @@ namespace LanleVo.Tests
 			Until(onPalace);
 			Assert.Contains("Game/VaultButton", Program.Screen());
 			Do("key LeftControl+C");
-			string link = TextEditor.CopyBuffer;
+			string link = Array.Find(Program.Screen().Split('\n'), line => line.StartsWith("clipboard: ")).Substring("clipboard: ".Length);
 			Assert.StartsWith("http://observe.example/index.html?observe=" + gameID + "&player=1&x=", link);
 			LeaveTheWorldForTheLobby();
 			Do("observe " + link);

@@ -63,6 +63,7 @@ namespace LanleVo.Tests
 				Assert.True(Program.Run(command));
 		}
 
+		// The options in a world turn the sound off, and their copy puts the world's observer link on the clipboard.
 		[Fact]
 		public void OptionsTabTurnsSoundOffInAWorld()
 		{
@@ -71,7 +72,10 @@ namespace LanleVo.Tests
 			Until("text OptionsWin/SoundText: Sound: On");
 			Do("press OptionsWin/SoundCheckbox", "frames 2");
 			Assert.Contains("text OptionsWin/SoundText: Sound: Off", Program.Screen());
-			Do("press OptionsWin/OKButton", "frames 2");
+			Do("press OptionsWin/CopyGameButton");
+			Until("text MessageBoxPrefab(Clone)/Caption: Observer link created");
+			Assert.Contains("clipboard: http://observe.example/index.html?observe=" + Globals.GameInstance.Game.GameDescription.GameID + "&player=1&x=", Program.Screen());
+			Do("press MessageBoxPrefab(Clone)/Back", "press OptionsWin/OKButton", "frames 2");
 			Assert.DoesNotContain("window OptionsWin", Program.Screen());
 		}
 
