@@ -39,7 +39,7 @@ namespace LanleVo.Tests
 
 		// The world's observer link (Ctrl+C in the world; the screen shows the clipboard), followed once the player has left
 		// it as its page does: the client watches the world, as last saved, from an observer server, with no prince and none
-		// of a player's buttons.
+		// of a player's buttons; its exit (Escape) leads back to the main menu.
 		[Fact]
 		public void WorldIsObservedFromItsLink()
 		{
@@ -59,6 +59,8 @@ namespace LanleVo.Tests
 			Assert.Equal(gameID, Globals.GameInstance.Game.GameDescription.GameID);
 			Until(onPalace);
 			Assert.DoesNotContain("Game/VaultButton", Program.Screen());
+			Do("key Escape", "press ExitGameWin/ExitButton");
+			Until("window MainMenu (MainMenu)");
 		}
 
 		[Fact]

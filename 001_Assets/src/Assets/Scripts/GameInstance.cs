@@ -1030,6 +1030,7 @@ public class GameInstance : MonoBehaviour
       result( true );
       Destroy(gameObject);
       Globals.ConnectionMgr.ReturnToTopMenu();
+      Globals.WindowMgr.SetMainWindow( "MainMenu" );
     }
     else
     {
