@@ -150,7 +150,7 @@ namespace LanleVo.Simulation
       if (topGood == null || topGood.GoodDesc.Key != this.DesiredGood)
         return DropoffResult.NoDropoff;
       this._failedTransfer = false;
-      if (!game.IsScoreUpdater)
+      if (!game.IsScoreUpdater && !game.IsServer)
       {
         ScoreUpdater scoreUpdater = Globals.GameInstance.GameProcessing.ScoreUpdater;
         if (scoreUpdater.IsProcessing)
