@@ -63,7 +63,7 @@ namespace LanleVoHost
 			{ "Prefabs/RecipeAltarPromptPrefab/ChangeRecipeButton", "OnChangeRecipeClicked" }, { "Prefabs/Court/SetRecipeButton", "OnSetRecipeButtonClicked" },
 			{ "Prefabs/Defeat/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/RoyalReport/ContinueButton", "OnContinueClicked" },
 			{ "Prefabs/Victory/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/BossLootNotice/DoneButton", "OnDoneButtonClicked" },
-			{ "Prefabs/OptionsWin/CopyGameButton", "OnCopyGameClicked" },
+			{ "Prefabs/OptionsWin/CopyGameButton", "OnCopyGameClicked" }, { "Prefabs/Victory/WatchButton", "OnWatchButtonClicked" },
 			{ "Prefabs/RecipeAltarPromptPrefab/RotateButton", "OnRotateClicked" }, { "Prefabs/RecipeAltarPromptPrefab/PickupButton", "OnPickupClicked" },
 			{ "Prefabs/GlobalChatPrefab/SendButton", "OnSendButtonClicked" }, { "Prefabs/GlobalChatPrefab/PingButton", "OnPingClicked" },
 			{ "Prefabs/GlobalChatPrefab/ForumsButton", "OnForumsButtonClicked" }, { "Prefabs/RoyalReport/PostGameChatButton", "OnPostGameChatClicked" },

@@ -237,7 +237,14 @@ namespace LanleVo.Tests
 			ClickUntil("Add", "gui: Body");
 			TypeAfter("Body", 1, "The hills await.");
 			SaveAndPromoteToLive("map_hills");
-			// A level 2 prince of a new player plays the map.
+			StartHillsWorldAsNewPlayer();
+			Until("The hills await.");
+		}
+
+		// A level 2 prince of a new player plays the hills (the map a prince plays after the required ones), picked from the
+		// boss list.
+		internal static void StartHillsWorldAsNewPlayer()
+		{
 			StartAsNewPlayer();
 			bool? set = null;
 			PrinceDescription.SetAbsoluteXPForPrince(Globals.ConnectionMgr.Client.BigDB, Globals.ConnectionMgr.LibraryConfig, Globals.ConnectionMgr.Client.ErrorLog,
@@ -248,7 +255,6 @@ namespace LanleVo.Tests
 			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
 			Until("BossName: Hills");
 			Do("press SelectBoss/ScrollList/EntryPrototype(Clone)/Button");
-			Until("The hills await.");
 		}
 	}
 }

@@ -140,28 +140,27 @@ namespace LanleVo.Tests
 			Assert.IsType<PlayerEventXpReward>(player.GetNextPlayerEvent());
 		}
 
-		// The map a new player's first world is on, edited in the in-world editor (its world saved with the map): beside the
-		// palace, an ice totem that wants water, linked to the boss's fortress, and an ant's house with a road between two
-		// ponds (so that the ant takes water first, whatever the world grows) to the totem; saved and promoted to live. In
-		// the player's world the ant carries water to the totem, which defeats the fortress: the Victory window opens, then
-		// the royal report.
+		// The hills (a map played after the required ones), edited in the in-world editor (its world saved with the map):
+		// beside the palace, an ice totem that wants water, linked to the boss's fortress, and an ant's house with a road
+		// between two ponds (so that the ant takes water first, whatever the world grows) to the totem; saved and promoted
+		// to live. In a player's world on it the ant carries water to the totem, which defeats the fortress: the Victory
+		// window opens, its Watch (on a map not required) replays the world's end, then goes on to the royal report as Done does.
 		[Fact]
 		public void FortressIsDefeatedWhenTheAntsFeedItsTotem()
 		{
-			CommitMapAs("map_meadow", true);
+			CommitMapAs("map_hills", true);
 			LaunchMapWorldAsOwner();
 			ClearAllHarvestables();
 			// On the screen's side away from the editor's menu.
 			ClickUntil("Placement", "gui: Selected: ");
 			PlaceFedTotem("Pond", "good_water", 13, 18, "Boss_0");
-			SaveAndPromoteToLive("map_meadow");
+			SaveAndPromoteToLive("map_hills");
 
-			StartAsNewPlayer();
-			Until("Name: Prince ");
-			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
+			StartHillsWorldAsNewPlayer();
 			Until("window Victory");
 			Assert.Contains("text Victory/Subtitle: you defeated Random Henchman", Program.Screen());
-			Do("press Victory/DoneButton");
+			Do("press Victory/WatchButton");
+			Until(() => Globals.GameInstance.GameProcessing.IsReplay());
 			Until("window RoyalReport");
 		}
 
