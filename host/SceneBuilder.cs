@@ -63,6 +63,7 @@ namespace LanleVoHost
 			{ "Prefabs/RecipeAltarPromptPrefab/ChangeRecipeButton", "OnChangeRecipeClicked" }, { "Prefabs/Court/SetRecipeButton", "OnSetRecipeButtonClicked" },
 			{ "Prefabs/Defeat/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/RoyalReport/ContinueButton", "OnContinueClicked" },
 			{ "Prefabs/Victory/DoneButton", "OnDoneButtonClicked" }, { "Prefabs/BossLootNotice/DoneButton", "OnDoneButtonClicked" },
+			{ "Prefabs/OptionsWin/CopyGameButton", "OnCopyGameClicked" }, { "Prefabs/Victory/WatchButton", "OnWatchButtonClicked" },
 			{ "Prefabs/RecipeAltarPromptPrefab/RotateButton", "OnRotateClicked" }, { "Prefabs/RecipeAltarPromptPrefab/PickupButton", "OnPickupClicked" },
 			{ "Prefabs/PalacePromptPrefab/SaveButton", "OnSaveClicked" }, { "Prefabs/PalacePromptPrefab/RecoverButton", "OnRecoverClicked" },
 			{ "Prefabs/PalacePromptPrefab/ClearButton", "OnClearClicked" }, { "Prefabs/PalacePromptPrefab/CancelButton", "OnCancelClicked" },
@@ -333,9 +334,15 @@ namespace LanleVoHost
 			Placeholders(chest, 1);
 			Placeholders(chest.Beam.GetComponent<BeamRender>(), 1);
 			// The resources panel: a back for each slot (the six basic resources, then the prince's inventory) in rows
-			// of three; each entry is a radio button that picks the resource to place.
+			// of three; each entry is a radio button that picks the resource to place and tells the panel (a guest's pick of
+			// the transfer station asks it to register). The entry's prefab is the panel's, in an inactive object of it, so that
+			// the Game window's copy of the panel is the one its entries call.
 			GameObject entry = resources.ResourceEntryPrefab;
-			entry.AddComponent<UIRadioBtn>();
+			entry.transform.parent = Child(resources.gameObject, "Prototypes").transform;
+			entry.transform.parent.gameObject.SetActive(false);
+			UIRadioBtn radio = entry.AddComponent<UIRadioBtn>();
+			radio.scriptWithMethodToInvoke = resources;
+			radio.methodToInvoke = "OnEntrySelected";
 			entry.GetComponent<ResourceEntry>().ResourceButton = entry.AddComponent<ResourceButton>();
 			Placeholders(resources.PickupGO.AddComponent<ResourceEntry>(), 1);
 			for (int slot = 0; slot < 12; slot++)
@@ -523,10 +530,9 @@ namespace LanleVoHost
 			using (FileStream file = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Data", "TutorialBundle.xml")))
 				bundle.Events = (List<TutorialEvent>)new XmlSerializer(typeof(List<TutorialEvent>), fieldsOnly, entries, null, null).Deserialize(file);
 			foreach (string style in new[] { "standard", "ant" })
-			{
 				game.TutorialMgrPrefab.GetComponent<TutorialMgr>().HintPromptPrefabs.Add(new HintPromptPrefabEntry { Key = style, Prefab = game.HintPromptPrefab });
-				game.HintMgr.HintPromptPrefabs.Add(new HintPromptPrefabEntry { Key = style, Prefab = game.HintPromptPrefab });
-			}
+			// The hints' prompts are keyed by their config's display style, "Standard" where a hint gives none (HintDesc).
+			game.HintMgr.HintPromptPrefabs.Add(new HintPromptPrefabEntry { Key = "Standard", Prefab = game.HintPromptPrefab });
 			Wire("Prefabs/HintPromptPrefab/Back", "OnClicked");
 			Wire("Prefabs/HintPromptPrefab/CloseButton", "OnCloseClicked");
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using LanleVoHost;
 using PlayerIOClient;
 using LanleVo.Simulation;
@@ -158,7 +159,8 @@ namespace LanleVo.Tests
 		}
 
 		// The boss given a miniboss of difficulty 1 (Config.xml's snowman, whose totems want water and wood) in the in-world
-		// editor's Bosses mode, and the Regen, whose world the editor joins again and shows.
+		// editor's Bosses mode, and the Regen, whose world the editor joins again and shows; the Regen logs no error (the old
+		// world's pieces run until the frame's end).
 		internal static void RegenWithAMiniboss()
 		{
 			ClickUntil("Bosses", "gui: Add MiniBoss Description");
@@ -167,9 +169,11 @@ namespace LanleVo.Tests
 			TypeAfter("    Difficulty Range: ", 2, "1");
 			TypeAfter("    Difficulty Range: ", 4, "1");
 			GameInstance saved = Globals.GameInstance;
+			int errors = Log.LogEntries.Count(entry => entry.LogType <= Log.LogType.Error);
 			Do("press MapEditorPrefab(Clone)/RegenerateButton");
 			Until(() => Globals.GameInstance != null && Globals.GameInstance != saved && Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.Exists(wo => wo is WOHarvestable));
 			Until("gui: Misc");
+			Assert.Equal(errors, Log.LogEntries.Count(entry => entry.LogType <= Log.LogType.Error));
 		}
 
 		// The map-desc menu's Launch World: the map's world, whose ownership its editor then takes.
@@ -233,7 +237,14 @@ namespace LanleVo.Tests
 			ClickUntil("Add", "gui: Body");
 			TypeAfter("Body", 1, "The hills await.");
 			SaveAndPromoteToLive("map_hills");
-			// A level 2 prince of a new player plays the map.
+			StartHillsWorldAsNewPlayer();
+			Until("The hills await.");
+		}
+
+		// A level 2 prince of a new player plays the hills (the map a prince plays after the required ones), picked from the
+		// boss list.
+		internal static void StartHillsWorldAsNewPlayer()
+		{
 			StartAsNewPlayer();
 			bool? set = null;
 			PrinceDescription.SetAbsoluteXPForPrince(Globals.ConnectionMgr.Client.BigDB, Globals.ConnectionMgr.LibraryConfig, Globals.ConnectionMgr.Client.ErrorLog,
@@ -244,7 +255,6 @@ namespace LanleVo.Tests
 			Do("press MainMenu/Princes/NewGamePanelPrefab(Clone)/ActionButton");
 			Until("BossName: Hills");
 			Do("press SelectBoss/ScrollList/EntryPrototype(Clone)/Button");
-			Until("The hills await.");
 		}
 	}
 }

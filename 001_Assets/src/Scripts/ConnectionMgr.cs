@@ -873,13 +873,13 @@ public class ConnectionMgr : MonoBehaviour
         });
     }
 
-    // The prince launched is the one that joins: a Standalone player's princes 0 and 1 share their id.
+    // The prince launched is the one that joins: a Standalone player's princes 0 and 1 share their id. A GameInstance
+    // still there is destroyed, and stays Globals.GameInstance until the frame's end: the world's pieces still run until then.
     public void SetupGameServer(string gameID, string princeID, NavPanelTabSelection navPanelTabSelection, Action<Connection, JoinGameResult, string> completed, PrinceDescription launched = null)
     {
         if (Globals.GameInstance != null)
         {
             Destroy(Globals.GameInstance.gameObject);
-            Globals.GameInstance = null;
         }
 
         PrinceDescription prince = launched ?? (princeID == null ? null : PlayerDescription.GetPrinceDescriptionByID(princeID));
@@ -907,6 +907,13 @@ public class ConnectionMgr : MonoBehaviour
                 if (connection == null)
                 {
                     done(null, JoinGameResult.MapCreationFailed, "The world could not be made.");
+                    return;
+                }
+                // The server answers a prince it refuses and disconnects it before the connection is handed on: the one
+                // refusal met here is a saved world whose seats the princes of earlier starts took (their ids are new at each).
+                if (!connection.Connected)
+                {
+                    done(null, JoinGameResult.GameIsFull, "Could not join the world: " + JoinGameResult.GameIsFull);
                     return;
                 }
                 RequestGameInit(connection, prince, false, done);
