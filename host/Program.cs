@@ -226,10 +226,12 @@ namespace LanleVoHost
 				{
 					for (int dy = -distance; dy <= distance; dy++)
 					{
-						WorldLoc loc = new WorldLoc((float)Math.Floor(home.X) + dx, (float)Math.Floor(home.Y) + dy);
+						WorldLoc beside = new WorldLoc((float)Math.Floor(home.X) + dx, (float)Math.Floor(home.Y) + dy);
+						WorldLoc loc = new WorldLoc(beside.X, beside.Y);
 						loc.Normalize(game.World.XSize, game.World.YSize);
+						// The click goes to the tile beside the palace as found: the game's own mapping wraps the point clicked.
 						if (player.CanPlaceResource(game, loc, resource, true, false, reason => { }))
-							return new Vector3(loc.X + 0.5f, loc.Y + 0.5f, 0f);
+							return new Vector3(beside.X + 0.5f, beside.Y + 0.5f, 0f);
 					}
 				}
 			}
@@ -314,7 +316,7 @@ namespace LanleVoHost
 			{
 				Game game = Globals.GameInstance.Game;
 				Player local = Globals.GameInstance.LocalPlayer;
-				screen.AppendLine("world " + game.World.XSize + "x" + game.World.YSize + ", cycle " + game.GameCycle + (local == null ? string.Empty : ", you are player " + local.PlayerIndex) + ", camera on " + Globals.GameInstance.CameraController.ScreenCenter());
+				screen.AppendLine("world " + game.World.XSize + "x" + game.World.YSize + ", cycle " + game.CurrCycleIncrementAcrossPhases + (local == null ? string.Empty : ", you are player " + local.PlayerIndex) + ", camera on " + Globals.GameInstance.CameraController.ScreenCenter());
 				foreach (WorldObject wo in game.WorldObjectsMgr.AllWorldObjects)
 					screen.AppendLine("  " + wo.ObjectID + " " + wo.WODesc.Key + " at " + wo.Loc.X + "," + wo.Loc.Y + (wo.Rotation != 0 ? " turned " + wo.Rotation : string.Empty) + (wo.PlayerIndex >= 0 ? " of player " + wo.PlayerIndex : string.Empty) + (wo.IsGhost ? " (ghost)" : string.Empty) + Recipe(wo));
 			}

@@ -45,7 +45,7 @@ namespace LanleVoHost
 			{ "Prefabs/OptionsWin/OKButton", "OnOKClicked" }, { "Globals/NavPanel/BuyGems", "OnAddGemsClicked" },
 			{ "Globals/NavPanel/NavPanelTab/Options", "OnOptionsClicked" }, { "Globals/NavPanel/AudioButton", "OnAudioToggleButtonClicked" },
 			{ "Globals/NavPanel/FullscreenButton", "OnFullScreenButtonClicked" },
-			{ "Prefabs/MapEditorPrefab/RegenerateButton", "OnRegenerateButtonClicked" },
+			{ "Prefabs/MapEditorPrefab/RegenerateButton", "OnRegenerateButtonClicked" }, { "Prefabs/UnwrapBooster/DoneButton", "OnDoneButtonClicked" },
 		};
 
 		// The in-world screens' controls (court, vault, store, chat, report, achievements, options, help, defeat), wired as above.

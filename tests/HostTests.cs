@@ -191,7 +191,8 @@ namespace LanleVo.Tests
 		}
 
 		// The princes' ids are made anew at each start: the world saved as the game quits is resumed after a restart in its
-		// other seat, and after the next restart, its seats all taken, the join is refused with the server's answer.
+		// other seat (where roads are placed on the free tiles nearest its palace), and after the next restart, its seats all
+		// taken, the join is refused with the server's answer.
 		[Fact]
 		public void StandaloneWorldWithItsSeatsTakenIsRefused()
 		{
@@ -204,6 +205,18 @@ namespace LanleVo.Tests
 					RunUntil(PrincesShown);
 					Program.Run("press MainMenu/Princes/" + (start == 0 ? "NewGamePanelPrefab" : "InGamePanelPrefab") + "(Clone)/ActionButton");
 					RunUntil(() => Program.Screen().Contains(start < 2 ? "window Game (GameUI)" : "Body: Could not join the world: GameIsFull"));
+					if (start != 1)
+						continue;
+					// The other seat's palace is by the map's edge: the free tiles nearest it that roads take lie across the
+					// edge too, and the host clicks them there; its print counts the world's cycles.
+					RunUntil(CameraOn(Globals.GameInstance.LocalPlayer.GetBaseLoc(Globals.GameInstance.Game)));
+					Program.Run("key Alpha2");
+					for (int road = 1; road <= 5; road++)
+					{
+						Program.Run("click world free");
+						RunUntil(() => Globals.GameInstance.Game.WorldObjectsMgr.AllWorldObjects.FindAll(wo => wo.WODesc.Key == "wo_road" && !wo.IsGhost).Count == road);
+					}
+					Assert.DoesNotContain(", cycle 0,", Program.Screen());
 				}
 			}
 			finally

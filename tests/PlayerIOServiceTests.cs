@@ -1,6 +1,13 @@
 using System;
 using System.IO;
+using System.Net.Http;
+using System.Reflection;
+using System.Text;
+using System.Text.Json.Nodes;
 using PlayerIOClient;
+using PlayerIOClient.Internal;
+using PlayerIOClient.Internal.MPB;
+using PlayerIOError = PlayerIOClient.PlayerIOError;
 using UnityEngine;
 
 // In a namespace with its own using, so that Assert is xunit's and not the game's (global) Assert.
@@ -45,6 +52,18 @@ public class PlayerIOServiceTests : IDisposable
 		return Await(() => client);
 	}
 
+	// The service's answer to a request as no call of the library makes it, or null when it finds nothing there.
+	private byte[] Raw(string path, byte[] body, string token)
+	{
+		using HttpClient http = new HttpClient();
+		HttpRequestMessage request = new HttpRequestMessage(body == null ? HttpMethod.Get : HttpMethod.Post, service.Url + "/" + path);
+		if (body != null)
+			request.Content = new ByteArrayContent(body);
+		request.Headers.Add("playertoken", token ?? string.Empty);
+		HttpResponseMessage response = http.Send(request);
+		return response.IsSuccessStatusCode ? response.Content.ReadAsByteArrayAsync().Result : null;
+	}
+
 	[Fact]
 	public void SimpleConnectAndVaultRefresh()
 	{
@@ -65,6 +84,14 @@ public class PlayerIOServiceTests : IDisposable
 			client.BigDB.LoadOrCreate(table, "simpleann", o => Assert.Fail(table), e => denied = e);
 			Assert.Equal(ErrorCode.AccessDenied, Await(() => denied).ErrorCode);
 		}
+		// Nor by a request made by hand: a save that names another table than its object's is made in the one named, the
+		// GameFS serves no file outside its folder, and a partner's sign-in is never a simple user's.
+		string token = (string)typeof(Client).GetField("Token", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+		JsonObject vault = new JsonObject { ["table"] = "PayVault", ["key"] = "simpleann", ["properties"] = PlainForm.PropertiesToJson(new DatabaseObject().Set("Coins", 5000)) };
+		Assert.NotNull(Raw("bigdb/save", Encoding.UTF8.GetBytes(new JsonObject { ["table"] = "PlayerObjects", ["object"] = vault, ["optimistic"] = false }.ToJsonString()), token));
+		Assert.Null(Raw("gamefs/" + Path.GetFullPath(Path.Combine(data, "bigdb", "Users", "simpleann.json")), null, null));
+		byte[] connect = Raw("api/10", identifier685.Serialize(new identifier12.ConnectArgs { ConnectionId = "simple", UserId = "ann" }), null);
+		Assert.Equal((int)ErrorCode.AccessDenied, identifier685.Deserialize<identifier12.ApiError>(new MemoryStream(connect, 2, connect.Length - 2)).ErrorCode);
 		string refreshed = null;
 		client.PayVault.Refresh(() => refreshed = "done", e => Assert.Fail(e.ToString()));
 		Await(() => refreshed);

@@ -139,4 +139,15 @@ public class StandaloneTests : IDisposable
         Assert.Equal(game.GameDescription.GameID, loaded.GameDescription.GameID);
         Assert.Equal(Altar, loaded.World.GetTerrainObject(loc).WODesc.Key);
     }
+
+    // A Standalone world that ends has no prince records nor vault to give its rewards to: the royal report's calls for
+    // them complete as done, so that its Continue shows.
+    [Fact]
+    public void RewardsOfAnEndedWorldCompleteAsDone()
+    {
+        List<bool> done = new List<bool>();
+        Globals.ConnectionMgr.GainXpForGame(Globals.ConnectionMgr.PlayerDescription.PrinceDescriptions[0].PrinceID, 0, (success, error) => done.Add(success));
+        Globals.ConnectionMgr.GainLootForGame("SaveGame", 0, (success, error) => done.Add(success));
+        Assert.Equal(new[] { true, true }, done);
+    }
 }

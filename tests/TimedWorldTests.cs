@@ -161,7 +161,13 @@ namespace LanleVo.Tests
 			Assert.Contains("text Victory/Subtitle: you defeated Random Henchman", Program.Screen());
 			Do("press Victory/WatchButton");
 			Until(() => Globals.GameInstance.GameProcessing.IsReplay());
-			Until("window RoyalReport");
+			// The world, saved with its rewards as it ended, gives them: the report's Continue (no required map is left to go
+			// on to) leads back to the main menu once the world is left.
+			Until("button RoyalReport/ContinueButton: Exit Game");
+			Do("press RoyalReport/ContinueButton");
+			Until("Caption: leave forever?");
+			Do("press TwoButtonMessageBoxPrefab(Clone)/Back");
+			Until("window MainMenu (MainMenu)");
 		}
 
 		// As the Victory's map, with a miniboss given to the boss and the map's world made anew (the editor's Regen): two

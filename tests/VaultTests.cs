@@ -160,11 +160,11 @@ namespace LanleVo.Tests
 		}
 
 		// A market item tried for free, once only, and a booster pack bought with held crowns at the config's prices and
-		// unwrapped into blueprints for the vault (the blueprints cost nothing).
+		// unwrapped: the service puts the blueprints it draws in the vault.
 		[Fact]
 		public void MarketItemIsTriedAndABoosterIsBoughtAndUnwrapped()
 		{
-			StartRegistered(100, "wo_crafting_station", 0, "wo_altar_kitchen", 0, "wo_totem_smelting", 0, "wo_spirit_key", 0);
+			StartRegistered(100);
 			Do("press MainMenu/LibraryButton");
 			Until("Num: Free to try until ");
 			PressMarketEntry("Harvest Totem");
@@ -188,6 +188,8 @@ namespace LanleVo.Tests
 			Assert.Equal(4, player.Inventory.Count);
 			Assert.DoesNotContain(player.Inventory, item => item.Key == "wo_booster_standard");
 			Assert.Equal(2100, player.Inventory.Find(item => item.Key == "wo_totem_harvest").ExpirationDate.Year);
+			Do("press UnwrapBooster/DoneButton");
+			Assert.DoesNotContain("window UnwrapBooster", Program.Screen());
 		}
 	}
 }

@@ -174,9 +174,6 @@ namespace PlayerIOService
 					{
 						bool over = room.Server.Game.GameIsOver;
 						room.Server.Process();
-						// A world that has just ended is saved with its rewards, which its players' princes are then given.
-						if (!over && room.Server.Game.GameIsOver && !room.Server.Game.IsEditMode && !room.Server.IsObserver)
-							SaveGame(room);
 						while (room.Server.IsReady && room.FromPlayers.Count > 0)
 						{
 							KeyValuePair<Member, Message> received = room.FromPlayers[0];
@@ -184,6 +181,10 @@ namespace PlayerIOService
 							if (received.Key.DisconnectReason == null && room.Members.ContainsValue(received.Key))
 								room.Server.Receive(received.Key.Player, received.Value);
 						}
+						// A world that has just ended, in its processing or on a player's message (a fortress fed to its
+						// end), is saved with its rewards, which its players' princes are then given.
+						if (!over && room.Server.Game.GameIsOver && !room.Server.Game.IsEditMode && !room.Server.IsObserver)
+							SaveGame(room);
 					}
 					catch (Exception exception)
 					{

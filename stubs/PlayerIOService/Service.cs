@@ -1,7 +1,8 @@
 // Stands in for the PlayerIO service: authentication (simple users, guests, partner sign-ins), BigDB kept in files,
-// a PayVault that answers unpaid and sells at the prices of the market items of the config it serves, GameFS from local
-// files, the error log appended to a file, and the game's rooms (Rooms). API calls come as 002's messages on the wire;
-// BigDB and the rest in the plain form the client library shares (PlainForm).
+// a PayVault that answers unpaid and sells at the prices of the market items of the config it serves (a booster consumed
+// puts what it draws in the vault), GameFS from local files, the error log appended to a file, and the game's rooms
+// (Rooms). API calls come as 002's messages on the wire; BigDB and the rest in the plain form the client library shares
+// (PlainForm).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +10,7 @@ using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
+using LanleVo.Simulation;
 using PlayerIOClient;
 using PlayerIOClient.Internal;
 using PlayerIOClient.Internal.MPB;
@@ -23,6 +25,7 @@ namespace PlayerIOService
 		private readonly Dictionary<string, string> userByToken = new Dictionary<string, string>();
 		private readonly Rooms rooms;
 		private int answering;
+		private readonly Random random = new Random();
 		internal readonly object sync = new object();
 
 		public Service(int port, string dataDir)
@@ -92,7 +95,7 @@ namespace PlayerIOService
 				if (path.StartsWith("api/"))
 					answer = Api(int.Parse(path.Substring(4)), body, userId);
 				else if (path.StartsWith("gamefs/"))
-					answer = File.ReadAllBytes(Path.Combine(dataDir, "gamefs", path.Substring(7)));
+					answer = File.ReadAllBytes(GameFSFile(path.Substring(7)));
 				else if (path.StartsWith("rooms/"))
 					answer = Encoding.UTF8.GetBytes(RoomCall(path, (JsonObject)JsonNode.Parse(Encoding.UTF8.GetString(body)), userId).ToJsonString());
 				else
@@ -114,6 +117,16 @@ namespace PlayerIOService
 			context.Response.KeepAlive = false;
 			context.Response.OutputStream.Write(answer, 0, answer.Length);
 			context.Response.Close();
+		}
+
+		// A GameFS file: only one under the data folder's gamefs/ (a rooted or climbing path is found nowhere).
+		private string GameFSFile(string name)
+		{
+			string root = Path.GetFullPath(Path.Combine(dataDir, "gamefs")) + Path.DirectorySeparatorChar;
+			string file = Path.GetFullPath(Path.Combine(root, name));
+			if (!file.StartsWith(root, StringComparison.Ordinal))
+				throw new FileNotFoundException(name);
+			return file;
 		}
 
 		// ---- API calls: 002's messages. The answer: a token flag (and token), a success flag, then the output or an ApiError.
@@ -248,6 +261,8 @@ namespace PlayerIOService
 		{
 			if (string.IsNullOrEmpty(partnerUserId))
 				return Fail(ErrorCode.AccessDenied, "No " + partner + " user given");
+			if ((partner + partnerUserId).StartsWith("simple"))
+				return Fail(ErrorCode.AccessDenied, "A simple user signs in with its password only");
 			return Connected(partner + partnerUserId, output);
 		}
 
@@ -290,7 +305,7 @@ namespace PlayerIOService
 				vault.Set("Coins", coins - price);
 				foreach (identifier12.Msg_KeyValuePair item in args.Items)
 				{
-					identifier12.identifier408 bought = new identifier12.identifier408 { identifier409 = Guid.NewGuid().ToString("N"), identifier410 = item.ItemKey, identifier411 = DateTime.UtcNow.Ticks };
+					identifier12.identifier408 bought = NewItem(item.ItemKey);
 					if (item.Payload != null && item.Payload.Count > 0)
 						bought.identifier412 = item.Payload[0].Properties;
 					vault.Set("Items." + bought.identifier409, identifier685.Serialize(bought));
@@ -300,8 +315,15 @@ namespace PlayerIOService
 			}
 		}
 
+		private static identifier12.identifier408 NewItem(string itemKey)
+		{
+			return new identifier12.identifier408 { identifier409 = Guid.NewGuid().ToString("N"), identifier410 = itemKey, identifier411 = DateTime.UtcNow.Ticks };
+		}
+
+		// A booster consumed puts the blueprints it draws (the game's own draw, BoosterDesc.UnwrapBooster) in the vault, at no price.
 		private byte[] Consume(string userId, identifier12.identifier414 args)
 		{
+			Config config = rooms.Config;
 			lock (sync)
 			{
 				DatabaseObject vault = LoadObject("PayVault", userId) ?? new DatabaseObject();
@@ -312,8 +334,17 @@ namespace PlayerIOService
 					return Fail(ErrorCode.VaultItemNotFound, "The vault holds no item " + missing);
 				DatabaseObject kept = new DatabaseObject();
 				foreach (KeyValuePair<string, object> item in items)
+				{
+					BoosterDesc booster = config.BoosterDescMgr.LookupBoosterDesc(Read<identifier12.identifier408>((byte[])item.Value).identifier410);
 					if (!ids.Contains(item.Key))
 						kept.Set(item.Key, (byte[])item.Value);
+					else if (booster != null)
+						foreach (string drawn in booster.UnwrapBooster(config.WODescMgr, Array.ConvertAll(new int[booster.NumItems], _ => random.Next(0, 100))))
+						{
+							identifier12.identifier408 blueprint = NewItem(drawn);
+							kept.Set(blueprint.identifier409, identifier685.Serialize(blueprint));
+						}
+				}
 				vault.Set("Items", kept);
 				SaveObject("PayVault", userId, vault, null);
 				return Ok(null, new identifier12.identifier416 { identifier417 = Vault(userId) });
@@ -379,7 +410,7 @@ namespace PlayerIOService
 				case "bigdb/save":
 					JsonObject obj = (JsonObject)args["object"];
 					DatabaseObject saved = PlainForm.FromJson(obj);
-					return SaveObject((string)obj["table"], (string)obj["key"], saved, (bool)args["optimistic"] ? (string)obj["version"] : null);
+					return SaveObject(table, (string)obj["key"], saved, (bool)args["optimistic"] ? (string)obj["version"] : null);
 				case "bigdb/delete":
 					foreach (JsonNode deleted in (JsonArray)args["keys"])
 						DeleteObject(table, (string)deleted);

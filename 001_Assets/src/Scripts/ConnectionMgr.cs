@@ -1131,7 +1131,8 @@ public class ConnectionMgr : MonoBehaviour
     {
         if (IsStandalone)
         {
-            completed(false, "No prince records in Standalone mode.");
+            // No prince records in Standalone mode: nothing to gain.
+            completed(true, string.Empty);
             return;
         }
 
@@ -1151,7 +1152,8 @@ public class ConnectionMgr : MonoBehaviour
     {
         if (IsStandalone)
         {
-            completed(false, "No vault in Standalone mode.");
+            // No vault in Standalone mode: nothing to gain.
+            completed(true, string.Empty);
             return;
         }
 
@@ -1291,16 +1293,13 @@ public class ConnectionMgr : MonoBehaviour
             return;
         }
 
-        int[] randomNumbers = new int[boosterDesc.NumItems];
-        for (int i = 0; i < randomNumbers.Length; i++)
-        {
-            randomNumbers[i] = UnityEngine.Random.Range(0, 100);
-        }
-        List<string> keys = boosterDesc.UnwrapBooster(LibraryConfig.WODescMgr, randomNumbers);
-
+        // The service draws the booster's blueprints (BoosterDesc.UnwrapBooster) as it consumes it: the items the vault
+        // holds after the consume and not before.
+        List<VaultItem> held = new List<VaultItem>(Client.PayVault.Items);
         Client.PayVault.Consume(new[] { booster }, () =>
         {
-            Buy(keys.ConvertAll(key => new BuyItemInfo(key)), (success, error) => completed(success, error, keys.ToArray()));
+            List<VaultItem> drawn = new List<VaultItem>(Client.PayVault.Items).FindAll(item => !held.Exists(h => h.Id == item.Id));
+            UpdatePlayerDescription((success, error) => completed(success, error, drawn.ConvertAll(item => item.ItemKey).ToArray()));
         },
         error => completed(false, error.Message, null));
     }
