@@ -227,7 +227,7 @@ namespace LanleVoHost
 					for (int dy = -distance; dy <= distance; dy++)
 					{
 						WorldLoc beside = new WorldLoc((float)Math.Floor(home.X) + dx, (float)Math.Floor(home.Y) + dy);
-						WorldLoc loc = new WorldLoc(beside.X, beside.Y);
+						WorldLoc loc = beside.Clone();
 						loc.Normalize(game.World.XSize, game.World.YSize);
 						// The click goes to the tile beside the palace as found: the game's own mapping wraps the point clicked.
 						if (player.CanPlaceResource(game, loc, resource, true, false, reason => { }))

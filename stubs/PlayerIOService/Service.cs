@@ -335,10 +335,13 @@ namespace PlayerIOService
 				DatabaseObject kept = new DatabaseObject();
 				foreach (KeyValuePair<string, object> item in items)
 				{
-					BoosterDesc booster = config.BoosterDescMgr.LookupBoosterDesc(Read<identifier12.identifier408>((byte[])item.Value).identifier410);
 					if (!ids.Contains(item.Key))
+					{
 						kept.Set(item.Key, (byte[])item.Value);
-					else if (booster != null)
+						continue;
+					}
+					BoosterDesc booster = config.BoosterDescMgr.LookupBoosterDesc(Read<identifier12.identifier408>((byte[])item.Value).identifier410);
+					if (booster != null)
 						foreach (string drawn in booster.UnwrapBooster(config.WODescMgr, Array.ConvertAll(new int[booster.NumItems], _ => random.Next(0, 100))))
 						{
 							identifier12.identifier408 blueprint = NewItem(drawn);
