@@ -163,7 +163,7 @@ public class BackAutosize : MonoBehaviour
 		if ( this.BottomAnchorPoint != null )
 		{//Allow a "anchor" to move with the layout
 			this.BottomAnchorPoint.transform.localPosition = this._origBottomAnchorPoint +
-				new Vector3( 0, ySDiffSum, 0 );
+				new Vector3( 0, -ySDiffSum, 0 );
 		}
 	}
 
