@@ -1,11 +1,13 @@
 // Stands in for the Unity engine: UnityEngine.Event and EventType. Event.current is the GUI event of this frame:
-// a KeyDown for a key pressed this frame, else a Repaint.
+// a KeyDown for a key pressed this frame, else a Repaint. A key event carries no character (typed characters reach the
+// text controls through Input.inputString); a control that uses the event leaves it Used for the controls after it.
 namespace UnityEngine
 {
 	public enum EventType
 	{
 		KeyDown = 4,
-		Repaint = 7
+		Repaint = 7,
+		Used = 12
 	}
 
 	public sealed class Event
@@ -26,5 +28,11 @@ namespace UnityEngine
 
 		public EventType type { get; private set; }
 		public KeyCode keyCode { get; private set; }
+		public char character { get { return '\0'; } }
+
+		public void Use()
+		{
+			type = EventType.Used;
+		}
 	}
 }

@@ -108,14 +108,17 @@ public class ChatGlobalWindowLayout : MonoBehaviour, GameObjectsForResolutionCha
 		// position it on the children window
 		Rect textRect = new Rect ((int)(_textFieldLocation.x) + 4, (int)_textFieldLocation.y + 4, TextEntryArea.PixelSize.x - 8, TextEntryArea.PixelSize.y - 8);
 
+		if (Event.current.type == EventType.KeyDown && (Event.current.keyCode == KeyCode.Return || Event.current.character == '\n')) {
+			if (Event.current.keyCode == KeyCode.Return) {
+				ChatGlobalWindow.OnTextEntered (_currText);
+				_currText = string.Empty;
+			}
+			Event.current.Use ();
+		}
+
 		GUI.skin = GameGuiSkin;
 		_currText = GUI.TextArea (textRect, _currText);
 		GUI.skin = null;
-
-		if (Event.current.keyCode == KeyCode.Return) {
-			ChatGlobalWindow.OnTextEntered (_currText);
-			_currText = string.Empty;
-		}
 	}
 
 	[UsedImplicitly]
