@@ -292,7 +292,7 @@ public class WORenderRecipeAltar : WORenderStatic
         {
             if(neededGoodSprite != null)
             {
-                Destroy(neededGoodSprite);
+                Destroy(neededGoodSprite.gameObject);
             }
         }
         _neededGoods.Clear();
