@@ -31,6 +31,10 @@ public class CurrentHaulPanel : MonoBehaviour, GameTextParser
 		{
 			return string.Empty;
 		}
+		if (Globals.GameInstance.GameProcessing.ScoreUpdater == null)
+		{
+			return text;
+		}
 		LanleVo.Simulation.Game game2 = Globals.GameInstance.GameProcessing.ScoreUpdater.Game;
 		Player localPlayer = CurrentHaulPanel.GetLocalPlayer();
 		if (localPlayer != null)
