@@ -359,6 +359,10 @@ public class CameraController : MonoBehaviour {
             var position = pos;
             transform.position = position;
             SetPositionInternal(position);
+            if (completed != null) {
+                CameraInputLocked = false;
+                completed();
+            }
         }
         else {
             StopAllCoroutines();
