@@ -306,6 +306,10 @@ public class MapEditor : MonoBehaviour
             case MapEditorMode.Overrides:
             {
                 bool bDirty = false;
+                if (Globals.GameInstance == null)
+                {
+                    break;
+                }
 
                 var editorOverrides = Globals.GameInstance.Game.EditorGameOverrides;
                 var oldChangeMark = editorOverrides.ChangeMark;
@@ -723,6 +727,10 @@ public class MapEditor : MonoBehaviour
 
     private void DoLootPackageGUI(WODescMgr woDescMgr)
     {
+        if (GameInstance == null)
+        {
+            return;
+        }
         GUILayout.BeginVertical("box"); // 1
         var lootPackage = GameInstance.Game.MapDesc.LootPackage;
         var changed = lootPackage.DoGUI(woDescMgr);
@@ -735,6 +743,10 @@ public class MapEditor : MonoBehaviour
 
     private void DoGoalsGUI()
     {
+        if (GameInstance == null)
+        {
+            return;
+        }
         var bDirty = false;
         GUILayout.BeginVertical("box"); // 1
         _scrollPosGoals = GUILayout.BeginScrollView(_scrollPosGoals); // 2
