@@ -54,7 +54,7 @@ namespace LanleVo.Simulation
 
 		public override void Process(Game game, Player player)
 		{
-			game.TriggerOnGoalRewarded(player.PrinceID, new string[0], Gold);
+			game.TriggerOnGoalRewarded(player.PrinceID, Loot.ToArray(), Gold);
 			player.ChangeCounter++;
 		}
 
