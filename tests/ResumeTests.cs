@@ -45,6 +45,7 @@ namespace LanleVo.Tests
 		{
 			StartOnlineWorld();
 			string gameID = Globals.GameInstance.Game.GameDescription.GameID;
+			string princeID = Globals.GameInstance.LocalPlayer.PrinceID;
 			LanleVo.Simulation.WorldLoc palace = Globals.GameInstance.LocalPlayer.GetBaseLoc(Globals.GameInstance.Game);
 			Func<bool> onPalace = CameraOn(palace);
 			Until(onPalace);
@@ -57,6 +58,8 @@ namespace LanleVo.Tests
 			Until("window Game (GameUI)");
 			Assert.True(Globals.GameInstance.IsObserver);
 			Assert.Equal(gameID, Globals.GameInstance.Game.GameDescription.GameID);
+			// The observer watches the player under the player's own prince.
+			Assert.Equal(princeID, Globals.GameInstance.LocalPlayer.PrinceID);
 			Until(onPalace);
 			Assert.DoesNotContain("Game/VaultButton", Program.Screen());
 			Do("key Escape", "press ExitGameWin/ExitButton");

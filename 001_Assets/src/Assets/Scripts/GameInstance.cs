@@ -209,7 +209,10 @@ public class GameInstance : MonoBehaviour
     }
 
     _localPlayer = player;
-    _localPlayer.PrinceID = "TutorialPrince" + index;
+    if (string.IsNullOrEmpty( _localPlayer.PrinceID ))
+    {
+      _localPlayer.PrinceID = "TutorialPrince" + index;
+    }
 
     if (focusCamera == true)
     {
@@ -776,7 +779,7 @@ public class GameInstance : MonoBehaviour
 
             if( LocalPlayer.IsMentor == true )
             {
-              dialogs.Clear();
+              dialogs = new List<DialogDesc>();
               DialogDesc mentorDialogDesc = new DialogDesc( string.Format( "Welcome, Mentor {0}", LocalPlayer.DisplayNameWithoutTitle ), "\nThanks for helping! Good luck!", HintPromptAnchor.Bottom, LocalPlayer.GetBaseLoc( Game ) );
               dialogs.Add( mentorDialogDesc );
             }
@@ -789,6 +792,7 @@ public class GameInstance : MonoBehaviour
               }
 
               DialogDesc newMapDialog = new DialogDesc( body, string.Empty, HintPromptAnchor.Bottom, LocalPlayer.GetBaseLoc( Game ) );
+              dialogs = new List<DialogDesc>( dialogs );
               dialogs.Add( newMapDialog );
             }
 
