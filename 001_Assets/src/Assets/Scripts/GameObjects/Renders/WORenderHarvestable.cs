@@ -87,7 +87,7 @@ public class WORenderHarvestable : MonoBehaviour
                     _lastTime = Time.time;
                 }
 			}
-			else
+			else if(_targetAnimationFrameIndex < _currAnimationFrameIndex)
 			{
 				if (Time.time >= _lastTime + RemovalTransitionTiming)
 				{
