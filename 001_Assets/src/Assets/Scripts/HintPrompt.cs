@@ -256,7 +256,7 @@ public class HintPrompt : MonoBehaviour {
       case HintPromptAnchor.None:
         //Figure out a middle for the up & down anchors
         if (UpAnchor != null && DownAnchor != null) {
-          anchorLocalPos = UpAnchor.transform.localPosition + DownAnchor.transform.localPosition;
+          anchorLocalPos = (UpAnchor.transform.localPosition + DownAnchor.transform.localPosition) / 2;
           anchorLocalPos.x = (float)Math.Round(anchorLocalPos.x);
           anchorLocalPos.y = (float)Math.Round(anchorLocalPos.y);
         }
