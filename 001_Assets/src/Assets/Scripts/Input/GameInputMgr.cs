@@ -250,6 +250,8 @@ public class GameInputMgr : MonoBehaviour, NonUIMouseoverHandler
 
     private MapEditor _activeMapEditor;
 
+    private bool _started;
+
     #endregion
 
     public WorldLoc CurrWorldLoc { get; private set; }
@@ -264,6 +266,7 @@ public class GameInputMgr : MonoBehaviour, NonUIMouseoverHandler
         Globals.DebugMgr.InputMgr = this;
         RecipediaOnHarvestableClick = false;
         UIManager.instance.AddMouseTouchPtrListener(MouseTouchPtrListener);
+        _started = true;
     }
 
     /// <summary>
@@ -273,6 +276,10 @@ public class GameInputMgr : MonoBehaviour, NonUIMouseoverHandler
     private void OnEnable()
     {
         Globals.MouseoverMgr.AddNonUIMouseoverHandler(this);
+        if (_started)
+        {
+            UIManager.instance.AddMouseTouchPtrListener(MouseTouchPtrListener);
+        }
     }
 
     /// <summary>
