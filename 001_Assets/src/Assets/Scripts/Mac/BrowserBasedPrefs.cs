@@ -226,6 +226,7 @@ public class BrowserBasedPrefs : MonoBehaviour
             if (_cache.Count == Enum.GetValues(typeof(BrowserPref)).Length)
             {
                 Action<bool> local = _completed;
+                if (local == null) return;
                 _completed = null;
 
                 Assert.Test(local != null, "completed != null");
