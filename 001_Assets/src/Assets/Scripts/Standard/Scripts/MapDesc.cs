@@ -704,6 +704,14 @@ namespace LanleVo.Simulation
             return mightNeedSaving;
         }
 
+        private static bool ToggleEditField(bool value, string label, ref bool changed)
+        {
+            var result = GUILayout.Toggle(value, label);
+            if (result != value)
+                changed = true;
+            return result;
+        }
+
         public bool DoMainGUI(GUIDataHelper guiDataHelper)
         {
             var mightNeedSaving = false;
@@ -729,10 +737,10 @@ namespace LanleVo.Simulation
                     DisplayName = HelperFunctions.TextEditField("DisplayName", DisplayName, ref mightNeedSaving);
                     XpPerStar = HelperFunctions.NumberEditField("XPPerStar", XpPerStar, ref mightNeedSaving);
                     Level = HelperFunctions.NumberEditField("Level", Level, ref mightNeedSaving);
-                    ShowHints = GUILayout.Toggle(ShowHints, "Show Hints");
-                    TimedGame = GUILayout.Toggle(TimedGame, "Timed Game");
-                    ShowTimer = GUILayout.Toggle(ShowTimer, "Show Timer");
-                    TimeBasedXP = GUILayout.Toggle(TimeBasedXP, "Time-Based XP");
+                    ShowHints = ToggleEditField(ShowHints, "Show Hints", ref mightNeedSaving);
+                    TimedGame = ToggleEditField(TimedGame, "Timed Game", ref mightNeedSaving);
+                    ShowTimer = ToggleEditField(ShowTimer, "Show Timer", ref mightNeedSaving);
+                    TimeBasedXP = ToggleEditField(TimeBasedXP, "Time-Based XP", ref mightNeedSaving);
 
                     GUILayout.BeginHorizontal();
                     GUILayout.Label("GameLength:", GUILayout.ExpandWidth(false));
@@ -760,6 +768,7 @@ namespace LanleVo.Simulation
                             if (string.IsNullOrEmpty(strOut))
                             {
                                 PopSegRestrictions.RemoveAt(i);
+                                mightNeedSaving = true;
                                 break;
                             }
                             else
@@ -800,6 +809,7 @@ namespace LanleVo.Simulation
                         if (GUILayout.Button("Remove"))
                         {
                             MapPlayerDescs.Remove(mapPlayerDesc);
+                            mightNeedSaving = true;
                             GUILayout.EndHorizontal();
                             break;
                         }
@@ -810,6 +820,7 @@ namespace LanleVo.Simulation
                     if (GUILayout.Button("Add Player"))
                     {
                         MapPlayerDescs.Add(new MapPlayerDesc(MapPlayerDescType.NotJoinable, string.Empty));
+                        mightNeedSaving = true;
                     }
 
                     GUILayout.EndScrollView();
@@ -832,6 +843,7 @@ namespace LanleVo.Simulation
                         if (GUILayout.Button("Remove"))
                         {
                             MapBossDescs.Remove(bossDesc);
+                            mightNeedSaving = true;
                             GUILayout.EndHorizontal();
                             break;
                         }
@@ -842,6 +854,7 @@ namespace LanleVo.Simulation
                     if (GUILayout.Button("Add Boss (!= 1 not tested)"))
                     {
                         MapBossDescs.Add(new MapBossDesc("boss_" + Key, "std_start_loc_0"));
+                        mightNeedSaving = true;
                     }
 
                     GUILayout.EndScrollView();
@@ -886,9 +899,9 @@ namespace LanleVo.Simulation
 
                 case MapdescEditMode.WorldGen:
 
-                    UseSavedWorld = GUILayout.Toggle(UseSavedWorld, "UseSavedWorld");
-                    GenerateHarvestables = GUILayout.Toggle(GenerateHarvestables, "GenerateHarvestables");
-                    GenerateMiniBosses = GUILayout.Toggle(GenerateMiniBosses, "GenerateMiniBosses");
+                    UseSavedWorld = ToggleEditField(UseSavedWorld, "UseSavedWorld", ref mightNeedSaving);
+                    GenerateHarvestables = ToggleEditField(GenerateHarvestables, "GenerateHarvestables", ref mightNeedSaving);
+                    GenerateMiniBosses = ToggleEditField(GenerateMiniBosses, "GenerateMiniBosses", ref mightNeedSaving);
 
                     GUILayout.BeginHorizontal();
 
@@ -896,8 +909,11 @@ namespace LanleVo.Simulation
                     GUILayout.Label("MapSize");
                     foreach (var mapSize in (MapSize[])Enum.GetValues(typeof(MapSize)))
                     {
-                        if (GUILayout.Toggle(MapSize == mapSize, mapSize.ToString()))
+                        if (GUILayout.Toggle(MapSize == mapSize, mapSize.ToString()) && MapSize != mapSize)
+                        {
                             MapSize = mapSize;
+                            mightNeedSaving = true;
+                        }
                     }
                     GUILayout.EndVertical();
                     GUILayout.BeginVertical("box");
@@ -907,8 +923,11 @@ namespace LanleVo.Simulation
                         var config = Globals.ConnectionMgr.LibraryConfig;
                         foreach (var keyVal in config.RingInfos)
                         {
-                            if (GUILayout.Toggle(WorldBuildingKey == keyVal.Key, keyVal.Key))
+                            if (GUILayout.Toggle(WorldBuildingKey == keyVal.Key, keyVal.Key) && WorldBuildingKey != keyVal.Key)
+                            {
                                 WorldBuildingKey = keyVal.Key;
+                                mightNeedSaving = true;
+                            }
                         }
                         GUILayout.EndScrollView();
                     GUILayout.EndVertical();
@@ -1215,7 +1234,7 @@ namespace LanleVo.Simulation
             GUILayout.BeginVertical("box");
             showModeData.Int = GUILayout.SelectionGrid(showModeData.Int, new[] { "Intros", "Completions" }, 2);
             if (showModeData.Int == 0)
-                HideGameUIDuringIntroDialogs = GUILayout.Toggle(HideGameUIDuringIntroDialogs, "Hide Game UI During Intros");
+                HideGameUIDuringIntroDialogs = ToggleEditField(HideGameUIDuringIntroDialogs, "Hide Game UI During Intros", ref changed);
             var dialogsInThisMode = showModeData.Int == 0 ? IntroDialogs : CompletionDialogs;
 
             var scrollData = dataHelper.GetScrollData("DoDialogGUI_Scroll");
