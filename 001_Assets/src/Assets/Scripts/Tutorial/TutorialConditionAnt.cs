@@ -44,7 +44,7 @@ public class TutorialConditionAnt : TutorialCondition
 		if (_ant == null && _antHome == null)
 			return;
 
-		if (_ant != null && _ant.WorldObjectState != WorldObjectState.Alive)
+		if (_antHome == null && _ant != null && _ant.WorldObjectState != WorldObjectState.Alive)
 			return;
 
 		if (_antHome != null)
