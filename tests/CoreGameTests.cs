@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using LanleVo.Simulation;
@@ -63,6 +64,22 @@ public class CoreGameTests
 			serializer.Add(player.CycleScore);
 		}
 		return serializer.GetBytes(false);
+	}
+
+	// The config writes its numbers with a dot, which a machine whose culture writes a comma reads alike.
+	[Fact]
+	public void ConfigReadsItsNumbersAlikeInACommaDecimalCulture()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Xunit.Assert.Equal(0.1f, LoadConfig().GoodTradeBonus);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

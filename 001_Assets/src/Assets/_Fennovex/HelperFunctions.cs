@@ -452,7 +452,7 @@ public static class HelperFunctions {
 			return def;
 		}
 
-		return (float) Convert.ToDouble(valueStr);
+		return (float) Convert.ToDouble(valueStr, CultureInfo.InvariantCulture);
 	}
 
 	public static float GetFloatValueInNode(XmlNode xml, float def, int configSet) {
@@ -466,7 +466,7 @@ public static class HelperFunctions {
 			return def;
 		}
 
-		return (float) Convert.ToDouble(valueStr);
+		return (float) Convert.ToDouble(valueStr, CultureInfo.InvariantCulture);
 	}
 
 	public static T GetEnumValueInElement<T>(XmlNode xml, string elemName, T def, int configSet) {
