@@ -33,7 +33,7 @@ public class IconSetupTotem : IconSetup
             bottomY = Mathf.Max(bottomY, sprite.UnclippedBottomRight.y);
         }
 
-        return new Rect(leftX, topY, rightX, bottomY);
+        return new Rect(leftX, topY, rightX - leftX, bottomY - topY);
     }
 
     public override GameObject SetupForIconUse(WODesc desc, int maxWidth, int maxHeight, bool includeMouseover)
