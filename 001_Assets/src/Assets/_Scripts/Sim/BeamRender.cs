@@ -42,9 +42,13 @@ public class BeamRender : MonoBehaviour
         if (StartTime == DateTime.MinValue)
             return;
 
-        // If we're past the trigger duration, ignore this
+        // If we're past the trigger duration, just stop pulsing
         int ms = (int)(DateTime.UtcNow - StartTime).TotalMilliseconds;
-        if (ms >= FADE_OUT_START) return;
+        if (ms >= FADE_OUT_START)
+        {
+            PulseTime = new TimeSpan(0);
+            return;
+        }
         
         float fadeInPercent = 1;
         if (ms < FADE_IN_END)
