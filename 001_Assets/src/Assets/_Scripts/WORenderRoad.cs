@@ -195,6 +195,7 @@ public class WORenderRoad: MonoBehaviour
             if (road != null)
             {
                 road.RemoveActiveStateChangeHandler(OnStateChanged);
+                road.RemoveOnTrampledChangedHandler(OnTrampledChanged);
             }
         }
     }

@@ -31,6 +31,10 @@ namespace LanleVo.Simulation
         {
             OnTrampledChanged += onTrampledChanged;
         }
+        public void RemoveOnTrampledChangedHandler(OnTrampledChanged onTrampledChanged)
+        {
+            OnTrampledChanged -= onTrampledChanged;
+        }
         public void TriggerOnTrampledChangedHandler()
         {
             if (OnTrampledChanged != null)
