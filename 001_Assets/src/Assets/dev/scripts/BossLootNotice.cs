@@ -104,7 +104,10 @@ public class BossLootNotice : WindowWithOverlay {
         Assert.Test(boss != null, "boss != null");
 
         // Cut some loot
-        _playerEvent.Loot.Clear();
+        int maxLootSlots = _playerEvent.Gold > 0 ? 2 : 3;
+        if (_playerEvent.Loot.Count > maxLootSlots) {
+            _playerEvent.Loot.RemoveRange(maxLootSlots, _playerEvent.Loot.Count - maxLootSlots);
+        }
 
         int rewardCount = _playerEvent.Loot.Count;
         if (_playerEvent.Gold > 0) {
