@@ -187,6 +187,7 @@ public class NavPointerMgr : MonoBehaviour
         {
             if (!_navPointers[i].InUse)
             {
+                Destroy(_navPointers[i].gameObject);
                 _navPointers.RemoveAt(i);
                 continue;
             }
