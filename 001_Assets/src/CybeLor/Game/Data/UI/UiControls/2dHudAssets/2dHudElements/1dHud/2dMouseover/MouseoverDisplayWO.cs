@@ -425,7 +425,8 @@ public class MouseoverDisplayWO : MouseoverDisplay
                 description3 = player.IsOnline ? "(Online)" : string.Format("Last action: {0}", lastAction);
             }
 
-            if (Globals.GameInstance != null && Globals.GameInstance.GameProcessing != null)
+            if (Globals.GameInstance != null && Globals.GameInstance.GameProcessing != null
+                && Globals.GameInstance.GameProcessing.ScoreUpdater != null)
             {
                 var game = Globals.GameInstance.GameProcessing.ScoreUpdater.Game;
                 var currPlayer = game.GetPlayerByIndex(player.PlayerIndex);
