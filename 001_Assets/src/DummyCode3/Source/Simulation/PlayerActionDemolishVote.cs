@@ -91,7 +91,7 @@ namespace LanleVo.Simulation
 			Assert.Test(wo != null, "wo != null");
 			Assert.Test(wo.PlayerIndex != PlayerIndex, "wo.PlayerIndex != PlayerIndex");
 			Assert.Test(wo is WOTower, "wo is WOTower");
-			SavedVote = Demolish;
+			SavedVote = (wo as WOTower).VotesAgainst.Contains(PlayerIndex);
 			WOTower tower = wo as WOTower;
 			if (Demolish)
 			{
