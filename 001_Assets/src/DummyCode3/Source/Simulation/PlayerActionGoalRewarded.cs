@@ -18,7 +18,7 @@ namespace LanleVo.Simulation
         {
             get
             {
-                return PlayerActionProcessingFlag.ServerRelayToClients;
+                return PlayerActionProcessingFlag.ServerRelayToClients | PlayerActionProcessingFlag.ServerInitiatedOnly;
             }
         }
 
