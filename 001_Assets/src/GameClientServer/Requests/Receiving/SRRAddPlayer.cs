@@ -38,7 +38,7 @@ internal class SRRAddPlayer : ServerRequestReceive
 			server.SendServerMessage(new SMSAddPlayerResult(princeID, JoinGameResult.Success), playerID);
 			return;
 		}
-		if (playerID != _playerDesc.PlayerID || _princeDesc.PlayerID != playerID)
+		if (playerID != _playerDesc.PlayerID || (_princeDesc != null && _princeDesc.PlayerID != playerID))
 		{
 			server.SendServerMessageToAll(new SMSAddPlayerResult(princeID, JoinGameResult.WrongPrinceID));
 			server.DisconnectPlayer(playerID, "Wrong princeID");
