@@ -133,7 +133,7 @@ namespace LanleVo.Simulation
                         continue;
                     }
 
-                    player.MaxGroupIncome = Math.Max(player.MaxIncome, groupScore);
+                    player.MaxGroupIncome = Math.Max(player.MaxGroupIncome, groupScore);
                 }
             }
 
