@@ -88,7 +88,7 @@ namespace LanleVo.Simulation
 		public CurrencySetWO(ValueModifiable baseCost, ValueModifiable incrementCost, int numIncrements, int playerIndex, int numExtra)
 		{
 			int cost = baseCost.GetCurrValue(null, playerIndex) * (numExtra + 1);
-			for (int i = 0; i < numExtra; i++)
+			for (int i = 0; i <= numExtra; i++)
 			{
 				cost += incrementCost.GetCurrValue(null, playerIndex) * (numIncrements + i);
 			}
