@@ -264,7 +264,7 @@ namespace LanleVo.Simulation
 
                         // add base building creep
                         float radX = (woDesc.XS - 1) / 2.0f;
-                        float radY = (woDesc.XS - 1) / 2.0f;
+                        float radY = (woDesc.YS - 1) / 2.0f;
                         float baseLocX = terrainObject.Loc.X;
                         float baseLocY = terrainObject.Loc.Y;
 
