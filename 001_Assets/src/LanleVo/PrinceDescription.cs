@@ -910,10 +910,10 @@ public class PrinceDescription
 	public int GetCurrentGold(DateTime fromWhen)
 	{
 		int gold = GoldInGame;
-		int deltaMs = (int) (fromWhen - GoldMeasureTime).TotalMilliseconds;
+		long deltaMs = (long) (fromWhen - GoldMeasureTime).TotalMilliseconds;
 		if ((deltaMs >= CycleDuration) && (CycleDuration > 0))
 		{
-			gold += IncomePerDay * (deltaMs / CycleDuration);
+			gold += IncomePerDay * (int) (deltaMs / CycleDuration);
 		}
 		return gold;
 	}
@@ -1028,6 +1028,7 @@ public class PrinceDescription
 			if (obj == null)
 			{
 				errorLog.WriteError("0.209.140117.1: Prince not found during LevelUpPrince: " + princeID);
+				completed();
 				return;
 			}
 
@@ -1054,6 +1055,15 @@ public class PrinceDescription
 					}
 				});
 			}
+			else
+			{
+				completed();
+			}
+		},
+		delegate(PlayerIOError error)
+		{
+			errorLog.WriteError("0.209.140117.1: Failed prince load for LevelUpPrince: " + princeID);
+			completed();
 		});
 	}
 
@@ -1064,6 +1074,7 @@ public class PrinceDescription
 			if (obj == null)
 			{
 				errorLog.WriteError("0.209.140117.1: Prince not found during SetAbsoluteXPForPrince: " + princeID);
+				completed(false);
 				return;
 			}
 
@@ -1086,6 +1097,11 @@ public class PrinceDescription
 					completed(false);
 				}
 			});
+		},
+		delegate(PlayerIOError error)
+		{
+			errorLog.WriteError("0.209.140117.1: Failed prince load for SetAbsoluteXPForPrince: " + princeID);
+			completed(false);
 		});
 	}
 
@@ -1096,6 +1112,7 @@ public class PrinceDescription
 			if (obj == null)
 			{
 				errorLog.WriteError("0.209.140117.1: Prince not found during SetSkillPointsForPrince: " + princeID);
+				completed(false);
 				return;
 			}
 
@@ -1118,6 +1135,11 @@ public class PrinceDescription
 					completed(false);
 				}
 			});
+		},
+		delegate(PlayerIOError error)
+		{
+			errorLog.WriteError("0.209.140117.1: Failed prince load for SetSkillPointsForPrince: " + princeID);
+			completed(false);
 		});
 	}
 
@@ -1195,7 +1217,7 @@ public class PrinceDescription
 					}
 					else
 					{
-						PrinceDescription.UpdateXpForPrinceFromGame(bigDB, config, princeID, rewardKey, false, completed);
+						completed(false, "No rewards found for prince: " + princeID);
 						return;
 					}
 				}
