@@ -81,12 +81,12 @@ namespace LanleVo.Simulation
 
         public void Save(Serializer serializer)
         {
-            serializer.Add(Messages.Count);
-            foreach (string message in Messages)
+            serializer.Add(_messages.Count);
+            foreach (string message in _messages)
             {
                 serializer.Add(message);
             }
-            serializer.Add((int)DialogInfoType);
+            serializer.Add((int)_dialogInfoType);
         }
 
         public void Load(Serializer serializer)
