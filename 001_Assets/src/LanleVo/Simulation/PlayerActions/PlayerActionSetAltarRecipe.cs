@@ -32,8 +32,8 @@ namespace LanleVo.Simulation
 			dictionary["RecipeKey"] = RecipeKey;
 			dictionary["RecipeSubKey"] = RecipeSubKey;
 			dictionary["RecipeLevel"] = RecipeLevel.ToString();
-			dictionary["SavedRecipeKey"] = SavedRecipe.Key;
-			dictionary["SavedRecipeSubKey"] = SavedRecipe.SubKey;
+			dictionary["SavedRecipeKey"] = SavedRecipe != null ? SavedRecipe.Key : string.Empty;
+			dictionary["SavedRecipeSubKey"] = SavedRecipe != null ? SavedRecipe.SubKey : string.Empty;
 			dictionary["SavedLevel"] = SavedLevel.ToString();
 		}
 
