@@ -95,6 +95,7 @@ public class MentorEntry
 			if (numGamesMentoring >= 3)
 			{
 				SortMetric = 0;
+				_obj.Set("SortMetric", SortMetric);
 				return;
 			}
 			
@@ -240,6 +241,22 @@ public class MentorEntry
 		Error
 	}
 	
+	private void RefreshFrom(DatabaseObject obj)
+	{
+		var fresh = new MentorEntry(_bigDB, obj);
+		_obj = obj;
+		SortMetric = fresh.SortMetric;
+		PlayerLevel = fresh.PlayerLevel;
+		CurrentVersion = fresh.CurrentVersion;
+		CustomPreference = fresh.CustomPreference;
+		CooldownExpirationTime = fresh.CooldownExpirationTime;
+		CooldownCounter = fresh.CooldownCounter;
+		MentorRatings = fresh.MentorRatings;
+		LastMentorTime = fresh.LastMentorTime;
+		MentoringGameIds = fresh.MentoringGameIds;
+		IsOnline = fresh.IsOnline;
+	}
+
 	private void AttemptSave(Action<MentorEntrySaveResult> completed)
 	{
 		_obj.Save(true, false, () => 
@@ -257,7 +274,7 @@ public class MentorEntry
 			_bigDB.Load("Mentors", _obj.Key, 
 			newObj => 
 			{
-				_obj = newObj;
+				RefreshFrom(newObj);
 				completed(MentorEntrySaveResult.NeedsRetry);
 			}, 
 			a =>
