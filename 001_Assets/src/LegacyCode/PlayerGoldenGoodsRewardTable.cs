@@ -80,8 +80,10 @@ public class PlayerGoldenGoodsRewardTable {
     } else {
       _bigDb.Load(TableName, found.DbKey, delegate(DatabaseObject obj) {
         if (obj == null) {
+          GoldenGoodRewards.Remove(found.DbKey);
           PopRewardInternal(completed, ++retry);
         } else if (obj.Contains("HasBeenPopped") && obj.GetBool("HasBeenPopped")) {
+          found.SetPopped();
           PopRewardInternal(completed, ++retry);
         } else {
           obj.Set("HasBeenPopped", true);
