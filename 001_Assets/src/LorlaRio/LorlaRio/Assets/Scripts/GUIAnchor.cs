@@ -78,9 +78,9 @@ public static class GUIAnchor
 	
     public static Rect PositionScaled(float x, float y, float xOffset, float yOffset, AnchorType type)
     {
-        if (x < 1)
+        if (x > 1)
             x /= 100;
-        if (y < 1)
+        if (y > 1)
             y /= 100;
 
         x = Screen.width * x;
