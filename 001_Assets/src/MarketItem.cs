@@ -57,6 +57,7 @@ public class MarketItem
 		NumPurchasesAllowed = obj.Contains("NumPurchasesAllowed") ? obj.GetInt("NumPurchasesAllowed") : 0;
 		Icon = obj.Contains("Icon") ? obj.GetString("Icon") : string.Empty;
 		
+		SubItems = new List<MarketSubItem>();
 		if (obj.Contains("SubItems"))
 		{
 			DatabaseArray subItemArray = obj.GetArray("SubItems");
@@ -87,6 +88,7 @@ public class MarketItem
         NumPurchasesAllowed = vaultItem.Contains("NumPurchasesAllowed") ? vaultItem.GetInt("NumPurchasesAllowed") : 0;
         Icon = vaultItem.Contains("Icon") ? vaultItem.GetString("Icon") : string.Empty;
 
+        SubItems = new List<MarketSubItem>();
         if (vaultItem.Contains("SubItems"))
         {
             DatabaseArray subItemArray = vaultItem.GetArray("SubItems");
