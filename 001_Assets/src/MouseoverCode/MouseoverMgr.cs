@@ -151,7 +151,11 @@ public class MouseoverMgr : MonoBehaviour
         if (uiTargetObject == null) // Modal dialogs block the UI from getting mouseovers, need to check those to.
         {
             foreach (NonUIMouseoverHandler handler in _nonUIMouseoverHandlers)
+            {
                 mouseover = handler.CheckForMouseover();
+                if (mouseover != null)
+                    break;
+            }
             SetMouseover(mouseover);
         }
         else
