@@ -77,6 +77,9 @@ namespace LanleVo.Simulation
         {
             _bossDescsLookup[bossDesc.MiniBossKey] = bossDesc;
 
+            MaxDifficulty = Math.Max(MaxDifficulty, bossDesc.Difficulty);
+            MinDifficulty = Math.Min(MinDifficulty, bossDesc.Difficulty);
+
             List<BossDesc> bossDescs;
             if (!_minibossDescsLookupByDifficulty.TryGetValue(bossDesc.Difficulty, out bossDescs))
             {
