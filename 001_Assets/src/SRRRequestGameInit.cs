@@ -82,7 +82,7 @@ class SRRRequestGameInit : ServerRequestReceive
         byte[] gameBinary = null;
 
         if (game.GameIsOver && 
-            ((playerIndex > 0 && game.Players[playerIndex].HasPlayerEvent(
+            ((playerIndex >= 0 && game.Players[playerIndex].HasPlayerEvent(
             PlayerEvent.EventType.BossDefeated)) ||
             (server.IsObserver && isPlayingSpecificPlayer || forceToEndGameState)))
         {
