@@ -39,6 +39,7 @@ public class ConnectionMgr : MonoBehaviour
 
     private GameObject _waiting;
     private bool _connected;
+    private bool _configLoadFailed;
     private float _newsRequestTime;
     private readonly Dictionary<string, int> _pendingTutorialStates = new Dictionary<string, int>();
     private readonly Dictionary<string, GameDescription> _foundGames = new Dictionary<string, GameDescription>();
@@ -308,6 +309,7 @@ public class ConnectionMgr : MonoBehaviour
 
         if (LibraryConfig == null)
         {
+            _configLoadFailed = false;
             StartCoroutine(LoadLibraryConfig());
         }
 
@@ -327,6 +329,7 @@ public class ConnectionMgr : MonoBehaviour
         if (!string.IsNullOrEmpty(www.error))
         {
             Log.LogError(LogCategory.Startup, "Library config not loaded: {0}", www.error);
+            _configLoadFailed = true;
             yield break;
         }
 
@@ -405,6 +408,11 @@ public class ConnectionMgr : MonoBehaviour
     {
         if (LibraryConfig == null)
         {
+            if (_configLoadFailed)
+            {
+                completed(false, "The game's config could not be loaded.");
+                return;
+            }
             // The player's description needs the config; wait for it.
             StartCoroutine(WaitForConfig(() => LoadPlayerDescription(isGuest, completed)));
             return;
@@ -473,7 +481,7 @@ public class ConnectionMgr : MonoBehaviour
 
     private System.Collections.IEnumerator WaitForConfig(Action then)
     {
-        while (LibraryConfig == null)
+        while (LibraryConfig == null && !_configLoadFailed)
         {
             yield return null;
         }
