@@ -249,8 +249,8 @@ namespace LanleVo.Simulation
         {
             Assert.Test(this.Owner == null);
 
-            // remember owner as part of the chain if it is different then the current one
-            if (this.Owner != null && this.Owner.PlayerIndex != owner.PlayerIndex)
+            // remember a carrying ant's player as part of the chain if it is different then the current one
+            if (owner is WOAnt && this.GetCurrentOwner() != owner.PlayerIndex)
             {
                 _playerIndexHistory.Add(owner.PlayerIndex);
             }
