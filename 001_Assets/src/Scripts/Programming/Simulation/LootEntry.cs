@@ -180,7 +180,7 @@ namespace LanleVo.Simulation {
             // full pools
             if (LootTier == 0)
             {
-                int randNum = chance;
+                int randNum = random.Next();
                 int pos = randNum%searchPackages.Count;
                 
                 WODescPackage wODescPackage = searchPackages[pos];
@@ -203,7 +203,7 @@ namespace LanleVo.Simulation {
                     return null;
                 }
 
-                int pos = (chance + 20970271) % packages.Count;
+                int pos = (random.Next(0, 10000) + 20970271) % packages.Count;
 
                 WODescPackage wODescPackage = packages[pos];
 
