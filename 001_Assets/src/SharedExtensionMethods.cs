@@ -34,7 +34,6 @@ if( obj == null )
                 {
                     ++iteratorValue;
                 }
-iteratorValue = 20;
                 IterateObjects(bigDB, table, iteratorValue, objProcessingCallback, complete);
             },
             (PlayerIOError error) =>
@@ -118,7 +117,9 @@ iteratorValue = 20;
 
         int objIndex = 0;
 
-        while (true)
+        bool done = false;
+
+        while (!done)
         {
             if (!readyForNext)
             {
@@ -143,6 +144,7 @@ iteratorValue = 20;
                 {
                     if (!result)
                     {
+                        done = true;
                         complete(false, resultReason);
                         return;
                     }
@@ -162,7 +164,8 @@ iteratorValue = 20;
                             }
                             else
                             {
-                                complete(true, string.Empty);
+                                done = true;
+                                complete(false, error.ToString());
                             }
                         });
                 });
