@@ -146,7 +146,11 @@ namespace LanleVo.Simulation {
 
 			Caption = HelperFunctions.TextEditArea("Caption", Caption, ref dirty);
 			Body = HelperFunctions.TextEditArea("Body", Body, ref dirty );
-			RequireClickDrag = GUILayout.Toggle(RequireClickDrag, "Require Click-Drag");
+			bool newRequireClickDrag = GUILayout.Toggle(RequireClickDrag, "Require Click-Drag");
+			if (newRequireClickDrag != RequireClickDrag) {
+				dirty = true;
+				RequireClickDrag = newRequireClickDrag;
+			}
 			
 			GUILayout.BeginHorizontal("box");
 			foreach (HintPromptAnchor hintPromptAnchor in Enum.GetValues(typeof(HintPromptAnchor))) {
