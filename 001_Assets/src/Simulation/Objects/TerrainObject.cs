@@ -287,7 +287,7 @@ namespace LanleVo.Simulation
                 return false;
 
             float halfXS = (WODesc.XS - 1) / 2f;
-            float halfYS = (WODesc.XS - 1) / 2f;
+            float halfYS = (WODesc.YS - 1) / 2f;
 
             for (float x = -halfXS; x <= halfXS; x++)
             {
@@ -473,6 +473,8 @@ namespace LanleVo.Simulation
 
             if (CreepGridCells == null)
                 CreepGridCells = new List<CreepGridCell>();
+            SetLocInternal(world, null);
+            Loc = null;
             CreepGridCells.Clear();
 
             // Make sure that we correctly register for creep events on ALL of the creep tiles that our object will possibly affect
@@ -488,7 +490,7 @@ namespace LanleVo.Simulation
             {
                 // Add a creep state change handler for every creep cell that I can be on top of...
                 var halfXS = (WODesc.XS - 1) / 2f;
-                var halfYS = (WODesc.XS - 1) / 2f;
+                var halfYS = (WODesc.YS - 1) / 2f;
                 for (float x = -halfXS; x <= halfXS; x++)
                 {
                     for (float y = -halfYS; y <= halfYS; y++)
