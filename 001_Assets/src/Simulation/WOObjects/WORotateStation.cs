@@ -95,7 +95,7 @@ namespace LanleVo.Simulation
         {
             WorldLoc diff = otherLoc.Diff(Loc, world);
 
-            if (Mathf.Abs(diff.X + diff.Y) != 1) return -1;
+            if (Mathf.Abs(diff.X) + Mathf.Abs(diff.Y) != 1) return -1;
             if (diff.X == 1) return 0;
             if (diff.X == -1) return 2;
             if (diff.Y == 1) return 3;
