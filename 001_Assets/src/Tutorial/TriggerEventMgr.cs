@@ -97,6 +97,7 @@ namespace LanleVo.Simulation
                 if (GUILayout.Button("Add Event Package"))
                 {
                     _triggerEventPackages.Add(new TriggerEventPackage());
+                    changed = true;
                 }
             }
             GUILayout.EndVertical();
