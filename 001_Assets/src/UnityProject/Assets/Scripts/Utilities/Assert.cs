@@ -42,7 +42,10 @@ public class Assert
         if (condition) return;
 
         var stackTrace = new StackTrace(1, true);      // (1, true): Skip the first frame (where we are now), and get the original filename and line number using pdb files.
-        var frame = stackTrace.GetFrame(0);
+        var frameIndex = 0;
+        while (frameIndex < stackTrace.FrameCount - 1 && stackTrace.GetFrame(frameIndex).GetMethod().DeclaringType == typeof(Assert))
+            frameIndex++;
+        var frame = stackTrace.GetFrame(frameIndex);
 
         var desc = string.Format("Assert: {0}", errorString ?? "No error string");
         var stack = frame.GetMethod().ToString();
