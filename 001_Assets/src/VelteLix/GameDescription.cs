@@ -873,7 +873,7 @@ public class GameDescription
                     
                     double minutesPlayed = (endTime - compareTime).TotalMinutes;
                     
-                    XPForWinning = (int) (minutesPlayed / 1440.0 * game.Config.AvgXPPerDay);
+                    xpReward.XPForWinning = (int) (minutesPlayed / 1440.0 * game.Config.AvgXPPerDay);
                 }
                 else if (player.JoinTime < StartTime)
                 {
@@ -889,7 +889,7 @@ public class GameDescription
                     xpReward.XPForWinning = (int) (victoryXP * timeFraction);
                 }
                 
-                XPForWinning = Math.Max(XPForWinning, 1); // Back compat
+                xpReward.XPForWinning = Math.Max(xpReward.XPForWinning, 1); // Back compat
             }
 		}
 
@@ -1396,9 +1396,10 @@ public class GameDescription
 		public int GetCurrentGold (DateTime fromWhen, int cycleDuration)
 		{
 			int currentGold = GoldInBank;
-			if ((int)((fromWhen.Ticks - GoldMeasureTime.Ticks) / 10000) >= cycleDuration)
+			long elapsedMs = (fromWhen.Ticks - GoldMeasureTime.Ticks) / 10000;
+			if (cycleDuration > 0 && elapsedMs >= cycleDuration)
 			{
-				currentGold += IncomePerDay * (cycleDuration / (int)((fromWhen.Ticks - GoldMeasureTime.Ticks) / 10000));
+				currentGold += IncomePerDay * (int)(elapsedMs / cycleDuration);
 			}
 			return currentGold;
 		}
