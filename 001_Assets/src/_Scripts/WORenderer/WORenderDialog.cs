@@ -69,10 +69,11 @@ public class WORenderDialog : MonoBehaviour, GameTextParser
   {
     _readyForCallbacks = true;
 
-    foreach (var action in _actionsOnUpdate)
-      action();
-
+    var pending = _actionsOnUpdate.ToArray();
     _actionsOnUpdate.Clear();
+
+    foreach (var action in pending)
+      action();
   }
 
   void SetEnabledState(bool isEnabled, DialogInfo dialogInfo)
@@ -105,10 +106,11 @@ public class WORenderDialog : MonoBehaviour, GameTextParser
       return;
     }
 
-    foreach (var action in _actionsOnUpdate)
-      action();
-
+    var queued = _actionsOnUpdate.ToArray();
     _actionsOnUpdate.Clear();
+
+    foreach (var action in queued)
+      action();
 
     switch (eventType)
     {
