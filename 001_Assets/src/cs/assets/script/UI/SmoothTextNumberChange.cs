@@ -53,7 +53,10 @@ public class SmoothTextNumberChange :EZAnimation
 			{
 				start = 0;
 				int.TryParse(text.Text, out start);
-				end = start + delta;
+				if(Mode == ANIM_MODE.To)
+					delta = end - start;
+				else
+					end = start + delta;
 			}
 		}
 	}
