@@ -86,6 +86,7 @@ public class NavPanel : MonoBehaviour
                 layoutInfo.gameObject.SetActive(false);
             }
 
+            _currNavType = NavType.None;
             return;
         }
 
