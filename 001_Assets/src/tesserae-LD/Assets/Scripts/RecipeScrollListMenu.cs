@@ -416,7 +416,7 @@ public class RecipeScrollListMenu : MonoBehaviour, IComparer<string>, IComparer<
                 }
                 
                 var desiredLevel = int.MaxValue;
-                if (Globals.ConnectionMgr.MapDescMode != MapDescMode.Edit)
+                if (princeDesc != null)
                 {
                     var goodLevelEntry = princeDesc.PrinceRecipeLevelInfo.GetCurrentGoodInfo(goodDescMgr, goodPackage.Key);
                     desiredLevel = goodLevelEntry.GoodLevel;
