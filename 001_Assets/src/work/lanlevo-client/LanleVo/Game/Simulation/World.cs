@@ -81,8 +81,8 @@ namespace LanleVo.Simulation {
             var woDesc = terrainObject.WODesc;
             var minX = -(woDesc.XS - 1) / 2.0f;
             var maxX = (woDesc.XS - 1) / 2.0f;
-            var minY = -(woDesc.XS - 1) / 2.0f;
-            var maxY = (woDesc.XS - 1) / 2.0f;
+            var minY = -(woDesc.YS - 1) / 2.0f;
+            var maxY = (woDesc.YS - 1) / 2.0f;
             var locStartX = loc.X;
             var locStartY = loc.Y;
             for (float dx = minX; dx <= maxX; dx++) {
@@ -102,8 +102,8 @@ namespace LanleVo.Simulation {
             var woDesc = terrainObject.WODesc;
             var minX = -(woDesc.XS - 1) / 2.0f;
             var maxX = (woDesc.XS - 1) / 2.0f;
-            var minY = -(woDesc.XS - 1) / 2.0f;
-            var maxY = (woDesc.XS - 1) / 2.0f;
+            var minY = -(woDesc.YS - 1) / 2.0f;
+            var maxY = (woDesc.YS - 1) / 2.0f;
             var locStartX = loc.X;
             var locStartY = loc.Y;
             for (float dx = minX; dx <= maxX; dx++) {
@@ -118,11 +118,12 @@ namespace LanleVo.Simulation {
 
         public bool CanPlaceTerrainObject(int xs, int ys, WorldLoc loc) {
             var minX = -(xs - 1) / 2.0f;
+            var maxX = (xs - 1) / 2.0f;
             var minY = -(ys - 1) / 2.0f;
             var maxY = (ys - 1) / 2.0f;
             var locStartX = loc.X;
             var locStartY = loc.Y;
-            for (float dx = minX; dx <= maxY; dx++) {
+            for (float dx = minX; dx <= maxX; dx++) {
                 for (float dy = minY; dy <= maxY; dy++) {
                     if (TerrainObjectGrid.GetTerrainObject(locStartX + dx, locStartY + dy) != null) {
                         return false;
