@@ -5,7 +5,7 @@ using System.Linq;
 using LanleVo.Simulation;
 using Xunit;
 
-// The simulation core (issue 6): a game made from the XML config and a map description, run by the server's
+// The simulation core: a game made from the XML config and a map description, run by the server's
 // processing through full day and night cycles, saved and loaded back.
 [Collection("Engine")]
 public class CoreGameTests
