@@ -165,12 +165,12 @@ namespace PlayerIOService
 		}
 
 		// The client sends an empty message as one zero byte (a web request has a body).
-		private static T Read<T>(byte[] body) where T : identifier658, new()
+		private static T Read<T>(byte[] body) where T : IProtoMessage, new()
 		{
-			return identifier685.Deserialize<T>(new MemoryStream(body.Length == 1 && body[0] == 0 ? new byte[0] : body));
+			return MessageSerializer.Deserialize<T>(new MemoryStream(body.Length == 1 && body[0] == 0 ? new byte[0] : body));
 		}
 
-		private static byte[] Ok(string token, identifier658 output)
+		private static byte[] Ok(string token, IProtoMessage output)
 		{
 			MemoryStream answer = new MemoryStream();
 			if (token == null)
@@ -184,7 +184,7 @@ namespace PlayerIOService
 				answer.Write(raw, 0, raw.Length);
 			}
 			answer.WriteByte(1);
-			byte[] message = identifier685.Serialize(output);
+			byte[] message = MessageSerializer.Serialize(output);
 			answer.Write(message, 0, message.Length);
 			return answer.ToArray();
 		}
@@ -194,15 +194,15 @@ namespace PlayerIOService
 			return Fail(new identifier12.ApiError { ErrorCode = (int)code, Message = message });
 		}
 
-		private static byte[] Fail(identifier658 error)
+		private static byte[] Fail(IProtoMessage error)
 		{
-			byte[] message = identifier685.Serialize(error);
+			byte[] message = MessageSerializer.Serialize(error);
 			byte[] answer = new byte[message.Length + 2];
 			message.CopyTo(answer, 2);
 			return answer;
 		}
 
-		private byte[] Connected(string userId, Func<identifier12.SimpleConnectOutput, identifier658> output)
+		private byte[] Connected(string userId, Func<identifier12.SimpleConnectOutput, IProtoMessage> output)
 		{
 			string token = Guid.NewGuid().ToString("N");
 			lock (sync)
@@ -257,7 +257,7 @@ namespace PlayerIOService
 		}
 
 		// A sign-in partner's user: the id or token it is given stands for that partner's user.
-		private byte[] Partner(string partner, string partnerUserId, Func<identifier12.SimpleConnectOutput, identifier658> output)
+		private byte[] Partner(string partner, string partnerUserId, Func<identifier12.SimpleConnectOutput, IProtoMessage> output)
 		{
 			if (string.IsNullOrEmpty(partnerUserId))
 				return Fail(ErrorCode.AccessDenied, "No " + partner + " user given");
@@ -308,7 +308,7 @@ namespace PlayerIOService
 					identifier12.identifier408 bought = NewItem(item.ItemKey);
 					if (item.Payload != null && item.Payload.Count > 0)
 						bought.identifier412 = item.Payload[0].Properties;
-					vault.Set("Items." + bought.identifier409, identifier685.Serialize(bought));
+					vault.Set("Items." + bought.identifier409, MessageSerializer.Serialize(bought));
 				}
 				SaveObject("PayVault", userId, vault, null);
 				return Ok(null, new identifier12.BuyItemOutputInfo { identifier403 = Vault(userId) });
@@ -345,7 +345,7 @@ namespace PlayerIOService
 						foreach (string drawn in booster.UnwrapBooster(config.WODescMgr, Array.ConvertAll(new int[booster.NumItems], _ => random.Next(0, 100))))
 						{
 							identifier12.identifier408 blueprint = NewItem(drawn);
-							kept.Set(blueprint.identifier409, identifier685.Serialize(blueprint));
+							kept.Set(blueprint.identifier409, MessageSerializer.Serialize(blueprint));
 						}
 				}
 				vault.Set("Items", kept);

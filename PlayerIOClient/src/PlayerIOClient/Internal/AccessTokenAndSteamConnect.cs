@@ -3,24 +3,24 @@ namespace PlayerIOClient.Internal
 	public abstract partial class identifier12
 	{
 		#region AccessTokenConnectArgs
-		public partial class identifier108 : PlayerIOClient.Internal.MPB.identifier658
+		public partial class identifier108 : PlayerIOClient.Internal.MPB.IProtoMessage
 		{
 			#region Methods
-			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
 			{
 				if (identifier109 != null)
 				{
-					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier109);
 				}
 				if (identifier110 != null)
 				{
-					writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier110);
 				}
 				if (identifier111 != null)
 				{
-					writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier111);
 				}
 				if (identifier112 != null && identifier112.Count > 0)
@@ -29,14 +29,14 @@ namespace PlayerIOClient.Internal
 					{
 						if (PlayerInsightSegment != null)
 						{
-							writer.WriteTag(4, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+							writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 							writer.WriteString(PlayerInsightSegment);
 						}
 					}
 				}
 				if (identifier113 != null)
 				{
-					writer.WriteTag(5, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(5, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier113);
 				}
 				if (identifier114 != null && identifier114.Count > 0)
@@ -45,56 +45,56 @@ namespace PlayerIOClient.Internal
 					{
 						if (ClientInfo != null)
 						{
-							writer.WriteTag(6, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+							writer.WriteTag(6, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 							writer.WriteMessage(ClientInfo, sizeCacheId);
 						}
 					}
 				}
 			}
-			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader)
+			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader)
 			{
 				int Id;
-				PlayerIOClient.Internal.MPB.identifier662 WireType;
+				PlayerIOClient.Internal.MPB.WireFormatType WireType;
 				while (reader.ReadHeader(out Id, out WireType))
 				switch (Id)
 				{
 					case 1:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier109 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "GameId");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "GameId");
 					break;
 					case 2:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier110 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(2, "AccessToken");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "AccessToken");
 					break;
 					case 3:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier111 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(3, "PartnerId");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "PartnerId");
 					break;
 					case 4:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					{
 						if (identifier112 == null)
 						identifier112 = new global::System.Collections.Generic.List<string>();
 						identifier112.Add(reader.ReadString());
 					}
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(4, "PlayerInsightSegments");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(4, "PlayerInsightSegments");
 					break;
 					case 5:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier113 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(5, "ClientAPI");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(5, "ClientAPI");
 					break;
 					case 6:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					{
 						if (identifier114 == null)
 						identifier114 = new global::System.Collections.Generic.List<identifier12.identifier22>();
 						identifier114.Add(reader.ReadMessage(new identifier12.identifier22()));
 					}
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(6, "ClientInfo");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(6, "ClientInfo");
 					break;
 					default:	reader.Skip(Id, WireType);	break;
 				}
@@ -105,24 +105,24 @@ namespace PlayerIOClient.Internal
 				return cachedSize;
 				int size = 0;
 				if (identifier109 != null)
-				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier109);
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier109);
 				if (identifier110 != null)
-				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(2) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier110);
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier110);
 				if (identifier111 != null)
-				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(3) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier111);
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier111);
 				if (identifier112 != null && identifier112.Count > 0)
 				foreach (string PlayerInsightSegment in identifier112)
 				{
 					if (PlayerInsightSegment != null)
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(4) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(PlayerInsightSegment);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(4) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(PlayerInsightSegment);
 				}
 				if (identifier113 != null)
-				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(5) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier113);
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(5) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier113);
 				if (identifier114 != null && identifier114.Count > 0)
 				foreach (identifier12.identifier22 ClientInfo in identifier114)
 				{
 					if (ClientInfo != null)
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(6) + PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(ClientInfo, sizeCacheId);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(6) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(ClientInfo, sizeCacheId);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -132,7 +132,7 @@ namespace PlayerIOClient.Internal
 		}
 		#endregion
 		#region AccessTokenConnectOutput
-		public class identifier115 : PlayerIOClient.Internal.MPB.identifier658
+		public class identifier115 : PlayerIOClient.Internal.MPB.IProtoMessage
 		{
 			#region Properties
 			private string token;
@@ -221,85 +221,85 @@ namespace PlayerIOClient.Internal
 			}
 			#endregion
 			#region Methods
-			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
 			{
 				if (identifier116 != null)
 				{
-					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier116);
 				}
 				if (identifier117 != null)
 				{
-					writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier117);
 				}
 				if (identifier118)
 				{
-					writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.Varint);
+					writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
 					writer.WriteBool(identifier118);
 				}
 				if (identifier119 != null)
 				{
-					writer.WriteTag(4, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier119);
 				}
 				if (identifier120 != null)
 				{
-					writer.WriteTag(5, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(5, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier120);
 				}
 				if (identifier121 != null)
 				{
-					writer.WriteTag(6, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(6, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier121);
 				}
 				if (identifier122 != null)
 				{
-					writer.WriteTag(7, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(7, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteMessage(identifier122, sizeCacheId);
 				}
 			}
-			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader)
+			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader)
 			{
 				int Id;
-				PlayerIOClient.Internal.MPB.identifier662 WireType;
+				PlayerIOClient.Internal.MPB.WireFormatType WireType;
 				while (reader.ReadHeader(out Id, out WireType))
 				switch (Id)
 				{
 					case 1:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier116 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "Token");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "Token");
 					break;
 					case 2:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier117 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(2, "UserId");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "UserId");
 					break;
 					case 3:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.Varint)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.Varint)
 					identifier118 = reader.ReadBool();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(3, "ShowBranding");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "ShowBranding");
 					break;
 					case 4:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier119 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(4, "GameFSRedirectMap");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(4, "GameFSRedirectMap");
 					break;
 					case 5:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier120 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(5, "FacebookUserId");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(5, "FacebookUserId");
 					break;
 					case 6:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier121 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(6, "PartnerId");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(6, "PartnerId");
 					break;
 					case 7:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier122 = reader.ReadMessage(new identifier12.identifier32());
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(7, "PlayerInsightState");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(7, "PlayerInsightState");
 					break;
 					default:	reader.Skip(Id, WireType);	break;
 				}
@@ -310,19 +310,19 @@ namespace PlayerIOClient.Internal
 				return cachedSize;
 				int size = 0;
 				if (identifier116 != null)
-				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier116);
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier116);
 				if (identifier117 != null)
-				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(2) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier117);
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier117);
 				if (identifier118)
-				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(3) + PlayerIOClient.Internal.MPB.identifier683.GetBoolSize(identifier118);
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetBoolSize(identifier118);
 				if (identifier119 != null)
-				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(4) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier119);
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(4) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier119);
 				if (identifier120 != null)
-				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(5) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier120);
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(5) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier120);
 				if (identifier121 != null)
-				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(6) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier121);
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(6) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier121);
 				if (identifier122 != null)
-				size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(7) + PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(identifier122, sizeCacheId);
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(7) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(identifier122, sizeCacheId);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
@@ -390,7 +390,7 @@ namespace PlayerIOClient.Internal
 		}
 		#endregion
 		#region SteamConnectArgs
-		public class identifier124 : PlayerIOClient.Internal.MPB.identifier658
+		public class identifier124 : PlayerIOClient.Internal.MPB.IProtoMessage
 		{
 			#region Properties
 			private string gameId;
@@ -467,21 +467,21 @@ namespace PlayerIOClient.Internal
 			}
 			#endregion
 			#region Methods
-			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
 			{
 				if (identifier125 != null)
 				{
-					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier125);
 				}
 				if (identifier126 != null)
 				{
-					writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier126);
 				}
 				if (identifier127 != null)
 				{
-					writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier127);
 				}
 				if (identifier128 != null && identifier128.Count > 0)
@@ -490,14 +490,14 @@ namespace PlayerIOClient.Internal
 					{
 						if (PlayerInsightSegment != null)
 						{
-							writer.WriteTag(4, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+							writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 							writer.WriteString(PlayerInsightSegment);
 						}
 					}
 				}
 				if (identifier129 != null)
 				{
-					writer.WriteTag(5, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(5, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier129);
 				}
 				if (identifier130 != null && identifier130.Count > 0)
@@ -506,56 +506,56 @@ namespace PlayerIOClient.Internal
 					{
 						if (ClientInfo != null)
 						{
-							writer.WriteTag(6, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+							writer.WriteTag(6, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 							writer.WriteMessage(ClientInfo, sizeCacheId);
 						}
 					}
 				}
 			}
-			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader)
+			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader)
 			{
 				int Id;
-				PlayerIOClient.Internal.MPB.identifier662 WireType;
+				PlayerIOClient.Internal.MPB.WireFormatType WireType;
 				while (reader.ReadHeader(out Id, out WireType))
 				switch (Id)
 				{
 					case 1:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier125 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "GameId");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "GameId");
 					break;
 					case 2:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier126 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(2, "SteamAppId");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "SteamAppId");
 					break;
 					case 3:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier127 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(3, "SteamSessionTicket");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "SteamSessionTicket");
 					break;
 					case 4:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					{
 						if (identifier128 == null)
 						identifier128 = new global::System.Collections.Generic.List<string>();
 						identifier128.Add(reader.ReadString());
 					}
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(4, "PlayerInsightSegments");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(4, "PlayerInsightSegments");
 					break;
 					case 5:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier129 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(5, "ClientAPI");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(5, "ClientAPI");
 					break;
 					case 6:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					{
 						if (identifier130 == null)
 						identifier130 = new global::System.Collections.Generic.List<identifier12.identifier22>();
 						identifier130.Add(reader.ReadMessage(new identifier12.identifier22()));
 					}
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(6, "ClientInfo");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(6, "ClientInfo");
 					break;
 					default:	reader.Skip(Id, WireType);	break;
 				}
@@ -566,24 +566,24 @@ namespace PlayerIOClient.Internal
 				return cachedSize;
 				int size = 0;
 				if (identifier125 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier125);
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier125);
 				if (identifier126 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier126);
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier126);
 				if (identifier127 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier127);
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier127);
 				if (identifier128 != null && identifier128.Count > 0)
 				foreach (string PlayerInsightSegment in identifier128)
 				{
 					if (PlayerInsightSegment != null)
-					size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(PlayerInsightSegment);
+					size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(PlayerInsightSegment);
 				}
 				if (identifier129 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier129);
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier129);
 				if (identifier130 != null && identifier130.Count > 0)
 				foreach (identifier12.identifier22 ClientInfo in identifier130)
 				{
 					if (ClientInfo != null)
-					size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(ClientInfo, sizeCacheId);
+					size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(ClientInfo, sizeCacheId);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -597,7 +597,7 @@ namespace PlayerIOClient.Internal
 		}
 		#endregion
 		#region SteamConnectOutput
-		public class identifier131 : PlayerIOClient.Internal.MPB.identifier658
+		public class identifier131 : PlayerIOClient.Internal.MPB.IProtoMessage
 		{
 			#region Properties
 			private string token;
@@ -674,75 +674,75 @@ namespace PlayerIOClient.Internal
 			}
 			#endregion
 			#region Methods
-			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
 			{
 				if (identifier132 != null)
 				{
-					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier132);
 				}
 				if (identifier133 != null)
 				{
-					writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier133);
 				}
 				if (identifier134)
 				{
-					writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.Varint);
+					writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
 					writer.WriteBool(identifier134);
 				}
 				if (identifier135 != null)
 				{
-					writer.WriteTag(4, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier135);
 				}
 				if (identifier136 != null)
 				{
-					writer.WriteTag(5, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(5, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier136);
 				}
 				if (identifier137 != null)
 				{
-					writer.WriteTag(6, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(6, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteMessage(identifier137, sizeCacheId);
 				}
 			}
-			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader)
+			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader)
 			{
 				int Id;
-				PlayerIOClient.Internal.MPB.identifier662 WireType;
+				PlayerIOClient.Internal.MPB.WireFormatType WireType;
 				while (reader.ReadHeader(out Id, out WireType))
 				switch (Id)
 				{
 					case 1:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier132 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "Token");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "Token");
 					break;
 					case 2:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier133 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(2, "UserId");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "UserId");
 					break;
 					case 3:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.Varint)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.Varint)
 					identifier134 = reader.ReadBool();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(3, "ShowBranding");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "ShowBranding");
 					break;
 					case 4:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier135 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(4, "GameFSRedirectMap");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(4, "GameFSRedirectMap");
 					break;
 					case 5:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier136 = reader.ReadString();
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(5, "PartnerId");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(5, "PartnerId");
 					break;
 					case 6:
-					if (WireType == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					identifier137 = reader.ReadMessage(new identifier12.identifier32());
-					else	throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(6, "PlayerInsightState");
+					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(6, "PlayerInsightState");
 					break;
 					default:	reader.Skip(Id, WireType);	break;
 				}
@@ -753,17 +753,17 @@ namespace PlayerIOClient.Internal
 				return cachedSize;
 				int size = 0;
 				if (identifier132 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier132);
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier132);
 				if (identifier133 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier133);
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier133);
 				if (identifier134)
-				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetBoolSize(identifier134);
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetBoolSize(identifier134);
 				if (identifier135 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier135);
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier135);
 				if (identifier136 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier136);
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier136);
 				if (identifier137 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(identifier137, sizeCacheId);
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(identifier137, sizeCacheId);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;

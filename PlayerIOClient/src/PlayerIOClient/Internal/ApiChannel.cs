@@ -9,17 +9,17 @@ namespace PlayerIOClient.Internal
 	public abstract partial class identifier12
 	{
 		public abstract void SetToken(string token);
-		public abstract O Call<A, O, E>(int method, A args) where A : identifier658, new() where O : identifier658, new() where E : Exception;
-		public abstract void Call<A, O, E>(int method, A args, Callback<O> success, Callback<E> error) where A : identifier658, new() where O : identifier658, new() where E : Exception;
+		public abstract O Call<A, O, E>(int method, A args) where A : IProtoMessage, new() where O : IProtoMessage, new() where E : Exception;
+		public abstract void Call<A, O, E>(int method, A args, Callback<O> success, Callback<E> error) where A : IProtoMessage, new() where O : IProtoMessage, new() where E : Exception;
 
 		// A failed call's answer: an ApiError, or for a registration the error with each field's complaint.
 		protected E GetError<E>(Stream responseStream) where E : Exception
 		{
 			if (typeof(E) == typeof(PlayerIORegistrationError))
 			{
-				return identifier685.Deserialize<identifier81>(responseStream).ToError() as E;
+				return MessageSerializer.Deserialize<identifier81>(responseStream).ToError() as E;
 			}
-			ApiError error = identifier685.Deserialize<ApiError>(responseStream);
+			ApiError error = MessageSerializer.Deserialize<ApiError>(responseStream);
 			return new PlayerIOError((ErrorCode)error.ErrorCode, error.Message) as E;
 		}
 
@@ -30,29 +30,29 @@ namespace PlayerIOClient.Internal
 			public string Key { get; set; }
 			public string Value { get; set; }
 
-			public void Serialize(identifier684 writer, object sizeCacheId)
+			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
 				if (Key != null)
 				{
-					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteTag(1, WireFormatType.LengthDelimited);
 					writer.WriteString(Key);
 				}
 				if (Value != null)
 				{
-					writer.WriteTag(2, identifier662.LengthDelimited);
+					writer.WriteTag(2, WireFormatType.LengthDelimited);
 					writer.WriteString(Value);
 				}
 			}
 
-			public void Deserialize(identifier682 reader)
+			public void Deserialize(MessageReader reader)
 			{
 				int field;
-				identifier662 wireType;
+				WireFormatType wireType;
 				while (reader.ReadHeader(out field, out wireType))
 				{
-					if (field == 1 && wireType == identifier662.LengthDelimited) Key = reader.ReadString();
-					else if (field == 2 && wireType == identifier662.LengthDelimited) Value = reader.ReadString();
-					else if (field == 1 || field == 2) throw new identifier677.identifier678((uint)field, field == 1 ? "Key" : "Value");
+					if (field == 1 && wireType == WireFormatType.LengthDelimited) Key = reader.ReadString();
+					else if (field == 2 && wireType == WireFormatType.LengthDelimited) Value = reader.ReadString();
+					else if (field == 1 || field == 2) throw new ProtocolErrors.WrongWireTypeException((uint)field, field == 1 ? "Key" : "Value");
 					else reader.Skip(field, wireType);
 				}
 			}

@@ -5,9 +5,9 @@ using System.Text;
 using PlayerIOClient;
 using PlayerIOClient.Internal.MPB;
 using ApiChannel = PlayerIOClient.Internal.identifier12;
-using MessageWriter = PlayerIOClient.Internal.MPB.identifier684;
-using MessageReader = PlayerIOClient.Internal.MPB.identifier682;
-using WireType = PlayerIOClient.Internal.MPB.identifier662;
+using MessageWriter = PlayerIOClient.Internal.MPB.MessageWriter;
+using MessageReader = PlayerIOClient.Internal.MPB.MessageReader;
+using WireType = PlayerIOClient.Internal.MPB.WireFormatType;
 
 namespace PlayerIOClient.Internal 
 {

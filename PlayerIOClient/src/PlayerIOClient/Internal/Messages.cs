@@ -20,100 +20,100 @@ namespace PlayerIOClient.Internal
 			public string ClientAPI { get; set; }
 			public List<KeyValue> ClientInfo { get; set; }
 
-			public void Serialize(identifier684 writer, object sizeCacheId)
+			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
 				if (GameId != null)
 				{
-					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteTag(1, WireFormatType.LengthDelimited);
 					writer.WriteString(GameId);
 				}
 				if (ConnectionId != null)
 				{
-					writer.WriteTag(2, identifier662.LengthDelimited);
+					writer.WriteTag(2, WireFormatType.LengthDelimited);
 					writer.WriteString(ConnectionId);
 				}
 				if (UserId != null)
 				{
-					writer.WriteTag(3, identifier662.LengthDelimited);
+					writer.WriteTag(3, WireFormatType.LengthDelimited);
 					writer.WriteString(UserId);
 				}
 				if (Auth != null)
 				{
-					writer.WriteTag(4, identifier662.LengthDelimited);
+					writer.WriteTag(4, WireFormatType.LengthDelimited);
 					writer.WriteString(Auth);
 				}
 				if (PartnerId != null)
 				{
-					writer.WriteTag(5, identifier662.LengthDelimited);
+					writer.WriteTag(5, WireFormatType.LengthDelimited);
 					writer.WriteString(PartnerId);
 				}
 				if (PlayerInsightSegments != null)
 					foreach (string item in PlayerInsightSegments)
 					{
-						writer.WriteTag(6, identifier662.LengthDelimited);
+						writer.WriteTag(6, WireFormatType.LengthDelimited);
 						writer.WriteString(item);
 					}
 				if (ClientAPI != null)
 				{
-					writer.WriteTag(7, identifier662.LengthDelimited);
+					writer.WriteTag(7, WireFormatType.LengthDelimited);
 					writer.WriteString(ClientAPI);
 				}
 				if (ClientInfo != null)
 					foreach (KeyValue item in ClientInfo)
 					{
-						writer.WriteTag(8, identifier662.LengthDelimited);
+						writer.WriteTag(8, WireFormatType.LengthDelimited);
 						writer.WriteMessage(item, sizeCacheId);
 					}
 			}
 
-			public void Deserialize(identifier682 reader)
+			public void Deserialize(MessageReader reader)
 			{
 				int field;
-				identifier662 wireType;
+				WireFormatType wireType;
 				while (reader.ReadHeader(out field, out wireType))
 				{
 					switch (field)
 					{
 						case 1:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(1, "GameId");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(1, "GameId");
 							GameId = reader.ReadString();
 							break;
 						case 2:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(2, "ConnectionId");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(2, "ConnectionId");
 							ConnectionId = reader.ReadString();
 							break;
 						case 3:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(3, "UserId");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(3, "UserId");
 							UserId = reader.ReadString();
 							break;
 						case 4:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(4, "Auth");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(4, "Auth");
 							Auth = reader.ReadString();
 							break;
 						case 5:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(5, "PartnerId");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(5, "PartnerId");
 							PartnerId = reader.ReadString();
 							break;
 						case 6:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(6, "PlayerInsightSegments");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(6, "PlayerInsightSegments");
 							if (PlayerInsightSegments == null)
 								PlayerInsightSegments = new List<string>();
 							PlayerInsightSegments.Add(reader.ReadString());
 							break;
 						case 7:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(7, "ClientAPI");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(7, "ClientAPI");
 							ClientAPI = reader.ReadString();
 							break;
 						case 8:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(8, "ClientInfo");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(8, "ClientInfo");
 							if (ClientInfo == null)
 								ClientInfo = new List<KeyValue>();
 							ClientInfo.Add(reader.ReadMessage(new KeyValue()));
@@ -131,23 +131,23 @@ namespace PlayerIOClient.Internal
 					return cachedSize;
 				int size = 0;
 				if (GameId != null)
-					size += identifier683.GetTagSize(1) + identifier683.GetStringSize(GameId);
+					size += WireSize.GetTagSize(1) + WireSize.GetStringSize(GameId);
 				if (ConnectionId != null)
-					size += identifier683.GetTagSize(2) + identifier683.GetStringSize(ConnectionId);
+					size += WireSize.GetTagSize(2) + WireSize.GetStringSize(ConnectionId);
 				if (UserId != null)
-					size += identifier683.GetTagSize(3) + identifier683.GetStringSize(UserId);
+					size += WireSize.GetTagSize(3) + WireSize.GetStringSize(UserId);
 				if (Auth != null)
-					size += identifier683.GetTagSize(4) + identifier683.GetStringSize(Auth);
+					size += WireSize.GetTagSize(4) + WireSize.GetStringSize(Auth);
 				if (PartnerId != null)
-					size += identifier683.GetTagSize(5) + identifier683.GetStringSize(PartnerId);
+					size += WireSize.GetTagSize(5) + WireSize.GetStringSize(PartnerId);
 				if (PlayerInsightSegments != null)
 					foreach (string item in PlayerInsightSegments)
-						size += identifier683.GetTagSize(6) + identifier683.GetStringSize(item);
+						size += WireSize.GetTagSize(6) + WireSize.GetStringSize(item);
 				if (ClientAPI != null)
-					size += identifier683.GetTagSize(7) + identifier683.GetStringSize(ClientAPI);
+					size += WireSize.GetTagSize(7) + WireSize.GetStringSize(ClientAPI);
 				if (ClientInfo != null)
 					foreach (KeyValue item in ClientInfo)
-						size += identifier683.GetTagSize(8) + identifier683.GetMessageSize(item, sizeCacheId);
+						size += WireSize.GetTagSize(8) + WireSize.GetMessageSize(item, sizeCacheId);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
@@ -157,76 +157,76 @@ namespace PlayerIOClient.Internal
 		public partial class identifier81
 		{
 
-			public void Serialize(identifier684 writer, object sizeCacheId)
+			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
 				if (identifier82 != 0)
 				{
-					writer.WriteTag(1, identifier662.Varint);
+					writer.WriteTag(1, WireFormatType.Varint);
 					writer.WriteInt32(identifier82);
 				}
 				if (identifier83 != null)
 				{
-					writer.WriteTag(2, identifier662.LengthDelimited);
+					writer.WriteTag(2, WireFormatType.LengthDelimited);
 					writer.WriteString(identifier83);
 				}
 				if (identifier84 != null)
 				{
-					writer.WriteTag(3, identifier662.LengthDelimited);
+					writer.WriteTag(3, WireFormatType.LengthDelimited);
 					writer.WriteString(identifier84);
 				}
 				if (cu != null)
 				{
-					writer.WriteTag(4, identifier662.LengthDelimited);
+					writer.WriteTag(4, WireFormatType.LengthDelimited);
 					writer.WriteString(cu);
 				}
 				if (cv != null)
 				{
-					writer.WriteTag(5, identifier662.LengthDelimited);
+					writer.WriteTag(5, WireFormatType.LengthDelimited);
 					writer.WriteString(cv);
 				}
 				if (cw != null)
 				{
-					writer.WriteTag(6, identifier662.LengthDelimited);
+					writer.WriteTag(6, WireFormatType.LengthDelimited);
 					writer.WriteString(cw);
 				}
 			}
 
-			public void Deserialize(identifier682 reader)
+			public void Deserialize(MessageReader reader)
 			{
 				int field;
-				identifier662 wireType;
+				WireFormatType wireType;
 				while (reader.ReadHeader(out field, out wireType))
 				{
 					switch (field)
 					{
 						case 1:
-							if (wireType != identifier662.Varint)
-								throw new identifier677.identifier678(1, "ErrorCode");
+							if (wireType != WireFormatType.Varint)
+								throw new ProtocolErrors.WrongWireTypeException(1, "ErrorCode");
 							identifier82 = reader.ReadInt32();
 							break;
 						case 2:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(2, "Message");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(2, "Message");
 							identifier83 = reader.ReadString();
 							break;
 						case 3:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(3, "UsernameError");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(3, "UsernameError");
 							identifier84 = reader.ReadString();
 							break;
 						case 4:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(4, "PasswordError");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(4, "PasswordError");
 							cu = reader.ReadString();
 							break;
 						case 5:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(5, "EmailError");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(5, "EmailError");
 							cv = reader.ReadString();
 							break;
 						case 6:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(6, "CaptchaError");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(6, "CaptchaError");
 							cw = reader.ReadString();
 							break;
 						default:
@@ -242,17 +242,17 @@ namespace PlayerIOClient.Internal
 					return cachedSize;
 				int size = 0;
 				if (identifier82 != 0)
-					size += identifier683.GetTagSize(1) + identifier683.GetInt32Size(identifier82);
+					size += WireSize.GetTagSize(1) + WireSize.GetInt32Size(identifier82);
 				if (identifier83 != null)
-					size += identifier683.GetTagSize(2) + identifier683.GetStringSize(identifier83);
+					size += WireSize.GetTagSize(2) + WireSize.GetStringSize(identifier83);
 				if (identifier84 != null)
-					size += identifier683.GetTagSize(3) + identifier683.GetStringSize(identifier84);
+					size += WireSize.GetTagSize(3) + WireSize.GetStringSize(identifier84);
 				if (cu != null)
-					size += identifier683.GetTagSize(4) + identifier683.GetStringSize(cu);
+					size += WireSize.GetTagSize(4) + WireSize.GetStringSize(cu);
 				if (cv != null)
-					size += identifier683.GetTagSize(5) + identifier683.GetStringSize(cv);
+					size += WireSize.GetTagSize(5) + WireSize.GetStringSize(cv);
 				if (cw != null)
-					size += identifier683.GetTagSize(6) + identifier683.GetStringSize(cw);
+					size += WireSize.GetTagSize(6) + WireSize.GetStringSize(cw);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
@@ -271,43 +271,43 @@ namespace PlayerIOClient.Internal
 			public List<identifier22> identifier114 { get; set; }
 		}
 
-		public class identifier155 : identifier658
+		public class identifier155 : IProtoMessage
 		{
 			private object cachedSizeId;
 			private int cachedSize;
 			public string identifier156 { get; set; }
 			public int identifier157 { get; set; }
 
-			public void Serialize(identifier684 writer, object sizeCacheId)
+			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
 				if (identifier156 != null)
 				{
-					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteTag(1, WireFormatType.LengthDelimited);
 					writer.WriteString(identifier156);
 				}
 				if (identifier157 != 0)
 				{
-					writer.WriteTag(2, identifier662.Varint);
+					writer.WriteTag(2, WireFormatType.Varint);
 					writer.WriteInt32(identifier157);
 				}
 			}
 
-			public void Deserialize(identifier682 reader)
+			public void Deserialize(MessageReader reader)
 			{
 				int field;
-				identifier662 wireType;
+				WireFormatType wireType;
 				while (reader.ReadHeader(out field, out wireType))
 				{
 					switch (field)
 					{
 						case 1:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(1, "Address");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(1, "Address");
 							identifier156 = reader.ReadString();
 							break;
 						case 2:
-							if (wireType != identifier662.Varint)
-								throw new identifier677.identifier678(2, "Port");
+							if (wireType != WireFormatType.Varint)
+								throw new ProtocolErrors.WrongWireTypeException(2, "Port");
 							identifier157 = reader.ReadInt32();
 							break;
 						default:
@@ -323,16 +323,16 @@ namespace PlayerIOClient.Internal
 					return cachedSize;
 				int size = 0;
 				if (identifier156 != null)
-					size += identifier683.GetTagSize(1) + identifier683.GetStringSize(identifier156);
+					size += WireSize.GetTagSize(1) + WireSize.GetStringSize(identifier156);
 				if (identifier157 != 0)
-					size += identifier683.GetTagSize(2) + identifier683.GetInt32Size(identifier157);
+					size += WireSize.GetTagSize(2) + WireSize.GetInt32Size(identifier157);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
 			}
 		}
 
-		public class identifier159 : identifier658
+		public class identifier159 : IProtoMessage
 		{
 			private object cachedSizeId;
 			private int cachedSize;
@@ -342,69 +342,69 @@ namespace PlayerIOClient.Internal
 			public int identifier163 { get; set; }
 			public bool identifier164 { get; set; }
 
-			public void Serialize(identifier684 writer, object sizeCacheId)
+			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
 				if (identifier160 != null)
 				{
-					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteTag(1, WireFormatType.LengthDelimited);
 					writer.WriteString(identifier160);
 				}
 				if (identifier161 != null)
 					foreach (identifier22 item in identifier161)
 					{
-						writer.WriteTag(2, identifier662.LengthDelimited);
+						writer.WriteTag(2, WireFormatType.LengthDelimited);
 						writer.WriteMessage(item, sizeCacheId);
 					}
 				if (identifier162 != 0)
 				{
-					writer.WriteTag(3, identifier662.Varint);
+					writer.WriteTag(3, WireFormatType.Varint);
 					writer.WriteInt32(identifier162);
 				}
 				if (identifier163 != 0)
 				{
-					writer.WriteTag(4, identifier662.Varint);
+					writer.WriteTag(4, WireFormatType.Varint);
 					writer.WriteInt32(identifier163);
 				}
 				if (identifier164)
 				{
-					writer.WriteTag(5, identifier662.Varint);
+					writer.WriteTag(5, WireFormatType.Varint);
 					writer.WriteBool(identifier164);
 				}
 			}
 
-			public void Deserialize(identifier682 reader)
+			public void Deserialize(MessageReader reader)
 			{
 				int field;
-				identifier662 wireType;
+				WireFormatType wireType;
 				while (reader.ReadHeader(out field, out wireType))
 				{
 					switch (field)
 					{
 						case 1:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(1, "RoomType");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(1, "RoomType");
 							identifier160 = reader.ReadString();
 							break;
 						case 2:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(2, "SearchCriteria");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(2, "SearchCriteria");
 							if (identifier161 == null)
 								identifier161 = new List<identifier22>();
 							identifier161.Add(reader.ReadMessage(new identifier22()));
 							break;
 						case 3:
-							if (wireType != identifier662.Varint)
-								throw new identifier677.identifier678(3, "ResultLimit");
+							if (wireType != WireFormatType.Varint)
+								throw new ProtocolErrors.WrongWireTypeException(3, "ResultLimit");
 							identifier162 = reader.ReadInt32();
 							break;
 						case 4:
-							if (wireType != identifier662.Varint)
-								throw new identifier677.identifier678(4, "ResultOffset");
+							if (wireType != WireFormatType.Varint)
+								throw new ProtocolErrors.WrongWireTypeException(4, "ResultOffset");
 							identifier163 = reader.ReadInt32();
 							break;
 						case 5:
-							if (wireType != identifier662.Varint)
-								throw new identifier677.identifier678(5, "OnlyDevRooms");
+							if (wireType != WireFormatType.Varint)
+								throw new ProtocolErrors.WrongWireTypeException(5, "OnlyDevRooms");
 							identifier164 = reader.ReadBool();
 							break;
 						default:
@@ -420,16 +420,16 @@ namespace PlayerIOClient.Internal
 					return cachedSize;
 				int size = 0;
 				if (identifier160 != null)
-					size += identifier683.GetTagSize(1) + identifier683.GetStringSize(identifier160);
+					size += WireSize.GetTagSize(1) + WireSize.GetStringSize(identifier160);
 				if (identifier161 != null)
 					foreach (identifier22 item in identifier161)
-						size += identifier683.GetTagSize(2) + identifier683.GetMessageSize(item, sizeCacheId);
+						size += WireSize.GetTagSize(2) + WireSize.GetMessageSize(item, sizeCacheId);
 				if (identifier162 != 0)
-					size += identifier683.GetTagSize(3) + identifier683.GetInt32Size(identifier162);
+					size += WireSize.GetTagSize(3) + WireSize.GetInt32Size(identifier162);
 				if (identifier163 != 0)
-					size += identifier683.GetTagSize(4) + identifier683.GetInt32Size(identifier163);
+					size += WireSize.GetTagSize(4) + WireSize.GetInt32Size(identifier163);
 				if (identifier164)
-					size += identifier683.GetTagSize(5) + identifier683.GetBoolSize(identifier164);
+					size += WireSize.GetTagSize(5) + WireSize.GetBoolSize(identifier164);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
@@ -442,27 +442,27 @@ namespace PlayerIOClient.Internal
 			private int cachedSize;
 			public List<identifier167> identifier166 { get; set; }
 
-			public void Serialize(identifier684 writer, object sizeCacheId)
+			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
 				if (identifier166 != null)
 					foreach (identifier167 item in identifier166)
 					{
-						writer.WriteTag(1, identifier662.LengthDelimited);
+						writer.WriteTag(1, WireFormatType.LengthDelimited);
 						writer.WriteMessage(item, sizeCacheId);
 					}
 			}
 
-			public void Deserialize(identifier682 reader)
+			public void Deserialize(MessageReader reader)
 			{
 				int field;
-				identifier662 wireType;
+				WireFormatType wireType;
 				while (reader.ReadHeader(out field, out wireType))
 				{
 					switch (field)
 					{
 						case 1:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(1, "Rooms");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(1, "Rooms");
 							if (identifier166 == null)
 								identifier166 = new List<identifier167>();
 							identifier166.Add(reader.ReadMessage(new identifier167()));
@@ -484,54 +484,54 @@ namespace PlayerIOClient.Internal
 					return cachedSize;
 				int size = 0;
 				if (extendedRoomId != null)
-					size += identifier683.GetTagSize(1) + identifier683.GetStringSize(extendedRoomId);
+					size += WireSize.GetTagSize(1) + WireSize.GetStringSize(extendedRoomId);
 				if (newPlayerCount != 0)
-					size += identifier683.GetTagSize(2) + identifier683.GetInt32Size(newPlayerCount);
+					size += WireSize.GetTagSize(2) + WireSize.GetInt32Size(newPlayerCount);
 				if (closed)
-					size += identifier683.GetTagSize(3) + identifier683.GetBoolSize(closed);
+					size += WireSize.GetTagSize(3) + WireSize.GetBoolSize(closed);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
 			}
 		}
 
-		public class identifier304 : identifier658
+		public class identifier304 : IProtoMessage
 		{
 			private object cachedSizeId;
 			private int cachedSize;
 			public string identifier305 { get; set; }
 			public Msg_ValueObject identifier306 { get; set; }
 
-			public void Serialize(identifier684 writer, object sizeCacheId)
+			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
 				if (identifier305 != null)
 				{
-					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteTag(1, WireFormatType.LengthDelimited);
 					writer.WriteString(identifier305);
 				}
 				if (identifier306 != null)
 				{
-					writer.WriteTag(2, identifier662.LengthDelimited);
+					writer.WriteTag(2, WireFormatType.LengthDelimited);
 					writer.WriteMessage(identifier306, sizeCacheId);
 				}
 			}
 
-			public void Deserialize(identifier682 reader)
+			public void Deserialize(MessageReader reader)
 			{
 				int field;
-				identifier662 wireType;
+				WireFormatType wireType;
 				while (reader.ReadHeader(out field, out wireType))
 				{
 					switch (field)
 					{
 						case 1:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(1, "Name");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(1, "Name");
 							identifier305 = reader.ReadString();
 							break;
 						case 2:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(2, "Value");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(2, "Value");
 							identifier306 = reader.ReadMessage(new Msg_ValueObject());
 							break;
 						default:
@@ -547,9 +547,9 @@ namespace PlayerIOClient.Internal
 					return cachedSize;
 				int size = 0;
 				if (identifier305 != null)
-					size += identifier683.GetTagSize(1) + identifier683.GetStringSize(identifier305);
+					size += WireSize.GetTagSize(1) + WireSize.GetStringSize(identifier305);
 				if (identifier306 != null)
-					size += identifier683.GetTagSize(2) + identifier683.GetMessageSize(identifier306, sizeCacheId);
+					size += WireSize.GetTagSize(2) + WireSize.GetMessageSize(identifier306, sizeCacheId);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
@@ -567,77 +567,77 @@ namespace PlayerIOClient.Internal
 			public bool Bool { get; set; }
 			public List<identifier304> Properties { get; set; }
 
-			public void Serialize(identifier684 writer, object sizeCacheId)
+			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
 				if (ValueType != 0)
 				{
-					writer.WriteTag(1, identifier662.Varint);
+					writer.WriteTag(1, WireFormatType.Varint);
 					writer.WriteInt32(ValueType);
 				}
 				if (String != null)
 				{
-					writer.WriteTag(2, identifier662.LengthDelimited);
+					writer.WriteTag(2, WireFormatType.LengthDelimited);
 					writer.WriteString(String);
 				}
 				if (Int != 0)
 				{
-					writer.WriteTag(3, identifier662.Varint);
+					writer.WriteTag(3, WireFormatType.Varint);
 					writer.WriteInt32(Int);
 				}
 				if (Long != 0)
 				{
-					writer.WriteTag(4, identifier662.Varint);
+					writer.WriteTag(4, WireFormatType.Varint);
 					writer.WriteInt64(Long);
 				}
 				if (Bool)
 				{
-					writer.WriteTag(5, identifier662.Varint);
+					writer.WriteTag(5, WireFormatType.Varint);
 					writer.WriteBool(Bool);
 				}
 				if (Properties != null)
 					foreach (identifier304 item in Properties)
 					{
-						writer.WriteTag(6, identifier662.LengthDelimited);
+						writer.WriteTag(6, WireFormatType.LengthDelimited);
 						writer.WriteMessage(item, sizeCacheId);
 					}
 			}
 
-			public void Deserialize(identifier682 reader)
+			public void Deserialize(MessageReader reader)
 			{
 				int field;
-				identifier662 wireType;
+				WireFormatType wireType;
 				while (reader.ReadHeader(out field, out wireType))
 				{
 					switch (field)
 					{
 						case 1:
-							if (wireType != identifier662.Varint)
-								throw new identifier677.identifier678(1, "ValueType");
+							if (wireType != WireFormatType.Varint)
+								throw new ProtocolErrors.WrongWireTypeException(1, "ValueType");
 							ValueType = reader.ReadInt32();
 							break;
 						case 2:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(2, "String");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(2, "String");
 							String = reader.ReadString();
 							break;
 						case 3:
-							if (wireType != identifier662.Varint)
-								throw new identifier677.identifier678(3, "Int");
+							if (wireType != WireFormatType.Varint)
+								throw new ProtocolErrors.WrongWireTypeException(3, "Int");
 							Int = reader.ReadInt32();
 							break;
 						case 4:
-							if (wireType != identifier662.Varint)
-								throw new identifier677.identifier678(4, "Long");
+							if (wireType != WireFormatType.Varint)
+								throw new ProtocolErrors.WrongWireTypeException(4, "Long");
 							Long = reader.ReadInt64();
 							break;
 						case 5:
-							if (wireType != identifier662.Varint)
-								throw new identifier677.identifier678(5, "Bool");
+							if (wireType != WireFormatType.Varint)
+								throw new ProtocolErrors.WrongWireTypeException(5, "Bool");
 							Bool = reader.ReadBool();
 							break;
 						case 6:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(6, "Properties");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(6, "Properties");
 							if (Properties == null)
 								Properties = new List<identifier304>();
 							Properties.Add(reader.ReadMessage(new identifier304()));
@@ -655,61 +655,61 @@ namespace PlayerIOClient.Internal
 					return cachedSize;
 				int size = 0;
 				if (ValueType != 0)
-					size += identifier683.GetTagSize(1) + identifier683.GetInt32Size(ValueType);
+					size += WireSize.GetTagSize(1) + WireSize.GetInt32Size(ValueType);
 				if (String != null)
-					size += identifier683.GetTagSize(2) + identifier683.GetStringSize(String);
+					size += WireSize.GetTagSize(2) + WireSize.GetStringSize(String);
 				if (Int != 0)
-					size += identifier683.GetTagSize(3) + identifier683.GetInt32Size(Int);
+					size += WireSize.GetTagSize(3) + WireSize.GetInt32Size(Int);
 				if (Long != 0)
-					size += identifier683.GetTagSize(4) + identifier683.GetInt64Size(Long);
+					size += WireSize.GetTagSize(4) + WireSize.GetInt64Size(Long);
 				if (Bool)
-					size += identifier683.GetTagSize(5) + identifier683.GetBoolSize(Bool);
+					size += WireSize.GetTagSize(5) + WireSize.GetBoolSize(Bool);
 				if (Properties != null)
 					foreach (identifier304 item in Properties)
-						size += identifier683.GetTagSize(6) + identifier683.GetMessageSize(item, sizeCacheId);
+						size += WireSize.GetTagSize(6) + WireSize.GetMessageSize(item, sizeCacheId);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
 			}
 		}
 
-		public class identifier386 : identifier658
+		public class identifier386 : IProtoMessage
 		{
 			private object cachedSizeId;
 			private int cachedSize;
 			public uint identifier387 { get; set; }
 			public uint identifier388 { get; set; }
 
-			public void Serialize(identifier684 writer, object sizeCacheId)
+			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
 				if (identifier387 != 0)
 				{
-					writer.WriteTag(1, identifier662.Varint);
+					writer.WriteTag(1, WireFormatType.Varint);
 					writer.WriteUInt32(identifier387);
 				}
 				if (identifier388 != 0)
 				{
-					writer.WriteTag(2, identifier662.Varint);
+					writer.WriteTag(2, WireFormatType.Varint);
 					writer.WriteUInt32(identifier388);
 				}
 			}
 
-			public void Deserialize(identifier682 reader)
+			public void Deserialize(MessageReader reader)
 			{
 				int field;
-				identifier662 wireType;
+				WireFormatType wireType;
 				while (reader.ReadHeader(out field, out wireType))
 				{
 					switch (field)
 					{
 						case 1:
-							if (wireType != identifier662.Varint)
-								throw new identifier677.identifier678(1, "Page");
+							if (wireType != WireFormatType.Varint)
+								throw new ProtocolErrors.WrongWireTypeException(1, "Page");
 							identifier387 = reader.ReadUInt32();
 							break;
 						case 2:
-							if (wireType != identifier662.Varint)
-								throw new identifier677.identifier678(2, "PageSize");
+							if (wireType != WireFormatType.Varint)
+								throw new ProtocolErrors.WrongWireTypeException(2, "PageSize");
 							identifier388 = reader.ReadUInt32();
 							break;
 						default:
@@ -725,42 +725,42 @@ namespace PlayerIOClient.Internal
 					return cachedSize;
 				int size = 0;
 				if (identifier387 != 0)
-					size += identifier683.GetTagSize(1) + identifier683.GetUInt32Size(identifier387);
+					size += WireSize.GetTagSize(1) + WireSize.GetUInt32Size(identifier387);
 				if (identifier388 != 0)
-					size += identifier683.GetTagSize(2) + identifier683.GetUInt32Size(identifier388);
+					size += WireSize.GetTagSize(2) + WireSize.GetUInt32Size(identifier388);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
 			}
 		}
 
-		public class identifier389 : identifier658
+		public class identifier389 : IProtoMessage
 		{
 			private object cachedSizeId;
 			private int cachedSize;
 			public List<identifier391> identifier390 { get; set; }
 
-			public void Serialize(identifier684 writer, object sizeCacheId)
+			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
 				if (identifier390 != null)
 					foreach (identifier391 item in identifier390)
 					{
-						writer.WriteTag(1, identifier662.LengthDelimited);
+						writer.WriteTag(1, WireFormatType.LengthDelimited);
 						writer.WriteMessage(item, sizeCacheId);
 					}
 			}
 
-			public void Deserialize(identifier682 reader)
+			public void Deserialize(MessageReader reader)
 			{
 				int field;
-				identifier662 wireType;
+				WireFormatType wireType;
 				while (reader.ReadHeader(out field, out wireType))
 				{
 					switch (field)
 					{
 						case 1:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(1, "Entries");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(1, "Entries");
 							if (identifier390 == null)
 								identifier390 = new List<identifier391>();
 							identifier390.Add(reader.ReadMessage(new identifier391()));
@@ -779,7 +779,7 @@ namespace PlayerIOClient.Internal
 				int size = 0;
 				if (identifier390 != null)
 					foreach (identifier391 item in identifier390)
-						size += identifier683.GetTagSize(1) + identifier683.GetMessageSize(item, sizeCacheId);
+						size += WireSize.GetTagSize(1) + WireSize.GetMessageSize(item, sizeCacheId);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
@@ -808,7 +808,7 @@ namespace PlayerIOClient.Internal
 					return cachedSize;
 				int size = 0;
 				if (identifier423 != null)
-					size += identifier683.GetTagSize(1) + identifier683.GetMessageSize(identifier423, sizeCacheId);
+					size += WireSize.GetTagSize(1) + WireSize.GetMessageSize(identifier423, sizeCacheId);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
@@ -821,26 +821,26 @@ namespace PlayerIOClient.Internal
 			private int cachedSize;
 			public PlayerObjectList VaultContents { get; set; }
 
-			public void Serialize(identifier684 writer, object sizeCacheId)
+			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
 				if (VaultContents != null)
 				{
-					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteTag(1, WireFormatType.LengthDelimited);
 					writer.WriteMessage(VaultContents, sizeCacheId);
 				}
 			}
 
-			public void Deserialize(identifier682 reader)
+			public void Deserialize(MessageReader reader)
 			{
 				int field;
-				identifier662 wireType;
+				WireFormatType wireType;
 				while (reader.ReadHeader(out field, out wireType))
 				{
 					switch (field)
 					{
 						case 1:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(1, "VaultContents");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(1, "VaultContents");
 							VaultContents = reader.ReadMessage(new PlayerObjectList());
 							break;
 						default:
@@ -859,50 +859,50 @@ namespace PlayerIOClient.Internal
 			public List<KeyValue> Arguments { get; set; }
 			public List<Msg_KeyValuePair> Items { get; set; }
 
-			public void Serialize(identifier684 writer, object sizeCacheId)
+			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
 				if (Provider != null)
 				{
-					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteTag(1, WireFormatType.LengthDelimited);
 					writer.WriteString(Provider);
 				}
 				if (Arguments != null)
 					foreach (KeyValue item in Arguments)
 					{
-						writer.WriteTag(2, identifier662.LengthDelimited);
+						writer.WriteTag(2, WireFormatType.LengthDelimited);
 						writer.WriteMessage(item, sizeCacheId);
 					}
 				if (Items != null)
 					foreach (Msg_KeyValuePair item in Items)
 					{
-						writer.WriteTag(3, identifier662.LengthDelimited);
+						writer.WriteTag(3, WireFormatType.LengthDelimited);
 						writer.WriteMessage(item, sizeCacheId);
 					}
 			}
 
-			public void Deserialize(identifier682 reader)
+			public void Deserialize(MessageReader reader)
 			{
 				int field;
-				identifier662 wireType;
+				WireFormatType wireType;
 				while (reader.ReadHeader(out field, out wireType))
 				{
 					switch (field)
 					{
 						case 1:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(1, "Provider");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(1, "Provider");
 							Provider = reader.ReadString();
 							break;
 						case 2:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(2, "PurchaseArguments");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(2, "PurchaseArguments");
 							if (Arguments == null)
 								Arguments = new List<KeyValue>();
 							Arguments.Add(reader.ReadMessage(new KeyValue()));
 							break;
 						case 3:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(3, "Items");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(3, "Items");
 							if (Items == null)
 								Items = new List<Msg_KeyValuePair>();
 							Items.Add(reader.ReadMessage(new Msg_KeyValuePair()));
@@ -920,13 +920,13 @@ namespace PlayerIOClient.Internal
 					return cachedSize;
 				int size = 0;
 				if (Provider != null)
-					size += identifier683.GetTagSize(1) + identifier683.GetStringSize(Provider);
+					size += WireSize.GetTagSize(1) + WireSize.GetStringSize(Provider);
 				if (Arguments != null)
 					foreach (KeyValue item in Arguments)
-						size += identifier683.GetTagSize(2) + identifier683.GetMessageSize(item, sizeCacheId);
+						size += WireSize.GetTagSize(2) + WireSize.GetMessageSize(item, sizeCacheId);
 				if (Items != null)
 					foreach (Msg_KeyValuePair item in Items)
-						size += identifier683.GetTagSize(3) + identifier683.GetMessageSize(item, sizeCacheId);
+						size += WireSize.GetTagSize(3) + WireSize.GetMessageSize(item, sizeCacheId);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
@@ -940,36 +940,36 @@ namespace PlayerIOClient.Internal
 			public string GameId { get; set; }
 			public string UsernameOrEmail { get; set; }
 
-			public void Serialize(identifier684 writer, object sizeCacheId)
+			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
 				if (GameId != null)
 				{
-					writer.WriteTag(1, identifier662.LengthDelimited);
+					writer.WriteTag(1, WireFormatType.LengthDelimited);
 					writer.WriteString(GameId);
 				}
 				if (UsernameOrEmail != null)
 				{
-					writer.WriteTag(2, identifier662.LengthDelimited);
+					writer.WriteTag(2, WireFormatType.LengthDelimited);
 					writer.WriteString(UsernameOrEmail);
 				}
 			}
 
-			public void Deserialize(identifier682 reader)
+			public void Deserialize(MessageReader reader)
 			{
 				int field;
-				identifier662 wireType;
+				WireFormatType wireType;
 				while (reader.ReadHeader(out field, out wireType))
 				{
 					switch (field)
 					{
 						case 1:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(1, "GameId");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(1, "GameId");
 							GameId = reader.ReadString();
 							break;
 						case 2:
-							if (wireType != identifier662.LengthDelimited)
-								throw new identifier677.identifier678(2, "UsernameOrEmail");
+							if (wireType != WireFormatType.LengthDelimited)
+								throw new ProtocolErrors.WrongWireTypeException(2, "UsernameOrEmail");
 							UsernameOrEmail = reader.ReadString();
 							break;
 						default:
@@ -985,9 +985,9 @@ namespace PlayerIOClient.Internal
 					return cachedSize;
 				int size = 0;
 				if (GameId != null)
-					size += identifier683.GetTagSize(1) + identifier683.GetStringSize(GameId);
+					size += WireSize.GetTagSize(1) + WireSize.GetStringSize(GameId);
 				if (UsernameOrEmail != null)
-					size += identifier683.GetTagSize(2) + identifier683.GetStringSize(UsernameOrEmail);
+					size += WireSize.GetTagSize(2) + WireSize.GetStringSize(UsernameOrEmail);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;

@@ -23,7 +23,7 @@ namespace PlayerIOClient.Internal
     			public string Reason { get { return this.mf; } set { this.mf = value; } }
     
     
-    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
     			{
     				if (this.Amount != 0)
     				{
@@ -38,10 +38,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.identifier682 reader)
+                public void Deserialize(Internal.MPB.MessageReader reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.identifier662 wireType;
+                    Internal.MPB.WireFormatType wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -224,7 +224,7 @@ namespace PlayerIOClient.Internal
     			public Connection.PlayerObjectList VaultContents { get { return this.mg; } set { this.mg = value; } }
     
     
-    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
     			{
     				if (this.VaultContents != null)
     				{
@@ -233,10 +233,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.identifier682 reader)
+                public void Deserialize(Internal.MPB.MessageReader reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.identifier662 wireType;
+                    Internal.MPB.WireFormatType wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -293,7 +293,7 @@ namespace PlayerIOClient.Internal
     			public bool StoreItems { get { return this.mi; } set { this.mi = value; } }
     
     
-    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
     			{
     				if (this.Items != null && this.Items.Count > 0)
                     {
@@ -314,10 +314,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.identifier682 reader)
+                public void Deserialize(Internal.MPB.MessageReader reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.identifier662 wireType;
+                    Internal.MPB.WireFormatType wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -401,7 +401,7 @@ namespace PlayerIOClient.Internal
     			public System.Collections.Generic.List<Connection.Msg_ValueObject> Payload { get { return this.mk; } set { this.mk = value; } }
     
     
-    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
     			{
     				if (this.ItemKey != null)
     				{
@@ -422,10 +422,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.identifier682 reader)
+                public void Deserialize(Internal.MPB.MessageReader reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.identifier662 wireType;
+                    Internal.MPB.WireFormatType wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -505,7 +505,7 @@ namespace PlayerIOClient.Internal
     			public Connection.PlayerObjectList VaultContents { get { return this.ml; } set { this.ml = value; } }
     
     
-    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
     			{
     				if (this.VaultContents != null)
     				{
@@ -514,10 +514,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.identifier682 reader)
+                public void Deserialize(Internal.MPB.MessageReader reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.identifier662 wireType;
+                    Internal.MPB.WireFormatType wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -616,7 +616,7 @@ namespace PlayerIOClient.Internal
     			public System.Collections.Generic.List<Connection.Msg_KeyValuePair> Items { get { return this.mm; } set { this.mm = value; } }
     
     
-    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
     			{
     				if (this.Items != null && this.Items.Count > 0)
                     {
@@ -631,10 +631,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.identifier682 reader)
+                public void Deserialize(Internal.MPB.MessageReader reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.identifier662 wireType;
+                    Internal.MPB.WireFormatType wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -698,7 +698,7 @@ namespace PlayerIOClient.Internal
     			public Connection.PlayerObjectList VaultContents { get { return this.mn; } set { this.mn = value; } }
     
     
-    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
     			{
     				if (this.VaultContents != null)
     				{
@@ -707,10 +707,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.identifier682 reader)
+                public void Deserialize(Internal.MPB.MessageReader reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.identifier662 wireType;
+                    Internal.MPB.WireFormatType wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -815,7 +815,7 @@ namespace PlayerIOClient.Internal
     			public System.Collections.Generic.List<Connection.Msg_KeyValuePair> Items { get { return this.mq; } set { this.mq = value; } }
     
     
-    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
     			{
     				if (this.Provider != null)
     				{
@@ -848,10 +848,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.identifier682 reader)
+                public void Deserialize(Internal.MPB.MessageReader reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.identifier662 wireType;
+                    Internal.MPB.WireFormatType wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)
@@ -958,7 +958,7 @@ namespace PlayerIOClient.Internal
     			public System.Collections.Generic.List<Connection.Msg_KeyValue> ProviderArguments { get { return this.mr; } set { this.mr = value; } }
     
     
-    			public void Serialize(Internal.MPB.identifier684 writer, object sizeCacheId)
+    			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
     			{
     				if (this.ProviderArguments != null && this.ProviderArguments.Count > 0)
                     {
@@ -973,10 +973,10 @@ namespace PlayerIOClient.Internal
     				}
                 }
                 
-                public void Deserialize(Internal.MPB.identifier682 reader)
+                public void Deserialize(Internal.MPB.MessageReader reader)
     			{
                     int fieldNumber;
-                    Internal.MPB.identifier662 wireType;
+                    Internal.MPB.WireFormatType wireType;
                     while (reader.ReadHeader(out fieldNumber, out wireType))
                     {
                         switch (fieldNumber)

@@ -1,67 +1,67 @@
 namespace PlayerIOClient.Internal {
 	public abstract partial class identifier12 {
-		public partial class identifier391 : PlayerIOClient.Internal.MPB.identifier658 {
-			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId) {
+		public partial class identifier391 : PlayerIOClient.Internal.MPB.IProtoMessage {
+			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
 				if (identifier392 != 0) {
-					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.Varint);
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
 					writer.WriteInt32(identifier392);
 				}
 				if (identifier393 != (string)null) {
-					writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier393);
 				}
 				if (identifier394 != 0L) {
-					writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.Varint);
+					writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
 					writer.WriteInt64(identifier394);
 				}
 				if (null != identifier395 && identifier395.Count > 0) {
 					foreach (string itemKey in identifier395) {
 						if (itemKey != (string)null) {
-							writer.WriteTag(4, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+							writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 							writer.WriteString(itemKey);
 						}
 					}
 				}
 				if (identifier396 != (string)null) {
-					writer.WriteTag(5, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(5, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier396);
 				}
 				if (identifier397 != (string)null) {
-					writer.WriteTag(6, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(6, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier397);
 				}
 				if (identifier398 != (string)null) {
-					writer.WriteTag(7, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(7, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier398);
 				}
 			}
-			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader) {
+			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader) {
 				int fieldNumber;
-				PlayerIOClient.Internal.MPB.identifier662 wireType;
+				PlayerIOClient.Internal.MPB.WireFormatType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					int field = fieldNumber;
 					switch (field) {
 					case 1:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.Varint) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "Amount");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.Varint) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "Amount");
 						}
 						identifier392 = reader.ReadInt32();
 						break;
 					case 2:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(2, "Type");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "Type");
 						}
 						identifier393 = reader.ReadString();
 						break;
 					case 3:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.Varint) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(3, "Timestamp");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.Varint) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "Timestamp");
 						}
 						identifier394 = reader.ReadInt64();
 						break;
 					case 4:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(4, "ItemKeys");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(4, "ItemKeys");
 						}
 						if (null == identifier395) {
 							identifier395 = new System.Collections.Generic.List<string>();
@@ -69,20 +69,20 @@ namespace PlayerIOClient.Internal {
 						identifier395.Add(reader.ReadString());
 						break;
 					case 5:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(5, "Reason");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(5, "Reason");
 						}
 						identifier396 = reader.ReadString();
 						break;
 					case 6:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(6, "ProviderTransactionId");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(6, "ProviderTransactionId");
 						}
 						identifier397 = reader.ReadString();
 						break;
 					case 7:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(7, "ProviderPrice");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(7, "ProviderPrice");
 						}
 						identifier398 = reader.ReadString();
 						break;
@@ -98,29 +98,29 @@ namespace PlayerIOClient.Internal {
 				}
 				int size = 0;
 				if (identifier392 != 0) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) + PlayerIOClient.Internal.MPB.identifier683.GetInt32Size(identifier392);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetInt32Size(identifier392);
 				}
 				if (identifier393 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(2) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier393);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier393);
 				}
 				if (identifier394 != 0L) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(3) + PlayerIOClient.Internal.MPB.identifier683.GetInt64Size(identifier394);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetInt64Size(identifier394);
 				}
 				if (null != identifier395 && identifier395.Count > 0) {
 					foreach (string itemKey in identifier395) {
 						if (itemKey != (string)null) {
-							size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(4) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(itemKey);
+							size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(4) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(itemKey);
 						}
 					}
 				}
 				if (identifier396 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(5) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier396);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(5) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier396);
 				}
 				if (identifier397 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(6) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier397);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(6) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier397);
 				}
 				if (identifier398 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(7) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier398);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(7) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier398);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -154,7 +154,7 @@ namespace PlayerIOClient.Internal {
 			}
 		}
 
-		public class identifier400 : PlayerIOClient.Internal.MPB.identifier658 {
+		public class identifier400 : PlayerIOClient.Internal.MPB.IProtoMessage {
 			private object cachedSizeId;
 			private int cachedSize;
 			private string lastVersion;
@@ -166,22 +166,22 @@ namespace PlayerIOClient.Internal {
 					lastVersion = value;
 				}
 			}
-			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId) {
+			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
 				if (identifier401 != (string)null) {
-					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier401);
 				}
 			}
 
-			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader) {
+			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader) {
 				int fieldNumber;
-				PlayerIOClient.Internal.MPB.identifier662 wireType;
+				PlayerIOClient.Internal.MPB.WireFormatType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					int field = fieldNumber;
 					switch (field) {
 					case 1:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "LastVersion");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "LastVersion");
 						}
 						identifier401 = reader.ReadString();
 						break;
@@ -197,7 +197,7 @@ namespace PlayerIOClient.Internal {
 				}
 				int size = 0;
 				if (identifier401 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier401);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier401);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -205,7 +205,7 @@ namespace PlayerIOClient.Internal {
 			}
 		}
 
-		public class identifier402 : PlayerIOClient.Internal.MPB.identifier658 {
+		public class identifier402 : PlayerIOClient.Internal.MPB.IProtoMessage {
 			public identifier12.identifier404 identifier403 {
 				get {
 					return vaultContents;
@@ -216,21 +216,21 @@ namespace PlayerIOClient.Internal {
 			}
 			private object cachedSizeId;
 			private int cachedSize;
-			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId) {
+			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
 				if (identifier403 != null) {
-					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteMessage(identifier403, sizeCacheId);
 				}
 			}
-			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader) {
+			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader) {
 				int fieldNumber;
-				PlayerIOClient.Internal.MPB.identifier662 wireType;
+				PlayerIOClient.Internal.MPB.WireFormatType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					int field = fieldNumber;
 					switch (field) {
 					case 1:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "VaultContents");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "VaultContents");
 						}
 						identifier403 = reader.ReadMessage<identifier12.identifier404>(new identifier12.identifier404());
 						break;
@@ -246,7 +246,7 @@ namespace PlayerIOClient.Internal {
 				}
 				int size = 0;
 				if (identifier403 != null) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) + PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(identifier403, sizeCacheId);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(identifier403, sizeCacheId);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -255,7 +255,7 @@ namespace PlayerIOClient.Internal {
 			private identifier12.identifier404 vaultContents;
 		}
 
-		public class identifier404 : PlayerIOClient.Internal.MPB.identifier658 {
+		public class identifier404 : PlayerIOClient.Internal.MPB.IProtoMessage {
 			private object cachedSizeId;
 			private int cachedSize;
 			private string version;
@@ -285,45 +285,45 @@ namespace PlayerIOClient.Internal {
 					items = value;
 				}
 			}
-			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId) {
+			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
 				if (identifier405 != (string)null) {
-					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier405);
 				}
 				if (identifier406 != 0) {
-					writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.Varint);
+					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
 					writer.WriteInt32(identifier406);
 				}
 				if (null != identifier407 && identifier407.Count > 0) {
 					foreach (identifier12.identifier408 item in identifier407) {
 						if (item != null) {
-							writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+							writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 							writer.WriteMessage(item, sizeCacheId);
 						}
 					}
 				}
 			}
-			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader) {
+			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader) {
 				int fieldNumber;
-				PlayerIOClient.Internal.MPB.identifier662 wireType;
+				PlayerIOClient.Internal.MPB.WireFormatType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					int field = fieldNumber;
 					switch (field) {
 					case 1:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "Version");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "Version");
 						}
 						identifier405 = reader.ReadString();
 						break;
 					case 2:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.Varint) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(2, "Coins");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.Varint) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "Coins");
 						}
 						identifier406 = reader.ReadInt32();
 						break;
 					case 3:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(3, "Items");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "Items");
 						}
 						if (null == identifier407) {
 							identifier407 = new System.Collections.Generic.List<identifier12.identifier408>();
@@ -342,15 +342,15 @@ namespace PlayerIOClient.Internal {
 				}
 				int size = 0;
 				if (identifier405 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier405);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier405);
 				}
 				if (identifier406 != 0) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(2) + PlayerIOClient.Internal.MPB.identifier683.GetInt32Size(identifier406);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetInt32Size(identifier406);
 				}
 				if (null != identifier407 && identifier407.Count > 0) {
 					foreach (identifier12.identifier408 item in identifier407) {
 						if (item != null) {
-							size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(3) + PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(item, sizeCacheId);
+							size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(item, sizeCacheId);
 						}
 					}
 				}
@@ -360,7 +360,7 @@ namespace PlayerIOClient.Internal {
 			}
 		}
 
-		public class identifier408 : PlayerIOClient.Internal.MPB.identifier658 {
+		public class identifier408 : PlayerIOClient.Internal.MPB.IProtoMessage {
 			private object cachedSizeId;
 			private int cachedSize;
 			private string id;
@@ -399,55 +399,55 @@ namespace PlayerIOClient.Internal {
 					properties = value;
 				}
 			}
-			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId) {
+			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
 				if (identifier409 != (string)null) {
-					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier409);
 				}
 				if (identifier410 != (string)null) {
-					writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier410);
 				}
 				if (identifier411 != 0L) {
-					writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.Varint);
+					writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
 					writer.WriteInt64(identifier411);
 				}
 				if (null != identifier412 && identifier412.Count > 0) {
 					foreach (identifier12.identifier304 property in identifier412) {
 						if (property != null) {
-							writer.WriteTag(4, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+							writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 							writer.WriteMessage(property, sizeCacheId);
 						}
 					}
 				}
 			}
-			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader) {
+			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader) {
 				int fieldNumber;
-				PlayerIOClient.Internal.MPB.identifier662 wireType;
+				PlayerIOClient.Internal.MPB.WireFormatType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					int field = fieldNumber;
 					switch (field) {
 					case 1:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "Id");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "Id");
 						}
 						identifier409 = reader.ReadString();
 						break;
 					case 2:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(2, "ItemKey");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "ItemKey");
 						}
 						identifier410 = reader.ReadString();
 						break;
 					case 3:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.Varint) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(3, "PurchaseDate");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.Varint) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "PurchaseDate");
 						}
 						identifier411 = reader.ReadInt64();
 						break;
 					case 4:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(4, "Properties");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(4, "Properties");
 						}
 						if (null == identifier412) {
 							identifier412 = new System.Collections.Generic.List<identifier12.identifier304>();
@@ -466,18 +466,18 @@ namespace PlayerIOClient.Internal {
 				}
 				int size = 0;
 				if (identifier409 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier409);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier409);
 				}
 				if (identifier410 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(2) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier410);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier410);
 				}
 				if (identifier411 != 0L) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(3) + PlayerIOClient.Internal.MPB.identifier683.GetInt64Size(identifier411);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetInt64Size(identifier411);
 				}
 				if (null != identifier412 && identifier412.Count > 0) {
 					foreach (identifier12.identifier304 property in identifier412) {
 						if (property != null) {
-							size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(4) + PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(property, sizeCacheId);
+							size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(4) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(property, sizeCacheId);
 						}
 					}
 				}
@@ -512,7 +512,7 @@ namespace PlayerIOClient.Internal {
 			}
 		}
 
-		public class identifier414 : PlayerIOClient.Internal.MPB.identifier658 {
+		public class identifier414 : PlayerIOClient.Internal.MPB.IProtoMessage {
 			private object cachedSizeId;
 			private int cachedSize;
 			private System.Collections.Generic.List<string> ids;
@@ -524,25 +524,25 @@ namespace PlayerIOClient.Internal {
 					ids = value;
 				}
 			}
-			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId) {
+			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
 				if (null != identifier415 && identifier415.Count > 0) {
 					foreach (string id in identifier415) {
 						if (id != (string)null) {
-							writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+							writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 							writer.WriteString(id);
 						}
 					}
 				}
 			}
-			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader) {
+			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader) {
 				int fieldNumber;
-				PlayerIOClient.Internal.MPB.identifier662 wireType;
+				PlayerIOClient.Internal.MPB.WireFormatType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					int field = fieldNumber;
 					switch (field) {
 					case 1:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "Ids");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "Ids");
 						}
 						if (null == identifier415) {
 							identifier415 = new System.Collections.Generic.List<string>();
@@ -563,7 +563,7 @@ namespace PlayerIOClient.Internal {
 				if (null != identifier415 && identifier415.Count > 0) {
 					foreach (string id in identifier415) {
 						if (id != (string)null) {
-							size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(id);
+							size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(id);
 						}
 					}
 				}
@@ -573,7 +573,7 @@ namespace PlayerIOClient.Internal {
 			}
 		}
 
-		public class identifier416 : PlayerIOClient.Internal.MPB.identifier658 {
+		public class identifier416 : PlayerIOClient.Internal.MPB.IProtoMessage {
 			public identifier12.identifier404 identifier417 {
 				get {
 					return vaultContents;
@@ -584,21 +584,21 @@ namespace PlayerIOClient.Internal {
 			}
 			private object cachedSizeId;
 			private int cachedSize;
-			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId) {
+			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
 				if (identifier417 != null) {
-					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteMessage(identifier417, sizeCacheId);
 				}
 			}
-			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader) {
+			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader) {
 				int fieldNumber;
-				PlayerIOClient.Internal.MPB.identifier662 wireType;
+				PlayerIOClient.Internal.MPB.WireFormatType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					int field = fieldNumber;
 					switch (field) {
 					case 1:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "VaultContents");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "VaultContents");
 						}
 						identifier417 = reader.ReadMessage<identifier12.identifier404>(new identifier12.identifier404());
 						break;
@@ -614,7 +614,7 @@ namespace PlayerIOClient.Internal {
 				}
 				int size = 0;
 				if (identifier417 != null) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) + PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(identifier417, sizeCacheId);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(identifier417, sizeCacheId);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -648,7 +648,7 @@ namespace PlayerIOClient.Internal {
 			}
 		}
 
-		public class identifier419 : PlayerIOClient.Internal.MPB.identifier658 {
+		public class identifier419 : PlayerIOClient.Internal.MPB.IProtoMessage {
 			private object cachedSizeId;
 			private int cachedSize;
 			private uint amount;
@@ -669,31 +669,31 @@ namespace PlayerIOClient.Internal {
 					reason = value;
 				}
 			}
-			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId) {
+			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
 				if (identifier420 != 0u) {
-					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.Varint);
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
 					writer.WriteUInt32(identifier420);
 				}
 				if (identifier421 != (string)null) {
-					writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteString(identifier421);
 				}
 			}
-			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader) {
+			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader) {
 				int fieldNumber;
-				PlayerIOClient.Internal.MPB.identifier662 wireType;
+				PlayerIOClient.Internal.MPB.WireFormatType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					int field = fieldNumber;
 					switch (field) {
 					case 1:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.Varint) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "Amount");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.Varint) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "Amount");
 						}
 						identifier420 = reader.ReadUInt32();
 						break;
 					case 2:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(2, "Reason");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "Reason");
 						}
 						identifier421 = reader.ReadString();
 						break;
@@ -709,10 +709,10 @@ namespace PlayerIOClient.Internal {
 				}
 				int size = 0;
 				if (identifier420 != 0u) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) + PlayerIOClient.Internal.MPB.identifier683.GetUInt32Size(identifier420);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetUInt32Size(identifier420);
 				}
 				if (identifier421 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(2) + PlayerIOClient.Internal.MPB.identifier683.GetStringSize(identifier421);
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier421);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -720,7 +720,7 @@ namespace PlayerIOClient.Internal {
 			}
 		}
 
-		public partial class identifier422 : PlayerIOClient.Internal.MPB.identifier658 {
+		public partial class identifier422 : PlayerIOClient.Internal.MPB.IProtoMessage {
 			public identifier12.identifier404 identifier423 {
 				get {
 					return vaultContents;
@@ -731,21 +731,21 @@ namespace PlayerIOClient.Internal {
 			}
 			private object cachedSizeId;
 			private int cachedSize;
-			public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId) {
+			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
 				if (identifier423 != null) {
-					writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 					writer.WriteMessage(identifier423, sizeCacheId);
 				}
 			}
-			public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader) {
+			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader) {
 				int fieldNumber;
-				PlayerIOClient.Internal.MPB.identifier662 wireType;
+				PlayerIOClient.Internal.MPB.WireFormatType wireType;
 				while (reader.ReadHeader(out fieldNumber, out wireType)) {
 					int field = fieldNumber;
 					switch (field) {
 					case 1:
-						if (wireType != PlayerIOClient.Internal.MPB.identifier662.LengthDelimited) {
-							throw new PlayerIOClient.Internal.MPB.identifier677.identifier678(1, "VaultContents");
+						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
+							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "VaultContents");
 						}
 						identifier423 = reader.ReadMessage<identifier12.identifier404>(new identifier12.identifier404());
 						break;

@@ -6,7 +6,7 @@ namespace PlayerIOClient.Internal
 {
     public abstract partial class identifier12
     {
-        public partial class identifier165 : PlayerIOClient.Internal.MPB.identifier658
+        public partial class identifier165 : PlayerIOClient.Internal.MPB.IProtoMessage
         {
             public int CalculateSize(object sizeCacheId)
             {
@@ -16,15 +16,15 @@ namespace PlayerIOClient.Internal
                     foreach (PlayerIOClient.Internal.identifier12.identifier167 listElem in identifier166)
                         if (listElem != null)
                         {
-                            size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) +
-                                PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(listElem, sizeCacheId);
+                            size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) +
+                                PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(listElem, sizeCacheId);
                         }
                 this.cachedSizeId = sizeCacheId;
                 this.cachedSize = size;
                 return size;
             }
         }
-        public class identifier167 : PlayerIOClient.Internal.MPB.identifier658
+        public class identifier167 : PlayerIOClient.Internal.MPB.IProtoMessage
         {
             object cachedSizeId;
             int cachedSize;
@@ -36,65 +36,65 @@ namespace PlayerIOClient.Internal
             public string identifier169 { get { return roomType; } set { roomType = value; } }
             public int identifier170 { get { return onlineUsers; } set { onlineUsers = value; } }
             public List<PlayerIOClient.Internal.identifier12.identifier22> identifier171 { get { return roomData; } set { roomData = value; } }
-            public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId)
+            public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
                 if (id != null)
                 {
-                    writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+                    writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
                     writer.WriteString(id);
                 }
                 if (roomType != null)
                 {
-                    writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+                    writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
                     writer.WriteString(roomType);
                 }
                 if (onlineUsers != default(uint))
                 {
-                    writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.Varint);
+                    writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
                     writer.WriteInt32(onlineUsers);
                 }
                 if (roomData != null && roomData.Count > 0)
                     foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in roomData)
                         if (listElem != null)
                         {
-                            writer.WriteTag(4, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+                            writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
                             writer.WriteMessage(listElem, sizeCacheId);
                         }
             }
-            public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader)
+            public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader)
             {
                 int tag;
-                PlayerIOClient.Internal.MPB.identifier662 type;
+                PlayerIOClient.Internal.MPB.WireFormatType type;
                 while (reader.ReadHeader(out tag, out type))
                     switch (tag)
                     {
                         case 1:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                                 id = reader.ReadString();
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0001', "Id");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0001', "Id");
                             break;
                         case 2:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                                 roomType = reader.ReadString();
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0002', "RoomType");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0002', "RoomType");
                             break;
                         case 3:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.Varint)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.Varint)
                                 onlineUsers = reader.ReadInt32();
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0003', "OnlineUsers");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0003', "OnlineUsers");
                             break;
                         case 4:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                             {
                                 if (roomData == null)
                                     roomData = new List<PlayerIOClient.Internal.identifier12.identifier22>();
                                 roomData.Add(reader.ReadMessage<PlayerIOClient.Internal.identifier12.identifier22>(new PlayerIOClient.Internal.identifier12.identifier22()));
                             }
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0004', "RoomData");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0004', "RoomData");
                             break;
                         default:
                             reader.Skip(tag, type);
@@ -106,20 +106,20 @@ namespace PlayerIOClient.Internal
                 if (this.cachedSizeId == sizeCacheId) return cachedSize;
                 int size = 0;
                 if (id != null)
-                    size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) +
-                        PlayerIOClient.Internal.MPB.identifier683.GetStringSize(id);
+                    size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) +
+                        PlayerIOClient.Internal.MPB.WireSize.GetStringSize(id);
                 if (roomType != null)
-                    size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(2) +
-                        PlayerIOClient.Internal.MPB.identifier683.GetStringSize(roomType);
+                    size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) +
+                        PlayerIOClient.Internal.MPB.WireSize.GetStringSize(roomType);
                 if (onlineUsers != default(uint))
-                    size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(3) +
-                        PlayerIOClient.Internal.MPB.identifier683.GetInt32Size(onlineUsers);
+                    size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) +
+                        PlayerIOClient.Internal.MPB.WireSize.GetInt32Size(onlineUsers);
                 if (roomData != null && roomData.Count > 0)
                     foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in roomData)
                         if (listElem != null)
                         {
-                            size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(4) +
-                                PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(listElem, sizeCacheId);
+                            size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(4) +
+                                PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(listElem, sizeCacheId);
                         }
                 this.cachedSizeId = sizeCacheId;
                 this.cachedSize = size;
@@ -174,7 +174,7 @@ namespace PlayerIOClient.Internal
                 this.onSuccess(obj);
             }
         }
-        public class identifier173 : PlayerIOClient.Internal.MPB.identifier658
+        public class identifier173 : PlayerIOClient.Internal.MPB.IProtoMessage
         {
             object cachedSizeId;
             int cachedSize;
@@ -190,93 +190,93 @@ namespace PlayerIOClient.Internal
             public List<PlayerIOClient.Internal.identifier12.identifier22> identifier177 { get { return roomData; } set { roomData = value; } }
             public List<PlayerIOClient.Internal.identifier12.identifier22> identifier178 { get { return joinData; } set { joinData = value; } }
             public bool identifier179 { get { return isDevRoom; } set { isDevRoom = value; } }
-            public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId)
+            public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
                 if (roomId != null)
                 {
-                    writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+                    writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
                     writer.WriteString(roomId);
                 }
                 if (roomType != null)
                 {
-                    writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+                    writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
                     writer.WriteString(roomType);
                 }
                 if (visible != default(bool))
                 {
-                    writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.Varint);
+                    writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
                     writer.WriteBool(visible);
                 }
                 if (roomData != null && roomData.Count > 0)
                     foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in roomData)
                         if (listElem != null)
                         {
-                            writer.WriteTag(4, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+                            writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
                             writer.WriteMessage(listElem, sizeCacheId);
                         }
                 if (joinData != null && joinData.Count > 0)
                     foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in joinData)
                         if (listElem != null)
                         {
-                            writer.WriteTag(5, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+                            writer.WriteTag(5, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
                             writer.WriteMessage(listElem, sizeCacheId);
                         }
                 if (isDevRoom != default(bool))
                 {
-                    writer.WriteTag(6, PlayerIOClient.Internal.MPB.identifier662.Varint);
+                    writer.WriteTag(6, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
                     writer.WriteBool(isDevRoom);
                 }
             }
-            public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader)
+            public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader)
             {
                 int tag;
-                PlayerIOClient.Internal.MPB.identifier662 type;
+                PlayerIOClient.Internal.MPB.WireFormatType type;
                 while (reader.ReadHeader(out tag, out type))
                     switch (tag)
                     {
                         case 1:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                                 roomId = reader.ReadString();
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0001', "RoomId");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0001', "RoomId");
                             break;
                         case 2:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                                 roomType = reader.ReadString();
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0002', "RoomType");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0002', "RoomType");
                             break;
                         case 3:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.Varint)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.Varint)
                                 visible = reader.ReadBool();
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0003', "Visible");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0003', "Visible");
                             break;
                         case 4:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                             {
                                 if (roomData == null)
                                     roomData = new List<PlayerIOClient.Internal.identifier12.identifier22>();
                                 roomData.Add(reader.ReadMessage<PlayerIOClient.Internal.identifier12.identifier22>(new PlayerIOClient.Internal.identifier12.identifier22()));
                             }
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0004', "RoomData");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0004', "RoomData");
                             break;
                         case 5:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                             {
                                 if (joinData == null)
                                     joinData = new List<PlayerIOClient.Internal.identifier12.identifier22>();
                                 joinData.Add(reader.ReadMessage<PlayerIOClient.Internal.identifier12.identifier22>(new PlayerIOClient.Internal.identifier12.identifier22()));
                             }
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0005', "JoinData");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0005', "JoinData");
                             break;
                         case 6:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.Varint)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.Varint)
                                 isDevRoom = reader.ReadBool();
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0006', "IsDevRoom");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0006', "IsDevRoom");
                             break;
                         default:
                             reader.Skip(tag, type);
@@ -288,37 +288,37 @@ namespace PlayerIOClient.Internal
                 if (this.cachedSizeId == sizeCacheId) return cachedSize;
                 int size = 0;
                 if (roomId != null)
-                    size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) +
-                        PlayerIOClient.Internal.MPB.identifier683.GetStringSize(roomId);
+                    size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) +
+                        PlayerIOClient.Internal.MPB.WireSize.GetStringSize(roomId);
                 if (roomType != null)
-                    size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(2) +
-                        PlayerIOClient.Internal.MPB.identifier683.GetStringSize(roomType);
+                    size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) +
+                        PlayerIOClient.Internal.MPB.WireSize.GetStringSize(roomType);
                 if (visible != default(bool))
-                    size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(3) +
-                        PlayerIOClient.Internal.MPB.identifier683.GetBoolSize(visible);
+                    size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) +
+                        PlayerIOClient.Internal.MPB.WireSize.GetBoolSize(visible);
                 if (roomData != null && roomData.Count > 0)
                     foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in roomData)
                         if (listElem != null)
                         {
-                            size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(4) +
-                                PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(listElem, sizeCacheId);
+                            size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(4) +
+                                PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(listElem, sizeCacheId);
                         }
                 if (joinData != null && joinData.Count > 0)
                     foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in joinData)
                         if (listElem != null)
                         {
-                            size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(5) +
-                                PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(listElem, sizeCacheId);
+                            size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(5) +
+                                PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(listElem, sizeCacheId);
                         }
                 if (isDevRoom != default(bool))
-                    size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(6) +
-                        PlayerIOClient.Internal.MPB.identifier683.GetBoolSize(isDevRoom);
+                    size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(6) +
+                        PlayerIOClient.Internal.MPB.WireSize.GetBoolSize(isDevRoom);
                 this.cachedSizeId = sizeCacheId;
                 this.cachedSize = size;
                 return size;
             }
         }
-        public class identifier180 : PlayerIOClient.Internal.MPB.identifier658
+        public class identifier180 : PlayerIOClient.Internal.MPB.IProtoMessage
         {
             object cachedSizeId;
             int cachedSize;
@@ -328,54 +328,54 @@ namespace PlayerIOClient.Internal
             public string identifier181 { get { return roomId; } set { roomId = value; } }
             public string identifier182 { get { return joinKey; } set { joinKey = value; } }
             public List<PlayerIOClient.Internal.identifier12.identifier155> identifier183 { get { return endpoints; } set { endpoints = value; } }
-            public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId)
+            public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
                 if (roomId != null)
                 {
-                    writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+                    writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
                     writer.WriteString(roomId);
                 }
                 if (joinKey != null)
                 {
-                    writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+                    writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
                     writer.WriteString(joinKey);
                 }
                 if (endpoints != null && endpoints.Count > 0)
                     foreach (PlayerIOClient.Internal.identifier12.identifier155 listElem in endpoints)
                         if (listElem != null)
                         {
-                            writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+                            writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
                             writer.WriteMessage(listElem, sizeCacheId);
                         }
             }
-            public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader)
+            public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader)
             {
                 int tag;
-                PlayerIOClient.Internal.MPB.identifier662 type;
+                PlayerIOClient.Internal.MPB.WireFormatType type;
                 while (reader.ReadHeader(out tag, out type))
                     switch (tag)
                     {
                         case 1:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                                 roomId = reader.ReadString();
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0001', "RoomId");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0001', "RoomId");
                             break;
                         case 2:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                                 joinKey = reader.ReadString();
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0002', "JoinKey");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0002', "JoinKey");
                             break;
                         case 3:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                             {
                                 if (endpoints == null)
                                     endpoints = new List<PlayerIOClient.Internal.identifier12.identifier155>();
                                 endpoints.Add(reader.ReadMessage<PlayerIOClient.Internal.identifier12.identifier155>(new PlayerIOClient.Internal.identifier12.identifier155()));
                             }
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0003', "Endpoints");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0003', "Endpoints");
                             break;
                         default:
                             reader.Skip(tag, type);
@@ -387,17 +387,17 @@ namespace PlayerIOClient.Internal
                 if (this.cachedSizeId == sizeCacheId) return cachedSize;
                 int size = 0;
                 if (roomId != null)
-                    size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) +
-                        PlayerIOClient.Internal.MPB.identifier683.GetStringSize(roomId);
+                    size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) +
+                        PlayerIOClient.Internal.MPB.WireSize.GetStringSize(roomId);
                 if (joinKey != null)
-                    size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(2) +
-                        PlayerIOClient.Internal.MPB.identifier683.GetStringSize(joinKey);
+                    size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) +
+                        PlayerIOClient.Internal.MPB.WireSize.GetStringSize(joinKey);
                 if (endpoints != null && endpoints.Count > 0)
                     foreach (PlayerIOClient.Internal.identifier12.identifier155 listElem in endpoints)
                         if (listElem != null)
                         {
-                            size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(3) +
-                                PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(listElem, sizeCacheId);
+                            size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) +
+                                PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(listElem, sizeCacheId);
                         }
                 this.cachedSizeId = sizeCacheId;
                 this.cachedSize = size;
@@ -455,7 +455,7 @@ namespace PlayerIOClient.Internal
                 this.onSuccess(obj);
             }
         }
-        public class identifier185 : PlayerIOClient.Internal.MPB.identifier658
+        public class identifier185 : PlayerIOClient.Internal.MPB.IProtoMessage
         {
             object cachedSizeId;
             int cachedSize;
@@ -465,54 +465,54 @@ namespace PlayerIOClient.Internal
             public string identifier186 { get { return extendedRoomId; } set { extendedRoomId = value; } }
             public int identifier187 { get { return visible; } set { visible = value; } }
             public List<PlayerIOClient.Internal.identifier12.identifier22> identifier188 { get { return roomData; } set { roomData = value; } }
-            public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId)
+            public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
                 if (extendedRoomId != null)
                 {
-                    writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+                    writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
                     writer.WriteString(extendedRoomId);
                 }
                 if (visible != default(uint))
                 {
-                    writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.Varint);
+                    writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
                     writer.WriteInt32(visible);
                 }
                 if (roomData != null && roomData.Count > 0)
                     foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in roomData)
                         if (listElem != null)
                         {
-                            writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+                            writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
                             writer.WriteMessage(listElem, sizeCacheId);
                         }
             }
-            public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader)
+            public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader)
             {
                 int tag;
-                PlayerIOClient.Internal.MPB.identifier662 type;
+                PlayerIOClient.Internal.MPB.WireFormatType type;
                 while (reader.ReadHeader(out tag, out type))
                     switch (tag)
                     {
                         case 1:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                                 extendedRoomId = reader.ReadString();
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0001', "ExtendedRoomId");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0001', "ExtendedRoomId");
                             break;
                         case 2:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.Varint)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.Varint)
                                 visible = reader.ReadInt32();
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0002', "Visible");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0002', "Visible");
                             break;
                         case 3:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                             {
                                 if (roomData == null)
                                     roomData = new List<PlayerIOClient.Internal.identifier12.identifier22>();
                                 roomData.Add(reader.ReadMessage<PlayerIOClient.Internal.identifier12.identifier22>(new PlayerIOClient.Internal.identifier12.identifier22()));
                             }
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0003', "RoomData");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0003', "RoomData");
                             break;
                         default:
                             reader.Skip(tag, type);
@@ -524,34 +524,34 @@ namespace PlayerIOClient.Internal
                 if (this.cachedSizeId == sizeCacheId) return cachedSize;
                 int size = 0;
                 if (extendedRoomId != null)
-                    size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(1) +
-                        PlayerIOClient.Internal.MPB.identifier683.GetStringSize(extendedRoomId);
+                    size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) +
+                        PlayerIOClient.Internal.MPB.WireSize.GetStringSize(extendedRoomId);
                 if (visible != default(uint))
-                    size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(2) +
-                        PlayerIOClient.Internal.MPB.identifier683.GetInt32Size(visible);
+                    size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) +
+                        PlayerIOClient.Internal.MPB.WireSize.GetInt32Size(visible);
                 if (roomData != null && roomData.Count > 0)
                     foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in roomData)
                         if (listElem != null)
                         {
-                            size += PlayerIOClient.Internal.MPB.identifier683.GetTagSize(3) +
-                                PlayerIOClient.Internal.MPB.identifier683.GetMessageSize(listElem, sizeCacheId);
+                            size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) +
+                                PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(listElem, sizeCacheId);
                         }
                 this.cachedSizeId = sizeCacheId;
                 this.cachedSize = size;
                 return size;
             }
         }
-        public class identifier189 : PlayerIOClient.Internal.MPB.identifier658
+        public class identifier189 : PlayerIOClient.Internal.MPB.IProtoMessage
         {
             object cachedSizeId;
             int cachedSize;
-            public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId)
+            public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
             }
-            public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader)
+            public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader)
             {
                 int tag;
-                PlayerIOClient.Internal.MPB.identifier662 type;
+                PlayerIOClient.Internal.MPB.WireFormatType type;
                 while (reader.ReadHeader(out tag, out type))
                 {
                     reader.Skip(tag, type);
@@ -606,7 +606,7 @@ namespace PlayerIOClient.Internal
                 this.onSuccess();
             }
         }
-        public partial class identifier191 : PlayerIOClient.Internal.MPB.identifier658
+        public partial class identifier191 : PlayerIOClient.Internal.MPB.IProtoMessage
         {
             object cachedSizeId;
             int cachedSize;
@@ -616,48 +616,48 @@ namespace PlayerIOClient.Internal
             public string identifier192 { get { return extendedRoomId; } set { extendedRoomId = value; } }
             public int identifier193 { get { return newPlayerCount; } set { newPlayerCount = value; } }
             public bool identifier194 { get { return closed; } set { closed = value; } }
-            public void Serialize(PlayerIOClient.Internal.MPB.identifier684 writer, object sizeCacheId)
+            public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
                 if (extendedRoomId != null)
                 {
-                    writer.WriteTag(1, PlayerIOClient.Internal.MPB.identifier662.LengthDelimited);
+                    writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
                     writer.WriteString(extendedRoomId);
                 }
                 if (newPlayerCount != default(uint))
                 {
-                    writer.WriteTag(2, PlayerIOClient.Internal.MPB.identifier662.Varint);
+                    writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
                     writer.WriteInt32(newPlayerCount);
                 }
                 if (closed != default(bool))
                 {
-                    writer.WriteTag(3, PlayerIOClient.Internal.MPB.identifier662.Varint);
+                    writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
                     writer.WriteBool(closed);
                 }
             }
-            public void Deserialize(PlayerIOClient.Internal.MPB.identifier682 reader)
+            public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader)
             {
                 int tag;
-                PlayerIOClient.Internal.MPB.identifier662 type;
+                PlayerIOClient.Internal.MPB.WireFormatType type;
                 while (reader.ReadHeader(out tag, out type))
                     switch (tag)
                     {
                         case 1:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.LengthDelimited)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                                 extendedRoomId = reader.ReadString();
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0001', "ExtendedRoomId");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0001', "ExtendedRoomId");
                             break;
                         case 2:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.Varint)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.Varint)
                                 newPlayerCount = reader.ReadInt32();
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0002', "NewPlayerCount");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0002', "NewPlayerCount");
                             break;
                         case 3:
-                            if (type == PlayerIOClient.Internal.MPB.identifier662.Varint)
+                            if (type == PlayerIOClient.Internal.MPB.WireFormatType.Varint)
                                 closed = reader.ReadBool();
                             else
-                                throw new PlayerIOClient.Internal.MPB.identifier677.identifier678((uint)'\x0003', "Closed");
+                                throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0003', "Closed");
                             break;
                         default:
                             reader.Skip(tag, type);

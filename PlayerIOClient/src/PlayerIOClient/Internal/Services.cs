@@ -126,7 +126,7 @@ namespace PlayerIOClient.Internal
 			  set { providerArguments = value; }
 			}
 
-			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(MPB.MessageWriter writer, object sizeCacheId)
 			{
 				if(Provider != null)
 				{
@@ -146,10 +146,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.identifier682 reader)
+			public void Deserialize(MPB.MessageReader reader)
 			{
 				int field;
-				MPB.identifier662 wf;
+				MPB.WireFormatType wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -220,7 +220,7 @@ namespace PlayerIOClient.Internal
 			  set { vaultContents = value; }
 			}
 
-			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(MPB.MessageWriter writer, object sizeCacheId)
 			{
 				if(ProviderResults != null && ProviderResults.Count > 0)
 				{
@@ -240,10 +240,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.identifier682 reader)
+			public void Deserialize(MPB.MessageReader reader)
 			{
 				int field;
-				MPB.identifier662 wf;
+				MPB.WireFormatType wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -356,7 +356,7 @@ namespace PlayerIOClient.Internal
 			  set { count = value; }
 			}
 
-			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(MPB.MessageWriter writer, object sizeCacheId)
 			{
 				if(Key != null)
 				{
@@ -370,10 +370,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.identifier682 reader)
+			public void Deserialize(MPB.MessageReader reader)
 			{
 				int field;
-				MPB.identifier662 wf;
+				MPB.WireFormatType wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -423,14 +423,14 @@ namespace PlayerIOClient.Internal
 			private object cachedSizeId;
 			private int cachedSize;
 
-			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(MPB.MessageWriter writer, object sizeCacheId)
 			{
 			}
 			
-			public void Deserialize(MPB.identifier682 reader)
+			public void Deserialize(MPB.MessageReader reader)
 			{
 				int field;
-				MPB.identifier662 wf;
+				MPB.WireFormatType wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					reader.Skip(field, wf);
@@ -501,7 +501,7 @@ namespace PlayerIOClient.Internal
 			  set { partnerId = value; }
 			}
 
-			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(MPB.MessageWriter writer, object sizeCacheId)
 			{
 				if(PartnerId != null)
 				{
@@ -510,10 +510,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.identifier682 reader)
+			public void Deserialize(MPB.MessageReader reader)
 			{
 				int field;
-				MPB.identifier662 wf;
+				MPB.WireFormatType wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -553,14 +553,14 @@ namespace PlayerIOClient.Internal
 			private object cachedSizeId;
 			private int cachedSize;
 
-			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(MPB.MessageWriter writer, object sizeCacheId)
 			{
 			}
 			
-			public void Deserialize(MPB.identifier682 reader)
+			public void Deserialize(MPB.MessageReader reader)
 			{
 				int field;
-				MPB.identifier662 wf;
+				MPB.WireFormatType wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					reader.Skip(field, wf);
@@ -586,14 +586,14 @@ namespace PlayerIOClient.Internal
 			private object cachedSizeId;
 			private int cachedSize;
 
-			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(MPB.MessageWriter writer, object sizeCacheId)
 			{
 			}
 			
-			public void Deserialize(MPB.identifier682 reader)
+			public void Deserialize(MPB.MessageReader reader)
 			{
 				int field;
-				MPB.identifier662 wf;
+				MPB.WireFormatType wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					reader.Skip(field, wf);
@@ -624,7 +624,7 @@ namespace PlayerIOClient.Internal
 			  set { state = value; }
 			}
 
-			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(MPB.MessageWriter writer, object sizeCacheId)
 			{
 				if(State != null)
 				{
@@ -633,10 +633,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.identifier682 reader)
+			public void Deserialize(MPB.MessageReader reader)
 			{
 				int field;
-				MPB.identifier662 wf;
+				MPB.WireFormatType wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -722,7 +722,7 @@ namespace PlayerIOClient.Internal
 			  set { segments = value; }
 			}
 
-			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(MPB.MessageWriter writer, object sizeCacheId)
 			{
 				if(Segments != null && Segments.Count > 0)
 				{
@@ -737,10 +737,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.identifier682 reader)
+			public void Deserialize(MPB.MessageReader reader)
 			{
 				int field;
-				MPB.identifier662 wf;
+				MPB.WireFormatType wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -794,7 +794,7 @@ namespace PlayerIOClient.Internal
 			  set { state = value; }
 			}
 
-			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(MPB.MessageWriter writer, object sizeCacheId)
 			{
 				if(State != null)
 				{
@@ -803,10 +803,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.identifier682 reader)
+			public void Deserialize(MPB.MessageReader reader)
 			{
 				int field;
-				MPB.identifier662 wf;
+				MPB.WireFormatType wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -900,7 +900,7 @@ namespace PlayerIOClient.Internal
 			  set { invitationChannel = value; }
 			}
 
-			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(MPB.MessageWriter writer, object sizeCacheId)
 			{
 				if(InvitingUserId != null)
 				{
@@ -914,10 +914,10 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			
-			public void Deserialize(MPB.identifier682 reader)
+			public void Deserialize(MPB.MessageReader reader)
 			{
 				int field;
-				MPB.identifier662 wf;
+				MPB.WireFormatType wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					switch(field)
@@ -967,14 +967,14 @@ namespace PlayerIOClient.Internal
 			private object cachedSizeId;
 			private int cachedSize;
 
-			public void Serialize(MPB.identifier684 writer, object sizeCacheId)
+			public void Serialize(MPB.MessageWriter writer, object sizeCacheId)
 			{
 			}
 			
-			public void Deserialize(MPB.identifier682 reader)
+			public void Deserialize(MPB.MessageReader reader)
 			{
 				int field;
-				MPB.identifier662 wf;
+				MPB.WireFormatType wf;
 				while(reader.ReadHeader(out field, out wf))
 				{
 					reader.Skip(field, wf);

@@ -38,7 +38,7 @@ namespace PlayerIOClient.Internal {
               }
             }
           }
-		public class identifier54: identifier658 {
+		public class identifier54: IProtoMessage {
           private string gameId;
           public string identifier55 {
             get { return this.gameId; }
@@ -55,46 +55,46 @@ namespace PlayerIOClient.Internal {
             set { this.height = value; }
           }
           
-          public void Serialize(identifier684 writer, object sizeCacheId) {
+          public void Serialize(MessageWriter writer, object sizeCacheId) {
             if (this.identifier55 != null) {
-              writer.WriteTag(1, identifier662.LengthDelimited);
+              writer.WriteTag(1, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier55);
             }
             if (this.identifier56 != default(int)) {
-              writer.WriteTag(2, identifier662.Varint);
+              writer.WriteTag(2, WireFormatType.Varint);
               writer.WriteInt32(this.identifier56);
             }
             if (this.identifier57 != default(int)) {
-              writer.WriteTag(3, identifier662.Varint);
+              writer.WriteTag(3, WireFormatType.Varint);
               writer.WriteInt32(this.identifier57);
             }
           }
           
           
-          public void Deserialize(identifier682 reader) {
+          public void Deserialize(MessageReader reader) {
             int num;
-            identifier662 wireType;
+            WireFormatType wireType;
             while (reader.ReadHeader(out num, out wireType)) {
               int num2 = num;
               switch (num2) {
               case 1:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier55 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(1, "GameId");
+                throw new ProtocolErrors.WrongWireTypeException(1, "GameId");
               case 2:
-                if (wireType == identifier662.Varint) {
+                if (wireType == WireFormatType.Varint) {
                   this.identifier56 = reader.ReadInt32();
                   break;
                 }
-                throw new identifier677.identifier678(2, "Width");
+                throw new ProtocolErrors.WrongWireTypeException(2, "Width");
               case 3:
-                if (wireType == identifier662.Varint) {
+                if (wireType == WireFormatType.Varint) {
                   this.identifier57 = reader.ReadInt32();
                   break;
                 }
-                throw new identifier677.identifier678(3, "Height");
+                throw new ProtocolErrors.WrongWireTypeException(3, "Height");
               default:
                 reader.Skip(num, wireType);
                 break;
@@ -113,20 +113,20 @@ namespace PlayerIOClient.Internal {
             }
             int num = 0;
             if (this.identifier55 != null) {
-              num += identifier683.GetTagSize(1) + identifier683.GetStringSize(this.identifier55);
+              num += WireSize.GetTagSize(1) + WireSize.GetStringSize(this.identifier55);
             }
             if (this.identifier56 != default(int)) {
-              num += identifier683.GetTagSize(2) + identifier683.GetInt32Size(this.identifier56);
+              num += WireSize.GetTagSize(2) + WireSize.GetInt32Size(this.identifier56);
             }
             if (this.identifier57 != default(int)) {
-              num += identifier683.GetTagSize(3) + identifier683.GetInt32Size(this.identifier57);
+              num += WireSize.GetTagSize(3) + WireSize.GetInt32Size(this.identifier57);
             }
             this.cachedSizeId = sizeCacheId;
             this.cachedSize = num;
             return num;
           }
         }
-		public class identifier58: identifier658 {
+		public class identifier58: IProtoMessage {
           private string captchaKey;
           public string identifier59 {
             get { return this.captchaKey; }
@@ -138,36 +138,36 @@ namespace PlayerIOClient.Internal {
             set { this.captchaImageUrl = value; }
           }
           
-          public void Serialize(identifier684 writer, object sizeCacheId) {
+          public void Serialize(MessageWriter writer, object sizeCacheId) {
             if (this.identifier59 != null) {
-              writer.WriteTag(1, identifier662.LengthDelimited);
+              writer.WriteTag(1, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier59);
             }
             if (this.identifier60 != null) {
-              writer.WriteTag(2, identifier662.LengthDelimited);
+              writer.WriteTag(2, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier60);
             }
           }
           
           
-          public void Deserialize(identifier682 reader) {
+          public void Deserialize(MessageReader reader) {
             int num;
-            identifier662 wireType;
+            WireFormatType wireType;
             while (reader.ReadHeader(out num, out wireType)) {
               int num2 = num;
               switch (num2) {
               case 1:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier59 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(1, "CaptchaKey");
+                throw new ProtocolErrors.WrongWireTypeException(1, "CaptchaKey");
               case 2:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier60 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(2, "CaptchaImageUrl");
+                throw new ProtocolErrors.WrongWireTypeException(2, "CaptchaImageUrl");
               default:
                 reader.Skip(num, wireType);
                 break;
@@ -186,10 +186,10 @@ namespace PlayerIOClient.Internal {
             }
             int num = 0;
             if (this.identifier59 != null) {
-              num += identifier683.GetTagSize(1) + identifier683.GetStringSize(this.identifier59);
+              num += WireSize.GetTagSize(1) + WireSize.GetStringSize(this.identifier59);
             }
             if (this.identifier60 != null) {
-              num += identifier683.GetTagSize(2) + identifier683.GetStringSize(this.identifier60);
+              num += WireSize.GetTagSize(2) + WireSize.GetStringSize(this.identifier60);
             }
             this.cachedSizeId = sizeCacheId;
             this.cachedSize = num;
@@ -229,7 +229,7 @@ namespace PlayerIOClient.Internal {
               }
             }
           }
-		public class identifier62: identifier658 {
+		public class identifier62: IProtoMessage {
           private string gameId;
           public string identifier63 {
             get { return this.gameId; }
@@ -286,29 +286,29 @@ namespace PlayerIOClient.Internal {
             set { this.clientInfo = value; }
           }
           
-          public void Serialize(identifier684 writer, object sizeCacheId) {
+          public void Serialize(MessageWriter writer, object sizeCacheId) {
             if (this.identifier63 != null) {
-              writer.WriteTag(1, identifier662.LengthDelimited);
+              writer.WriteTag(1, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier63);
             }
             if (this.identifier64 != null) {
-              writer.WriteTag(2, identifier662.LengthDelimited);
+              writer.WriteTag(2, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier64);
             }
             if (this.identifier65 != null) {
-              writer.WriteTag(3, identifier662.LengthDelimited);
+              writer.WriteTag(3, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier65);
             }
             if (this.identifier66 != null) {
-              writer.WriteTag(4, identifier662.LengthDelimited);
+              writer.WriteTag(4, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier66);
             }
             if (this.identifier67 != null) {
-              writer.WriteTag(6, identifier662.LengthDelimited);
+              writer.WriteTag(6, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier67);
             }
             if (this.identifier68 != null) {
-              writer.WriteTag(7, identifier662.LengthDelimited);
+              writer.WriteTag(7, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier68);
             }
             if (this.identifier69 != null && this.identifier69.Count > 0) {
@@ -316,13 +316,13 @@ namespace PlayerIOClient.Internal {
               while (enumerator.MoveNext()) {
                 identifier22 extraDataItem = enumerator.Current;
                 if (extraDataItem != null) {
-                  writer.WriteTag(5, identifier662.LengthDelimited);
+                  writer.WriteTag(5, WireFormatType.LengthDelimited);
                   writer.WriteMessage(extraDataItem, sizeCacheId);
                 }
               }
             }
             if (this.identifier70 != null) {
-              writer.WriteTag(8, identifier662.LengthDelimited);
+              writer.WriteTag(8, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier70);
             }
             if (this.identifier71 != null && this.identifier71.Count > 0) {
@@ -330,13 +330,13 @@ namespace PlayerIOClient.Internal {
               while (enumerator2.MoveNext()) {
                 string text = enumerator2.Current;
                 if (text != null) {
-                  writer.WriteTag(9, identifier662.LengthDelimited);
+                  writer.WriteTag(9, WireFormatType.LengthDelimited);
                   writer.WriteString(text);
                 }
               }
             }
             if (this.identifier72 != null) {
-              writer.WriteTag(10, identifier662.LengthDelimited);
+              writer.WriteTag(10, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier72);
             }
             if (this.identifier73 != null && this.identifier73.Count > 0) {
@@ -344,7 +344,7 @@ namespace PlayerIOClient.Internal {
               while (enumerator3.MoveNext()) {
                 identifier22 clientInfoItem = enumerator3.Current;
                 if (clientInfoItem != null) {
-                  writer.WriteTag(11, identifier662.LengthDelimited);
+                  writer.WriteTag(11, WireFormatType.LengthDelimited);
                   writer.WriteMessage(clientInfoItem, sizeCacheId);
                 }
               }
@@ -352,87 +352,87 @@ namespace PlayerIOClient.Internal {
           }
           
           
-          public void Deserialize(identifier682 reader) {
+          public void Deserialize(MessageReader reader) {
             int num;
-            identifier662 wireType;
+            WireFormatType wireType;
             while (reader.ReadHeader(out num, out wireType)) {
               int num2 = num;
               switch (num2) {
               case 1:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier63 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(1, "GameId");
+                throw new ProtocolErrors.WrongWireTypeException(1, "GameId");
               case 2:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier64 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(2, "Username");
+                throw new ProtocolErrors.WrongWireTypeException(2, "Username");
               case 3:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier65 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(3, "Password");
+                throw new ProtocolErrors.WrongWireTypeException(3, "Password");
               case 4:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier66 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(4, "Email");
+                throw new ProtocolErrors.WrongWireTypeException(4, "Email");
               case 6:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier67 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(6, "CaptchaKey");
+                throw new ProtocolErrors.WrongWireTypeException(6, "CaptchaKey");
               case 7:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier68 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(7, "CaptchaValue");
+                throw new ProtocolErrors.WrongWireTypeException(7, "CaptchaValue");
               case 5:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   if (this.identifier69 == null) {
                     this.identifier69 = new System.Collections.Generic.List<identifier22>();
                   }
                   this.identifier69.Add(reader.ReadMessage<identifier22>(new identifier22()));
                   break;
                 }
-                throw new identifier677.identifier678(5, "ExtraData");
+                throw new ProtocolErrors.WrongWireTypeException(5, "ExtraData");
               case 8:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier70 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(8, "PartnerId");
+                throw new ProtocolErrors.WrongWireTypeException(8, "PartnerId");
               case 9:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   if (this.identifier71 == null) {
                     this.identifier71 = new System.Collections.Generic.List<string>();
                   }
                   this.identifier71.Add(reader.ReadString());
                   break;
                 }
-                throw new identifier677.identifier678(9, "PlayerInsightSegments");
+                throw new ProtocolErrors.WrongWireTypeException(9, "PlayerInsightSegments");
               case 10:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier72 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(10, "ClientAPI");
+                throw new ProtocolErrors.WrongWireTypeException(10, "ClientAPI");
               case 11:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   if (this.identifier73 == null) {
                     this.identifier73 = new System.Collections.Generic.List<identifier22>();
                   }
                   this.identifier73.Add(reader.ReadMessage<identifier22>(new identifier22()));
                   break;
                 }
-                throw new identifier677.identifier678(11, "ClientInfo");
+                throw new ProtocolErrors.WrongWireTypeException(11, "ClientInfo");
               default:
                 reader.Skip(num, wireType);
                 break;
@@ -451,53 +451,53 @@ namespace PlayerIOClient.Internal {
             }
             int num = 0;
             if (this.identifier63 != null) {
-              num += identifier683.GetTagSize(1) + identifier683.GetStringSize(this.identifier63);
+              num += WireSize.GetTagSize(1) + WireSize.GetStringSize(this.identifier63);
             }
             if (this.identifier64 != null) {
-              num += identifier683.GetTagSize(2) + identifier683.GetStringSize(this.identifier64);
+              num += WireSize.GetTagSize(2) + WireSize.GetStringSize(this.identifier64);
             }
             if (this.identifier65 != null) {
-              num += identifier683.GetTagSize(3) + identifier683.GetStringSize(this.identifier65);
+              num += WireSize.GetTagSize(3) + WireSize.GetStringSize(this.identifier65);
             }
             if (this.identifier66 != null) {
-              num += identifier683.GetTagSize(4) + identifier683.GetStringSize(this.identifier66);
+              num += WireSize.GetTagSize(4) + WireSize.GetStringSize(this.identifier66);
             }
             if (this.identifier67 != null) {
-              num += identifier683.GetTagSize(6) + identifier683.GetStringSize(this.identifier67);
+              num += WireSize.GetTagSize(6) + WireSize.GetStringSize(this.identifier67);
             }
             if (this.identifier68 != null) {
-              num += identifier683.GetTagSize(7) + identifier683.GetStringSize(this.identifier68);
+              num += WireSize.GetTagSize(7) + WireSize.GetStringSize(this.identifier68);
             }
             if (this.identifier69 != null && this.identifier69.Count > 0) {
               System.Collections.Generic.List<identifier22>.Enumerator enumerator = this.identifier69.GetEnumerator();
               while (enumerator.MoveNext()) {
                 identifier22 value = enumerator.Current;
                 if (value != null) {
-                  num += identifier683.GetTagSize(5) + identifier683.GetMessageSize(value, sizeCacheId);
+                  num += WireSize.GetTagSize(5) + WireSize.GetMessageSize(value, sizeCacheId);
                 }
               }
             }
             if (this.identifier70 != null) {
-              num += identifier683.GetTagSize(8) + identifier683.GetStringSize(this.identifier70);
+              num += WireSize.GetTagSize(8) + WireSize.GetStringSize(this.identifier70);
             }
             if (this.identifier71 != null && this.identifier71.Count > 0) {
               System.Collections.Generic.List<string>.Enumerator enumerator2 = this.identifier71.GetEnumerator();
               while (enumerator2.MoveNext()) {
                 string value2 = enumerator2.Current;
                 if (value2 != null) {
-                  num += identifier683.GetTagSize(9) + identifier683.GetStringSize(value2);
+                  num += WireSize.GetTagSize(9) + WireSize.GetStringSize(value2);
                 }
               }
             }
             if (this.identifier72 != null) {
-              num += identifier683.GetTagSize(10) + identifier683.GetStringSize(this.identifier72);
+              num += WireSize.GetTagSize(10) + WireSize.GetStringSize(this.identifier72);
             }
             if (this.identifier73 != null && this.identifier73.Count > 0) {
               System.Collections.Generic.List<identifier22>.Enumerator enumerator3 = this.identifier73.GetEnumerator();
               while (enumerator3.MoveNext()) {
                 identifier22 value3 = enumerator3.Current;
                 if (value3 != null) {
-                  num += identifier683.GetTagSize(11) + identifier683.GetMessageSize(value3, sizeCacheId);
+                  num += WireSize.GetTagSize(11) + WireSize.GetMessageSize(value3, sizeCacheId);
                 }
               }
             }
@@ -506,7 +506,7 @@ namespace PlayerIOClient.Internal {
             return num;
           }
         }
-		public partial class identifier81: identifier658 {
+		public partial class identifier81: IProtoMessage {
           private int cr;
           public int identifier82 {
             get { return this.cr; }
@@ -530,7 +530,7 @@ namespace PlayerIOClient.Internal {
           
           private int cachedSize;
         }
-		public class identifier74: identifier658 {
+		public class identifier74: IProtoMessage {
           private string token;
           public string identifier75 {
             get { return this.token; }
@@ -562,76 +562,76 @@ namespace PlayerIOClient.Internal {
             set { this.playerInsightState = value; }
           }
           
-          public void Serialize(identifier684 writer, object sizeCacheId) {
+          public void Serialize(MessageWriter writer, object sizeCacheId) {
             if (this.identifier75 != null) {
-              writer.WriteTag(1, identifier662.LengthDelimited);
+              writer.WriteTag(1, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier75);
             }
             if (this.identifier76 != null) {
-              writer.WriteTag(2, identifier662.LengthDelimited);
+              writer.WriteTag(2, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier76);
             }
             if (this.identifier77 != default(bool)) {
-              writer.WriteTag(3, identifier662.Varint);
+              writer.WriteTag(3, WireFormatType.Varint);
               writer.WriteBool(this.identifier77);
             }
             if (this.identifier78 != null) {
-              writer.WriteTag(4, identifier662.LengthDelimited);
+              writer.WriteTag(4, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier78);
             }
             if (this.identifier79 != null) {
-              writer.WriteTag(5, identifier662.LengthDelimited);
+              writer.WriteTag(5, WireFormatType.LengthDelimited);
               writer.WriteString(this.identifier79);
             }
             if (this.identifier80 != null) {
-              writer.WriteTag(6, identifier662.LengthDelimited);
+              writer.WriteTag(6, WireFormatType.LengthDelimited);
               writer.WriteMessage(this.identifier80, sizeCacheId);
             }
           }
           
           
-          public void Deserialize(identifier682 reader) {
+          public void Deserialize(MessageReader reader) {
             int num;
-            identifier662 wireType;
+            WireFormatType wireType;
             while (reader.ReadHeader(out num, out wireType)) {
               int num2 = num;
               switch (num2) {
               case 1:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier75 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(1, "Token");
+                throw new ProtocolErrors.WrongWireTypeException(1, "Token");
               case 2:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier76 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(2, "UserId");
+                throw new ProtocolErrors.WrongWireTypeException(2, "UserId");
               case 3:
-                if (wireType == identifier662.Varint) {
+                if (wireType == WireFormatType.Varint) {
                   this.identifier77 = reader.ReadBool();
                   break;
                 }
-                throw new identifier677.identifier678(3, "ShowBranding");
+                throw new ProtocolErrors.WrongWireTypeException(3, "ShowBranding");
               case 4:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier78 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(4, "GameFSRedirectMap");
+                throw new ProtocolErrors.WrongWireTypeException(4, "GameFSRedirectMap");
               case 5:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier79 = reader.ReadString();
                   break;
                 }
-                throw new identifier677.identifier678(5, "PartnerId");
+                throw new ProtocolErrors.WrongWireTypeException(5, "PartnerId");
               case 6:
-                if (wireType == identifier662.LengthDelimited) {
+                if (wireType == WireFormatType.LengthDelimited) {
                   this.identifier80 = reader.ReadMessage<identifier32>(new identifier32());
                   break;
                 }
-                throw new identifier677.identifier678(6, "PlayerInsightState");
+                throw new ProtocolErrors.WrongWireTypeException(6, "PlayerInsightState");
               default:
                 reader.Skip(num, wireType);
                 break;
@@ -650,22 +650,22 @@ namespace PlayerIOClient.Internal {
             }
             int num = 0;
             if (this.identifier75 != null) {
-              num += identifier683.GetTagSize(1) + identifier683.GetStringSize(this.identifier75);
+              num += WireSize.GetTagSize(1) + WireSize.GetStringSize(this.identifier75);
             }
             if (this.identifier76 != null) {
-              num += identifier683.GetTagSize(2) + identifier683.GetStringSize(this.identifier76);
+              num += WireSize.GetTagSize(2) + WireSize.GetStringSize(this.identifier76);
             }
             if (this.identifier77 != default(bool)) {
-              num += identifier683.GetTagSize(3) + identifier683.GetBoolSize(this.identifier77);
+              num += WireSize.GetTagSize(3) + WireSize.GetBoolSize(this.identifier77);
             }
             if (this.identifier78 != null) {
-              num += identifier683.GetTagSize(4) + identifier683.GetStringSize(this.identifier78);
+              num += WireSize.GetTagSize(4) + WireSize.GetStringSize(this.identifier78);
             }
             if (this.identifier79 != null) {
-              num += identifier683.GetTagSize(5) + identifier683.GetStringSize(this.identifier79);
+              num += WireSize.GetTagSize(5) + WireSize.GetStringSize(this.identifier79);
             }
             if (this.identifier80 != null) {
-              num += identifier683.GetTagSize(6) + identifier683.GetMessageSize(this.identifier80, sizeCacheId);
+              num += WireSize.GetTagSize(6) + WireSize.GetMessageSize(this.identifier80, sizeCacheId);
             }
             this.cachedSizeId = sizeCacheId;
             this.cachedSize = num;

@@ -9,7 +9,7 @@ namespace PlayerIOClient.Internal
 {
     public abstract partial class identifier12
     {
-		public class identifier482 : identifier658
+		public class identifier482 : IProtoMessage
 		{
 		    private object cachedSizeId = null;
 		    private int cachedSize = 0;
@@ -19,7 +19,7 @@ namespace PlayerIOClient.Internal
 
 		    public List<identifier12.identifier484> identifier483 { get { return events; } set { events = value; } }
 
-		    public void Serialize(identifier684 writer, object sizeCacheId)
+		    public void Serialize(MessageWriter writer, object sizeCacheId)
 		    {
 		        if (this.identifier483 != null && this.identifier483.Count > 0)
 		        {
@@ -27,7 +27,7 @@ namespace PlayerIOClient.Internal
 		            {
 		                if (item != null)
 		                {
-		                    writer.WriteTag(1, identifier662.LengthDelimited);
+		                    writer.WriteTag(1, WireFormatType.LengthDelimited);
 		                    writer.WriteMessage(item, sizeCacheId);
 		                }
 		            }
@@ -35,10 +35,10 @@ namespace PlayerIOClient.Internal
 		
 		    }
 
-		    public void Deserialize(identifier682 reader)
+		    public void Deserialize(MessageReader reader)
 		    {
         		int fieldNumber;
-        		identifier662 wireType;
+        		WireFormatType wireType;
         		
 		        while (reader.ReadHeader(out fieldNumber, out wireType))
 		        {
@@ -48,13 +48,13 @@ namespace PlayerIOClient.Internal
 		                    reader.Skip(fieldNumber, wireType);
 		                    break;
                         case 1:
-                            if (wireType == identifier662.LengthDelimited)
+                            if (wireType == WireFormatType.LengthDelimited)
                             {
                                 if (identifier483 == null) identifier483 = new List<identifier12.identifier484>();
                                 identifier483.Add(reader.ReadMessage<identifier12.identifier484>(new identifier12.identifier484()));
                             }
        			             else
-                                    throw new identifier677.identifier678(1, "Events");
+                                    throw new ProtocolErrors.WrongWireTypeException(1, "Events");
 
         
                             break;
@@ -73,7 +73,7 @@ namespace PlayerIOClient.Internal
 		        {
 		            foreach (identifier12.identifier484 item in this.identifier483)
 		            {
-		                size += item == null ? 0 : identifier683.GetTagSize(1) + identifier683.GetMessageSize(item, sizeCacheId);
+		                size += item == null ? 0 : WireSize.GetTagSize(1) + WireSize.GetMessageSize(item, sizeCacheId);
 		            }
 		        }
 		        cachedSizeId = sizeCacheId;
@@ -82,7 +82,7 @@ namespace PlayerIOClient.Internal
 		        return size;
 		    }
 		}
-		public class identifier484 : identifier658
+		public class identifier484 : IProtoMessage
 		{
 		    private object cachedSizeId = null;
 		    private int cachedSize = 0;
@@ -98,25 +98,25 @@ namespace PlayerIOClient.Internal
 
 		    public int identifier486 { get { return eventValue; } set { eventValue = value; } }
 
-		    public void Serialize(identifier684 writer, object sizeCacheId)
+		    public void Serialize(MessageWriter writer, object sizeCacheId)
 		    {
 		        if (this.identifier485 != null && this.identifier485 != null)
 		        {
-		            writer.WriteTag(1, identifier662.LengthDelimited);
+		            writer.WriteTag(1, WireFormatType.LengthDelimited);
 		            writer.WriteString(identifier485);
 		        }
 		        if (this.identifier486 != 0)
 		        {
-		            writer.WriteTag(2, identifier662.Varint);
+		            writer.WriteTag(2, WireFormatType.Varint);
 		            writer.WriteInt32(identifier486);
 		        }
 		
 		    }
 
-		    public void Deserialize(identifier682 reader)
+		    public void Deserialize(MessageReader reader)
 		    {
         		int fieldNumber;
-        		identifier662 wireType;
+        		WireFormatType wireType;
         		
 		        while (reader.ReadHeader(out fieldNumber, out wireType))
 		        {
@@ -126,16 +126,16 @@ namespace PlayerIOClient.Internal
 		                    reader.Skip(fieldNumber, wireType);
 		                    break;
                         case 1:
-                            if (wireType == identifier662.LengthDelimited)
+                            if (wireType == WireFormatType.LengthDelimited)
                                 identifier485 = (reader.ReadString());
                             else
-                            throw new identifier677.identifier678(1, "EventType");
+                            throw new ProtocolErrors.WrongWireTypeException(1, "EventType");
                             break;
                         case 2:
-                            if (wireType == identifier662.Varint)
+                            if (wireType == WireFormatType.Varint)
                                 identifier486 = (reader.ReadInt32());
                             else
-                            throw new identifier677.identifier678(2, "Value");
+                            throw new ProtocolErrors.WrongWireTypeException(2, "Value");
                             break;
 		            }
 		        }
@@ -150,11 +150,11 @@ namespace PlayerIOClient.Internal
 		        int size = 0;
 		        if (this.identifier485 != null)
 		        {
-		            size += identifier683.GetTagSize(1) + identifier683.GetStringSize(identifier485);
+		            size += WireSize.GetTagSize(1) + WireSize.GetStringSize(identifier485);
 		        }
 		        if (this.identifier486 != 0)
 		        {
-		            size += identifier683.GetTagSize(2) + identifier683.GetInt32Size(identifier486);
+		            size += WireSize.GetTagSize(2) + WireSize.GetInt32Size(identifier486);
 		        }
 		        cachedSizeId = sizeCacheId;
 		        cachedSize = size;
@@ -162,20 +162,20 @@ namespace PlayerIOClient.Internal
 		        return size;
 		    }
 		}
-		public class identifier487 : identifier658
+		public class identifier487 : IProtoMessage
 		{
 		    private object cachedSizeId = null;
 		    private int cachedSize = 0;
 
-		    public void Serialize(identifier684 writer, object sizeCacheId)
+		    public void Serialize(MessageWriter writer, object sizeCacheId)
 		    {
 		
 		    }
 
-		    public void Deserialize(identifier682 reader)
+		    public void Deserialize(MessageReader reader)
 		    {
         		int fieldNumber;
-        		identifier662 wireType;
+        		WireFormatType wireType;
         		
 		        while (reader.ReadHeader(out fieldNumber, out wireType))
 		        {
@@ -233,7 +233,7 @@ namespace PlayerIOClient.Internal
 		        }
 		    }
 		}
-		public class identifier489 : identifier658
+		public class identifier489 : IProtoMessage
 		{
 		    private object cachedSizeId = null;
 		    private int cachedSize = 0;
@@ -249,25 +249,25 @@ namespace PlayerIOClient.Internal
 
 		    public int identifier491 { get { return amount; } set { amount = value; } }
 
-		    public void Serialize(identifier684 writer, object sizeCacheId)
+		    public void Serialize(MessageWriter writer, object sizeCacheId)
 		    {
 		        if (this.identifier490 != null && this.identifier490 != null)
 		        {
-		            writer.WriteTag(1, identifier662.LengthDelimited);
+		            writer.WriteTag(1, WireFormatType.LengthDelimited);
 		            writer.WriteString(identifier490);
 		        }
 		        if (this.identifier491 != 0)
 		        {
-		            writer.WriteTag(2, identifier662.Varint);
+		            writer.WriteTag(2, WireFormatType.Varint);
 		            writer.WriteInt32(identifier491);
 		        }
 		
 		    }
 
-		    public void Deserialize(identifier682 reader)
+		    public void Deserialize(MessageReader reader)
 		    {
         		int fieldNumber;
-        		identifier662 wireType;
+        		WireFormatType wireType;
         		
 		        while (reader.ReadHeader(out fieldNumber, out wireType))
 		        {
@@ -277,16 +277,16 @@ namespace PlayerIOClient.Internal
 		                    reader.Skip(fieldNumber, wireType);
 		                    break;
                         case 1:
-                            if (wireType == identifier662.LengthDelimited)
+                            if (wireType == WireFormatType.LengthDelimited)
                                 identifier490 = (reader.ReadString());
                             else
-                            throw new identifier677.identifier678(1, "Currency");
+                            throw new ProtocolErrors.WrongWireTypeException(1, "Currency");
                             break;
                         case 2:
-                            if (wireType == identifier662.Varint)
+                            if (wireType == WireFormatType.Varint)
                                 identifier491 = (reader.ReadInt32());
                             else
-                            throw new identifier677.identifier678(2, "Amount");
+                            throw new ProtocolErrors.WrongWireTypeException(2, "Amount");
                             break;
 		            }
 		        }
@@ -301,11 +301,11 @@ namespace PlayerIOClient.Internal
 		        int size = 0;
 		        if (this.identifier490 != null)
 		        {
-		            size += identifier683.GetTagSize(1) + identifier683.GetStringSize(identifier490);
+		            size += WireSize.GetTagSize(1) + WireSize.GetStringSize(identifier490);
 		        }
 		        if (this.identifier491 != 0)
 		        {
-		            size += identifier683.GetTagSize(2) + identifier683.GetInt32Size(identifier491);
+		            size += WireSize.GetTagSize(2) + WireSize.GetInt32Size(identifier491);
 		        }
 		        cachedSizeId = sizeCacheId;
 		        cachedSize = size;
@@ -313,20 +313,20 @@ namespace PlayerIOClient.Internal
 		        return size;
 		    }
 		}
-		public class identifier492 : identifier658
+		public class identifier492 : IProtoMessage
 		{
 		    private object cachedSizeId = null;
 		    private int cachedSize = 0;
 
-		    public void Serialize(identifier684 writer, object sizeCacheId)
+		    public void Serialize(MessageWriter writer, object sizeCacheId)
 		    {
 		
 		    }
 
-		    public void Deserialize(identifier682 reader)
+		    public void Deserialize(MessageReader reader)
 		    {
         		int fieldNumber;
-        		identifier662 wireType;
+        		WireFormatType wireType;
         		
 		        while (reader.ReadHeader(out fieldNumber, out wireType))
 		        {
@@ -405,14 +405,14 @@ namespace PlayerIOClient.Internal
 				headers = new Hashtable { {"playertoken", token } };
 		    }
 
-			private WWW getRequest<A>(int method, identifier658 args) where A : identifier658
+			private WWW getRequest<A>(int method, IProtoMessage args) where A : IProtoMessage
 			{
 				byte[] rawdata;
 				WWW www;
 				
 				try
 				{
-					rawdata = identifier685.Serialize(args);
+					rawdata = MessageSerializer.Serialize(args);
 					www = new WWW(endpointUrl + "/" + method, rawdata.Length > 0 ? rawdata : new byte[] { 0 }, headers);
 				}
 				catch(System.Exception e)
@@ -438,7 +438,7 @@ namespace PlayerIOClient.Internal
 				PlayerIO.owner.StartCoroutine(call<A, O, E>(method, args, success, error));
 		    }
 		
-		    System.Collections.IEnumerator call<A, O, E>(int method, A args, Callback<O> success, Callback<E> error) where A : identifier658, new() where O : identifier658, new() where E : System.Exception
+		    System.Collections.IEnumerator call<A, O, E>(int method, A args, Callback<O> success, Callback<E> error) where A : IProtoMessage, new() where O : IProtoMessage, new() where E : System.Exception
 		    {
 		    	WWW rpc = getRequest<A>(method, args);
 		    	yield return rpc;
@@ -456,7 +456,7 @@ namespace PlayerIOClient.Internal
 							if(success_)
 							{
 								if(success != null) 
-									success(identifier685.Deserialize<O>(responseStream));
+									success(MessageSerializer.Deserialize<O>(responseStream));
 							}
 							else
 							{

@@ -5,7 +5,7 @@ using Google.Protobuf;
 // The protobuf wire layer the message classes write and read with: a thin wrapper over Google.Protobuf's coded streams.
 namespace PlayerIOClient.Internal.MPB
 {
-	public enum identifier662
+	public enum WireFormatType
 	{
 		Varint = 0,
 		Fixed64 = 1,
@@ -15,41 +15,41 @@ namespace PlayerIOClient.Internal.MPB
 		Fixed32 = 5,
 	}
 
-	// The second name of identifier662's values.
+	// The second name of WireFormatType's values.
 	public static class WireType
 	{
-		public const identifier662 Varint = identifier662.Varint;
-		public const identifier662 LengthDelimited = identifier662.LengthDelimited;
+		public const WireFormatType Varint = WireFormatType.Varint;
+		public const WireFormatType LengthDelimited = WireFormatType.LengthDelimited;
 	}
 
-	public interface identifier658
+	public interface IProtoMessage
 	{
-		void Serialize(identifier684 writer, object sizeCacheId);
-		void Deserialize(identifier682 reader);
+		void Serialize(MessageWriter writer, object sizeCacheId);
+		void Deserialize(MessageReader reader);
 		int CalculateSize(object sizeCacheId);
 	}
 
-	public interface IMessage : identifier658
+	public interface IMessage : IProtoMessage
 	{
 	}
 
-	public class identifier684
+	public class MessageWriter
 	{
 		private readonly Google.Protobuf.CodedOutputStream output;
 
-		public identifier684(Stream stream)
+		public MessageWriter(Stream stream)
 		{
 			output = new Google.Protobuf.CodedOutputStream(stream, true);
 		}
 
-		public void WriteTag(int fieldNumber, identifier662 wireType) { output.WriteTag(fieldNumber, (WireFormat.WireType)wireType); }
+		public void WriteTag(int fieldNumber, WireFormatType wireType) { output.WriteTag(fieldNumber, (WireFormat.WireType)wireType); }
 		public void WriteString(string value) { output.WriteString(value); }
 		public void WriteInt32(int value) { output.WriteInt32(value); }
 		public void WriteUInt32(uint value) { output.WriteUInt32(value); }
 		public void WriteInt64(long value) { output.WriteInt64(value); }
 		public void WriteBool(bool value) { output.WriteBool(value); }
 
-		public void WriteMessage(identifier658 message, object sizeCacheId)
+		public void WriteMessage(IProtoMessage message, object sizeCacheId)
 		{
 			output.WriteLength(message.CalculateSize(sizeCacheId));
 			message.Serialize(this, sizeCacheId);
@@ -58,26 +58,26 @@ namespace PlayerIOClient.Internal.MPB
 		public void Flush() { output.Flush(); }
 	}
 
-	public class identifier682
+	public class MessageReader
 	{
 		private readonly CodedInputStream input;
 
-		public identifier682(Stream stream)
+		public MessageReader(Stream stream)
 		{
 			input = new CodedInputStream(stream, true);
 		}
 
-		public identifier682(byte[] data)
+		public MessageReader(byte[] data)
 		{
 			input = new CodedInputStream(data);
 		}
 
 		// False at the end of the message.
-		public bool ReadHeader(out int fieldNumber, out identifier662 wireType)
+		public bool ReadHeader(out int fieldNumber, out WireFormatType wireType)
 		{
 			uint tag = input.ReadTag();
 			fieldNumber = WireFormat.GetTagFieldNumber(tag);
-			wireType = (identifier662)WireFormat.GetTagWireType(tag);
+			wireType = (WireFormatType)WireFormat.GetTagWireType(tag);
 			return tag != 0;
 		}
 
@@ -87,20 +87,20 @@ namespace PlayerIOClient.Internal.MPB
 		public long ReadInt64() { return input.ReadInt64(); }
 		public bool ReadBool() { return input.ReadBool(); }
 
-		public T ReadMessage<T>(T message) where T : identifier658
+		public T ReadMessage<T>(T message) where T : IProtoMessage
 		{
-			message.Deserialize(new identifier682(input.ReadBytes().ToByteArray()));
+			message.Deserialize(new MessageReader(input.ReadBytes().ToByteArray()));
 			return message;
 		}
 
 		// Skips the field whose header was read last.
-		public void Skip(int fieldNumber, identifier662 wireType)
+		public void Skip(int fieldNumber, WireFormatType wireType)
 		{
 			input.SkipLastField();
 		}
 	}
 
-	public class identifier683
+	public class WireSize
 	{
 		public static int GetTagSize(int fieldNumber) { return Google.Protobuf.CodedOutputStream.ComputeTagSize(fieldNumber); }
 		public static int GetStringSize(string value) { return Google.Protobuf.CodedOutputStream.ComputeStringSize(value); }
@@ -109,28 +109,28 @@ namespace PlayerIOClient.Internal.MPB
 		public static int GetInt64Size(long value) { return Google.Protobuf.CodedOutputStream.ComputeInt64Size(value); }
 		public static int GetBoolSize(bool value) { return Google.Protobuf.CodedOutputStream.ComputeBoolSize(value); }
 
-		public static int GetMessageSize(identifier658 message, object sizeCacheId)
+		public static int GetMessageSize(IProtoMessage message, object sizeCacheId)
 		{
 			int size = message.CalculateSize(sizeCacheId);
 			return Google.Protobuf.CodedOutputStream.ComputeLengthSize(size) + size;
 		}
 	}
 
-	// The other names of identifier683.
-	public class SizeCalculator : identifier683
+	// The other names of WireSize.
+	public class SizeCalculator : WireSize
 	{
 	}
 
-	public class CodedOutputStream : identifier683
+	public class CodedOutputStream : WireSize
 	{
 	}
 
-	public static class identifier677
+	public static class ProtocolErrors
 	{
 		// A field came with another wire type than its message declares.
-		public class identifier678 : Exception
+		public class WrongWireTypeException : Exception
 		{
-			public identifier678(uint fieldNumber, string fieldName)
+			public WrongWireTypeException(uint fieldNumber, string fieldName)
 				: base("Field " + fieldNumber + " (" + fieldName + ") has an unexpected wire type")
 			{
 			}
@@ -139,12 +139,12 @@ namespace PlayerIOClient.Internal.MPB
 
 	public static class InvalidProtocolBufferException
 	{
-		public class ObjectCorruptedException : identifier677.identifier678
+		public class ObjectCorruptedException : ProtocolErrors.WrongWireTypeException
 		{
 			public ObjectCorruptedException(uint fieldNumber, string fieldName) : base(fieldNumber, fieldName) { }
 		}
 
-		public class InvalidWireTypeException : identifier677.identifier678
+		public class InvalidWireTypeException : ProtocolErrors.WrongWireTypeException
 		{
 			public InvalidWireTypeException(uint fieldNumber, string fieldName) : base(fieldNumber, fieldName) { }
 		}
@@ -152,29 +152,29 @@ namespace PlayerIOClient.Internal.MPB
 
 	public static class ProtocolBufferException
 	{
-		public class UnexpectedWireTypeException : identifier677.identifier678
+		public class UnexpectedWireTypeException : ProtocolErrors.WrongWireTypeException
 		{
 			public UnexpectedWireTypeException(uint fieldNumber, string fieldName) : base(fieldNumber, fieldName) { }
 		}
 	}
 
-	public static class identifier685
+	public static class MessageSerializer
 	{
-		public static byte[] Serialize(identifier658 message)
+		public static byte[] Serialize(IProtoMessage message)
 		{
 			using (MemoryStream stream = new MemoryStream())
 			{
-				identifier684 writer = new identifier684(stream);
+				MessageWriter writer = new MessageWriter(stream);
 				message.Serialize(writer, new object());
 				writer.Flush();
 				return stream.ToArray();
 			}
 		}
 
-		public static T Deserialize<T>(Stream stream) where T : identifier658, new()
+		public static T Deserialize<T>(Stream stream) where T : IProtoMessage, new()
 		{
 			T message = new T();
-			message.Deserialize(new identifier682(stream));
+			message.Deserialize(new MessageReader(stream));
 			return message;
 		}
 	}
