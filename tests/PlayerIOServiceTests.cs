@@ -90,8 +90,8 @@ public class PlayerIOServiceTests : IDisposable
 		JsonObject vault = new JsonObject { ["table"] = "PayVault", ["key"] = "simpleann", ["properties"] = PlainForm.PropertiesToJson(new DatabaseObject().Set("Coins", 5000)) };
 		Assert.NotNull(Raw("bigdb/save", Encoding.UTF8.GetBytes(new JsonObject { ["table"] = "PlayerObjects", ["object"] = vault, ["optimistic"] = false }.ToJsonString()), token));
 		Assert.Null(Raw("gamefs/" + Path.GetFullPath(Path.Combine(data, "bigdb", "Users", "simpleann.json")), null, null));
-		byte[] connect = Raw("api/10", MessageSerializer.Serialize(new identifier12.ConnectArgs { ConnectionId = "simple", UserId = "ann" }), null);
-		Assert.Equal((int)ErrorCode.AccessDenied, MessageSerializer.Deserialize<identifier12.ApiError>(new MemoryStream(connect, 2, connect.Length - 2)).ErrorCode);
+		byte[] connect = Raw("api/10", MessageSerializer.Serialize(new ApiChannel.ConnectArgs { ConnectionId = "simple", UserId = "ann" }), null);
+		Assert.Equal((int)ErrorCode.AccessDenied, MessageSerializer.Deserialize<ApiChannel.ApiError>(new MemoryStream(connect, 2, connect.Length - 2)).ErrorCode);
 		string refreshed = null;
 		client.PayVault.Refresh(() => refreshed = "done", e => Assert.Fail(e.ToString()));
 		Await(() => refreshed);

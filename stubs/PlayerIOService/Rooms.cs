@@ -67,7 +67,7 @@ namespace PlayerIOService
 			}
 		}
 
-		public identifier12.identifier180 CreateJoin(identifier12.identifier173 args, string userId)
+		public ApiChannel.identifier180 CreateJoin(ApiChannel.identifier173 args, string userId)
 		{
 			lock (rooms)
 			{
@@ -95,14 +95,14 @@ namespace PlayerIOService
 				string joinKey = Guid.NewGuid().ToString("N");
 				room.Members[joinKey] = member;
 				room.Server.AddPlayer(member.Player, playerDescription);
-				return new identifier12.identifier180 { identifier181 = roomId, identifier182 = joinKey };
+				return new ApiChannel.identifier180 { identifier181 = roomId, identifier182 = joinKey };
 			}
 		}
 
-		public identifier12.identifier165 List(identifier12.identifier159 args)
+		public ApiChannel.identifier165 List(ApiChannel.identifier159 args)
 		{
 			Dictionary<string, string> criteria = ToDictionary(args.identifier161);
-			List<identifier12.identifier167> found = new List<identifier12.identifier167>();
+			List<ApiChannel.identifier167> found = new List<ApiChannel.identifier167>();
 			lock (rooms)
 				foreach (Room room in rooms.Values)
 				{
@@ -115,11 +115,11 @@ namespace PlayerIOService
 						matches &= room.RoomData.TryGetValue(criterion.Key, out value) && value == criterion.Value;
 					}
 					if (matches)
-						found.Add(new identifier12.identifier167 { identifier168 = room.Id, identifier169 = room.RoomType, identifier170 = room.Members.Count, identifier171 = identifier0.Convert(room.RoomData) });
+						found.Add(new ApiChannel.identifier167 { identifier168 = room.Id, identifier169 = room.RoomType, identifier170 = room.Members.Count, identifier171 = KeyValueEntryConverter.Convert(room.RoomData) });
 				}
 			int offset = Math.Min(args.identifier163, found.Count);
 			int limit = args.identifier162 > 0 ? Math.Min(args.identifier162, found.Count - offset) : found.Count - offset;
-			return new identifier12.identifier165 { identifier166 = found.GetRange(offset, limit) };
+			return new ApiChannel.identifier165 { identifier166 = found.GetRange(offset, limit) };
 		}
 
 		public JsonNode Call(string path, JsonObject args, string userId)
@@ -441,11 +441,11 @@ namespace PlayerIOService
 			}
 		}
 
-		private static Dictionary<string, string> ToDictionary(List<identifier12.identifier22> pairs)
+		private static Dictionary<string, string> ToDictionary(List<ApiChannel.KeyValueEntry> pairs)
 		{
 			Dictionary<string, string> dictionary = new Dictionary<string, string>();
 			if (pairs != null)
-				foreach (identifier12.identifier22 pair in pairs)
+				foreach (ApiChannel.KeyValueEntry pair in pairs)
 					dictionary[pair.Key] = pair.Value;
 			return dictionary;
 		}

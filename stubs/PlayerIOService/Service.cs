@@ -136,25 +136,25 @@ namespace PlayerIOService
 			{
 				switch (method)
 				{
-					case 400: return SimpleConnect(Read<identifier12.identifier39>(body));
-					case 403: return Register(Read<identifier12.identifier62>(body));
-					case 415: return Ok(null, new identifier12.identifier58 { identifier59 = Guid.NewGuid().ToString("N"), identifier60 = Url + "/gamefs/captcha.png" });
-					case 406: return Recover(Read<identifier12.SimpleRecoverPasswordArgs>(body));
-					case 418: return Partner("facebook", Read<identifier12.identifier108>(body).identifier110, m => new identifier12.identifier115 { identifier116 = m.Token, identifier117 = m.UserId });
-					case 10: return Partner(Read<identifier12.ConnectArgs>(body).ConnectionId, Read<identifier12.ConnectArgs>(body).UserId, m => m);
+					case 400: return SimpleConnect(Read<ApiChannel.identifier39>(body));
+					case 403: return Register(Read<ApiChannel.identifier62>(body));
+					case 415: return Ok(null, new ApiChannel.identifier58 { identifier59 = Guid.NewGuid().ToString("N"), identifier60 = Url + "/gamefs/captcha.png" });
+					case 406: return Recover(Read<ApiChannel.SimpleRecoverPasswordArgs>(body));
+					case 418: return Partner("facebook", Read<ApiChannel.identifier108>(body).identifier110, m => new ApiChannel.identifier115 { identifier116 = m.Token, identifier117 = m.UserId });
+					case 10: return Partner(Read<ApiChannel.ConnectArgs>(body).ConnectionId, Read<ApiChannel.ConnectArgs>(body).UserId, m => m);
 				}
 				if (userId == null)
 					return Fail(ErrorCode.AccessDenied, "Not connected");
 				switch (method)
 				{
-					case 163: return Ok(null, new identifier12.identifier402 { identifier403 = Vault(userId) });
-					case 160: return Ok(null, new identifier12.identifier389 { identifier390 = new List<identifier12.identifier391>() });
-					case 172: return Debit(userId, Read<identifier12.Msg_SpendCurrency>(body));
-					case 166: return Consume(userId, Read<identifier12.identifier414>(body));
-					case 181: return Buy(userId, Read<identifier12.BuyItemInput>(body));
+					case 163: return Ok(null, new ApiChannel.identifier402 { identifier403 = Vault(userId) });
+					case 160: return Ok(null, new ApiChannel.identifier389 { identifier390 = new List<ApiChannel.identifier391>() });
+					case 172: return Debit(userId, Read<ApiChannel.Msg_SpendCurrency>(body));
+					case 166: return Consume(userId, Read<ApiChannel.identifier414>(body));
+					case 181: return Buy(userId, Read<ApiChannel.BuyItemInput>(body));
 					case 184: return Fail(ErrorCode.UnknownPayVaultProvider, "Not paid: no payment provider takes payments here");
-					case 30: return Ok(null, rooms.List(Read<identifier12.identifier159>(body)));
-					case 27: return Ok(null, rooms.CreateJoin(Read<identifier12.identifier173>(body), userId));
+					case 30: return Ok(null, rooms.List(Read<ApiChannel.identifier159>(body)));
+					case 27: return Ok(null, rooms.CreateJoin(Read<ApiChannel.identifier173>(body), userId));
 				}
 				return Fail(ErrorCode.GeneralError, "Unknown method " + method);
 			}
@@ -191,7 +191,7 @@ namespace PlayerIOService
 
 		private static byte[] Fail(ErrorCode code, string message)
 		{
-			return Fail(new identifier12.ApiError { ErrorCode = (int)code, Message = message });
+			return Fail(new ApiChannel.ApiError { ErrorCode = (int)code, Message = message });
 		}
 
 		private static byte[] Fail(IProtoMessage error)
@@ -202,15 +202,15 @@ namespace PlayerIOService
 			return answer;
 		}
 
-		private byte[] Connected(string userId, Func<identifier12.SimpleConnectOutput, IProtoMessage> output)
+		private byte[] Connected(string userId, Func<ApiChannel.SimpleConnectOutput, IProtoMessage> output)
 		{
 			string token = Guid.NewGuid().ToString("N");
 			lock (sync)
 				userByToken[token] = userId;
-			return Ok(token, output(new identifier12.SimpleConnectOutput { Token = token, UserId = userId }));
+			return Ok(token, output(new ApiChannel.SimpleConnectOutput { Token = token, UserId = userId }));
 		}
 
-		private byte[] SimpleConnect(identifier12.identifier39 args)
+		private byte[] SimpleConnect(ApiChannel.identifier39 args)
 		{
 			DatabaseObject user = LoadObject("Users", "simple" + args.UsernameOrEmail) ?? FindByEmail(args.UsernameOrEmail);
 			if (user == null)
@@ -220,29 +220,29 @@ namespace PlayerIOService
 			return Connected(user.GetString("UserId"), m => m);
 		}
 
-		private byte[] Register(identifier12.identifier62 args)
+		private byte[] Register(ApiChannel.identifier62 args)
 		{
 			string usernameError = string.IsNullOrEmpty(args.identifier64) ? "A username is needed"
 				: LoadObject("Users", "simple" + args.identifier64) != null ? "The username is taken" : null;
 			string passwordError = string.IsNullOrEmpty(args.identifier65) ? "A password is needed" : null;
 			string captchaError = !string.IsNullOrEmpty(args.identifier67) && string.IsNullOrEmpty(args.identifier68) ? "The captcha is not answered" : null;
 			if (usernameError != null || passwordError != null || captchaError != null)
-				return Fail(new identifier12.identifier81 { identifier82 = (int)ErrorCode.InvalidRegistrationData, identifier83 = usernameError ?? passwordError ?? captchaError, identifier84 = usernameError });
+				return Fail(new ApiChannel.identifier81 { identifier82 = (int)ErrorCode.InvalidRegistrationData, identifier83 = usernameError ?? passwordError ?? captchaError, identifier84 = usernameError });
 			DatabaseObject user = new DatabaseObject();
 			user.Set("UserId", "simple" + args.identifier64);
 			user.Set("Password", args.identifier65);
 			user.Set("Email", args.identifier66 ?? string.Empty);
 			SaveObject("Users", "simple" + args.identifier64, user, null);
-			return Connected("simple" + args.identifier64, m => new identifier12.identifier74 { identifier75 = m.Token, identifier76 = m.UserId });
+			return Connected("simple" + args.identifier64, m => new ApiChannel.identifier74 { identifier75 = m.Token, identifier76 = m.UserId });
 		}
 
-		private byte[] Recover(identifier12.SimpleRecoverPasswordArgs args)
+		private byte[] Recover(ApiChannel.SimpleRecoverPasswordArgs args)
 		{
 			DatabaseObject user = LoadObject("Users", "simple" + args.UsernameOrEmail) ?? FindByEmail(args.UsernameOrEmail);
 			if (user == null)
 				return Fail(ErrorCode.UnknownUser, "Unknown user");
 			File.AppendAllText(Path.Combine(dataDir, "mail.log"), DateTime.UtcNow.ToString("o") + " password reminder to " + user.GetString("Email") + Environment.NewLine);
-			return Ok(null, new identifier12.identifier487());
+			return Ok(null, new ApiChannel.identifier487());
 		}
 
 		private DatabaseObject FindByEmail(string email)
@@ -257,7 +257,7 @@ namespace PlayerIOService
 		}
 
 		// A sign-in partner's user: the id or token it is given stands for that partner's user.
-		private byte[] Partner(string partner, string partnerUserId, Func<identifier12.SimpleConnectOutput, IProtoMessage> output)
+		private byte[] Partner(string partner, string partnerUserId, Func<ApiChannel.SimpleConnectOutput, IProtoMessage> output)
 		{
 			if (string.IsNullOrEmpty(partnerUserId))
 				return Fail(ErrorCode.AccessDenied, "No " + partner + " user given");
@@ -267,22 +267,22 @@ namespace PlayerIOService
 		}
 
 		// The vault: its coins, and its items each kept as the message it is handed out in.
-		private identifier12.identifier404 Vault(string userId)
+		private ApiChannel.identifier404 Vault(string userId)
 		{
 			JsonObject stored = LoadStored("PayVault", userId);
 			DatabaseObject vault = stored == null ? new DatabaseObject() : PlainForm.FromJson(stored);
-			List<identifier12.identifier408> items = new List<identifier12.identifier408>();
+			List<ApiChannel.identifier408> items = new List<ApiChannel.identifier408>();
 			if (vault.Contains("Items"))
 				foreach (KeyValuePair<string, object> item in vault.GetObject("Items"))
-					items.Add(Read<identifier12.identifier408>((byte[])item.Value));
+					items.Add(Read<ApiChannel.identifier408>((byte[])item.Value));
 			int coins = vault.Contains("Coins") ? vault.GetInt("Coins") : 0;
-			return new identifier12.identifier404 { identifier405 = stored == null ? "0" : (string)stored["version"], identifier406 = coins, identifier407 = items };
+			return new ApiChannel.identifier404 { identifier405 = stored == null ? "0" : (string)stored["version"], identifier406 = coins, identifier407 = items };
 		}
 
 		// Buying with the vault's coins at the prices an administrator set (the PayVaultItems table), else at the price of the config's
 		// market item that holds the item, nothing while it is free to try; any other provider is money, and unpaid. The config
 		// is had before the BigDB lock, as the rooms take their lock first.
-		private byte[] Buy(string userId, identifier12.BuyItemInput args)
+		private byte[] Buy(string userId, ApiChannel.BuyItemInput args)
 		{
 			if (args.Provider != "coins")
 				return Fail(ErrorCode.UnknownPayVaultProvider, "Not paid: no payment provider takes payments here");
@@ -290,7 +290,7 @@ namespace PlayerIOService
 			lock (sync)
 			{
 				int price = 0;
-				foreach (identifier12.Msg_KeyValuePair item in args.Items)
+				foreach (ApiChannel.Msg_KeyValuePair item in args.Items)
 				{
 					DatabaseObject priced = LoadObject("PayVaultItems", item.ItemKey);
 					MarketItem forSale = market.Find(m => m.SubItems.Exists(sub => sub.Key == item.ItemKey));
@@ -303,25 +303,25 @@ namespace PlayerIOService
 				if (coins < price)
 					return Fail(ErrorCode.NotEnoughCoins, "Not paid: the vault has " + coins + " coins, the items cost " + price);
 				vault.Set("Coins", coins - price);
-				foreach (identifier12.Msg_KeyValuePair item in args.Items)
+				foreach (ApiChannel.Msg_KeyValuePair item in args.Items)
 				{
-					identifier12.identifier408 bought = NewItem(item.ItemKey);
+					ApiChannel.identifier408 bought = NewItem(item.ItemKey);
 					if (item.Payload != null && item.Payload.Count > 0)
 						bought.identifier412 = item.Payload[0].Properties;
 					vault.Set("Items." + bought.identifier409, MessageSerializer.Serialize(bought));
 				}
 				SaveObject("PayVault", userId, vault, null);
-				return Ok(null, new identifier12.BuyItemOutputInfo { identifier403 = Vault(userId) });
+				return Ok(null, new ApiChannel.BuyItemOutputInfo { identifier403 = Vault(userId) });
 			}
 		}
 
-		private static identifier12.identifier408 NewItem(string itemKey)
+		private static ApiChannel.identifier408 NewItem(string itemKey)
 		{
-			return new identifier12.identifier408 { identifier409 = Guid.NewGuid().ToString("N"), identifier410 = itemKey, identifier411 = DateTime.UtcNow.Ticks };
+			return new ApiChannel.identifier408 { identifier409 = Guid.NewGuid().ToString("N"), identifier410 = itemKey, identifier411 = DateTime.UtcNow.Ticks };
 		}
 
 		// A booster consumed puts the blueprints it draws (the game's own draw, BoosterDesc.UnwrapBooster) in the vault, at no price.
-		private byte[] Consume(string userId, identifier12.identifier414 args)
+		private byte[] Consume(string userId, ApiChannel.identifier414 args)
 		{
 			Config config = rooms.Config;
 			lock (sync)
@@ -340,21 +340,21 @@ namespace PlayerIOService
 						kept.Set(item.Key, (byte[])item.Value);
 						continue;
 					}
-					BoosterDesc booster = config.BoosterDescMgr.LookupBoosterDesc(Read<identifier12.identifier408>((byte[])item.Value).identifier410);
+					BoosterDesc booster = config.BoosterDescMgr.LookupBoosterDesc(Read<ApiChannel.identifier408>((byte[])item.Value).identifier410);
 					if (booster != null)
 						foreach (string drawn in booster.UnwrapBooster(config.WODescMgr, Array.ConvertAll(new int[booster.NumItems], _ => random.Next(0, 100))))
 						{
-							identifier12.identifier408 blueprint = NewItem(drawn);
+							ApiChannel.identifier408 blueprint = NewItem(drawn);
 							kept.Set(blueprint.identifier409, MessageSerializer.Serialize(blueprint));
 						}
 				}
 				vault.Set("Items", kept);
 				SaveObject("PayVault", userId, vault, null);
-				return Ok(null, new identifier12.identifier416 { identifier417 = Vault(userId) });
+				return Ok(null, new ApiChannel.identifier416 { identifier417 = Vault(userId) });
 			}
 		}
 
-		private byte[] Debit(string userId, identifier12.Msg_SpendCurrency args)
+		private byte[] Debit(string userId, ApiChannel.Msg_SpendCurrency args)
 		{
 			lock (sync)
 			{
@@ -363,13 +363,13 @@ namespace PlayerIOService
 				if (coins < args.Amount)
 					return Fail(ErrorCode.NotEnoughCoins, "Not paid: the vault has " + coins + " coins");
 				SaveObject("PayVault", userId, vault.Set("Coins", coins - (int)args.Amount), null);
-				return Ok(null, new identifier12.Msg_ReceiveVaultContents { VaultContents = ToPlayerObjectList(Vault(userId)) });
+				return Ok(null, new ApiChannel.Msg_ReceiveVaultContents { VaultContents = ToPlayerObjectList(Vault(userId)) });
 			}
 		}
 
-		private static identifier12.PlayerObjectList ToPlayerObjectList(identifier12.identifier404 vault)
+		private static ApiChannel.PlayerObjectList ToPlayerObjectList(ApiChannel.identifier404 vault)
 		{
-			return new identifier12.PlayerObjectList { identifier405 = vault.identifier405, identifier406 = vault.identifier406, identifier407 = vault.identifier407 };
+			return new ApiChannel.PlayerObjectList { identifier405 = vault.identifier405, identifier406 = vault.identifier406, identifier407 = vault.identifier407 };
 		}
 
 		// ---- The plain form: BigDB, ErrorLog, partner pay, rooms.

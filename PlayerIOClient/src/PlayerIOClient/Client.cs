@@ -11,10 +11,10 @@ namespace PlayerIOClient
 	// A connected user: the channel its token rides on, and the services reached through it.
 	public class Client
 	{
-		internal readonly identifier12.identifier494 Channel;
+		internal readonly ApiChannel.UnityApiChannel Channel;
 		internal readonly string Token;
 
-		internal Client(identifier12.identifier494 channel, string token, string userId)
+		internal Client(ApiChannel.UnityApiChannel channel, string token, string userId)
 		{
 			Channel = channel;
 			Token = token;

@@ -20,22 +20,22 @@ namespace PlayerIOClient
 	{
 		private readonly Client client;
 
-		private class CreateJoinCaller : identifier12.identifier184<identifier12.identifier180>
+		private class CreateJoinCaller : ApiChannel.identifier184<ApiChannel.identifier180>
 		{
-			public override identifier12.identifier180 Convert(identifier12.identifier180 output) { return output; }
+			public override ApiChannel.identifier180 Convert(ApiChannel.identifier180 output) { return output; }
 		}
 
-		private class ListCaller : identifier12.identifier172<RoomInfo[]>
+		private class ListCaller : ApiChannel.identifier172<RoomInfo[]>
 		{
-			public override RoomInfo[] Convert(identifier12.identifier165 output)
+			public override RoomInfo[] Convert(ApiChannel.identifier165 output)
 			{
 				List<RoomInfo> rooms = new List<RoomInfo>();
 				if (output.identifier166 != null)
-					foreach (identifier12.identifier167 room in output.identifier166)
+					foreach (ApiChannel.identifier167 room in output.identifier166)
 					{
 						Dictionary<string, string> data = new Dictionary<string, string>();
 						if (room.identifier171 != null)
-							foreach (identifier12.KeyValue pair in room.identifier171)
+							foreach (ApiChannel.KeyValue pair in room.identifier171)
 								data[pair.Key] = pair.Value;
 						rooms.Add(new RoomInfo { Id = room.identifier168, RoomType = room.identifier169, OnlineUsers = room.identifier170, RoomData = data });
 					}
@@ -52,7 +52,7 @@ namespace PlayerIOClient
 			Callback<Connection> successCallback, Callback<PlayerIOError> errorCallback)
 		{
 			new CreateJoinCaller { Channel = client.Channel, RoomId = roomId, RoomType = roomType, Visible = visible, RoomData = roomData, JoinData = joinData }
-				.CallAsync(delegate(identifier12.identifier180 joined)
+				.CallAsync(delegate(ApiChannel.identifier180 joined)
 				{
 					if (successCallback != null)
 						successCallback(new Connection(client, joined.identifier181, joined.identifier182));

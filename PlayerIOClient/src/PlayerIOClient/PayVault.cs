@@ -11,33 +11,33 @@ namespace PlayerIOClient
 		private readonly Client client;
 		private string version;
 
-		private class RefreshCaller : identifier12.identifier413<identifier12.identifier404>
+		private class RefreshCaller : ApiChannel.identifier413<ApiChannel.identifier404>
 		{
-			public override identifier12.identifier404 Convert(identifier12.identifier402 output) { return output.identifier403; }
+			public override ApiChannel.identifier404 Convert(ApiChannel.identifier402 output) { return output.identifier403; }
 		}
 
-		private class ConsumeCaller : identifier12.identifier418<identifier12.identifier404>
+		private class ConsumeCaller : ApiChannel.identifier418<ApiChannel.identifier404>
 		{
-			public override identifier12.identifier404 Convert(identifier12.identifier416 output) { return output.identifier417; }
+			public override ApiChannel.identifier404 Convert(ApiChannel.identifier416 output) { return output.identifier417; }
 		}
 
-		private class DebitCaller : identifier12.Call_Msg_SpendCurrency<identifier12.identifier404>
+		private class DebitCaller : ApiChannel.Call_Msg_SpendCurrency<ApiChannel.identifier404>
 		{
-			public override identifier12.identifier404 Convert(identifier12.Msg_ReceiveVaultContents output) { return output.VaultContents; }
+			public override ApiChannel.identifier404 Convert(ApiChannel.Msg_ReceiveVaultContents output) { return output.VaultContents; }
 		}
 
-		private class BuyCaller : identifier12.BuyItemCaller<identifier12.identifier404>
+		private class BuyCaller : ApiChannel.BuyItemCaller<ApiChannel.identifier404>
 		{
-			public override identifier12.identifier404 Convert(identifier12.BuyItemOutputInfo output) { return output.identifier403; }
+			public override ApiChannel.identifier404 Convert(ApiChannel.BuyItemOutputInfo output) { return output.identifier403; }
 		}
 
-		private class ProviderCaller : identifier12.ProviderCaller<Dictionary<string, string>>
+		private class ProviderCaller : ApiChannel.ProviderCaller<Dictionary<string, string>>
 		{
-			public override Dictionary<string, string> Convert(identifier12.CallOutput output)
+			public override Dictionary<string, string> Convert(ApiChannel.CallOutput output)
 			{
 				Dictionary<string, string> results = new Dictionary<string, string>();
 				if (output.ProviderResults != null)
-					foreach (identifier12.KeyValue result in output.ProviderResults)
+					foreach (ApiChannel.KeyValue result in output.ProviderResults)
 						results[result.Key] = result.Value;
 				return results;
 			}
@@ -85,9 +85,9 @@ namespace PlayerIOClient
 			new ProviderCaller { Channel = client.Channel, Provider = provider, ProviderArguments = purchaseArguments }.CallAsync(successCallback, errorCallback);
 		}
 
-		private Callback<identifier12.identifier404> Then(Callback successCallback)
+		private Callback<ApiChannel.identifier404> Then(Callback successCallback)
 		{
-			return delegate(identifier12.identifier404 contents)
+			return delegate(ApiChannel.identifier404 contents)
 			{
 				if (contents != null)
 				{
@@ -101,74 +101,74 @@ namespace PlayerIOClient
 		}
 
 		// A vault value as the messages carry it: its type, and the string, number or properties holding it.
-		internal static identifier12.Msg_ValueObject ToValue(object value)
+		internal static ApiChannel.Msg_ValueObject ToValue(object value)
 		{
-			identifier12.Msg_ValueObject message = new identifier12.Msg_ValueObject();
-			if (value is string) { message.ValueType = (int)identifier12.identifier330.String; message.String = (string)value; }
-			else if (value is int) { message.ValueType = (int)identifier12.identifier330.Int; message.Int = (int)value; }
-			else if (value is long) { message.ValueType = (int)identifier12.identifier330.Long; message.Long = (long)value; }
-			else if (value is bool) { message.ValueType = (int)identifier12.identifier330.Bool; message.Bool = (bool)value; }
-			else if (value is float) { message.ValueType = (int)identifier12.identifier330.Float; message.String = ((float)value).ToString("R", CultureInfo.InvariantCulture); }
-			else if (value is DateTime) { message.ValueType = (int)identifier12.identifier330.DateTime; message.Long = ((DateTime)value).ToUniversalTime().Ticks; }
+			ApiChannel.Msg_ValueObject message = new ApiChannel.Msg_ValueObject();
+			if (value is string) { message.ValueType = (int)ApiChannel.DatabaseValueType.String; message.String = (string)value; }
+			else if (value is int) { message.ValueType = (int)ApiChannel.DatabaseValueType.Int; message.Int = (int)value; }
+			else if (value is long) { message.ValueType = (int)ApiChannel.DatabaseValueType.Long; message.Long = (long)value; }
+			else if (value is bool) { message.ValueType = (int)ApiChannel.DatabaseValueType.Bool; message.Bool = (bool)value; }
+			else if (value is float) { message.ValueType = (int)ApiChannel.DatabaseValueType.Float; message.String = ((float)value).ToString("R", CultureInfo.InvariantCulture); }
+			else if (value is DateTime) { message.ValueType = (int)ApiChannel.DatabaseValueType.DateTime; message.Long = ((DateTime)value).ToUniversalTime().Ticks; }
 			else if (value is DatabaseObject)
 			{
-				message.ValueType = (int)identifier12.identifier330.Obj;
+				message.ValueType = (int)ApiChannel.DatabaseValueType.Obj;
 				message.Properties = ToProperties((DatabaseObject)value);
 			}
 			else if (value is DatabaseArray)
 			{
 				DatabaseArray array = (DatabaseArray)value;
-				message.ValueType = (int)identifier12.identifier330.Array;
-				message.Properties = new List<identifier12.identifier304>();
+				message.ValueType = (int)ApiChannel.DatabaseValueType.Array;
+				message.Properties = new List<ApiChannel.ObjectProperty>();
 				for (int i = 0; i < array.Count; i++)
-					message.Properties.Add(new identifier12.identifier304 { identifier305 = i.ToString(CultureInfo.InvariantCulture), identifier306 = ToValue(array[i]) });
+					message.Properties.Add(new ApiChannel.ObjectProperty { Name = i.ToString(CultureInfo.InvariantCulture), Value = ToValue(array[i]) });
 			}
 			else
 				throw new ArgumentException("The vault cannot hold a " + value.GetType().Name);
 			return message;
 		}
 
-		internal static List<identifier12.identifier304> ToProperties(DatabaseObject obj)
+		internal static List<ApiChannel.ObjectProperty> ToProperties(DatabaseObject obj)
 		{
-			List<identifier12.identifier304> properties = new List<identifier12.identifier304>();
+			List<ApiChannel.ObjectProperty> properties = new List<ApiChannel.ObjectProperty>();
 			foreach (KeyValuePair<string, object> property in obj)
-				properties.Add(new identifier12.identifier304 { identifier305 = property.Key, identifier306 = ToValue(property.Value) });
+				properties.Add(new ApiChannel.ObjectProperty { Name = property.Key, Value = ToValue(property.Value) });
 			return properties;
 		}
 
-		internal static object FromValue(identifier12.Msg_ValueObject message)
+		internal static object FromValue(ApiChannel.Msg_ValueObject message)
 		{
-			switch ((identifier12.identifier330)message.ValueType)
+			switch ((ApiChannel.DatabaseValueType)message.ValueType)
 			{
-				case identifier12.identifier330.String: return message.String ?? string.Empty;
-				case identifier12.identifier330.Int: return message.Int;
-				case identifier12.identifier330.Long: return message.Long;
-				case identifier12.identifier330.Bool: return message.Bool;
-				case identifier12.identifier330.Float: return float.Parse(message.String, CultureInfo.InvariantCulture);
-				case identifier12.identifier330.DateTime: return new DateTime(message.Long, DateTimeKind.Utc);
-				case identifier12.identifier330.Array:
+				case ApiChannel.DatabaseValueType.String: return message.String ?? string.Empty;
+				case ApiChannel.DatabaseValueType.Int: return message.Int;
+				case ApiChannel.DatabaseValueType.Long: return message.Long;
+				case ApiChannel.DatabaseValueType.Bool: return message.Bool;
+				case ApiChannel.DatabaseValueType.Float: return float.Parse(message.String, CultureInfo.InvariantCulture);
+				case ApiChannel.DatabaseValueType.DateTime: return new DateTime(message.Long, DateTimeKind.Utc);
+				case ApiChannel.DatabaseValueType.Array:
 					DatabaseArray array = new DatabaseArray();
 					if (message.Properties != null)
-						foreach (identifier12.identifier304 item in message.Properties)
-							array.Add(FromValue(item.identifier306));
+						foreach (ApiChannel.ObjectProperty item in message.Properties)
+							array.Add(FromValue(item.Value));
 					return array;
 				default:
 					return FromProperties(new DatabaseObject(), message.Properties);
 			}
 		}
 
-		internal static DatabaseObject FromProperties(DatabaseObject obj, List<identifier12.identifier304> properties)
+		internal static DatabaseObject FromProperties(DatabaseObject obj, List<ApiChannel.ObjectProperty> properties)
 		{
 			if (properties != null)
-				foreach (identifier12.identifier304 property in properties)
-					obj.Set(property.identifier305, FromValue(property.identifier306));
+				foreach (ApiChannel.ObjectProperty property in properties)
+					obj.Set(property.Name, FromValue(property.Value));
 			return obj;
 		}
 	}
 
 	public class VaultItem : DatabaseObject
 	{
-		internal VaultItem(identifier12.identifier408 item)
+		internal VaultItem(ApiChannel.identifier408 item)
 		{
 			Id = item.identifier409;
 			ItemKey = item.identifier410;
@@ -191,10 +191,10 @@ namespace PlayerIOClient
 
 		public string ItemKey { get; private set; }
 
-		internal identifier12.Msg_KeyValuePair ToMessage()
+		internal ApiChannel.Msg_KeyValuePair ToMessage()
 		{
-			identifier12.Msg_ValueObject payload = new identifier12.Msg_ValueObject { ValueType = (int)identifier12.identifier330.Obj, Properties = PayVault.ToProperties(this) };
-			return new identifier12.Msg_KeyValuePair { ItemKey = ItemKey, Payload = new List<identifier12.Msg_ValueObject> { payload } };
+			ApiChannel.Msg_ValueObject payload = new ApiChannel.Msg_ValueObject { ValueType = (int)ApiChannel.DatabaseValueType.Obj, Properties = PayVault.ToProperties(this) };
+			return new ApiChannel.Msg_KeyValuePair { ItemKey = ItemKey, Payload = new List<ApiChannel.Msg_ValueObject> { payload } };
 		}
 	}
 }

@@ -24,9 +24,9 @@ namespace PlayerIOClient
 			get { return (Environment.GetEnvironmentVariable("PLAYERIO_URL") ?? "http://127.0.0.1:8790").TrimEnd('/'); }
 		}
 
-		internal static identifier12.identifier494 NewChannel()
+		internal static ApiChannel.UnityApiChannel NewChannel()
 		{
-			return new identifier12.identifier494(Endpoint + "/api");
+			return new ApiChannel.UnityApiChannel(Endpoint + "/api");
 		}
 	}
 
@@ -44,24 +44,24 @@ namespace PlayerIOClient
 
 	internal class UnityQuickConnect : QuickConnect
 	{
-		private class SimpleConnectCaller : identifier12.identifier53<Client>
+		private class SimpleConnectCaller : ApiChannel.identifier53<Client>
 		{
-			public override Client Convert(identifier12.identifier46 output) { return new Client((identifier12.identifier494)Channel, output.Token, output.UserId); }
+			public override Client Convert(ApiChannel.identifier46 output) { return new Client((ApiChannel.UnityApiChannel)Channel, output.Token, output.UserId); }
 		}
 
-		private class CaptchaCaller : identifier12.identifier61<SimpleGetCaptchaOutput>
+		private class CaptchaCaller : ApiChannel.identifier61<SimpleGetCaptchaOutput>
 		{
-			public override SimpleGetCaptchaOutput Convert(identifier12.identifier58 output) { return new SimpleGetCaptchaOutput(output.identifier59, output.identifier60); }
+			public override SimpleGetCaptchaOutput Convert(ApiChannel.identifier58 output) { return new SimpleGetCaptchaOutput(output.identifier59, output.identifier60); }
 		}
 
-		private class FacebookCaller : identifier12.identifier123<Client>
+		private class FacebookCaller : ApiChannel.identifier123<Client>
 		{
-			public override Client Convert(identifier12.identifier115 output) { return new Client((identifier12.identifier494)Channel, output.identifier116, output.identifier117); }
+			public override Client Convert(ApiChannel.identifier115 output) { return new Client((ApiChannel.UnityApiChannel)Channel, output.identifier116, output.identifier117); }
 		}
 
-		private class PartnerConnectCaller : identifier12.ConnectCall<Client>
+		private class PartnerConnectCaller : ApiChannel.ConnectCall<Client>
 		{
-			public override Client Convert(identifier12.ConnectOutput output) { return new Client((identifier12.identifier494)Channel, output.Token, output.UserId); }
+			public override Client Convert(ApiChannel.ConnectOutput output) { return new Client((ApiChannel.UnityApiChannel)Channel, output.Token, output.UserId); }
 		}
 
 		public override void SimpleConnect(string gameId, string usernameOrEmail, string password, Callback<Client> successCallback, Callback<PlayerIOError> errorCallback)
@@ -79,13 +79,13 @@ namespace PlayerIOClient
 			string captchaKey, string captchaValue, Dictionary<string, string> extraData, string partnerId,
 			Callback<Client> successCallback, Callback<PlayerIORegistrationError> errorCallback)
 		{
-			identifier12.identifier494 channel = PlayerIO.NewChannel();
-			identifier12.identifier62 args = new identifier12.identifier62
+			ApiChannel.UnityApiChannel channel = PlayerIO.NewChannel();
+			ApiChannel.identifier62 args = new ApiChannel.identifier62
 			{
 				identifier63 = gameId, identifier64 = username, identifier65 = password, identifier66 = email,
-				identifier67 = captchaKey, identifier68 = captchaValue, identifier69 = identifier0.Convert(extraData), identifier70 = partnerId,
+				identifier67 = captchaKey, identifier68 = captchaValue, identifier69 = KeyValueEntryConverter.Convert(extraData), identifier70 = partnerId,
 			};
-			channel.Call<identifier12.identifier62, identifier12.identifier74, PlayerIORegistrationError>(403, args, delegate(identifier12.identifier74 output)
+			channel.Call<ApiChannel.identifier62, ApiChannel.identifier74, PlayerIORegistrationError>(403, args, delegate(ApiChannel.identifier74 output)
 			{
 				if (successCallback != null)
 					successCallback(new Client(channel, output.identifier75, output.identifier76));
@@ -94,8 +94,8 @@ namespace PlayerIOClient
 
 		public override void SimpleRecoverPassword(string gameId, string usernameOrEmail, Callback successCallback, Callback<PlayerIOError> errorCallback)
 		{
-			identifier12.SimpleRecoverPasswordArgs args = new identifier12.SimpleRecoverPasswordArgs { GameId = gameId, UsernameOrEmail = usernameOrEmail };
-			PlayerIO.NewChannel().Call<identifier12.SimpleRecoverPasswordArgs, identifier12.identifier487, Internal.PlayerIOError>(406, args, delegate(identifier12.identifier487 output)
+			ApiChannel.SimpleRecoverPasswordArgs args = new ApiChannel.SimpleRecoverPasswordArgs { GameId = gameId, UsernameOrEmail = usernameOrEmail };
+			PlayerIO.NewChannel().Call<ApiChannel.SimpleRecoverPasswordArgs, ApiChannel.identifier487, Internal.PlayerIOError>(406, args, delegate(ApiChannel.identifier487 output)
 			{
 				if (successCallback != null)
 					successCallback();

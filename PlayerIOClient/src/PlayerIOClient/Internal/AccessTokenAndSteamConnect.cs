@@ -1,6 +1,6 @@
 namespace PlayerIOClient.Internal
 {
-	public abstract partial class identifier12
+	public abstract partial class ApiChannel
 	{
 		#region AccessTokenConnectArgs
 		public partial class identifier108 : PlayerIOClient.Internal.MPB.IProtoMessage
@@ -41,7 +41,7 @@ namespace PlayerIOClient.Internal
 				}
 				if (identifier114 != null && identifier114.Count > 0)
 				{
-					foreach (identifier12.identifier22 ClientInfo in identifier114)
+					foreach (ApiChannel.KeyValueEntry ClientInfo in identifier114)
 					{
 						if (ClientInfo != null)
 						{
@@ -91,8 +91,8 @@ namespace PlayerIOClient.Internal
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					{
 						if (identifier114 == null)
-						identifier114 = new global::System.Collections.Generic.List<identifier12.identifier22>();
-						identifier114.Add(reader.ReadMessage(new identifier12.identifier22()));
+						identifier114 = new global::System.Collections.Generic.List<ApiChannel.KeyValueEntry>();
+						identifier114.Add(reader.ReadMessage(new ApiChannel.KeyValueEntry()));
 					}
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(6, "ClientInfo");
 					break;
@@ -119,7 +119,7 @@ namespace PlayerIOClient.Internal
 				if (identifier113 != null)
 				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(5) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier113);
 				if (identifier114 != null && identifier114.Count > 0)
-				foreach (identifier12.identifier22 ClientInfo in identifier114)
+				foreach (ApiChannel.KeyValueEntry ClientInfo in identifier114)
 				{
 					if (ClientInfo != null)
 					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(6) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(ClientInfo, sizeCacheId);
@@ -207,8 +207,8 @@ namespace PlayerIOClient.Internal
 					partnerId = value;
 				}
 			}
-			private identifier12.identifier32 playerInsightState;
-			public identifier12.identifier32 identifier122
+			private ApiChannel.InsightState playerInsightState;
+			public ApiChannel.InsightState identifier122
 			{
 				get
 				{
@@ -298,7 +298,7 @@ namespace PlayerIOClient.Internal
 					break;
 					case 7:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier122 = reader.ReadMessage(new identifier12.identifier32());
+					identifier122 = reader.ReadMessage(new ApiChannel.InsightState());
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(7, "PlayerInsightState");
 					break;
 					default:	reader.Skip(Id, WireType);	break;
@@ -338,20 +338,20 @@ namespace PlayerIOClient.Internal
 		public abstract class identifier123<T>
 		{
 			#region Properties
-			public identifier12 Channel;
+			public ApiChannel Channel;
 			#endregion
 			#region Methods
-			public abstract T Convert(identifier12.identifier115 output);
+			public abstract T Convert(ApiChannel.identifier115 output);
 			public T Call()
 			{
-				return Convert(Channel.Call<identifier12.identifier108, identifier12.identifier115, PlayerIOError>(418, new identifier12.identifier108
+				return Convert(Channel.Call<ApiChannel.identifier108, ApiChannel.identifier115, PlayerIOError>(418, new ApiChannel.identifier108
 				{
 					identifier109 = GameId,
 					identifier110 = AccessToken,
 					identifier111 = PartnerId,
 					identifier112 = PlayerInsightSegments,
 					identifier113 = ClientAPI,
-					identifier114 = identifier0.Convert(ClientInfo)
+					identifier114 = KeyValueEntryConverter.Convert(ClientInfo)
 				}));
 			}
 			public void CallAsync(Callback<T> onSuccess, Callback<PlayerIOError> onError)
@@ -359,17 +359,17 @@ namespace PlayerIOClient.Internal
 				if (inUse) throw new global::System.Exception("Caller already in use");
 				inUse = true;
 				this.onSuccess = onSuccess;
-				Channel.Call<identifier12.identifier108, identifier12.identifier115, PlayerIOError>(418, new identifier12.identifier108
+				Channel.Call<ApiChannel.identifier108, ApiChannel.identifier115, PlayerIOError>(418, new ApiChannel.identifier108
 				{
 					identifier109 = GameId,
 					identifier110 = AccessToken,
 					identifier111 = PartnerId,
 					identifier112 = PlayerInsightSegments,
 					identifier113 = ClientAPI,
-					identifier114 = identifier0.Convert(ClientInfo)
-				}, new Callback<identifier12.identifier115>(success), onError);
+					identifier114 = KeyValueEntryConverter.Convert(ClientInfo)
+				}, new Callback<ApiChannel.identifier115>(success), onError);
 			}
-			private void success(identifier12.identifier115 output)
+			private void success(ApiChannel.identifier115 output)
 			{
 				var obj = Convert(output);
 				if (onSuccess != null) {
@@ -453,8 +453,8 @@ namespace PlayerIOClient.Internal
 					clientApi = value;
 				}
 			}
-			private global::System.Collections.Generic.List<identifier12.identifier22> clientInfo;
-			public global::System.Collections.Generic.List<identifier12.identifier22> identifier130
+			private global::System.Collections.Generic.List<ApiChannel.KeyValueEntry> clientInfo;
+			public global::System.Collections.Generic.List<ApiChannel.KeyValueEntry> identifier130
 			{
 				get
 				{
@@ -502,7 +502,7 @@ namespace PlayerIOClient.Internal
 				}
 				if (identifier130 != null && identifier130.Count > 0)
 				{
-					foreach (identifier12.identifier22 ClientInfo in identifier130)
+					foreach (ApiChannel.KeyValueEntry ClientInfo in identifier130)
 					{
 						if (ClientInfo != null)
 						{
@@ -552,8 +552,8 @@ namespace PlayerIOClient.Internal
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					{
 						if (identifier130 == null)
-						identifier130 = new global::System.Collections.Generic.List<identifier12.identifier22>();
-						identifier130.Add(reader.ReadMessage(new identifier12.identifier22()));
+						identifier130 = new global::System.Collections.Generic.List<ApiChannel.KeyValueEntry>();
+						identifier130.Add(reader.ReadMessage(new ApiChannel.KeyValueEntry()));
 					}
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(6, "ClientInfo");
 					break;
@@ -580,7 +580,7 @@ namespace PlayerIOClient.Internal
 				if (identifier129 != null)
 				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier129);
 				if (identifier130 != null && identifier130.Count > 0)
-				foreach (identifier12.identifier22 ClientInfo in identifier130)
+				foreach (ApiChannel.KeyValueEntry ClientInfo in identifier130)
 				{
 					if (ClientInfo != null)
 					size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(ClientInfo, sizeCacheId);
@@ -660,8 +660,8 @@ namespace PlayerIOClient.Internal
 					partnerId = value;
 				}
 			}
-			private identifier12.identifier32 playerInsightState;
-			public identifier12.identifier32 identifier137
+			private ApiChannel.InsightState playerInsightState;
+			public ApiChannel.InsightState identifier137
 			{
 				get
 				{
@@ -741,7 +741,7 @@ namespace PlayerIOClient.Internal
 					break;
 					case 6:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier137 = reader.ReadMessage(new identifier12.identifier32());
+					identifier137 = reader.ReadMessage(new ApiChannel.InsightState());
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(6, "PlayerInsightState");
 					break;
 					default:	reader.Skip(Id, WireType);	break;
@@ -779,20 +779,20 @@ namespace PlayerIOClient.Internal
 		public abstract partial class identifier138<T>
 		{
 			#region Properties
-			public identifier12 Channel;
+			public ApiChannel Channel;
 			#endregion
 			#region Methods
-			public abstract T Convert(identifier12.identifier131 output);
+			public abstract T Convert(ApiChannel.identifier131 output);
 			public T Call()
 			{
-				return Convert(Channel.Call<identifier12.identifier124, identifier12.identifier131, PlayerIOError>(421, new identifier12.identifier124
+				return Convert(Channel.Call<ApiChannel.identifier124, ApiChannel.identifier131, PlayerIOError>(421, new ApiChannel.identifier124
 				{
 					identifier125 = GameId,
 					identifier126 = SteamAppId,
 					identifier127 = SteamSessionTicket,
 					identifier128 = PlayerInsightSegments,
 					identifier129 = ClientAPI,
-					identifier130 = identifier0.Convert(ClientInfo)
+					identifier130 = KeyValueEntryConverter.Convert(ClientInfo)
 				}));
 			}
 			#endregion

@@ -6,7 +6,7 @@ using PlayerIOClient.Internal.MPB;
 namespace PlayerIOClient.Internal
 {
 	// The API container's own half: the calls the message callers go through, and the messages they name that no file held.
-	public abstract partial class identifier12
+	public abstract partial class ApiChannel
 	{
 		public abstract void SetToken(string token);
 		public abstract O Call<A, O, E>(int method, A args) where A : IProtoMessage, new() where O : IProtoMessage, new() where E : Exception;
@@ -73,9 +73,9 @@ namespace PlayerIOClient.Internal
 		}
 
 		// The same key/value message under the names the other callers use.
-		public class identifier22 : KeyValue { }
+		public class KeyValueEntry : KeyValue { }
 		public class Msg_KeyValue : KeyValue { }
-		public class identifier32 : PlayerInsightState { }
+		public class InsightState : PlayerInsightState { }
 		public class identifier46 : SimpleConnectOutput { }
 		public class PlayerObjectList : identifier404 { }
 		public class VaultEntry : identifier404 { }
@@ -90,7 +90,7 @@ namespace PlayerIOClient.Internal
 			public string identifier42 { get { return Password; } set { Password = value; } }
 			public List<string> identifier43 { get { return PlayerInsightSegments; } set { PlayerInsightSegments = value; } }
 			public string identifier44 { get { return ClientAPI; } set { ClientAPI = value; } }
-			public List<identifier22> identifier45 { set { ClientInfo = value == null ? null : new List<KeyValue>(value); } }
+			public List<KeyValueEntry> identifier45 { set { ClientInfo = value == null ? null : new List<KeyValue>(value); } }
 		}
 	}
 }

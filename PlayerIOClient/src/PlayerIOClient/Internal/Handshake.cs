@@ -4,14 +4,14 @@ using System.Linq;
 using System.Text;
 using PlayerIOClient;
 using PlayerIOClient.Internal.MPB;
-using ApiChannel = PlayerIOClient.Internal.identifier12;
+using ApiChannel = PlayerIOClient.Internal.ApiChannel;
 using MessageWriter = PlayerIOClient.Internal.MPB.MessageWriter;
 using MessageReader = PlayerIOClient.Internal.MPB.MessageReader;
 using WireType = PlayerIOClient.Internal.MPB.WireFormatType;
 
 namespace PlayerIOClient.Internal 
 {
-    public abstract partial class identifier12
+    public abstract partial class ApiChannel
     {
         public partial class KeyValue : IMessage
         {

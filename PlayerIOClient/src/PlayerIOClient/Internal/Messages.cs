@@ -5,7 +5,7 @@ using PlayerIOClient.Internal.MPB;
 namespace PlayerIOClient.Internal
 {
 	// Messages and message halves that the callers name and no file held, written from their callers and twins.
-	public abstract partial class identifier12
+	public abstract partial class ApiChannel
 	{
 		public class ConnectArgs : IMessage
 		{
@@ -268,7 +268,7 @@ namespace PlayerIOClient.Internal
 			public string identifier111 { get; set; }
 			public List<string> identifier112 { get; set; }
 			public string identifier113 { get; set; }
-			public List<identifier22> identifier114 { get; set; }
+			public List<KeyValueEntry> identifier114 { get; set; }
 		}
 
 		public class identifier155 : IProtoMessage
@@ -337,7 +337,7 @@ namespace PlayerIOClient.Internal
 			private object cachedSizeId;
 			private int cachedSize;
 			public string identifier160 { get; set; }
-			public List<identifier22> identifier161 { get; set; }
+			public List<KeyValueEntry> identifier161 { get; set; }
 			public int identifier162 { get; set; }
 			public int identifier163 { get; set; }
 			public bool identifier164 { get; set; }
@@ -350,7 +350,7 @@ namespace PlayerIOClient.Internal
 					writer.WriteString(identifier160);
 				}
 				if (identifier161 != null)
-					foreach (identifier22 item in identifier161)
+					foreach (KeyValueEntry item in identifier161)
 					{
 						writer.WriteTag(2, WireFormatType.LengthDelimited);
 						writer.WriteMessage(item, sizeCacheId);
@@ -389,8 +389,8 @@ namespace PlayerIOClient.Internal
 							if (wireType != WireFormatType.LengthDelimited)
 								throw new ProtocolErrors.WrongWireTypeException(2, "SearchCriteria");
 							if (identifier161 == null)
-								identifier161 = new List<identifier22>();
-							identifier161.Add(reader.ReadMessage(new identifier22()));
+								identifier161 = new List<KeyValueEntry>();
+							identifier161.Add(reader.ReadMessage(new KeyValueEntry()));
 							break;
 						case 3:
 							if (wireType != WireFormatType.Varint)
@@ -422,7 +422,7 @@ namespace PlayerIOClient.Internal
 				if (identifier160 != null)
 					size += WireSize.GetTagSize(1) + WireSize.GetStringSize(identifier160);
 				if (identifier161 != null)
-					foreach (identifier22 item in identifier161)
+					foreach (KeyValueEntry item in identifier161)
 						size += WireSize.GetTagSize(2) + WireSize.GetMessageSize(item, sizeCacheId);
 				if (identifier162 != 0)
 					size += WireSize.GetTagSize(3) + WireSize.GetInt32Size(identifier162);
@@ -495,24 +495,24 @@ namespace PlayerIOClient.Internal
 			}
 		}
 
-		public class identifier304 : IProtoMessage
+		public class ObjectProperty : IProtoMessage
 		{
 			private object cachedSizeId;
 			private int cachedSize;
-			public string identifier305 { get; set; }
-			public Msg_ValueObject identifier306 { get; set; }
+			public string Name { get; set; }
+			public Msg_ValueObject Value { get; set; }
 
 			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
-				if (identifier305 != null)
+				if (Name != null)
 				{
 					writer.WriteTag(1, WireFormatType.LengthDelimited);
-					writer.WriteString(identifier305);
+					writer.WriteString(Name);
 				}
-				if (identifier306 != null)
+				if (Value != null)
 				{
 					writer.WriteTag(2, WireFormatType.LengthDelimited);
-					writer.WriteMessage(identifier306, sizeCacheId);
+					writer.WriteMessage(Value, sizeCacheId);
 				}
 			}
 
@@ -527,12 +527,12 @@ namespace PlayerIOClient.Internal
 						case 1:
 							if (wireType != WireFormatType.LengthDelimited)
 								throw new ProtocolErrors.WrongWireTypeException(1, "Name");
-							identifier305 = reader.ReadString();
+							Name = reader.ReadString();
 							break;
 						case 2:
 							if (wireType != WireFormatType.LengthDelimited)
 								throw new ProtocolErrors.WrongWireTypeException(2, "Value");
-							identifier306 = reader.ReadMessage(new Msg_ValueObject());
+							Value = reader.ReadMessage(new Msg_ValueObject());
 							break;
 						default:
 							reader.Skip(field, wireType);
@@ -546,10 +546,10 @@ namespace PlayerIOClient.Internal
 				if (cachedSizeId == sizeCacheId)
 					return cachedSize;
 				int size = 0;
-				if (identifier305 != null)
-					size += WireSize.GetTagSize(1) + WireSize.GetStringSize(identifier305);
-				if (identifier306 != null)
-					size += WireSize.GetTagSize(2) + WireSize.GetMessageSize(identifier306, sizeCacheId);
+				if (Name != null)
+					size += WireSize.GetTagSize(1) + WireSize.GetStringSize(Name);
+				if (Value != null)
+					size += WireSize.GetTagSize(2) + WireSize.GetMessageSize(Value, sizeCacheId);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
@@ -565,7 +565,7 @@ namespace PlayerIOClient.Internal
 			public int Int { get; set; }
 			public long Long { get; set; }
 			public bool Bool { get; set; }
-			public List<identifier304> Properties { get; set; }
+			public List<ObjectProperty> Properties { get; set; }
 
 			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
@@ -595,7 +595,7 @@ namespace PlayerIOClient.Internal
 					writer.WriteBool(Bool);
 				}
 				if (Properties != null)
-					foreach (identifier304 item in Properties)
+					foreach (ObjectProperty item in Properties)
 					{
 						writer.WriteTag(6, WireFormatType.LengthDelimited);
 						writer.WriteMessage(item, sizeCacheId);
@@ -639,8 +639,8 @@ namespace PlayerIOClient.Internal
 							if (wireType != WireFormatType.LengthDelimited)
 								throw new ProtocolErrors.WrongWireTypeException(6, "Properties");
 							if (Properties == null)
-								Properties = new List<identifier304>();
-							Properties.Add(reader.ReadMessage(new identifier304()));
+								Properties = new List<ObjectProperty>();
+							Properties.Add(reader.ReadMessage(new ObjectProperty()));
 							break;
 						default:
 							reader.Skip(field, wireType);
@@ -665,7 +665,7 @@ namespace PlayerIOClient.Internal
 				if (Bool)
 					size += WireSize.GetTagSize(5) + WireSize.GetBoolSize(Bool);
 				if (Properties != null)
-					foreach (identifier304 item in Properties)
+					foreach (ObjectProperty item in Properties)
 						size += WireSize.GetTagSize(6) + WireSize.GetMessageSize(item, sizeCacheId);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -996,7 +996,7 @@ namespace PlayerIOClient.Internal
 
 		public abstract partial class identifier53<T>
 		{
-			public identifier12 Channel;
+			public ApiChannel Channel;
 			private bool inUse;
 			private Callback<T> onSuccess;
 			public string GameId;
@@ -1011,7 +1011,7 @@ namespace PlayerIOClient.Internal
 
 		public abstract partial class BuyItemCaller<T>
 		{
-			public identifier12 Channel;
+			public ApiChannel Channel;
 			private bool inUse;
 			private Callback<T> onSuccess;
 			public string Provider;
@@ -1030,19 +1030,19 @@ namespace PlayerIOClient.Internal
 		}
 	}
 
-	public static class identifier0
+	public static class KeyValueEntryConverter
 	{
-		public static List<identifier12.identifier22> Convert(Dictionary<string, string> values)
+		public static List<ApiChannel.KeyValueEntry> Convert(Dictionary<string, string> values)
 		{
-			return identifier12.KeyValue.ToList<identifier12.identifier22>(values);
+			return ApiChannel.KeyValue.ToList<ApiChannel.KeyValueEntry>(values);
 		}
 	}
 
 	public static class Converter
 	{
-		public static List<identifier12.KeyValue> Convert(Dictionary<string, string> values)
+		public static List<ApiChannel.KeyValue> Convert(Dictionary<string, string> values)
 		{
-			return identifier12.KeyValue.ToList<identifier12.KeyValue>(values);
+			return ApiChannel.KeyValue.ToList<ApiChannel.KeyValue>(values);
 		}
 	}
 }

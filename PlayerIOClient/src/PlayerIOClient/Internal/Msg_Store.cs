@@ -5,9 +5,9 @@ namespace PlayerIOClient.Internal
     using PlayerIOClient.Internal;
     using System;
     using System.Collections.Generic;
-    using Connection = PlayerIOClient.Internal.identifier12;
+    using Connection = PlayerIOClient.Internal.ApiChannel;
 
-    public abstract partial class identifier12
+    public abstract partial class ApiChannel
     {
     			public class Msg_SpendCurrency : Internal.MPB.IMessage
 			{

@@ -1,5 +1,5 @@
 namespace PlayerIOClient.Internal {
-	public abstract partial class identifier12 {
+	public abstract partial class ApiChannel {
 		public partial class identifier391 : PlayerIOClient.Internal.MPB.IProtoMessage {
 			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
 				if (identifier392 != 0) {
@@ -129,14 +129,14 @@ namespace PlayerIOClient.Internal {
 		}
 
 		public abstract class identifier399<T> {
-			public identifier12 Channel;
+			public ApiChannel Channel;
 			private bool inUse;
 			private Callback<T> onSuccess;
 			public uint Page;
 			public uint PageSize;
-			public abstract T Convert(identifier12.identifier389 output);
+			public abstract T Convert(ApiChannel.identifier389 output);
 			public T Call() {
-				return Convert(Channel.Call<identifier12.identifier386, identifier12.identifier389, PlayerIOError>(160, new identifier12.identifier386{ identifier387 = this.Page, identifier388 = this.PageSize }));
+				return Convert(Channel.Call<ApiChannel.identifier386, ApiChannel.identifier389, PlayerIOError>(160, new ApiChannel.identifier386{ identifier387 = this.Page, identifier388 = this.PageSize }));
 			}
 			public void CallAsync(Callback<T> onSuccess, Callback<PlayerIOError> onError) {
 				if (inUse) {
@@ -144,9 +144,9 @@ namespace PlayerIOClient.Internal {
 				}
 				inUse = true;
 				this.onSuccess = onSuccess;
-				Channel.Call<identifier12.identifier386, identifier12.identifier389, PlayerIOError>(160, new identifier12.identifier386{ identifier387 = this.Page, identifier388 = this.PageSize }, new Callback<identifier12.identifier389>(success), onError);
+				Channel.Call<ApiChannel.identifier386, ApiChannel.identifier389, PlayerIOError>(160, new ApiChannel.identifier386{ identifier387 = this.Page, identifier388 = this.PageSize }, new Callback<ApiChannel.identifier389>(success), onError);
 			}
-			private void success(identifier12.identifier389 output) {
+			private void success(ApiChannel.identifier389 output) {
 				T result = Convert(output);
 				if (onSuccess != (Callback<T>)null) {
 					onSuccess(result);
@@ -206,7 +206,7 @@ namespace PlayerIOClient.Internal {
 		}
 
 		public class identifier402 : PlayerIOClient.Internal.MPB.IProtoMessage {
-			public identifier12.identifier404 identifier403 {
+			public ApiChannel.identifier404 identifier403 {
 				get {
 					return vaultContents;
 				}
@@ -232,7 +232,7 @@ namespace PlayerIOClient.Internal {
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "VaultContents");
 						}
-						identifier403 = reader.ReadMessage<identifier12.identifier404>(new identifier12.identifier404());
+						identifier403 = reader.ReadMessage<ApiChannel.identifier404>(new ApiChannel.identifier404());
 						break;
 					default:
 						reader.Skip(fieldNumber, wireType);
@@ -252,7 +252,7 @@ namespace PlayerIOClient.Internal {
 				cachedSize = size;
 				return size;
 			}
-			private identifier12.identifier404 vaultContents;
+			private ApiChannel.identifier404 vaultContents;
 		}
 
 		public class identifier404 : PlayerIOClient.Internal.MPB.IProtoMessage {
@@ -260,7 +260,7 @@ namespace PlayerIOClient.Internal {
 			private int cachedSize;
 			private string version;
 			private int coins;
-			private System.Collections.Generic.List<identifier12.identifier408> items;
+			private System.Collections.Generic.List<ApiChannel.identifier408> items;
 			public string identifier405 {
 				get {
 					return version;
@@ -277,7 +277,7 @@ namespace PlayerIOClient.Internal {
 					coins = value;
 				}
 			}
-			public System.Collections.Generic.List<identifier12.identifier408> identifier407 {
+			public System.Collections.Generic.List<ApiChannel.identifier408> identifier407 {
 				get {
 					return items;
 				}
@@ -295,7 +295,7 @@ namespace PlayerIOClient.Internal {
 					writer.WriteInt32(identifier406);
 				}
 				if (null != identifier407 && identifier407.Count > 0) {
-					foreach (identifier12.identifier408 item in identifier407) {
+					foreach (ApiChannel.identifier408 item in identifier407) {
 						if (item != null) {
 							writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 							writer.WriteMessage(item, sizeCacheId);
@@ -326,9 +326,9 @@ namespace PlayerIOClient.Internal {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "Items");
 						}
 						if (null == identifier407) {
-							identifier407 = new System.Collections.Generic.List<identifier12.identifier408>();
+							identifier407 = new System.Collections.Generic.List<ApiChannel.identifier408>();
 						}
-						identifier407.Add(reader.ReadMessage<identifier12.identifier408>(new identifier12.identifier408()));
+						identifier407.Add(reader.ReadMessage<ApiChannel.identifier408>(new ApiChannel.identifier408()));
 						break;
 					default:
 						reader.Skip(fieldNumber, wireType);
@@ -348,7 +348,7 @@ namespace PlayerIOClient.Internal {
 					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetInt32Size(identifier406);
 				}
 				if (null != identifier407 && identifier407.Count > 0) {
-					foreach (identifier12.identifier408 item in identifier407) {
+					foreach (ApiChannel.identifier408 item in identifier407) {
 						if (item != null) {
 							size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(item, sizeCacheId);
 						}
@@ -366,7 +366,7 @@ namespace PlayerIOClient.Internal {
 			private string id;
 			private string itemKey;
 			private long purchaseDate;
-			private System.Collections.Generic.List<identifier12.identifier304> properties;
+			private System.Collections.Generic.List<ApiChannel.ObjectProperty> properties;
 			public string identifier409 {
 				get {
 					return id;
@@ -391,7 +391,7 @@ namespace PlayerIOClient.Internal {
 					purchaseDate = value;
 				}
 			}
-			public System.Collections.Generic.List<identifier12.identifier304> identifier412 {
+			public System.Collections.Generic.List<ApiChannel.ObjectProperty> identifier412 {
 				get {
 					return properties;
 				}
@@ -413,7 +413,7 @@ namespace PlayerIOClient.Internal {
 					writer.WriteInt64(identifier411);
 				}
 				if (null != identifier412 && identifier412.Count > 0) {
-					foreach (identifier12.identifier304 property in identifier412) {
+					foreach (ApiChannel.ObjectProperty property in identifier412) {
 						if (property != null) {
 							writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 							writer.WriteMessage(property, sizeCacheId);
@@ -450,9 +450,9 @@ namespace PlayerIOClient.Internal {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(4, "Properties");
 						}
 						if (null == identifier412) {
-							identifier412 = new System.Collections.Generic.List<identifier12.identifier304>();
+							identifier412 = new System.Collections.Generic.List<ApiChannel.ObjectProperty>();
 						}
-						identifier412.Add(reader.ReadMessage<identifier12.identifier304>(new identifier12.identifier304()));
+						identifier412.Add(reader.ReadMessage<ApiChannel.ObjectProperty>(new ApiChannel.ObjectProperty()));
 						break;
 					default:
 						reader.Skip(fieldNumber, wireType);
@@ -475,7 +475,7 @@ namespace PlayerIOClient.Internal {
 					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetInt64Size(identifier411);
 				}
 				if (null != identifier412 && identifier412.Count > 0) {
-					foreach (identifier12.identifier304 property in identifier412) {
+					foreach (ApiChannel.ObjectProperty property in identifier412) {
 						if (property != null) {
 							size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(4) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(property, sizeCacheId);
 						}
@@ -488,13 +488,13 @@ namespace PlayerIOClient.Internal {
 		}
 
 		public abstract class identifier413<T> {
-			public identifier12 Channel;
+			public ApiChannel Channel;
 			private bool inUse;
 			private Callback<T> onSuccess;
 			public string LastVersion;
-			public abstract T Convert(identifier12.identifier402 output);
+			public abstract T Convert(ApiChannel.identifier402 output);
 			public T Call() {
-				return Convert(Channel.Call<identifier12.identifier400, identifier12.identifier402, PlayerIOError>(163, new identifier12.identifier400{ identifier401 = this.LastVersion }));
+				return Convert(Channel.Call<ApiChannel.identifier400, ApiChannel.identifier402, PlayerIOError>(163, new ApiChannel.identifier400{ identifier401 = this.LastVersion }));
 			}
 			public void CallAsync(Callback<T> onSuccess, Callback<PlayerIOError> onError) {
 				if (inUse) {
@@ -502,9 +502,9 @@ namespace PlayerIOClient.Internal {
 				}
 				inUse = true;
 				this.onSuccess = onSuccess;
-				Channel.Call<identifier12.identifier400, identifier12.identifier402, PlayerIOError>(163, new identifier12.identifier400{ identifier401 = this.LastVersion }, new Callback<identifier12.identifier402>(success), onError);
+				Channel.Call<ApiChannel.identifier400, ApiChannel.identifier402, PlayerIOError>(163, new ApiChannel.identifier400{ identifier401 = this.LastVersion }, new Callback<ApiChannel.identifier402>(success), onError);
 			}
-			private void success(identifier12.identifier402 output) {
+			private void success(ApiChannel.identifier402 output) {
 				T result = Convert(output);
 				if (onSuccess != (Callback<T>)null) {
 					onSuccess(result);
@@ -574,7 +574,7 @@ namespace PlayerIOClient.Internal {
 		}
 
 		public class identifier416 : PlayerIOClient.Internal.MPB.IProtoMessage {
-			public identifier12.identifier404 identifier417 {
+			public ApiChannel.identifier404 identifier417 {
 				get {
 					return vaultContents;
 				}
@@ -600,7 +600,7 @@ namespace PlayerIOClient.Internal {
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "VaultContents");
 						}
-						identifier417 = reader.ReadMessage<identifier12.identifier404>(new identifier12.identifier404());
+						identifier417 = reader.ReadMessage<ApiChannel.identifier404>(new ApiChannel.identifier404());
 						break;
 					default:
 						reader.Skip(fieldNumber, wireType);
@@ -620,17 +620,17 @@ namespace PlayerIOClient.Internal {
 				cachedSize = size;
 				return size;
 			}
-			private identifier12.identifier404 vaultContents;
+			private ApiChannel.identifier404 vaultContents;
 		}
 
 		public abstract class identifier418<T> {
-			public identifier12 Channel;
+			public ApiChannel Channel;
 			private bool inUse;
 			private Callback<T> onSuccess;
 			public System.Collections.Generic.List<string> Ids;
-			public abstract T Convert(identifier12.identifier416 output);
+			public abstract T Convert(ApiChannel.identifier416 output);
 			public T Call() {
-				return Convert(Channel.Call<identifier12.identifier414, identifier12.identifier416, PlayerIOError>(166, new identifier12.identifier414{ identifier415 = this.Ids }));
+				return Convert(Channel.Call<ApiChannel.identifier414, ApiChannel.identifier416, PlayerIOError>(166, new ApiChannel.identifier414{ identifier415 = this.Ids }));
 			}
 			public void CallAsync(Callback<T> onSuccess, Callback<PlayerIOError> onError) {
 				if (inUse) {
@@ -638,9 +638,9 @@ namespace PlayerIOClient.Internal {
 				}
 				inUse = true;
 				this.onSuccess = onSuccess;
-				Channel.Call<identifier12.identifier414, identifier12.identifier416, PlayerIOError>(166, new identifier12.identifier414{ identifier415 = this.Ids }, new Callback<identifier12.identifier416>(success), onError);
+				Channel.Call<ApiChannel.identifier414, ApiChannel.identifier416, PlayerIOError>(166, new ApiChannel.identifier414{ identifier415 = this.Ids }, new Callback<ApiChannel.identifier416>(success), onError);
 			}
-			private void success(identifier12.identifier416 output) {
+			private void success(ApiChannel.identifier416 output) {
 				T result = Convert(output);
 				if (onSuccess != (Callback<T>)null) {
 					onSuccess(result);
@@ -721,7 +721,7 @@ namespace PlayerIOClient.Internal {
 		}
 
 		public partial class identifier422 : PlayerIOClient.Internal.MPB.IProtoMessage {
-			public identifier12.identifier404 identifier423 {
+			public ApiChannel.identifier404 identifier423 {
 				get {
 					return vaultContents;
 				}
@@ -747,7 +747,7 @@ namespace PlayerIOClient.Internal {
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "VaultContents");
 						}
-						identifier423 = reader.ReadMessage<identifier12.identifier404>(new identifier12.identifier404());
+						identifier423 = reader.ReadMessage<ApiChannel.identifier404>(new ApiChannel.identifier404());
 						break;
 					default:
 						reader.Skip(fieldNumber, wireType);
@@ -755,7 +755,7 @@ namespace PlayerIOClient.Internal {
 					}
 				}
 			}
-			private identifier12.identifier404 vaultContents;
+			private ApiChannel.identifier404 vaultContents;
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace PlayerIOClient.Internal
 {
 	// The plain form that BigDB objects and the calls 002 has no messages for (BigDB, ErrorLog, partner pay)
 	// travel in between this library and the service stand-in: JSON posted to endpoint/path; the answer is
-	// {"result": ...} or {"error": code, "message": text}. A value is [identifier330 type, value].
+	// {"result": ...} or {"error": code, "message": text}. A value is [DatabaseValueType type, value].
 	public static class PlainForm
 	{
 		public static JsonObject ToJson(DatabaseObject obj)
@@ -46,42 +46,42 @@ namespace PlayerIOClient.Internal
 		{
 			DatabaseObject obj = value as DatabaseObject;
 			if (obj != null)
-				return new JsonArray((int)identifier12.identifier330.Obj, PropertiesToJson(obj));
+				return new JsonArray((int)ApiChannel.DatabaseValueType.Obj, PropertiesToJson(obj));
 			DatabaseArray array = value as DatabaseArray;
 			if (array != null)
 			{
 				JsonArray items = new JsonArray();
 				for (int i = 0; i < array.Count; i++)
 					items.Add(ValueToJson(array[i]));
-				return new JsonArray((int)identifier12.identifier330.Array, items);
+				return new JsonArray((int)ApiChannel.DatabaseValueType.Array, items);
 			}
-			if (value is string) return new JsonArray((int)identifier12.identifier330.String, (string)value);
-			if (value is int) return new JsonArray((int)identifier12.identifier330.Int, (int)value);
-			if (value is uint) return new JsonArray((int)identifier12.identifier330.UInt, (uint)value);
-			if (value is long) return new JsonArray((int)identifier12.identifier330.Long, (long)value);
-			if (value is bool) return new JsonArray((int)identifier12.identifier330.Bool, (bool)value);
-			if (value is float) return new JsonArray((int)identifier12.identifier330.Float, (float)value);
-			if (value is double) return new JsonArray((int)identifier12.identifier330.Double, (double)value);
-			if (value is byte[]) return new JsonArray((int)identifier12.identifier330.ByteArray, Convert.ToBase64String((byte[])value));
-			if (value is DateTime) return new JsonArray((int)identifier12.identifier330.DateTime, ((DateTime)value).ToUniversalTime().ToString("o", CultureInfo.InvariantCulture));
+			if (value is string) return new JsonArray((int)ApiChannel.DatabaseValueType.String, (string)value);
+			if (value is int) return new JsonArray((int)ApiChannel.DatabaseValueType.Int, (int)value);
+			if (value is uint) return new JsonArray((int)ApiChannel.DatabaseValueType.UInt, (uint)value);
+			if (value is long) return new JsonArray((int)ApiChannel.DatabaseValueType.Long, (long)value);
+			if (value is bool) return new JsonArray((int)ApiChannel.DatabaseValueType.Bool, (bool)value);
+			if (value is float) return new JsonArray((int)ApiChannel.DatabaseValueType.Float, (float)value);
+			if (value is double) return new JsonArray((int)ApiChannel.DatabaseValueType.Double, (double)value);
+			if (value is byte[]) return new JsonArray((int)ApiChannel.DatabaseValueType.ByteArray, Convert.ToBase64String((byte[])value));
+			if (value is DateTime) return new JsonArray((int)ApiChannel.DatabaseValueType.DateTime, ((DateTime)value).ToUniversalTime().ToString("o", CultureInfo.InvariantCulture));
 			throw new ArgumentException("BigDB cannot hold a " + value.GetType().Name);
 		}
 
 		public static object ValueFromJson(JsonArray json)
 		{
 			JsonNode value = json[1];
-			switch ((identifier12.identifier330)(int)json[0])
+			switch ((ApiChannel.DatabaseValueType)(int)json[0])
 			{
-				case identifier12.identifier330.String: return (string)value;
-				case identifier12.identifier330.Int: return (int)value;
-				case identifier12.identifier330.UInt: return (uint)value;
-				case identifier12.identifier330.Long: return (long)value;
-				case identifier12.identifier330.Bool: return (bool)value;
-				case identifier12.identifier330.Float: return (float)value;
-				case identifier12.identifier330.Double: return (double)value;
-				case identifier12.identifier330.ByteArray: return Convert.FromBase64String((string)value);
-				case identifier12.identifier330.DateTime: return DateTime.Parse((string)value, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
-				case identifier12.identifier330.Array:
+				case ApiChannel.DatabaseValueType.String: return (string)value;
+				case ApiChannel.DatabaseValueType.Int: return (int)value;
+				case ApiChannel.DatabaseValueType.UInt: return (uint)value;
+				case ApiChannel.DatabaseValueType.Long: return (long)value;
+				case ApiChannel.DatabaseValueType.Bool: return (bool)value;
+				case ApiChannel.DatabaseValueType.Float: return (float)value;
+				case ApiChannel.DatabaseValueType.Double: return (double)value;
+				case ApiChannel.DatabaseValueType.ByteArray: return Convert.FromBase64String((string)value);
+				case ApiChannel.DatabaseValueType.DateTime: return DateTime.Parse((string)value, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+				case ApiChannel.DatabaseValueType.Array:
 					DatabaseArray array = new DatabaseArray();
 					foreach (JsonNode item in (JsonArray)value)
 						array.Add(ValueFromJson((JsonArray)item));

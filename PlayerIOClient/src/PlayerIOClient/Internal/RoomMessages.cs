@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace PlayerIOClient.Internal
 {
-    public abstract partial class identifier12
+    public abstract partial class ApiChannel
     {
         public partial class identifier165 : PlayerIOClient.Internal.MPB.IProtoMessage
         {
@@ -13,7 +13,7 @@ namespace PlayerIOClient.Internal
                 if (this.cachedSizeId == sizeCacheId) return cachedSize;
                 int size = 0;
                 if (identifier166 != null && identifier166.Count > 0)
-                    foreach (PlayerIOClient.Internal.identifier12.identifier167 listElem in identifier166)
+                    foreach (PlayerIOClient.Internal.ApiChannel.identifier167 listElem in identifier166)
                         if (listElem != null)
                         {
                             size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) +
@@ -31,11 +31,11 @@ namespace PlayerIOClient.Internal
             string id;
             string roomType;
             int onlineUsers;
-            List<PlayerIOClient.Internal.identifier12.identifier22> roomData;
+            List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> roomData;
             public string identifier168 { get { return id; } set { id = value; } }
             public string identifier169 { get { return roomType; } set { roomType = value; } }
             public int identifier170 { get { return onlineUsers; } set { onlineUsers = value; } }
-            public List<PlayerIOClient.Internal.identifier12.identifier22> identifier171 { get { return roomData; } set { roomData = value; } }
+            public List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> identifier171 { get { return roomData; } set { roomData = value; } }
             public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
                 if (id != null)
@@ -54,7 +54,7 @@ namespace PlayerIOClient.Internal
                     writer.WriteInt32(onlineUsers);
                 }
                 if (roomData != null && roomData.Count > 0)
-                    foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in roomData)
+                    foreach (PlayerIOClient.Internal.ApiChannel.KeyValueEntry listElem in roomData)
                         if (listElem != null)
                         {
                             writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
@@ -90,8 +90,8 @@ namespace PlayerIOClient.Internal
                             if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                             {
                                 if (roomData == null)
-                                    roomData = new List<PlayerIOClient.Internal.identifier12.identifier22>();
-                                roomData.Add(reader.ReadMessage<PlayerIOClient.Internal.identifier12.identifier22>(new PlayerIOClient.Internal.identifier12.identifier22()));
+                                    roomData = new List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry>();
+                                roomData.Add(reader.ReadMessage<PlayerIOClient.Internal.ApiChannel.KeyValueEntry>(new PlayerIOClient.Internal.ApiChannel.KeyValueEntry()));
                             }
                             else
                                 throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0004', "RoomData");
@@ -115,7 +115,7 @@ namespace PlayerIOClient.Internal
                     size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) +
                         PlayerIOClient.Internal.MPB.WireSize.GetInt32Size(onlineUsers);
                 if (roomData != null && roomData.Count > 0)
-                    foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in roomData)
+                    foreach (PlayerIOClient.Internal.ApiChannel.KeyValueEntry listElem in roomData)
                         if (listElem != null)
                         {
                             size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(4) +
@@ -128,7 +128,7 @@ namespace PlayerIOClient.Internal
         }
         public abstract class identifier172<T>
         {
-            public PlayerIOClient.Internal.identifier12 Channel;
+            public PlayerIOClient.Internal.ApiChannel Channel;
             private bool inUse;
             Callback<T> onSuccess;
             public string RoomType;
@@ -136,14 +136,14 @@ namespace PlayerIOClient.Internal
             public int ResultLimit;
             public int ResultOffset;
             public bool OnlyDevRooms;
-            public abstract T Convert(PlayerIOClient.Internal.identifier12.identifier165 output);
+            public abstract T Convert(PlayerIOClient.Internal.ApiChannel.identifier165 output);
             public T Call()
             {
-                return this.Convert(this.Channel.Call<PlayerIOClient.Internal.identifier12.identifier159, PlayerIOClient.Internal.identifier12.identifier165, PlayerIOClient.Internal.PlayerIOError>(30,
-                    new PlayerIOClient.Internal.identifier12.identifier159()
+                return this.Convert(this.Channel.Call<PlayerIOClient.Internal.ApiChannel.identifier159, PlayerIOClient.Internal.ApiChannel.identifier165, PlayerIOClient.Internal.PlayerIOError>(30,
+                    new PlayerIOClient.Internal.ApiChannel.identifier159()
                     {
                         identifier160 = this.RoomType,
-                        identifier161 = identifier0.Convert(this.SearchCriteria),
+                        identifier161 = KeyValueEntryConverter.Convert(this.SearchCriteria),
                         identifier162 = this.ResultLimit,
                         identifier163 = this.ResultOffset,
                         identifier164 = this.OnlyDevRooms
@@ -157,16 +157,16 @@ namespace PlayerIOClient.Internal
                     throw new Exception("Caller already in use");
                 this.inUse = true;
                 this.onSuccess = onSuccess;
-                this.Channel.Call<PlayerIOClient.Internal.identifier12.identifier159, PlayerIOClient.Internal.identifier12.identifier165, PlayerIOClient.Internal.PlayerIOError>(30, new PlayerIOClient.Internal.identifier12.identifier159()
+                this.Channel.Call<PlayerIOClient.Internal.ApiChannel.identifier159, PlayerIOClient.Internal.ApiChannel.identifier165, PlayerIOClient.Internal.PlayerIOError>(30, new PlayerIOClient.Internal.ApiChannel.identifier159()
                 {
                     identifier160 = this.RoomType,
-                    identifier161 = identifier0.Convert(this.SearchCriteria),
+                    identifier161 = KeyValueEntryConverter.Convert(this.SearchCriteria),
                     identifier162 = this.ResultLimit,
                     identifier163 = this.ResultOffset,
                     identifier164 = this.OnlyDevRooms
-                }, new Callback<PlayerIOClient.Internal.identifier12.identifier165>(this.success), onError);
+                }, new Callback<PlayerIOClient.Internal.ApiChannel.identifier165>(this.success), onError);
             }
-            private void success(PlayerIOClient.Internal.identifier12.identifier165 output)
+            private void success(PlayerIOClient.Internal.ApiChannel.identifier165 output)
             {
                 T obj = this.Convert(output);
                 if (this.onSuccess == null)
@@ -181,14 +181,14 @@ namespace PlayerIOClient.Internal
             string roomId;
             string roomType;
             bool visible;
-            List<PlayerIOClient.Internal.identifier12.identifier22> roomData;
-            List<PlayerIOClient.Internal.identifier12.identifier22> joinData;
+            List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> roomData;
+            List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> joinData;
             bool isDevRoom;
             public string identifier174 { get { return roomId; } set { roomId = value; } }
             public string identifier175 { get { return roomType; } set { roomType = value; } }
             public bool identifier176 { get { return visible; } set { visible = value; } }
-            public List<PlayerIOClient.Internal.identifier12.identifier22> identifier177 { get { return roomData; } set { roomData = value; } }
-            public List<PlayerIOClient.Internal.identifier12.identifier22> identifier178 { get { return joinData; } set { joinData = value; } }
+            public List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> identifier177 { get { return roomData; } set { roomData = value; } }
+            public List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> identifier178 { get { return joinData; } set { joinData = value; } }
             public bool identifier179 { get { return isDevRoom; } set { isDevRoom = value; } }
             public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
@@ -208,14 +208,14 @@ namespace PlayerIOClient.Internal
                     writer.WriteBool(visible);
                 }
                 if (roomData != null && roomData.Count > 0)
-                    foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in roomData)
+                    foreach (PlayerIOClient.Internal.ApiChannel.KeyValueEntry listElem in roomData)
                         if (listElem != null)
                         {
                             writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
                             writer.WriteMessage(listElem, sizeCacheId);
                         }
                 if (joinData != null && joinData.Count > 0)
-                    foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in joinData)
+                    foreach (PlayerIOClient.Internal.ApiChannel.KeyValueEntry listElem in joinData)
                         if (listElem != null)
                         {
                             writer.WriteTag(5, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
@@ -256,8 +256,8 @@ namespace PlayerIOClient.Internal
                             if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                             {
                                 if (roomData == null)
-                                    roomData = new List<PlayerIOClient.Internal.identifier12.identifier22>();
-                                roomData.Add(reader.ReadMessage<PlayerIOClient.Internal.identifier12.identifier22>(new PlayerIOClient.Internal.identifier12.identifier22()));
+                                    roomData = new List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry>();
+                                roomData.Add(reader.ReadMessage<PlayerIOClient.Internal.ApiChannel.KeyValueEntry>(new PlayerIOClient.Internal.ApiChannel.KeyValueEntry()));
                             }
                             else
                                 throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0004', "RoomData");
@@ -266,8 +266,8 @@ namespace PlayerIOClient.Internal
                             if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                             {
                                 if (joinData == null)
-                                    joinData = new List<PlayerIOClient.Internal.identifier12.identifier22>();
-                                joinData.Add(reader.ReadMessage<PlayerIOClient.Internal.identifier12.identifier22>(new PlayerIOClient.Internal.identifier12.identifier22()));
+                                    joinData = new List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry>();
+                                joinData.Add(reader.ReadMessage<PlayerIOClient.Internal.ApiChannel.KeyValueEntry>(new PlayerIOClient.Internal.ApiChannel.KeyValueEntry()));
                             }
                             else
                                 throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0005', "JoinData");
@@ -297,14 +297,14 @@ namespace PlayerIOClient.Internal
                     size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) +
                         PlayerIOClient.Internal.MPB.WireSize.GetBoolSize(visible);
                 if (roomData != null && roomData.Count > 0)
-                    foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in roomData)
+                    foreach (PlayerIOClient.Internal.ApiChannel.KeyValueEntry listElem in roomData)
                         if (listElem != null)
                         {
                             size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(4) +
                                 PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(listElem, sizeCacheId);
                         }
                 if (joinData != null && joinData.Count > 0)
-                    foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in joinData)
+                    foreach (PlayerIOClient.Internal.ApiChannel.KeyValueEntry listElem in joinData)
                         if (listElem != null)
                         {
                             size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(5) +
@@ -324,10 +324,10 @@ namespace PlayerIOClient.Internal
             int cachedSize;
             string roomId;
             string joinKey;
-            List<PlayerIOClient.Internal.identifier12.identifier155> endpoints;
+            List<PlayerIOClient.Internal.ApiChannel.identifier155> endpoints;
             public string identifier181 { get { return roomId; } set { roomId = value; } }
             public string identifier182 { get { return joinKey; } set { joinKey = value; } }
-            public List<PlayerIOClient.Internal.identifier12.identifier155> identifier183 { get { return endpoints; } set { endpoints = value; } }
+            public List<PlayerIOClient.Internal.ApiChannel.identifier155> identifier183 { get { return endpoints; } set { endpoints = value; } }
             public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
                 if (roomId != null)
@@ -341,7 +341,7 @@ namespace PlayerIOClient.Internal
                     writer.WriteString(joinKey);
                 }
                 if (endpoints != null && endpoints.Count > 0)
-                    foreach (PlayerIOClient.Internal.identifier12.identifier155 listElem in endpoints)
+                    foreach (PlayerIOClient.Internal.ApiChannel.identifier155 listElem in endpoints)
                         if (listElem != null)
                         {
                             writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
@@ -371,8 +371,8 @@ namespace PlayerIOClient.Internal
                             if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                             {
                                 if (endpoints == null)
-                                    endpoints = new List<PlayerIOClient.Internal.identifier12.identifier155>();
-                                endpoints.Add(reader.ReadMessage<PlayerIOClient.Internal.identifier12.identifier155>(new PlayerIOClient.Internal.identifier12.identifier155()));
+                                    endpoints = new List<PlayerIOClient.Internal.ApiChannel.identifier155>();
+                                endpoints.Add(reader.ReadMessage<PlayerIOClient.Internal.ApiChannel.identifier155>(new PlayerIOClient.Internal.ApiChannel.identifier155()));
                             }
                             else
                                 throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0003', "Endpoints");
@@ -393,7 +393,7 @@ namespace PlayerIOClient.Internal
                     size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) +
                         PlayerIOClient.Internal.MPB.WireSize.GetStringSize(joinKey);
                 if (endpoints != null && endpoints.Count > 0)
-                    foreach (PlayerIOClient.Internal.identifier12.identifier155 listElem in endpoints)
+                    foreach (PlayerIOClient.Internal.ApiChannel.identifier155 listElem in endpoints)
                         if (listElem != null)
                         {
                             size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) +
@@ -406,7 +406,7 @@ namespace PlayerIOClient.Internal
         }
         public abstract class identifier184<T>
         {
-            public PlayerIOClient.Internal.identifier12 Channel;
+            public PlayerIOClient.Internal.ApiChannel Channel;
             private bool inUse;
             Callback<T> onSuccess;
             public string RoomId;
@@ -415,17 +415,17 @@ namespace PlayerIOClient.Internal
             public Dictionary<string, string> RoomData;
             public Dictionary<string, string> JoinData;
             public bool IsDevRoom;
-            public abstract T Convert(PlayerIOClient.Internal.identifier12.identifier180 output);
+            public abstract T Convert(PlayerIOClient.Internal.ApiChannel.identifier180 output);
             public T Call()
             {
-                return this.Convert(this.Channel.Call<PlayerIOClient.Internal.identifier12.identifier173, PlayerIOClient.Internal.identifier12.identifier180, PlayerIOClient.Internal.PlayerIOError>(27,
-                    new PlayerIOClient.Internal.identifier12.identifier173()
+                return this.Convert(this.Channel.Call<PlayerIOClient.Internal.ApiChannel.identifier173, PlayerIOClient.Internal.ApiChannel.identifier180, PlayerIOClient.Internal.PlayerIOError>(27,
+                    new PlayerIOClient.Internal.ApiChannel.identifier173()
                     {
                         identifier174 = this.RoomId,
                         identifier175 = this.RoomType,
                         identifier176 = this.Visible,
-                        identifier177 = identifier0.Convert(this.RoomData),
-                        identifier178 = identifier0.Convert(this.JoinData),
+                        identifier177 = KeyValueEntryConverter.Convert(this.RoomData),
+                        identifier178 = KeyValueEntryConverter.Convert(this.JoinData),
                         identifier179 = this.IsDevRoom
                     }));
             }
@@ -437,17 +437,17 @@ namespace PlayerIOClient.Internal
                     throw new Exception("Caller already in use");
                 this.inUse = true;
                 this.onSuccess = onSuccess;
-                this.Channel.Call<PlayerIOClient.Internal.identifier12.identifier173, PlayerIOClient.Internal.identifier12.identifier180, PlayerIOClient.Internal.PlayerIOError>(27, new PlayerIOClient.Internal.identifier12.identifier173()
+                this.Channel.Call<PlayerIOClient.Internal.ApiChannel.identifier173, PlayerIOClient.Internal.ApiChannel.identifier180, PlayerIOClient.Internal.PlayerIOError>(27, new PlayerIOClient.Internal.ApiChannel.identifier173()
                 {
                     identifier174 = this.RoomId,
                     identifier175 = this.RoomType,
                     identifier176 = this.Visible,
-                    identifier177 = identifier0.Convert(this.RoomData),
-                    identifier178 = identifier0.Convert(this.JoinData),
+                    identifier177 = KeyValueEntryConverter.Convert(this.RoomData),
+                    identifier178 = KeyValueEntryConverter.Convert(this.JoinData),
                     identifier179 = this.IsDevRoom
-                }, new Callback<PlayerIOClient.Internal.identifier12.identifier180>(this.success), onError);
+                }, new Callback<PlayerIOClient.Internal.ApiChannel.identifier180>(this.success), onError);
             }
-            private void success(PlayerIOClient.Internal.identifier12.identifier180 output)
+            private void success(PlayerIOClient.Internal.ApiChannel.identifier180 output)
             {
                 T obj = this.Convert(output);
                 if (this.onSuccess == null)
@@ -461,10 +461,10 @@ namespace PlayerIOClient.Internal
             int cachedSize;
             string extendedRoomId;
             int visible;
-            List<PlayerIOClient.Internal.identifier12.identifier22> roomData;
+            List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> roomData;
             public string identifier186 { get { return extendedRoomId; } set { extendedRoomId = value; } }
             public int identifier187 { get { return visible; } set { visible = value; } }
-            public List<PlayerIOClient.Internal.identifier12.identifier22> identifier188 { get { return roomData; } set { roomData = value; } }
+            public List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> identifier188 { get { return roomData; } set { roomData = value; } }
             public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
                 if (extendedRoomId != null)
@@ -478,7 +478,7 @@ namespace PlayerIOClient.Internal
                     writer.WriteInt32(visible);
                 }
                 if (roomData != null && roomData.Count > 0)
-                    foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in roomData)
+                    foreach (PlayerIOClient.Internal.ApiChannel.KeyValueEntry listElem in roomData)
                         if (listElem != null)
                         {
                             writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
@@ -508,8 +508,8 @@ namespace PlayerIOClient.Internal
                             if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                             {
                                 if (roomData == null)
-                                    roomData = new List<PlayerIOClient.Internal.identifier12.identifier22>();
-                                roomData.Add(reader.ReadMessage<PlayerIOClient.Internal.identifier12.identifier22>(new PlayerIOClient.Internal.identifier12.identifier22()));
+                                    roomData = new List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry>();
+                                roomData.Add(reader.ReadMessage<PlayerIOClient.Internal.ApiChannel.KeyValueEntry>(new PlayerIOClient.Internal.ApiChannel.KeyValueEntry()));
                             }
                             else
                                 throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0003', "RoomData");
@@ -530,7 +530,7 @@ namespace PlayerIOClient.Internal
                     size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) +
                         PlayerIOClient.Internal.MPB.WireSize.GetInt32Size(visible);
                 if (roomData != null && roomData.Count > 0)
-                    foreach (PlayerIOClient.Internal.identifier12.identifier22 listElem in roomData)
+                    foreach (PlayerIOClient.Internal.ApiChannel.KeyValueEntry listElem in roomData)
                         if (listElem != null)
                         {
                             size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) +
@@ -568,7 +568,7 @@ namespace PlayerIOClient.Internal
         }
         public class identifier190
         {
-            public PlayerIOClient.Internal.identifier12 Channel;
+            public PlayerIOClient.Internal.ApiChannel Channel;
             private bool inUse;
             Callback onSuccess;
             public string ExtendedRoomId;
@@ -576,12 +576,12 @@ namespace PlayerIOClient.Internal
             public Dictionary<string, string> RoomData;
             public void Call()
             {
-                this.Channel.Call<PlayerIOClient.Internal.identifier12.identifier185, PlayerIOClient.Internal.identifier12.identifier189, PlayerIOClient.Internal.PlayerIOError>(53,
-                    new PlayerIOClient.Internal.identifier12.identifier185()
+                this.Channel.Call<PlayerIOClient.Internal.ApiChannel.identifier185, PlayerIOClient.Internal.ApiChannel.identifier189, PlayerIOClient.Internal.PlayerIOError>(53,
+                    new PlayerIOClient.Internal.ApiChannel.identifier185()
                     {
                         identifier186 = this.ExtendedRoomId,
                         identifier187 = this.Visible,
-                        identifier188 = identifier0.Convert(this.RoomData)
+                        identifier188 = KeyValueEntryConverter.Convert(this.RoomData)
                     });
             }
             public void CallAsync(
@@ -593,13 +593,13 @@ namespace PlayerIOClient.Internal
                 this.inUse = true;
                 this.onSuccess = onSuccess;
                 int index = 53;
-                PlayerIOClient.Internal.identifier12.identifier185 data = new PlayerIOClient.Internal.identifier12.identifier185();
+                PlayerIOClient.Internal.ApiChannel.identifier185 data = new PlayerIOClient.Internal.ApiChannel.identifier185();
                 data.identifier186 = this.ExtendedRoomId;
                 data.identifier187 = this.Visible;
-                data.identifier188 = identifier0.Convert(this.RoomData);
-                this.Channel.Call<PlayerIOClient.Internal.identifier12.identifier185, PlayerIOClient.Internal.identifier12.identifier189, PlayerIOClient.Internal.PlayerIOError>(index, data, new Callback<PlayerIOClient.Internal.identifier12.identifier189>(this.success), onError);
+                data.identifier188 = KeyValueEntryConverter.Convert(this.RoomData);
+                this.Channel.Call<PlayerIOClient.Internal.ApiChannel.identifier185, PlayerIOClient.Internal.ApiChannel.identifier189, PlayerIOClient.Internal.PlayerIOError>(index, data, new Callback<PlayerIOClient.Internal.ApiChannel.identifier189>(this.success), onError);
             }
-            private void success(PlayerIOClient.Internal.identifier12.identifier189 output)
+            private void success(PlayerIOClient.Internal.ApiChannel.identifier189 output)
             {
                 if (this.onSuccess == null)
                     return;

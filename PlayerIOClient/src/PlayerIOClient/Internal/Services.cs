@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Channel = PlayerIOClient.Internal.identifier12;
+using Channel = PlayerIOClient.Internal.ApiChannel;
 
 namespace PlayerIOClient.Internal
 {
-	public abstract partial class identifier12
+	public abstract partial class ApiChannel
 	{		
 		#region References used by other classes
 		public abstract class ConfigProvider<T>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using PlayerIOClient.Internal.MPB;
 
 namespace PlayerIOClient.Internal {
-	public abstract partial class identifier12 {
+	public abstract partial class ApiChannel {
 		
 
 		public abstract partial class identifier53<T> {
@@ -14,7 +14,7 @@ namespace PlayerIOClient.Internal {
                             identifier42 = this.Password,
                             identifier43 = this.PlayerInsightSegments,
                             identifier44 = this.ClientAPI,
-                            identifier45 = identifier0.Convert(this.ClientInfo),
+                            identifier45 = KeyValueEntryConverter.Convert(this.ClientInfo),
                          }));
             }
             public void CallAsync(Callback<T>  onSuccess, Callback<PlayerIOError> onError) {
@@ -27,7 +27,7 @@ namespace PlayerIOClient.Internal {
                             identifier42 = this.Password,
                             identifier43 = this.PlayerInsightSegments,
                             identifier44 = this.ClientAPI,
-                            identifier45 = identifier0.Convert(this.ClientInfo),
+                            identifier45 = KeyValueEntryConverter.Convert(this.ClientInfo),
                          }, success, onError);
               } else throw new Exception("Caller already in use");
             }
@@ -197,7 +197,7 @@ namespace PlayerIOClient.Internal {
           }
         }
         public abstract class identifier61<T> {
-            public identifier12 Channel;
+            public ApiChannel Channel;
             bool inUse = false;
             Callback<T> onSuccess;
             public string GameId;
@@ -260,8 +260,8 @@ namespace PlayerIOClient.Internal {
             get { return this.captchaValue; }
             set { this.captchaValue = value; }
           }
-          private System.Collections.Generic.List<identifier22> extraData;
-          public System.Collections.Generic.List<identifier22> identifier69 {
+          private System.Collections.Generic.List<KeyValueEntry> extraData;
+          public System.Collections.Generic.List<KeyValueEntry> identifier69 {
             get { return this.extraData; }
             set { this.extraData = value; }
           }
@@ -280,8 +280,8 @@ namespace PlayerIOClient.Internal {
             get { return this.clientAPI; }
             set { this.clientAPI = value; }
           }
-          private System.Collections.Generic.List<identifier22> clientInfo;
-          public System.Collections.Generic.List<identifier22> identifier73 {
+          private System.Collections.Generic.List<KeyValueEntry> clientInfo;
+          public System.Collections.Generic.List<KeyValueEntry> identifier73 {
             get { return this.clientInfo; }
             set { this.clientInfo = value; }
           }
@@ -312,9 +312,9 @@ namespace PlayerIOClient.Internal {
               writer.WriteString(this.identifier68);
             }
             if (this.identifier69 != null && this.identifier69.Count > 0) {
-              System.Collections.Generic.List<identifier22>.Enumerator enumerator = this.identifier69.GetEnumerator();
+              System.Collections.Generic.List<KeyValueEntry>.Enumerator enumerator = this.identifier69.GetEnumerator();
               while (enumerator.MoveNext()) {
-                identifier22 extraDataItem = enumerator.Current;
+                KeyValueEntry extraDataItem = enumerator.Current;
                 if (extraDataItem != null) {
                   writer.WriteTag(5, WireFormatType.LengthDelimited);
                   writer.WriteMessage(extraDataItem, sizeCacheId);
@@ -340,9 +340,9 @@ namespace PlayerIOClient.Internal {
               writer.WriteString(this.identifier72);
             }
             if (this.identifier73 != null && this.identifier73.Count > 0) {
-              System.Collections.Generic.List<identifier22>.Enumerator enumerator3 = this.identifier73.GetEnumerator();
+              System.Collections.Generic.List<KeyValueEntry>.Enumerator enumerator3 = this.identifier73.GetEnumerator();
               while (enumerator3.MoveNext()) {
-                identifier22 clientInfoItem = enumerator3.Current;
+                KeyValueEntry clientInfoItem = enumerator3.Current;
                 if (clientInfoItem != null) {
                   writer.WriteTag(11, WireFormatType.LengthDelimited);
                   writer.WriteMessage(clientInfoItem, sizeCacheId);
@@ -397,9 +397,9 @@ namespace PlayerIOClient.Internal {
               case 5:
                 if (wireType == WireFormatType.LengthDelimited) {
                   if (this.identifier69 == null) {
-                    this.identifier69 = new System.Collections.Generic.List<identifier22>();
+                    this.identifier69 = new System.Collections.Generic.List<KeyValueEntry>();
                   }
-                  this.identifier69.Add(reader.ReadMessage<identifier22>(new identifier22()));
+                  this.identifier69.Add(reader.ReadMessage<KeyValueEntry>(new KeyValueEntry()));
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(5, "ExtraData");
@@ -427,9 +427,9 @@ namespace PlayerIOClient.Internal {
               case 11:
                 if (wireType == WireFormatType.LengthDelimited) {
                   if (this.identifier73 == null) {
-                    this.identifier73 = new System.Collections.Generic.List<identifier22>();
+                    this.identifier73 = new System.Collections.Generic.List<KeyValueEntry>();
                   }
-                  this.identifier73.Add(reader.ReadMessage<identifier22>(new identifier22()));
+                  this.identifier73.Add(reader.ReadMessage<KeyValueEntry>(new KeyValueEntry()));
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(11, "ClientInfo");
@@ -469,9 +469,9 @@ namespace PlayerIOClient.Internal {
               num += WireSize.GetTagSize(7) + WireSize.GetStringSize(this.identifier68);
             }
             if (this.identifier69 != null && this.identifier69.Count > 0) {
-              System.Collections.Generic.List<identifier22>.Enumerator enumerator = this.identifier69.GetEnumerator();
+              System.Collections.Generic.List<KeyValueEntry>.Enumerator enumerator = this.identifier69.GetEnumerator();
               while (enumerator.MoveNext()) {
-                identifier22 value = enumerator.Current;
+                KeyValueEntry value = enumerator.Current;
                 if (value != null) {
                   num += WireSize.GetTagSize(5) + WireSize.GetMessageSize(value, sizeCacheId);
                 }
@@ -493,9 +493,9 @@ namespace PlayerIOClient.Internal {
               num += WireSize.GetTagSize(10) + WireSize.GetStringSize(this.identifier72);
             }
             if (this.identifier73 != null && this.identifier73.Count > 0) {
-              System.Collections.Generic.List<identifier22>.Enumerator enumerator3 = this.identifier73.GetEnumerator();
+              System.Collections.Generic.List<KeyValueEntry>.Enumerator enumerator3 = this.identifier73.GetEnumerator();
               while (enumerator3.MoveNext()) {
-                identifier22 value3 = enumerator3.Current;
+                KeyValueEntry value3 = enumerator3.Current;
                 if (value3 != null) {
                   num += WireSize.GetTagSize(11) + WireSize.GetMessageSize(value3, sizeCacheId);
                 }
@@ -556,8 +556,8 @@ namespace PlayerIOClient.Internal {
             get { return this.partnerId; }
             set { this.partnerId = value; }
           }
-          private identifier32 playerInsightState;
-          public identifier32 identifier80 {
+          private InsightState playerInsightState;
+          public InsightState identifier80 {
             get { return this.playerInsightState; }
             set { this.playerInsightState = value; }
           }
@@ -628,7 +628,7 @@ namespace PlayerIOClient.Internal {
                 throw new ProtocolErrors.WrongWireTypeException(5, "PartnerId");
               case 6:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier80 = reader.ReadMessage<identifier32>(new identifier32());
+                  this.identifier80 = reader.ReadMessage<InsightState>(new InsightState());
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(6, "PlayerInsightState");

@@ -7,7 +7,7 @@ using UnityEngine;
 using PlayerIOClient.Internal.MPB;
 namespace PlayerIOClient.Internal
 {
-    public abstract partial class identifier12
+    public abstract partial class ApiChannel
     {
 		public class identifier482 : IProtoMessage
 		{
@@ -15,15 +15,15 @@ namespace PlayerIOClient.Internal
 		    private int cachedSize = 0;
 		
 		    /* FIELD identifier483 = 1 */
-		    private List<identifier12.identifier484> events;
+		    private List<ApiChannel.identifier484> events;
 
-		    public List<identifier12.identifier484> identifier483 { get { return events; } set { events = value; } }
+		    public List<ApiChannel.identifier484> identifier483 { get { return events; } set { events = value; } }
 
 		    public void Serialize(MessageWriter writer, object sizeCacheId)
 		    {
 		        if (this.identifier483 != null && this.identifier483.Count > 0)
 		        {
-		            foreach (identifier12.identifier484 item in this.identifier483)
+		            foreach (ApiChannel.identifier484 item in this.identifier483)
 		            {
 		                if (item != null)
 		                {
@@ -50,8 +50,8 @@ namespace PlayerIOClient.Internal
                         case 1:
                             if (wireType == WireFormatType.LengthDelimited)
                             {
-                                if (identifier483 == null) identifier483 = new List<identifier12.identifier484>();
-                                identifier483.Add(reader.ReadMessage<identifier12.identifier484>(new identifier12.identifier484()));
+                                if (identifier483 == null) identifier483 = new List<ApiChannel.identifier484>();
+                                identifier483.Add(reader.ReadMessage<ApiChannel.identifier484>(new ApiChannel.identifier484()));
                             }
        			             else
                                     throw new ProtocolErrors.WrongWireTypeException(1, "Events");
@@ -71,7 +71,7 @@ namespace PlayerIOClient.Internal
 		        int size = 0;
 		        if (this.identifier483 != null && this.identifier483.Count > 0)
 		        {
-		            foreach (identifier12.identifier484 item in this.identifier483)
+		            foreach (ApiChannel.identifier484 item in this.identifier483)
 		            {
 		                size += item == null ? 0 : WireSize.GetTagSize(1) + WireSize.GetMessageSize(item, sizeCacheId);
 		            }
@@ -202,15 +202,15 @@ namespace PlayerIOClient.Internal
 		}
 		public class identifier488
 		{
-		    public identifier12 Channel;
+		    public ApiChannel Channel;
 		    private bool inUse;
 		    private Callback onSuccess;
 		
-		    public List<identifier12.identifier484> Events;
+		    public List<ApiChannel.identifier484> Events;
 
 		    public void Call()
 		    {
-		        Channel.Call<identifier12.identifier482, identifier12.identifier487, PlayerIOError>(311, new identifier12.identifier482 { identifier483 = Events });
+		        Channel.Call<ApiChannel.identifier482, ApiChannel.identifier487, PlayerIOError>(311, new ApiChannel.identifier482 { identifier483 = Events });
 		    }
 		    public void CallAsync(Callback onSuccess, Callback<PlayerIOError> onError)
 		    {
@@ -218,14 +218,14 @@ namespace PlayerIOClient.Internal
 		        {
 		            this.inUse = true;
 		            this.onSuccess = onSuccess;
-		            Channel.Call<identifier12.identifier482, identifier12.identifier487, PlayerIOError>(311, new identifier12.identifier482 { identifier483 = Events }, success, onError);
+		            Channel.Call<ApiChannel.identifier482, ApiChannel.identifier487, PlayerIOError>(311, new ApiChannel.identifier482 { identifier483 = Events }, success, onError);
 		        }
 		        else
 		        {
 		            throw new System.Exception("Caller already in use");
 		        }
 		    }
-		    private void success(identifier12.identifier487 output)
+		    private void success(ApiChannel.identifier487 output)
 		    {
 		        if (onSuccess != null)
 		        {
@@ -353,7 +353,7 @@ namespace PlayerIOClient.Internal
 		}
 		public class identifier493
 		{
-		    public identifier12 Channel;
+		    public ApiChannel Channel;
 		    private bool inUse;
 		    private Callback onSuccess;
 		
@@ -363,7 +363,7 @@ namespace PlayerIOClient.Internal
 
 		    public void Call()
 		    {
-		        Channel.Call<identifier12.identifier489, identifier12.identifier492, PlayerIOError>(314, new identifier12.identifier489 { identifier490 = Currency, identifier491 = Amount });
+		        Channel.Call<ApiChannel.identifier489, ApiChannel.identifier492, PlayerIOError>(314, new ApiChannel.identifier489 { identifier490 = Currency, identifier491 = Amount });
 		    }
 		    public void CallAsync(Callback onSuccess, Callback<PlayerIOError> onError)
 		    {
@@ -371,14 +371,14 @@ namespace PlayerIOClient.Internal
 		        {
 		            this.inUse = true;
 		            this.onSuccess = onSuccess;
-		            Channel.Call<identifier12.identifier489, identifier12.identifier492, PlayerIOError>(314, new identifier12.identifier489 { identifier490 = Currency, identifier491 = Amount }, success, onError);
+		            Channel.Call<ApiChannel.identifier489, ApiChannel.identifier492, PlayerIOError>(314, new ApiChannel.identifier489 { identifier490 = Currency, identifier491 = Amount }, success, onError);
 		        }
 		        else
 		        {
 		            throw new System.Exception("Caller already in use");
 		        }
 		    }
-		    private void success(identifier12.identifier492 output)
+		    private void success(ApiChannel.identifier492 output)
 		    {
 		        if (onSuccess != null)
 		        {
@@ -390,12 +390,12 @@ namespace PlayerIOClient.Internal
 		/**
 		 * This endpoint uses the Unity3D primitives to make web calls. 
 		 */
-		public class identifier494 : identifier12
+		public class UnityApiChannel : ApiChannel
 		{
 			private string endpointUrl;
 			private Hashtable headers;
 
-			public identifier494(string endpointUrl)
+			public UnityApiChannel(string endpointUrl)
 			{
 				this.endpointUrl = endpointUrl;
 			}
@@ -493,7 +493,7 @@ namespace PlayerIOClient.Internal
 			}
 		}
 
-		public enum identifier330
+		public enum DatabaseValueType
 		{
 			String = 0,
 			Int = 1,
@@ -508,7 +508,7 @@ namespace PlayerIOClient.Internal
 			Obj = 10,
 		}
 
-		public enum identifier352
+		public enum LockType
 		{
 			NoLocks = 0,
 			LockIndividual = 1,
