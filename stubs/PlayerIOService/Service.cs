@@ -136,11 +136,11 @@ namespace PlayerIOService
 			{
 				switch (method)
 				{
-					case 400: return SimpleConnect(Read<ApiChannel.identifier39>(body));
-					case 403: return Register(Read<ApiChannel.identifier62>(body));
-					case 415: return Ok(null, new ApiChannel.identifier58 { identifier59 = Guid.NewGuid().ToString("N"), identifier60 = Url + "/gamefs/captcha.png" });
+					case 400: return SimpleConnect(Read<ApiChannel.SimpleConnectRequest>(body));
+					case 403: return Register(Read<ApiChannel.SimpleRegisterArgs>(body));
+					case 415: return Ok(null, new ApiChannel.GetCaptchaOutput { CaptchaKey = Guid.NewGuid().ToString("N"), CaptchaImageUrl = Url + "/gamefs/captcha.png" });
 					case 406: return Recover(Read<ApiChannel.SimpleRecoverPasswordArgs>(body));
-					case 418: return Partner("facebook", Read<ApiChannel.identifier108>(body).identifier110, m => new ApiChannel.identifier115 { identifier116 = m.Token, identifier117 = m.UserId });
+					case 418: return Partner("facebook", Read<ApiChannel.AccessTokenConnectArgs>(body).AccessToken, m => new ApiChannel.AccessTokenConnectOutput { Token = m.Token, UserId = m.UserId });
 					case 10: return Partner(Read<ApiChannel.ConnectArgs>(body).ConnectionId, Read<ApiChannel.ConnectArgs>(body).UserId, m => m);
 				}
 				if (userId == null)
@@ -210,7 +210,7 @@ namespace PlayerIOService
 			return Ok(token, output(new ApiChannel.SimpleConnectOutput { Token = token, UserId = userId }));
 		}
 
-		private byte[] SimpleConnect(ApiChannel.identifier39 args)
+		private byte[] SimpleConnect(ApiChannel.SimpleConnectRequest args)
 		{
 			DatabaseObject user = LoadObject("Users", "simple" + args.UsernameOrEmail) ?? FindByEmail(args.UsernameOrEmail);
 			if (user == null)
@@ -220,20 +220,20 @@ namespace PlayerIOService
 			return Connected(user.GetString("UserId"), m => m);
 		}
 
-		private byte[] Register(ApiChannel.identifier62 args)
+		private byte[] Register(ApiChannel.SimpleRegisterArgs args)
 		{
-			string usernameError = string.IsNullOrEmpty(args.identifier64) ? "A username is needed"
-				: LoadObject("Users", "simple" + args.identifier64) != null ? "The username is taken" : null;
-			string passwordError = string.IsNullOrEmpty(args.identifier65) ? "A password is needed" : null;
-			string captchaError = !string.IsNullOrEmpty(args.identifier67) && string.IsNullOrEmpty(args.identifier68) ? "The captcha is not answered" : null;
+			string usernameError = string.IsNullOrEmpty(args.Username) ? "A username is needed"
+				: LoadObject("Users", "simple" + args.Username) != null ? "The username is taken" : null;
+			string passwordError = string.IsNullOrEmpty(args.Password) ? "A password is needed" : null;
+			string captchaError = !string.IsNullOrEmpty(args.CaptchaKey) && string.IsNullOrEmpty(args.CaptchaValue) ? "The captcha is not answered" : null;
 			if (usernameError != null || passwordError != null || captchaError != null)
-				return Fail(new ApiChannel.identifier81 { identifier82 = (int)ErrorCode.InvalidRegistrationData, identifier83 = usernameError ?? passwordError ?? captchaError, identifier84 = usernameError });
+				return Fail(new ApiChannel.RegistrationError { ErrorCode = (int)ErrorCode.InvalidRegistrationData, Message = usernameError ?? passwordError ?? captchaError, UsernameError = usernameError });
 			DatabaseObject user = new DatabaseObject();
-			user.Set("UserId", "simple" + args.identifier64);
-			user.Set("Password", args.identifier65);
-			user.Set("Email", args.identifier66 ?? string.Empty);
-			SaveObject("Users", "simple" + args.identifier64, user, null);
-			return Connected("simple" + args.identifier64, m => new ApiChannel.identifier74 { identifier75 = m.Token, identifier76 = m.UserId });
+			user.Set("UserId", "simple" + args.Username);
+			user.Set("Password", args.Password);
+			user.Set("Email", args.Email ?? string.Empty);
+			SaveObject("Users", "simple" + args.Username, user, null);
+			return Connected("simple" + args.Username, m => new ApiChannel.SimpleRegisterOutput { Token = m.Token, UserId = m.UserId });
 		}
 
 		private byte[] Recover(ApiChannel.SimpleRecoverPasswordArgs args)

@@ -44,19 +44,19 @@ namespace PlayerIOClient
 
 	internal class UnityQuickConnect : QuickConnect
 	{
-		private class SimpleConnectCaller : ApiChannel.identifier53<Client>
+		private class SimpleConnectCaller : ApiChannel.SimpleConnectCaller<Client>
 		{
-			public override Client Convert(ApiChannel.identifier46 output) { return new Client((ApiChannel.UnityApiChannel)Channel, output.Token, output.UserId); }
+			public override Client Convert(ApiChannel.SimpleConnectResponse output) { return new Client((ApiChannel.UnityApiChannel)Channel, output.Token, output.UserId); }
 		}
 
-		private class CaptchaCaller : ApiChannel.identifier61<SimpleGetCaptchaOutput>
+		private class CaptchaCaller : ApiChannel.GetCaptchaCaller<SimpleGetCaptchaOutput>
 		{
-			public override SimpleGetCaptchaOutput Convert(ApiChannel.identifier58 output) { return new SimpleGetCaptchaOutput(output.identifier59, output.identifier60); }
+			public override SimpleGetCaptchaOutput Convert(ApiChannel.GetCaptchaOutput output) { return new SimpleGetCaptchaOutput(output.CaptchaKey, output.CaptchaImageUrl); }
 		}
 
-		private class FacebookCaller : ApiChannel.identifier123<Client>
+		private class FacebookCaller : ApiChannel.AccessTokenConnectCaller<Client>
 		{
-			public override Client Convert(ApiChannel.identifier115 output) { return new Client((ApiChannel.UnityApiChannel)Channel, output.identifier116, output.identifier117); }
+			public override Client Convert(ApiChannel.AccessTokenConnectOutput output) { return new Client((ApiChannel.UnityApiChannel)Channel, output.Token, output.UserId); }
 		}
 
 		private class PartnerConnectCaller : ApiChannel.ConnectCall<Client>
@@ -80,15 +80,15 @@ namespace PlayerIOClient
 			Callback<Client> successCallback, Callback<PlayerIORegistrationError> errorCallback)
 		{
 			ApiChannel.UnityApiChannel channel = PlayerIO.NewChannel();
-			ApiChannel.identifier62 args = new ApiChannel.identifier62
+			ApiChannel.SimpleRegisterArgs args = new ApiChannel.SimpleRegisterArgs
 			{
-				identifier63 = gameId, identifier64 = username, identifier65 = password, identifier66 = email,
-				identifier67 = captchaKey, identifier68 = captchaValue, identifier69 = KeyValueEntryConverter.Convert(extraData), identifier70 = partnerId,
+				GameId = gameId, Username = username, Password = password, Email = email,
+				CaptchaKey = captchaKey, CaptchaValue = captchaValue, ExtraData = KeyValueEntryConverter.Convert(extraData), PartnerId = partnerId,
 			};
-			channel.Call<ApiChannel.identifier62, ApiChannel.identifier74, PlayerIORegistrationError>(403, args, delegate(ApiChannel.identifier74 output)
+			channel.Call<ApiChannel.SimpleRegisterArgs, ApiChannel.SimpleRegisterOutput, PlayerIORegistrationError>(403, args, delegate(ApiChannel.SimpleRegisterOutput output)
 			{
 				if (successCallback != null)
-					successCallback(new Client(channel, output.identifier75, output.identifier76));
+					successCallback(new Client(channel, output.Token, output.UserId));
 			}, errorCallback);
 		}
 

@@ -3,29 +3,29 @@ namespace PlayerIOClient.Internal
 	public abstract partial class ApiChannel
 	{
 		#region AccessTokenConnectArgs
-		public partial class identifier108 : PlayerIOClient.Internal.MPB.IProtoMessage
+		public partial class AccessTokenConnectArgs : PlayerIOClient.Internal.MPB.IProtoMessage
 		{
 			#region Methods
 			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
 			{
-				if (identifier109 != null)
+				if (GameId != null)
 				{
 					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier109);
+					writer.WriteString(GameId);
 				}
-				if (identifier110 != null)
+				if (AccessToken != null)
 				{
 					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier110);
+					writer.WriteString(AccessToken);
 				}
-				if (identifier111 != null)
+				if (PartnerId != null)
 				{
 					writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier111);
+					writer.WriteString(PartnerId);
 				}
-				if (identifier112 != null && identifier112.Count > 0)
+				if (PlayerInsightSegments != null && PlayerInsightSegments.Count > 0)
 				{
-					foreach (string PlayerInsightSegment in identifier112)
+					foreach (string PlayerInsightSegment in PlayerInsightSegments)
 					{
 						if (PlayerInsightSegment != null)
 						{
@@ -34,14 +34,14 @@ namespace PlayerIOClient.Internal
 						}
 					}
 				}
-				if (identifier113 != null)
+				if (ClientAPI != null)
 				{
 					writer.WriteTag(5, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier113);
+					writer.WriteString(ClientAPI);
 				}
-				if (identifier114 != null && identifier114.Count > 0)
+				if (ClientInfo != null && ClientInfo.Count > 0)
 				{
-					foreach (ApiChannel.KeyValueEntry ClientInfo in identifier114)
+					foreach (ApiChannel.KeyValueEntry ClientInfo in ClientInfo)
 					{
 						if (ClientInfo != null)
 						{
@@ -60,39 +60,39 @@ namespace PlayerIOClient.Internal
 				{
 					case 1:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier109 = reader.ReadString();
+					GameId = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "GameId");
 					break;
 					case 2:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier110 = reader.ReadString();
+					AccessToken = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "AccessToken");
 					break;
 					case 3:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier111 = reader.ReadString();
+					PartnerId = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "PartnerId");
 					break;
 					case 4:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					{
-						if (identifier112 == null)
-						identifier112 = new global::System.Collections.Generic.List<string>();
-						identifier112.Add(reader.ReadString());
+						if (PlayerInsightSegments == null)
+						PlayerInsightSegments = new global::System.Collections.Generic.List<string>();
+						PlayerInsightSegments.Add(reader.ReadString());
 					}
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(4, "PlayerInsightSegments");
 					break;
 					case 5:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier113 = reader.ReadString();
+					ClientAPI = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(5, "ClientAPI");
 					break;
 					case 6:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					{
-						if (identifier114 == null)
-						identifier114 = new global::System.Collections.Generic.List<ApiChannel.KeyValueEntry>();
-						identifier114.Add(reader.ReadMessage(new ApiChannel.KeyValueEntry()));
+						if (ClientInfo == null)
+						ClientInfo = new global::System.Collections.Generic.List<ApiChannel.KeyValueEntry>();
+						ClientInfo.Add(reader.ReadMessage(new ApiChannel.KeyValueEntry()));
 					}
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(6, "ClientInfo");
 					break;
@@ -104,22 +104,22 @@ namespace PlayerIOClient.Internal
 				if (cachedSizeId == sizeCacheId)
 				return cachedSize;
 				int size = 0;
-				if (identifier109 != null)
-				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier109);
-				if (identifier110 != null)
-				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier110);
-				if (identifier111 != null)
-				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier111);
-				if (identifier112 != null && identifier112.Count > 0)
-				foreach (string PlayerInsightSegment in identifier112)
+				if (GameId != null)
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(GameId);
+				if (AccessToken != null)
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(AccessToken);
+				if (PartnerId != null)
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(PartnerId);
+				if (PlayerInsightSegments != null && PlayerInsightSegments.Count > 0)
+				foreach (string PlayerInsightSegment in PlayerInsightSegments)
 				{
 					if (PlayerInsightSegment != null)
 					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(4) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(PlayerInsightSegment);
 				}
-				if (identifier113 != null)
-				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(5) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier113);
-				if (identifier114 != null && identifier114.Count > 0)
-				foreach (ApiChannel.KeyValueEntry ClientInfo in identifier114)
+				if (ClientAPI != null)
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(5) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(ClientAPI);
+				if (ClientInfo != null && ClientInfo.Count > 0)
+				foreach (ApiChannel.KeyValueEntry ClientInfo in ClientInfo)
 				{
 					if (ClientInfo != null)
 					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(6) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(ClientInfo, sizeCacheId);
@@ -132,11 +132,11 @@ namespace PlayerIOClient.Internal
 		}
 		#endregion
 		#region AccessTokenConnectOutput
-		public class identifier115 : PlayerIOClient.Internal.MPB.IProtoMessage
+		public class AccessTokenConnectOutput : PlayerIOClient.Internal.MPB.IProtoMessage
 		{
 			#region Properties
 			private string token;
-			public string identifier116
+			public string Token
 			{
 				get
 				{
@@ -148,7 +148,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private string userId;
-			public string identifier117
+			public string UserId
 			{
 				get
 				{
@@ -160,7 +160,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private bool showBranding;
-			public bool identifier118
+			public bool ShowBranding
 			{
 				get
 				{
@@ -172,7 +172,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private string gameFSRedirectMap;
-			public string identifier119
+			public string GameFSRedirectMap
 			{
 				get
 				{
@@ -184,7 +184,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private string facebookUserId;
-			public string identifier120
+			public string FacebookUserId
 			{
 				get
 				{
@@ -196,7 +196,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private string partnerId;
-			public string identifier121
+			public string PartnerId
 			{
 				get
 				{
@@ -208,7 +208,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private ApiChannel.InsightState playerInsightState;
-			public ApiChannel.InsightState identifier122
+			public ApiChannel.InsightState PlayerInsightState
 			{
 				get
 				{
@@ -223,40 +223,40 @@ namespace PlayerIOClient.Internal
 			#region Methods
 			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
 			{
-				if (identifier116 != null)
+				if (Token != null)
 				{
 					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier116);
+					writer.WriteString(Token);
 				}
-				if (identifier117 != null)
+				if (UserId != null)
 				{
 					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier117);
+					writer.WriteString(UserId);
 				}
-				if (identifier118)
+				if (ShowBranding)
 				{
 					writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
-					writer.WriteBool(identifier118);
+					writer.WriteBool(ShowBranding);
 				}
-				if (identifier119 != null)
+				if (GameFSRedirectMap != null)
 				{
 					writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier119);
+					writer.WriteString(GameFSRedirectMap);
 				}
-				if (identifier120 != null)
+				if (FacebookUserId != null)
 				{
 					writer.WriteTag(5, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier120);
+					writer.WriteString(FacebookUserId);
 				}
-				if (identifier121 != null)
+				if (PartnerId != null)
 				{
 					writer.WriteTag(6, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier121);
+					writer.WriteString(PartnerId);
 				}
-				if (identifier122 != null)
+				if (PlayerInsightState != null)
 				{
 					writer.WriteTag(7, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteMessage(identifier122, sizeCacheId);
+					writer.WriteMessage(PlayerInsightState, sizeCacheId);
 				}
 			}
 			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader)
@@ -268,37 +268,37 @@ namespace PlayerIOClient.Internal
 				{
 					case 1:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier116 = reader.ReadString();
+					Token = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "Token");
 					break;
 					case 2:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier117 = reader.ReadString();
+					UserId = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "UserId");
 					break;
 					case 3:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.Varint)
-					identifier118 = reader.ReadBool();
+					ShowBranding = reader.ReadBool();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "ShowBranding");
 					break;
 					case 4:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier119 = reader.ReadString();
+					GameFSRedirectMap = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(4, "GameFSRedirectMap");
 					break;
 					case 5:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier120 = reader.ReadString();
+					FacebookUserId = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(5, "FacebookUserId");
 					break;
 					case 6:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier121 = reader.ReadString();
+					PartnerId = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(6, "PartnerId");
 					break;
 					case 7:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier122 = reader.ReadMessage(new ApiChannel.InsightState());
+					PlayerInsightState = reader.ReadMessage(new ApiChannel.InsightState());
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(7, "PlayerInsightState");
 					break;
 					default:	reader.Skip(Id, WireType);	break;
@@ -309,20 +309,20 @@ namespace PlayerIOClient.Internal
 				if (cachedSizeId == sizeCacheId)
 				return cachedSize;
 				int size = 0;
-				if (identifier116 != null)
-				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier116);
-				if (identifier117 != null)
-				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier117);
-				if (identifier118)
-				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetBoolSize(identifier118);
-				if (identifier119 != null)
-				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(4) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier119);
-				if (identifier120 != null)
-				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(5) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier120);
-				if (identifier121 != null)
-				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(6) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier121);
-				if (identifier122 != null)
-				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(7) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(identifier122, sizeCacheId);
+				if (Token != null)
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(Token);
+				if (UserId != null)
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(UserId);
+				if (ShowBranding)
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetBoolSize(ShowBranding);
+				if (GameFSRedirectMap != null)
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(4) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(GameFSRedirectMap);
+				if (FacebookUserId != null)
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(5) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(FacebookUserId);
+				if (PartnerId != null)
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(6) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(PartnerId);
+				if (PlayerInsightState != null)
+				size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(7) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(PlayerInsightState, sizeCacheId);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
@@ -335,23 +335,23 @@ namespace PlayerIOClient.Internal
 		}
 		#endregion
 		#region AccessTokenConnect
-		public abstract class identifier123<T>
+		public abstract class AccessTokenConnectCaller<T>
 		{
 			#region Properties
 			public ApiChannel Channel;
 			#endregion
 			#region Methods
-			public abstract T Convert(ApiChannel.identifier115 output);
+			public abstract T Convert(ApiChannel.AccessTokenConnectOutput output);
 			public T Call()
 			{
-				return Convert(Channel.Call<ApiChannel.identifier108, ApiChannel.identifier115, PlayerIOError>(418, new ApiChannel.identifier108
+				return Convert(Channel.Call<ApiChannel.AccessTokenConnectArgs, ApiChannel.AccessTokenConnectOutput, PlayerIOError>(418, new ApiChannel.AccessTokenConnectArgs
 				{
-					identifier109 = GameId,
-					identifier110 = AccessToken,
-					identifier111 = PartnerId,
-					identifier112 = PlayerInsightSegments,
-					identifier113 = ClientAPI,
-					identifier114 = KeyValueEntryConverter.Convert(ClientInfo)
+					GameId = GameId,
+					AccessToken = AccessToken,
+					PartnerId = PartnerId,
+					PlayerInsightSegments = PlayerInsightSegments,
+					ClientAPI = ClientAPI,
+					ClientInfo = KeyValueEntryConverter.Convert(ClientInfo)
 				}));
 			}
 			public void CallAsync(Callback<T> onSuccess, Callback<PlayerIOError> onError)
@@ -359,17 +359,17 @@ namespace PlayerIOClient.Internal
 				if (inUse) throw new global::System.Exception("Caller already in use");
 				inUse = true;
 				this.onSuccess = onSuccess;
-				Channel.Call<ApiChannel.identifier108, ApiChannel.identifier115, PlayerIOError>(418, new ApiChannel.identifier108
+				Channel.Call<ApiChannel.AccessTokenConnectArgs, ApiChannel.AccessTokenConnectOutput, PlayerIOError>(418, new ApiChannel.AccessTokenConnectArgs
 				{
-					identifier109 = GameId,
-					identifier110 = AccessToken,
-					identifier111 = PartnerId,
-					identifier112 = PlayerInsightSegments,
-					identifier113 = ClientAPI,
-					identifier114 = KeyValueEntryConverter.Convert(ClientInfo)
-				}, new Callback<ApiChannel.identifier115>(success), onError);
+					GameId = GameId,
+					AccessToken = AccessToken,
+					PartnerId = PartnerId,
+					PlayerInsightSegments = PlayerInsightSegments,
+					ClientAPI = ClientAPI,
+					ClientInfo = KeyValueEntryConverter.Convert(ClientInfo)
+				}, new Callback<ApiChannel.AccessTokenConnectOutput>(success), onError);
 			}
-			private void success(ApiChannel.identifier115 output)
+			private void success(ApiChannel.AccessTokenConnectOutput output)
 			{
 				var obj = Convert(output);
 				if (onSuccess != null) {
@@ -390,11 +390,11 @@ namespace PlayerIOClient.Internal
 		}
 		#endregion
 		#region SteamConnectArgs
-		public class identifier124 : PlayerIOClient.Internal.MPB.IProtoMessage
+		public class SteamConnectArgs : PlayerIOClient.Internal.MPB.IProtoMessage
 		{
 			#region Properties
 			private string gameId;
-			public string identifier125
+			public string GameId
 			{
 				get
 				{
@@ -406,7 +406,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private string steamAppId;
-			public string identifier126
+			public string SteamAppId
 			{
 				get
 				{
@@ -418,7 +418,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private string steamSessionTicket;
-			public string identifier127
+			public string SteamSessionTicket
 			{
 				get
 				{
@@ -430,7 +430,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private global::System.Collections.Generic.List<string> playerInsightSegments;
-			public global::System.Collections.Generic.List<string> identifier128
+			public global::System.Collections.Generic.List<string> PlayerInsightSegments
 			{
 				get
 				{
@@ -442,7 +442,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private string clientApi;
-			public string identifier129
+			public string ClientAPI
 			{
 				get
 				{
@@ -454,7 +454,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private global::System.Collections.Generic.List<ApiChannel.KeyValueEntry> clientInfo;
-			public global::System.Collections.Generic.List<ApiChannel.KeyValueEntry> identifier130
+			public global::System.Collections.Generic.List<ApiChannel.KeyValueEntry> ClientInfo
 			{
 				get
 				{
@@ -469,24 +469,24 @@ namespace PlayerIOClient.Internal
 			#region Methods
 			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
 			{
-				if (identifier125 != null)
+				if (GameId != null)
 				{
 					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier125);
+					writer.WriteString(GameId);
 				}
-				if (identifier126 != null)
+				if (SteamAppId != null)
 				{
 					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier126);
+					writer.WriteString(SteamAppId);
 				}
-				if (identifier127 != null)
+				if (SteamSessionTicket != null)
 				{
 					writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier127);
+					writer.WriteString(SteamSessionTicket);
 				}
-				if (identifier128 != null && identifier128.Count > 0)
+				if (PlayerInsightSegments != null && PlayerInsightSegments.Count > 0)
 				{
-					foreach (string PlayerInsightSegment in identifier128)
+					foreach (string PlayerInsightSegment in PlayerInsightSegments)
 					{
 						if (PlayerInsightSegment != null)
 						{
@@ -495,14 +495,14 @@ namespace PlayerIOClient.Internal
 						}
 					}
 				}
-				if (identifier129 != null)
+				if (ClientAPI != null)
 				{
 					writer.WriteTag(5, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier129);
+					writer.WriteString(ClientAPI);
 				}
-				if (identifier130 != null && identifier130.Count > 0)
+				if (ClientInfo != null && ClientInfo.Count > 0)
 				{
-					foreach (ApiChannel.KeyValueEntry ClientInfo in identifier130)
+					foreach (ApiChannel.KeyValueEntry ClientInfo in ClientInfo)
 					{
 						if (ClientInfo != null)
 						{
@@ -521,39 +521,39 @@ namespace PlayerIOClient.Internal
 				{
 					case 1:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier125 = reader.ReadString();
+					GameId = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "GameId");
 					break;
 					case 2:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier126 = reader.ReadString();
+					SteamAppId = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "SteamAppId");
 					break;
 					case 3:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier127 = reader.ReadString();
+					SteamSessionTicket = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "SteamSessionTicket");
 					break;
 					case 4:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					{
-						if (identifier128 == null)
-						identifier128 = new global::System.Collections.Generic.List<string>();
-						identifier128.Add(reader.ReadString());
+						if (PlayerInsightSegments == null)
+						PlayerInsightSegments = new global::System.Collections.Generic.List<string>();
+						PlayerInsightSegments.Add(reader.ReadString());
 					}
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(4, "PlayerInsightSegments");
 					break;
 					case 5:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier129 = reader.ReadString();
+					ClientAPI = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(5, "ClientAPI");
 					break;
 					case 6:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
 					{
-						if (identifier130 == null)
-						identifier130 = new global::System.Collections.Generic.List<ApiChannel.KeyValueEntry>();
-						identifier130.Add(reader.ReadMessage(new ApiChannel.KeyValueEntry()));
+						if (ClientInfo == null)
+						ClientInfo = new global::System.Collections.Generic.List<ApiChannel.KeyValueEntry>();
+						ClientInfo.Add(reader.ReadMessage(new ApiChannel.KeyValueEntry()));
 					}
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(6, "ClientInfo");
 					break;
@@ -565,22 +565,22 @@ namespace PlayerIOClient.Internal
 				if (cachedSizeId == sizeCacheId)
 				return cachedSize;
 				int size = 0;
-				if (identifier125 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier125);
-				if (identifier126 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier126);
-				if (identifier127 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier127);
-				if (identifier128 != null && identifier128.Count > 0)
-				foreach (string PlayerInsightSegment in identifier128)
+				if (GameId != null)
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(GameId);
+				if (SteamAppId != null)
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(SteamAppId);
+				if (SteamSessionTicket != null)
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(SteamSessionTicket);
+				if (PlayerInsightSegments != null && PlayerInsightSegments.Count > 0)
+				foreach (string PlayerInsightSegment in PlayerInsightSegments)
 				{
 					if (PlayerInsightSegment != null)
 					size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(PlayerInsightSegment);
 				}
-				if (identifier129 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier129);
-				if (identifier130 != null && identifier130.Count > 0)
-				foreach (ApiChannel.KeyValueEntry ClientInfo in identifier130)
+				if (ClientAPI != null)
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(ClientAPI);
+				if (ClientInfo != null && ClientInfo.Count > 0)
+				foreach (ApiChannel.KeyValueEntry ClientInfo in ClientInfo)
 				{
 					if (ClientInfo != null)
 					size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(ClientInfo, sizeCacheId);
@@ -597,11 +597,11 @@ namespace PlayerIOClient.Internal
 		}
 		#endregion
 		#region SteamConnectOutput
-		public class identifier131 : PlayerIOClient.Internal.MPB.IProtoMessage
+		public class SteamConnectOutput : PlayerIOClient.Internal.MPB.IProtoMessage
 		{
 			#region Properties
 			private string token;
-			public string identifier132
+			public string Token
 			{
 				get
 				{
@@ -613,7 +613,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private string userId;
-			public string identifier133
+			public string UserId
 			{
 				get
 				{
@@ -625,7 +625,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private bool showBranding;
-			public bool identifier134
+			public bool ShowBranding
 			{
 				get
 				{
@@ -637,7 +637,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private string gameFSRedirectMap;
-			public string identifier135
+			public string GameFSRedirectMap
 			{
 				get
 				{
@@ -649,7 +649,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private string partnerId;
-			public string identifier136
+			public string PartnerId
 			{
 				get
 				{
@@ -661,7 +661,7 @@ namespace PlayerIOClient.Internal
 				}
 			}
 			private ApiChannel.InsightState playerInsightState;
-			public ApiChannel.InsightState identifier137
+			public ApiChannel.InsightState PlayerInsightState
 			{
 				get
 				{
@@ -676,35 +676,35 @@ namespace PlayerIOClient.Internal
 			#region Methods
 			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
 			{
-				if (identifier132 != null)
+				if (Token != null)
 				{
 					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier132);
+					writer.WriteString(Token);
 				}
-				if (identifier133 != null)
+				if (UserId != null)
 				{
 					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier133);
+					writer.WriteString(UserId);
 				}
-				if (identifier134)
+				if (ShowBranding)
 				{
 					writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
-					writer.WriteBool(identifier134);
+					writer.WriteBool(ShowBranding);
 				}
-				if (identifier135 != null)
+				if (GameFSRedirectMap != null)
 				{
 					writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier135);
+					writer.WriteString(GameFSRedirectMap);
 				}
-				if (identifier136 != null)
+				if (PartnerId != null)
 				{
 					writer.WriteTag(5, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier136);
+					writer.WriteString(PartnerId);
 				}
-				if (identifier137 != null)
+				if (PlayerInsightState != null)
 				{
 					writer.WriteTag(6, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteMessage(identifier137, sizeCacheId);
+					writer.WriteMessage(PlayerInsightState, sizeCacheId);
 				}
 			}
 			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader)
@@ -716,32 +716,32 @@ namespace PlayerIOClient.Internal
 				{
 					case 1:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier132 = reader.ReadString();
+					Token = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "Token");
 					break;
 					case 2:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier133 = reader.ReadString();
+					UserId = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "UserId");
 					break;
 					case 3:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.Varint)
-					identifier134 = reader.ReadBool();
+					ShowBranding = reader.ReadBool();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "ShowBranding");
 					break;
 					case 4:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier135 = reader.ReadString();
+					GameFSRedirectMap = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(4, "GameFSRedirectMap");
 					break;
 					case 5:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier136 = reader.ReadString();
+					PartnerId = reader.ReadString();
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(5, "PartnerId");
 					break;
 					case 6:
 					if (WireType == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
-					identifier137 = reader.ReadMessage(new ApiChannel.InsightState());
+					PlayerInsightState = reader.ReadMessage(new ApiChannel.InsightState());
 					else	throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(6, "PlayerInsightState");
 					break;
 					default:	reader.Skip(Id, WireType);	break;
@@ -752,18 +752,18 @@ namespace PlayerIOClient.Internal
 				if (cachedSizeId == sizeCacheId)
 				return cachedSize;
 				int size = 0;
-				if (identifier132 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier132);
-				if (identifier133 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier133);
-				if (identifier134)
-				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetBoolSize(identifier134);
-				if (identifier135 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier135);
-				if (identifier136 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier136);
-				if (identifier137 != null)
-				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(identifier137, sizeCacheId);
+				if (Token != null)
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(Token);
+				if (UserId != null)
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(UserId);
+				if (ShowBranding)
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetBoolSize(ShowBranding);
+				if (GameFSRedirectMap != null)
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(GameFSRedirectMap);
+				if (PartnerId != null)
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(PartnerId);
+				if (PlayerInsightState != null)
+				size += 1 + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(PlayerInsightState, sizeCacheId);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
@@ -776,23 +776,23 @@ namespace PlayerIOClient.Internal
 		}
 		#endregion
 		#region SteamConnect
-		public abstract partial class identifier138<T>
+		public abstract partial class SteamConnectCaller<T>
 		{
 			#region Properties
 			public ApiChannel Channel;
 			#endregion
 			#region Methods
-			public abstract T Convert(ApiChannel.identifier131 output);
+			public abstract T Convert(ApiChannel.SteamConnectOutput output);
 			public T Call()
 			{
-				return Convert(Channel.Call<ApiChannel.identifier124, ApiChannel.identifier131, PlayerIOError>(421, new ApiChannel.identifier124
+				return Convert(Channel.Call<ApiChannel.SteamConnectArgs, ApiChannel.SteamConnectOutput, PlayerIOError>(421, new ApiChannel.SteamConnectArgs
 				{
-					identifier125 = GameId,
-					identifier126 = SteamAppId,
-					identifier127 = SteamSessionTicket,
-					identifier128 = PlayerInsightSegments,
-					identifier129 = ClientAPI,
-					identifier130 = KeyValueEntryConverter.Convert(ClientInfo)
+					GameId = GameId,
+					SteamAppId = SteamAppId,
+					SteamSessionTicket = SteamSessionTicket,
+					PlayerInsightSegments = PlayerInsightSegments,
+					ClientAPI = ClientAPI,
+					ClientInfo = KeyValueEntryConverter.Convert(ClientInfo)
 				}));
 			}
 			#endregion

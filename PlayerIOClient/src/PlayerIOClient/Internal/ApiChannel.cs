@@ -17,7 +17,7 @@ namespace PlayerIOClient.Internal
 		{
 			if (typeof(E) == typeof(PlayerIORegistrationError))
 			{
-				return MessageSerializer.Deserialize<identifier81>(responseStream).ToError() as E;
+				return MessageSerializer.Deserialize<RegistrationError>(responseStream).ToError() as E;
 			}
 			ApiError error = MessageSerializer.Deserialize<ApiError>(responseStream);
 			return new PlayerIOError((ErrorCode)error.ErrorCode, error.Message) as E;
@@ -76,21 +76,21 @@ namespace PlayerIOClient.Internal
 		public class KeyValueEntry : KeyValue { }
 		public class Msg_KeyValue : KeyValue { }
 		public class InsightState : PlayerInsightState { }
-		public class identifier46 : SimpleConnectOutput { }
+		public class SimpleConnectResponse : SimpleConnectOutput { }
 		public class PlayerObjectList : identifier404 { }
 		public class VaultEntry : identifier404 { }
 		public class FileListInfo : PlayerInsightState { }
 		public class Msg_CreditCurrency : Msg_SpendCurrency { }
 		public class BuyItemOutputInfo : identifier402 { }
 
-		public class identifier39 : SimpleConnectArgs
+		public class SimpleConnectRequest : SimpleConnectArgs
 		{
-			public string identifier40 { get { return GameId; } set { GameId = value; } }
-			public string identifier41 { get { return UsernameOrEmail; } set { UsernameOrEmail = value; } }
-			public string identifier42 { get { return Password; } set { Password = value; } }
-			public List<string> identifier43 { get { return PlayerInsightSegments; } set { PlayerInsightSegments = value; } }
-			public string identifier44 { get { return ClientAPI; } set { ClientAPI = value; } }
-			public List<KeyValueEntry> identifier45 { set { ClientInfo = value == null ? null : new List<KeyValue>(value); } }
+			public string GameIdArg { get { return GameId; } set { GameId = value; } }
+			public string UsernameOrEmailArg { get { return UsernameOrEmail; } set { UsernameOrEmail = value; } }
+			public string PasswordArg { get { return Password; } set { Password = value; } }
+			public List<string> PlayerInsightSegmentsArg { get { return PlayerInsightSegments; } set { PlayerInsightSegments = value; } }
+			public string ClientAPIArg { get { return ClientAPI; } set { ClientAPI = value; } }
+			public List<KeyValueEntry> ClientInfoArg { set { ClientInfo = value == null ? null : new List<KeyValue>(value); } }
 		}
 	}
 }

@@ -154,40 +154,40 @@ namespace PlayerIOClient.Internal
 			}
 		}
 
-		public partial class identifier81
+		public partial class RegistrationError
 		{
 
 			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
-				if (identifier82 != 0)
+				if (ErrorCode != 0)
 				{
 					writer.WriteTag(1, WireFormatType.Varint);
-					writer.WriteInt32(identifier82);
+					writer.WriteInt32(ErrorCode);
 				}
-				if (identifier83 != null)
+				if (Message != null)
 				{
 					writer.WriteTag(2, WireFormatType.LengthDelimited);
-					writer.WriteString(identifier83);
+					writer.WriteString(Message);
 				}
-				if (identifier84 != null)
+				if (UsernameError != null)
 				{
 					writer.WriteTag(3, WireFormatType.LengthDelimited);
-					writer.WriteString(identifier84);
+					writer.WriteString(UsernameError);
 				}
-				if (cu != null)
+				if (passwordError != null)
 				{
 					writer.WriteTag(4, WireFormatType.LengthDelimited);
-					writer.WriteString(cu);
+					writer.WriteString(passwordError);
 				}
-				if (cv != null)
+				if (emailError != null)
 				{
 					writer.WriteTag(5, WireFormatType.LengthDelimited);
-					writer.WriteString(cv);
+					writer.WriteString(emailError);
 				}
-				if (cw != null)
+				if (captchaError != null)
 				{
 					writer.WriteTag(6, WireFormatType.LengthDelimited);
-					writer.WriteString(cw);
+					writer.WriteString(captchaError);
 				}
 			}
 
@@ -202,32 +202,32 @@ namespace PlayerIOClient.Internal
 						case 1:
 							if (wireType != WireFormatType.Varint)
 								throw new ProtocolErrors.WrongWireTypeException(1, "ErrorCode");
-							identifier82 = reader.ReadInt32();
+							ErrorCode = reader.ReadInt32();
 							break;
 						case 2:
 							if (wireType != WireFormatType.LengthDelimited)
 								throw new ProtocolErrors.WrongWireTypeException(2, "Message");
-							identifier83 = reader.ReadString();
+							Message = reader.ReadString();
 							break;
 						case 3:
 							if (wireType != WireFormatType.LengthDelimited)
 								throw new ProtocolErrors.WrongWireTypeException(3, "UsernameError");
-							identifier84 = reader.ReadString();
+							UsernameError = reader.ReadString();
 							break;
 						case 4:
 							if (wireType != WireFormatType.LengthDelimited)
 								throw new ProtocolErrors.WrongWireTypeException(4, "PasswordError");
-							cu = reader.ReadString();
+							passwordError = reader.ReadString();
 							break;
 						case 5:
 							if (wireType != WireFormatType.LengthDelimited)
 								throw new ProtocolErrors.WrongWireTypeException(5, "EmailError");
-							cv = reader.ReadString();
+							emailError = reader.ReadString();
 							break;
 						case 6:
 							if (wireType != WireFormatType.LengthDelimited)
 								throw new ProtocolErrors.WrongWireTypeException(6, "CaptchaError");
-							cw = reader.ReadString();
+							captchaError = reader.ReadString();
 							break;
 						default:
 							reader.Skip(field, wireType);
@@ -241,34 +241,34 @@ namespace PlayerIOClient.Internal
 				if (cachedSizeId == sizeCacheId)
 					return cachedSize;
 				int size = 0;
-				if (identifier82 != 0)
-					size += WireSize.GetTagSize(1) + WireSize.GetInt32Size(identifier82);
-				if (identifier83 != null)
-					size += WireSize.GetTagSize(2) + WireSize.GetStringSize(identifier83);
-				if (identifier84 != null)
-					size += WireSize.GetTagSize(3) + WireSize.GetStringSize(identifier84);
-				if (cu != null)
-					size += WireSize.GetTagSize(4) + WireSize.GetStringSize(cu);
-				if (cv != null)
-					size += WireSize.GetTagSize(5) + WireSize.GetStringSize(cv);
-				if (cw != null)
-					size += WireSize.GetTagSize(6) + WireSize.GetStringSize(cw);
+				if (ErrorCode != 0)
+					size += WireSize.GetTagSize(1) + WireSize.GetInt32Size(ErrorCode);
+				if (Message != null)
+					size += WireSize.GetTagSize(2) + WireSize.GetStringSize(Message);
+				if (UsernameError != null)
+					size += WireSize.GetTagSize(3) + WireSize.GetStringSize(UsernameError);
+				if (passwordError != null)
+					size += WireSize.GetTagSize(4) + WireSize.GetStringSize(passwordError);
+				if (emailError != null)
+					size += WireSize.GetTagSize(5) + WireSize.GetStringSize(emailError);
+				if (captchaError != null)
+					size += WireSize.GetTagSize(6) + WireSize.GetStringSize(captchaError);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
 			}
 		}
 
-		public partial class identifier108
+		public partial class AccessTokenConnectArgs
 		{
 			private object cachedSizeId;
 			private int cachedSize;
-			public string identifier109 { get; set; }
-			public string identifier110 { get; set; }
-			public string identifier111 { get; set; }
-			public List<string> identifier112 { get; set; }
-			public string identifier113 { get; set; }
-			public List<KeyValueEntry> identifier114 { get; set; }
+			public string GameId { get; set; }
+			public string AccessToken { get; set; }
+			public string PartnerId { get; set; }
+			public List<string> PlayerInsightSegments { get; set; }
+			public string ClientAPI { get; set; }
+			public List<KeyValueEntry> ClientInfo { get; set; }
 		}
 
 		public class identifier155 : IProtoMessage
@@ -994,7 +994,7 @@ namespace PlayerIOClient.Internal
 			}
 		}
 
-		public abstract partial class identifier53<T>
+		public abstract partial class SimpleConnectCaller<T>
 		{
 			public ApiChannel Channel;
 			private bool inUse;
@@ -1006,7 +1006,7 @@ namespace PlayerIOClient.Internal
 			public string ClientAPI;
 			public Dictionary<string, string> ClientInfo;
 
-			public abstract T Convert(identifier46 output);
+			public abstract T Convert(SimpleConnectResponse output);
 		}
 
 		public abstract partial class BuyItemCaller<T>
@@ -1021,11 +1021,11 @@ namespace PlayerIOClient.Internal
 			public abstract T Convert(BuyItemOutputInfo output);
 		}
 
-		public partial class identifier81
+		public partial class RegistrationError
 		{
 			internal PlayerIORegistrationError ToError()
 			{
-				return new PlayerIORegistrationError((ErrorCode)identifier82, identifier83, identifier84, cu, cv, cw);
+				return new PlayerIORegistrationError((ErrorCode)ErrorCode, Message, UsernameError, passwordError, emailError, captchaError);
 			}
 		}
 	}

@@ -6,67 +6,67 @@ namespace PlayerIOClient.Internal {
 	public abstract partial class ApiChannel {
 		
 
-		public abstract partial class identifier53<T> {
+		public abstract partial class SimpleConnectCaller<T> {
             public T Call() {
-              return Convert(Channel.Call<identifier39, identifier46, PlayerIOError>(400, new identifier39() { 
-                            identifier40 = this.GameId,
-                            identifier41 = this.UsernameOrEmail,
-                            identifier42 = this.Password,
-                            identifier43 = this.PlayerInsightSegments,
-                            identifier44 = this.ClientAPI,
-                            identifier45 = KeyValueEntryConverter.Convert(this.ClientInfo),
+              return Convert(Channel.Call<SimpleConnectRequest, SimpleConnectResponse, PlayerIOError>(400, new SimpleConnectRequest() { 
+                            GameIdArg = this.GameId,
+                            UsernameOrEmailArg = this.UsernameOrEmail,
+                            PasswordArg = this.Password,
+                            PlayerInsightSegmentsArg = this.PlayerInsightSegments,
+                            ClientAPIArg = this.ClientAPI,
+                            ClientInfoArg = KeyValueEntryConverter.Convert(this.ClientInfo),
                          }));
             }
             public void CallAsync(Callback<T>  onSuccess, Callback<PlayerIOError> onError) {
               if (!inUse) {
                 inUse = true;
                 this.onSuccess = onSuccess;
-                Channel.Call<identifier39, identifier46, PlayerIOError>(400, new identifier39() { 
-                            identifier40 = this.GameId,
-                            identifier41 = this.UsernameOrEmail,
-                            identifier42 = this.Password,
-                            identifier43 = this.PlayerInsightSegments,
-                            identifier44 = this.ClientAPI,
-                            identifier45 = KeyValueEntryConverter.Convert(this.ClientInfo),
+                Channel.Call<SimpleConnectRequest, SimpleConnectResponse, PlayerIOError>(400, new SimpleConnectRequest() { 
+                            GameIdArg = this.GameId,
+                            UsernameOrEmailArg = this.UsernameOrEmail,
+                            PasswordArg = this.Password,
+                            PlayerInsightSegmentsArg = this.PlayerInsightSegments,
+                            ClientAPIArg = this.ClientAPI,
+                            ClientInfoArg = KeyValueEntryConverter.Convert(this.ClientInfo),
                          }, success, onError);
               } else throw new Exception("Caller already in use");
             }
-            private void success(identifier46 output) {
+            private void success(SimpleConnectResponse output) {
               T result = Convert(output);
               if (this.onSuccess != null) {
                 this.onSuccess(result);
               }
             }
           }
-		public class identifier54: IProtoMessage {
+		public class GetCaptchaArgs: IProtoMessage {
           private string gameId;
-          public string identifier55 {
+          public string GameId {
             get { return this.gameId; }
             set { this.gameId = value; }
           }
           private int width;
-          public int identifier56 {
+          public int Width {
             get { return this.width; }
             set { this.width = value; }
           }
           private int height;
-          public int identifier57 {
+          public int Height {
             get { return this.height; }
             set { this.height = value; }
           }
           
           public void Serialize(MessageWriter writer, object sizeCacheId) {
-            if (this.identifier55 != null) {
+            if (this.GameId != null) {
               writer.WriteTag(1, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier55);
+              writer.WriteString(this.GameId);
             }
-            if (this.identifier56 != default(int)) {
+            if (this.Width != default(int)) {
               writer.WriteTag(2, WireFormatType.Varint);
-              writer.WriteInt32(this.identifier56);
+              writer.WriteInt32(this.Width);
             }
-            if (this.identifier57 != default(int)) {
+            if (this.Height != default(int)) {
               writer.WriteTag(3, WireFormatType.Varint);
-              writer.WriteInt32(this.identifier57);
+              writer.WriteInt32(this.Height);
             }
           }
           
@@ -79,19 +79,19 @@ namespace PlayerIOClient.Internal {
               switch (num2) {
               case 1:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier55 = reader.ReadString();
+                  this.GameId = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(1, "GameId");
               case 2:
                 if (wireType == WireFormatType.Varint) {
-                  this.identifier56 = reader.ReadInt32();
+                  this.Width = reader.ReadInt32();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(2, "Width");
               case 3:
                 if (wireType == WireFormatType.Varint) {
-                  this.identifier57 = reader.ReadInt32();
+                  this.Height = reader.ReadInt32();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(3, "Height");
@@ -112,40 +112,40 @@ namespace PlayerIOClient.Internal {
               return this.cachedSize;
             }
             int num = 0;
-            if (this.identifier55 != null) {
-              num += WireSize.GetTagSize(1) + WireSize.GetStringSize(this.identifier55);
+            if (this.GameId != null) {
+              num += WireSize.GetTagSize(1) + WireSize.GetStringSize(this.GameId);
             }
-            if (this.identifier56 != default(int)) {
-              num += WireSize.GetTagSize(2) + WireSize.GetInt32Size(this.identifier56);
+            if (this.Width != default(int)) {
+              num += WireSize.GetTagSize(2) + WireSize.GetInt32Size(this.Width);
             }
-            if (this.identifier57 != default(int)) {
-              num += WireSize.GetTagSize(3) + WireSize.GetInt32Size(this.identifier57);
+            if (this.Height != default(int)) {
+              num += WireSize.GetTagSize(3) + WireSize.GetInt32Size(this.Height);
             }
             this.cachedSizeId = sizeCacheId;
             this.cachedSize = num;
             return num;
           }
         }
-		public class identifier58: IProtoMessage {
+		public class GetCaptchaOutput: IProtoMessage {
           private string captchaKey;
-          public string identifier59 {
+          public string CaptchaKey {
             get { return this.captchaKey; }
             set { this.captchaKey = value; }
           }
           private string captchaImageUrl;
-          public string identifier60 {
+          public string CaptchaImageUrl {
             get { return this.captchaImageUrl; }
             set { this.captchaImageUrl = value; }
           }
           
           public void Serialize(MessageWriter writer, object sizeCacheId) {
-            if (this.identifier59 != null) {
+            if (this.CaptchaKey != null) {
               writer.WriteTag(1, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier59);
+              writer.WriteString(this.CaptchaKey);
             }
-            if (this.identifier60 != null) {
+            if (this.CaptchaImageUrl != null) {
               writer.WriteTag(2, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier60);
+              writer.WriteString(this.CaptchaImageUrl);
             }
           }
           
@@ -158,13 +158,13 @@ namespace PlayerIOClient.Internal {
               switch (num2) {
               case 1:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier59 = reader.ReadString();
+                  this.CaptchaKey = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(1, "CaptchaKey");
               case 2:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier60 = reader.ReadString();
+                  this.CaptchaImageUrl = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(2, "CaptchaImageUrl");
@@ -185,134 +185,134 @@ namespace PlayerIOClient.Internal {
               return this.cachedSize;
             }
             int num = 0;
-            if (this.identifier59 != null) {
-              num += WireSize.GetTagSize(1) + WireSize.GetStringSize(this.identifier59);
+            if (this.CaptchaKey != null) {
+              num += WireSize.GetTagSize(1) + WireSize.GetStringSize(this.CaptchaKey);
             }
-            if (this.identifier60 != null) {
-              num += WireSize.GetTagSize(2) + WireSize.GetStringSize(this.identifier60);
+            if (this.CaptchaImageUrl != null) {
+              num += WireSize.GetTagSize(2) + WireSize.GetStringSize(this.CaptchaImageUrl);
             }
             this.cachedSizeId = sizeCacheId;
             this.cachedSize = num;
             return num;
           }
         }
-        public abstract class identifier61<T> {
+        public abstract class GetCaptchaCaller<T> {
             public ApiChannel Channel;
             bool inUse = false;
             Callback<T> onSuccess;
             public string GameId;
             public int Width;
             public int Height;
-            public abstract T Convert(identifier58 output);
+            public abstract T Convert(GetCaptchaOutput output);
             public T Call() {
-              return Convert(Channel.Call<identifier54, identifier58, PlayerIOError>(415, new identifier54() { 
-                            identifier55 = this.GameId,
-                            identifier56 = this.Width,
-                            identifier57 = this.Height,
+              return Convert(Channel.Call<GetCaptchaArgs, GetCaptchaOutput, PlayerIOError>(415, new GetCaptchaArgs() { 
+                            GameId = this.GameId,
+                            Width = this.Width,
+                            Height = this.Height,
                          }));
             }
             public void CallAsync(Callback<T>  onSuccess, Callback<PlayerIOError> onError) {
               if (!inUse) {
                 inUse = true;
                 this.onSuccess = onSuccess;
-                Channel.Call<identifier54, identifier58, PlayerIOError>(415, new identifier54() { 
-                            identifier55 = this.GameId,
-                            identifier56 = this.Width,
-                            identifier57 = this.Height,
+                Channel.Call<GetCaptchaArgs, GetCaptchaOutput, PlayerIOError>(415, new GetCaptchaArgs() { 
+                            GameId = this.GameId,
+                            Width = this.Width,
+                            Height = this.Height,
                          }, success, onError);
               } else throw new Exception("Caller already in use");
             }
-            private void success(identifier58 output) {
+            private void success(GetCaptchaOutput output) {
               T result = Convert(output);
               if (this.onSuccess != null) {
                 this.onSuccess(result);
               }
             }
           }
-		public class identifier62: IProtoMessage {
+		public class SimpleRegisterArgs: IProtoMessage {
           private string gameId;
-          public string identifier63 {
+          public string GameId {
             get { return this.gameId; }
             set { this.gameId = value; }
           }
           private string username;
-          public string identifier64 {
+          public string Username {
             get { return this.username; }
             set { this.username = value; }
           }
           private string password;
-          public string identifier65 {
+          public string Password {
             get { return this.password; }
             set { this.password = value; }
           }
           private string email;
-          public string identifier66 {
+          public string Email {
             get { return this.email; }
             set { this.email = value; }
           }
           private string captchaKey;
-          public string identifier67 {
+          public string CaptchaKey {
             get { return this.captchaKey; }
             set { this.captchaKey = value; }
           }
           private string captchaValue;
-          public string identifier68 {
+          public string CaptchaValue {
             get { return this.captchaValue; }
             set { this.captchaValue = value; }
           }
           private System.Collections.Generic.List<KeyValueEntry> extraData;
-          public System.Collections.Generic.List<KeyValueEntry> identifier69 {
+          public System.Collections.Generic.List<KeyValueEntry> ExtraData {
             get { return this.extraData; }
             set { this.extraData = value; }
           }
           private string partnerId;
-          public string identifier70 {
+          public string PartnerId {
             get { return this.partnerId; }
             set { this.partnerId = value; }
           }
           private System.Collections.Generic.List<string> playerInsightSegments;
-          public System.Collections.Generic.List<string> identifier71 {
+          public System.Collections.Generic.List<string> PlayerInsightSegments {
             get { return this.playerInsightSegments; }
             set { this.playerInsightSegments = value; }
           }
           private string clientAPI;
-          public string identifier72 {
+          public string ClientAPI {
             get { return this.clientAPI; }
             set { this.clientAPI = value; }
           }
           private System.Collections.Generic.List<KeyValueEntry> clientInfo;
-          public System.Collections.Generic.List<KeyValueEntry> identifier73 {
+          public System.Collections.Generic.List<KeyValueEntry> ClientInfo {
             get { return this.clientInfo; }
             set { this.clientInfo = value; }
           }
           
           public void Serialize(MessageWriter writer, object sizeCacheId) {
-            if (this.identifier63 != null) {
+            if (this.GameId != null) {
               writer.WriteTag(1, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier63);
+              writer.WriteString(this.GameId);
             }
-            if (this.identifier64 != null) {
+            if (this.Username != null) {
               writer.WriteTag(2, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier64);
+              writer.WriteString(this.Username);
             }
-            if (this.identifier65 != null) {
+            if (this.Password != null) {
               writer.WriteTag(3, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier65);
+              writer.WriteString(this.Password);
             }
-            if (this.identifier66 != null) {
+            if (this.Email != null) {
               writer.WriteTag(4, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier66);
+              writer.WriteString(this.Email);
             }
-            if (this.identifier67 != null) {
+            if (this.CaptchaKey != null) {
               writer.WriteTag(6, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier67);
+              writer.WriteString(this.CaptchaKey);
             }
-            if (this.identifier68 != null) {
+            if (this.CaptchaValue != null) {
               writer.WriteTag(7, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier68);
+              writer.WriteString(this.CaptchaValue);
             }
-            if (this.identifier69 != null && this.identifier69.Count > 0) {
-              System.Collections.Generic.List<KeyValueEntry>.Enumerator enumerator = this.identifier69.GetEnumerator();
+            if (this.ExtraData != null && this.ExtraData.Count > 0) {
+              System.Collections.Generic.List<KeyValueEntry>.Enumerator enumerator = this.ExtraData.GetEnumerator();
               while (enumerator.MoveNext()) {
                 KeyValueEntry extraDataItem = enumerator.Current;
                 if (extraDataItem != null) {
@@ -321,12 +321,12 @@ namespace PlayerIOClient.Internal {
                 }
               }
             }
-            if (this.identifier70 != null) {
+            if (this.PartnerId != null) {
               writer.WriteTag(8, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier70);
+              writer.WriteString(this.PartnerId);
             }
-            if (this.identifier71 != null && this.identifier71.Count > 0) {
-              System.Collections.Generic.List<string>.Enumerator enumerator2 = this.identifier71.GetEnumerator();
+            if (this.PlayerInsightSegments != null && this.PlayerInsightSegments.Count > 0) {
+              System.Collections.Generic.List<string>.Enumerator enumerator2 = this.PlayerInsightSegments.GetEnumerator();
               while (enumerator2.MoveNext()) {
                 string text = enumerator2.Current;
                 if (text != null) {
@@ -335,12 +335,12 @@ namespace PlayerIOClient.Internal {
                 }
               }
             }
-            if (this.identifier72 != null) {
+            if (this.ClientAPI != null) {
               writer.WriteTag(10, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier72);
+              writer.WriteString(this.ClientAPI);
             }
-            if (this.identifier73 != null && this.identifier73.Count > 0) {
-              System.Collections.Generic.List<KeyValueEntry>.Enumerator enumerator3 = this.identifier73.GetEnumerator();
+            if (this.ClientInfo != null && this.ClientInfo.Count > 0) {
+              System.Collections.Generic.List<KeyValueEntry>.Enumerator enumerator3 = this.ClientInfo.GetEnumerator();
               while (enumerator3.MoveNext()) {
                 KeyValueEntry clientInfoItem = enumerator3.Current;
                 if (clientInfoItem != null) {
@@ -360,76 +360,76 @@ namespace PlayerIOClient.Internal {
               switch (num2) {
               case 1:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier63 = reader.ReadString();
+                  this.GameId = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(1, "GameId");
               case 2:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier64 = reader.ReadString();
+                  this.Username = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(2, "Username");
               case 3:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier65 = reader.ReadString();
+                  this.Password = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(3, "Password");
               case 4:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier66 = reader.ReadString();
+                  this.Email = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(4, "Email");
               case 6:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier67 = reader.ReadString();
+                  this.CaptchaKey = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(6, "CaptchaKey");
               case 7:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier68 = reader.ReadString();
+                  this.CaptchaValue = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(7, "CaptchaValue");
               case 5:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  if (this.identifier69 == null) {
-                    this.identifier69 = new System.Collections.Generic.List<KeyValueEntry>();
+                  if (this.ExtraData == null) {
+                    this.ExtraData = new System.Collections.Generic.List<KeyValueEntry>();
                   }
-                  this.identifier69.Add(reader.ReadMessage<KeyValueEntry>(new KeyValueEntry()));
+                  this.ExtraData.Add(reader.ReadMessage<KeyValueEntry>(new KeyValueEntry()));
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(5, "ExtraData");
               case 8:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier70 = reader.ReadString();
+                  this.PartnerId = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(8, "PartnerId");
               case 9:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  if (this.identifier71 == null) {
-                    this.identifier71 = new System.Collections.Generic.List<string>();
+                  if (this.PlayerInsightSegments == null) {
+                    this.PlayerInsightSegments = new System.Collections.Generic.List<string>();
                   }
-                  this.identifier71.Add(reader.ReadString());
+                  this.PlayerInsightSegments.Add(reader.ReadString());
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(9, "PlayerInsightSegments");
               case 10:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier72 = reader.ReadString();
+                  this.ClientAPI = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(10, "ClientAPI");
               case 11:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  if (this.identifier73 == null) {
-                    this.identifier73 = new System.Collections.Generic.List<KeyValueEntry>();
+                  if (this.ClientInfo == null) {
+                    this.ClientInfo = new System.Collections.Generic.List<KeyValueEntry>();
                   }
-                  this.identifier73.Add(reader.ReadMessage<KeyValueEntry>(new KeyValueEntry()));
+                  this.ClientInfo.Add(reader.ReadMessage<KeyValueEntry>(new KeyValueEntry()));
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(11, "ClientInfo");
@@ -450,26 +450,26 @@ namespace PlayerIOClient.Internal {
               return this.cachedSize;
             }
             int num = 0;
-            if (this.identifier63 != null) {
-              num += WireSize.GetTagSize(1) + WireSize.GetStringSize(this.identifier63);
+            if (this.GameId != null) {
+              num += WireSize.GetTagSize(1) + WireSize.GetStringSize(this.GameId);
             }
-            if (this.identifier64 != null) {
-              num += WireSize.GetTagSize(2) + WireSize.GetStringSize(this.identifier64);
+            if (this.Username != null) {
+              num += WireSize.GetTagSize(2) + WireSize.GetStringSize(this.Username);
             }
-            if (this.identifier65 != null) {
-              num += WireSize.GetTagSize(3) + WireSize.GetStringSize(this.identifier65);
+            if (this.Password != null) {
+              num += WireSize.GetTagSize(3) + WireSize.GetStringSize(this.Password);
             }
-            if (this.identifier66 != null) {
-              num += WireSize.GetTagSize(4) + WireSize.GetStringSize(this.identifier66);
+            if (this.Email != null) {
+              num += WireSize.GetTagSize(4) + WireSize.GetStringSize(this.Email);
             }
-            if (this.identifier67 != null) {
-              num += WireSize.GetTagSize(6) + WireSize.GetStringSize(this.identifier67);
+            if (this.CaptchaKey != null) {
+              num += WireSize.GetTagSize(6) + WireSize.GetStringSize(this.CaptchaKey);
             }
-            if (this.identifier68 != null) {
-              num += WireSize.GetTagSize(7) + WireSize.GetStringSize(this.identifier68);
+            if (this.CaptchaValue != null) {
+              num += WireSize.GetTagSize(7) + WireSize.GetStringSize(this.CaptchaValue);
             }
-            if (this.identifier69 != null && this.identifier69.Count > 0) {
-              System.Collections.Generic.List<KeyValueEntry>.Enumerator enumerator = this.identifier69.GetEnumerator();
+            if (this.ExtraData != null && this.ExtraData.Count > 0) {
+              System.Collections.Generic.List<KeyValueEntry>.Enumerator enumerator = this.ExtraData.GetEnumerator();
               while (enumerator.MoveNext()) {
                 KeyValueEntry value = enumerator.Current;
                 if (value != null) {
@@ -477,11 +477,11 @@ namespace PlayerIOClient.Internal {
                 }
               }
             }
-            if (this.identifier70 != null) {
-              num += WireSize.GetTagSize(8) + WireSize.GetStringSize(this.identifier70);
+            if (this.PartnerId != null) {
+              num += WireSize.GetTagSize(8) + WireSize.GetStringSize(this.PartnerId);
             }
-            if (this.identifier71 != null && this.identifier71.Count > 0) {
-              System.Collections.Generic.List<string>.Enumerator enumerator2 = this.identifier71.GetEnumerator();
+            if (this.PlayerInsightSegments != null && this.PlayerInsightSegments.Count > 0) {
+              System.Collections.Generic.List<string>.Enumerator enumerator2 = this.PlayerInsightSegments.GetEnumerator();
               while (enumerator2.MoveNext()) {
                 string value2 = enumerator2.Current;
                 if (value2 != null) {
@@ -489,11 +489,11 @@ namespace PlayerIOClient.Internal {
                 }
               }
             }
-            if (this.identifier72 != null) {
-              num += WireSize.GetTagSize(10) + WireSize.GetStringSize(this.identifier72);
+            if (this.ClientAPI != null) {
+              num += WireSize.GetTagSize(10) + WireSize.GetStringSize(this.ClientAPI);
             }
-            if (this.identifier73 != null && this.identifier73.Count > 0) {
-              System.Collections.Generic.List<KeyValueEntry>.Enumerator enumerator3 = this.identifier73.GetEnumerator();
+            if (this.ClientInfo != null && this.ClientInfo.Count > 0) {
+              System.Collections.Generic.List<KeyValueEntry>.Enumerator enumerator3 = this.ClientInfo.GetEnumerator();
               while (enumerator3.MoveNext()) {
                 KeyValueEntry value3 = enumerator3.Current;
                 if (value3 != null) {
@@ -506,86 +506,86 @@ namespace PlayerIOClient.Internal {
             return num;
           }
         }
-		public partial class identifier81: IProtoMessage {
-          private int cr;
-          public int identifier82 {
-            get { return this.cr; }
-            set { this.cr = value; }
+		public partial class RegistrationError: IProtoMessage {
+          private int errorCode;
+          public int ErrorCode {
+            get { return this.errorCode; }
+            set { this.errorCode = value; }
           }
-          private string cs;
-          public string identifier83 {
-            get { return this.cs; }
-            set { this.cs = value; }
+          private string message;
+          public string Message {
+            get { return this.message; }
+            set { this.message = value; }
           }
-          private string ct;
-          public string identifier84 {
-            get { return this.ct; }
-            set { this.ct = value; }
+          private string usernameError;
+          public string UsernameError {
+            get { return this.usernameError; }
+            set { this.usernameError = value; }
           }
-          private string cu;
-          private string cv;
-          private string cw;
+          private string passwordError;
+          private string emailError;
+          private string captchaError;
           
           private object cachedSizeId;
           
           private int cachedSize;
         }
-		public class identifier74: IProtoMessage {
+		public class SimpleRegisterOutput: IProtoMessage {
           private string token;
-          public string identifier75 {
+          public string Token {
             get { return this.token; }
             set { this.token = value; }
           }
           private string userId;
-          public string identifier76 {
+          public string UserId {
             get { return this.userId; }
             set { this.userId = value; }
           }
           private bool showBranding;
-          public bool identifier77 {
+          public bool ShowBranding {
             get { return this.showBranding; }
             set { this.showBranding = value; }
           }
           private string gameFSRedirectMap;
-          public string identifier78 {
+          public string GameFSRedirectMap {
             get { return this.gameFSRedirectMap; }
             set { this.gameFSRedirectMap = value; }
           }
           private string partnerId;
-          public string identifier79 {
+          public string PartnerId {
             get { return this.partnerId; }
             set { this.partnerId = value; }
           }
           private InsightState playerInsightState;
-          public InsightState identifier80 {
+          public InsightState PlayerInsightState {
             get { return this.playerInsightState; }
             set { this.playerInsightState = value; }
           }
           
           public void Serialize(MessageWriter writer, object sizeCacheId) {
-            if (this.identifier75 != null) {
+            if (this.Token != null) {
               writer.WriteTag(1, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier75);
+              writer.WriteString(this.Token);
             }
-            if (this.identifier76 != null) {
+            if (this.UserId != null) {
               writer.WriteTag(2, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier76);
+              writer.WriteString(this.UserId);
             }
-            if (this.identifier77 != default(bool)) {
+            if (this.ShowBranding != default(bool)) {
               writer.WriteTag(3, WireFormatType.Varint);
-              writer.WriteBool(this.identifier77);
+              writer.WriteBool(this.ShowBranding);
             }
-            if (this.identifier78 != null) {
+            if (this.GameFSRedirectMap != null) {
               writer.WriteTag(4, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier78);
+              writer.WriteString(this.GameFSRedirectMap);
             }
-            if (this.identifier79 != null) {
+            if (this.PartnerId != null) {
               writer.WriteTag(5, WireFormatType.LengthDelimited);
-              writer.WriteString(this.identifier79);
+              writer.WriteString(this.PartnerId);
             }
-            if (this.identifier80 != null) {
+            if (this.PlayerInsightState != null) {
               writer.WriteTag(6, WireFormatType.LengthDelimited);
-              writer.WriteMessage(this.identifier80, sizeCacheId);
+              writer.WriteMessage(this.PlayerInsightState, sizeCacheId);
             }
           }
           
@@ -598,37 +598,37 @@ namespace PlayerIOClient.Internal {
               switch (num2) {
               case 1:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier75 = reader.ReadString();
+                  this.Token = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(1, "Token");
               case 2:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier76 = reader.ReadString();
+                  this.UserId = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(2, "UserId");
               case 3:
                 if (wireType == WireFormatType.Varint) {
-                  this.identifier77 = reader.ReadBool();
+                  this.ShowBranding = reader.ReadBool();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(3, "ShowBranding");
               case 4:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier78 = reader.ReadString();
+                  this.GameFSRedirectMap = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(4, "GameFSRedirectMap");
               case 5:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier79 = reader.ReadString();
+                  this.PartnerId = reader.ReadString();
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(5, "PartnerId");
               case 6:
                 if (wireType == WireFormatType.LengthDelimited) {
-                  this.identifier80 = reader.ReadMessage<InsightState>(new InsightState());
+                  this.PlayerInsightState = reader.ReadMessage<InsightState>(new InsightState());
                   break;
                 }
                 throw new ProtocolErrors.WrongWireTypeException(6, "PlayerInsightState");
@@ -649,23 +649,23 @@ namespace PlayerIOClient.Internal {
               return this.cachedSize;
             }
             int num = 0;
-            if (this.identifier75 != null) {
-              num += WireSize.GetTagSize(1) + WireSize.GetStringSize(this.identifier75);
+            if (this.Token != null) {
+              num += WireSize.GetTagSize(1) + WireSize.GetStringSize(this.Token);
             }
-            if (this.identifier76 != null) {
-              num += WireSize.GetTagSize(2) + WireSize.GetStringSize(this.identifier76);
+            if (this.UserId != null) {
+              num += WireSize.GetTagSize(2) + WireSize.GetStringSize(this.UserId);
             }
-            if (this.identifier77 != default(bool)) {
-              num += WireSize.GetTagSize(3) + WireSize.GetBoolSize(this.identifier77);
+            if (this.ShowBranding != default(bool)) {
+              num += WireSize.GetTagSize(3) + WireSize.GetBoolSize(this.ShowBranding);
             }
-            if (this.identifier78 != null) {
-              num += WireSize.GetTagSize(4) + WireSize.GetStringSize(this.identifier78);
+            if (this.GameFSRedirectMap != null) {
+              num += WireSize.GetTagSize(4) + WireSize.GetStringSize(this.GameFSRedirectMap);
             }
-            if (this.identifier79 != null) {
-              num += WireSize.GetTagSize(5) + WireSize.GetStringSize(this.identifier79);
+            if (this.PartnerId != null) {
+              num += WireSize.GetTagSize(5) + WireSize.GetStringSize(this.PartnerId);
             }
-            if (this.identifier80 != null) {
-              num += WireSize.GetTagSize(6) + WireSize.GetMessageSize(this.identifier80, sizeCacheId);
+            if (this.PlayerInsightState != null) {
+              num += WireSize.GetTagSize(6) + WireSize.GetMessageSize(this.PlayerInsightState, sizeCacheId);
             }
             this.cachedSizeId = sizeCacheId;
             this.cachedSize = num;
