@@ -67,27 +67,27 @@ namespace PlayerIOService
 			}
 		}
 
-		public ApiChannel.identifier180 CreateJoin(ApiChannel.identifier173 args, string userId)
+		public ApiChannel.CreateJoinRoomOutput CreateJoin(ApiChannel.CreateJoinRoomArgs args, string userId)
 		{
 			lock (rooms)
 			{
 				string princeID;
-				ToDictionary(args.identifier178).TryGetValue("PrinceID", out princeID);
+				ToDictionary(args.JoinData).TryGetValue("PrinceID", out princeID);
 				PlayerDescription playerDescription = LoadPlayerDescription(userId);
 				if (!string.IsNullOrEmpty(princeID) && playerDescription.GetPrinceDescriptionByID(princeID) == null)
 					throw new PlayerIOError(ErrorCode.AccessDenied, "The prince " + princeID + " is not the player's");
 
-				string gameID = string.IsNullOrEmpty(args.identifier174) ? Guid.NewGuid().ToString("N") : args.identifier174;
+				string gameID = string.IsNullOrEmpty(args.RoomId) ? Guid.NewGuid().ToString("N") : args.RoomId;
 				// An observer server runs the world as it was last saved, in a room of its own beside its players' room.
-				string roomId = args.identifier175 == ObserverRoomType ? ObserverRoomType + "_" + gameID : gameID;
+				string roomId = args.RoomType == ObserverRoomType ? ObserverRoomType + "_" + gameID : gameID;
 				Room room;
 				if (!rooms.TryGetValue(roomId, out room))
 				{
-					if (args.identifier175 != GameRoomType && args.identifier175 != ObserverRoomType)
-						throw new PlayerIOError(ErrorCode.UnknownRoom, "No room type " + args.identifier175);
-					room = new Room { Id = roomId, RoomType = args.identifier175, Visible = args.identifier176, RoomData = ToDictionary(args.identifier177) };
+					if (args.RoomType != GameRoomType && args.RoomType != ObserverRoomType)
+						throw new PlayerIOError(ErrorCode.UnknownRoom, "No room type " + args.RoomType);
+					room = new Room { Id = roomId, RoomType = args.RoomType, Visible = args.Visible, RoomData = ToDictionary(args.RoomData) };
 					Serve(room, LoadGame(gameID));
-					room.Server.IsObserver = args.identifier175 == ObserverRoomType;
+					room.Server.IsObserver = args.RoomType == ObserverRoomType;
 					rooms[roomId] = room;
 				}
 
@@ -95,18 +95,18 @@ namespace PlayerIOService
 				string joinKey = Guid.NewGuid().ToString("N");
 				room.Members[joinKey] = member;
 				room.Server.AddPlayer(member.Player, playerDescription);
-				return new ApiChannel.identifier180 { identifier181 = roomId, identifier182 = joinKey };
+				return new ApiChannel.CreateJoinRoomOutput { RoomId = roomId, JoinKey = joinKey };
 			}
 		}
 
-		public ApiChannel.identifier165 List(ApiChannel.identifier159 args)
+		public ApiChannel.ListRoomsOutput List(ApiChannel.ListRoomsArgs args)
 		{
-			Dictionary<string, string> criteria = ToDictionary(args.identifier161);
-			List<ApiChannel.identifier167> found = new List<ApiChannel.identifier167>();
+			Dictionary<string, string> criteria = ToDictionary(args.SearchCriteria);
+			List<ApiChannel.RoomEntry> found = new List<ApiChannel.RoomEntry>();
 			lock (rooms)
 				foreach (Room room in rooms.Values)
 				{
-					if (!room.Visible || room.RoomType != args.identifier160)
+					if (!room.Visible || room.RoomType != args.RoomType)
 						continue;
 					bool matches = true;
 					foreach (KeyValuePair<string, string> criterion in criteria)
@@ -115,11 +115,11 @@ namespace PlayerIOService
 						matches &= room.RoomData.TryGetValue(criterion.Key, out value) && value == criterion.Value;
 					}
 					if (matches)
-						found.Add(new ApiChannel.identifier167 { identifier168 = room.Id, identifier169 = room.RoomType, identifier170 = room.Members.Count, identifier171 = KeyValueEntryConverter.Convert(room.RoomData) });
+						found.Add(new ApiChannel.RoomEntry { Id = room.Id, RoomType = room.RoomType, OnlineUsers = room.Members.Count, RoomData = KeyValueEntryConverter.Convert(room.RoomData) });
 				}
-			int offset = Math.Min(args.identifier163, found.Count);
-			int limit = args.identifier162 > 0 ? Math.Min(args.identifier162, found.Count - offset) : found.Count - offset;
-			return new ApiChannel.identifier165 { identifier166 = found.GetRange(offset, limit) };
+			int offset = Math.Min(args.ResultOffset, found.Count);
+			int limit = args.ResultLimit > 0 ? Math.Min(args.ResultLimit, found.Count - offset) : found.Count - offset;
+			return new ApiChannel.ListRoomsOutput { Rooms = found.GetRange(offset, limit) };
 		}
 
 		public JsonNode Call(string path, JsonObject args, string userId)

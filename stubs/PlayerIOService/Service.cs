@@ -153,8 +153,8 @@ namespace PlayerIOService
 					case 166: return Consume(userId, Read<ApiChannel.identifier414>(body));
 					case 181: return Buy(userId, Read<ApiChannel.BuyItemInput>(body));
 					case 184: return Fail(ErrorCode.UnknownPayVaultProvider, "Not paid: no payment provider takes payments here");
-					case 30: return Ok(null, rooms.List(Read<ApiChannel.identifier159>(body)));
-					case 27: return Ok(null, rooms.CreateJoin(Read<ApiChannel.identifier173>(body), userId));
+					case 30: return Ok(null, rooms.List(Read<ApiChannel.ListRoomsArgs>(body)));
+					case 27: return Ok(null, rooms.CreateJoin(Read<ApiChannel.CreateJoinRoomArgs>(body), userId));
 				}
 				return Fail(ErrorCode.GeneralError, "Unknown method " + method);
 			}

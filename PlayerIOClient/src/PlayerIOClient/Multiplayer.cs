@@ -20,24 +20,24 @@ namespace PlayerIOClient
 	{
 		private readonly Client client;
 
-		private class CreateJoinCaller : ApiChannel.identifier184<ApiChannel.identifier180>
+		private class CreateJoinCaller : ApiChannel.CreateJoinRoomCaller<ApiChannel.CreateJoinRoomOutput>
 		{
-			public override ApiChannel.identifier180 Convert(ApiChannel.identifier180 output) { return output; }
+			public override ApiChannel.CreateJoinRoomOutput Convert(ApiChannel.CreateJoinRoomOutput output) { return output; }
 		}
 
-		private class ListCaller : ApiChannel.identifier172<RoomInfo[]>
+		private class ListCaller : ApiChannel.ListRoomsCaller<RoomInfo[]>
 		{
-			public override RoomInfo[] Convert(ApiChannel.identifier165 output)
+			public override RoomInfo[] Convert(ApiChannel.ListRoomsOutput output)
 			{
 				List<RoomInfo> rooms = new List<RoomInfo>();
-				if (output.identifier166 != null)
-					foreach (ApiChannel.identifier167 room in output.identifier166)
+				if (output.Rooms != null)
+					foreach (ApiChannel.RoomEntry room in output.Rooms)
 					{
 						Dictionary<string, string> data = new Dictionary<string, string>();
-						if (room.identifier171 != null)
-							foreach (ApiChannel.KeyValue pair in room.identifier171)
+						if (room.RoomData != null)
+							foreach (ApiChannel.KeyValue pair in room.RoomData)
 								data[pair.Key] = pair.Value;
-						rooms.Add(new RoomInfo { Id = room.identifier168, RoomType = room.identifier169, OnlineUsers = room.identifier170, RoomData = data });
+						rooms.Add(new RoomInfo { Id = room.Id, RoomType = room.RoomType, OnlineUsers = room.OnlineUsers, RoomData = data });
 					}
 				return rooms.ToArray();
 			}
@@ -52,10 +52,10 @@ namespace PlayerIOClient
 			Callback<Connection> successCallback, Callback<PlayerIOError> errorCallback)
 		{
 			new CreateJoinCaller { Channel = client.Channel, RoomId = roomId, RoomType = roomType, Visible = visible, RoomData = roomData, JoinData = joinData }
-				.CallAsync(delegate(ApiChannel.identifier180 joined)
+				.CallAsync(delegate(ApiChannel.CreateJoinRoomOutput joined)
 				{
 					if (successCallback != null)
-						successCallback(new Connection(client, joined.identifier181, joined.identifier182));
+						successCallback(new Connection(client, joined.RoomId, joined.JoinKey));
 				}, errorCallback);
 		}
 

@@ -271,24 +271,24 @@ namespace PlayerIOClient.Internal
 			public List<KeyValueEntry> ClientInfo { get; set; }
 		}
 
-		public class identifier155 : IProtoMessage
+		public class ServerEndpoint : IProtoMessage
 		{
 			private object cachedSizeId;
 			private int cachedSize;
-			public string identifier156 { get; set; }
-			public int identifier157 { get; set; }
+			public string Address { get; set; }
+			public int Port { get; set; }
 
 			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
-				if (identifier156 != null)
+				if (Address != null)
 				{
 					writer.WriteTag(1, WireFormatType.LengthDelimited);
-					writer.WriteString(identifier156);
+					writer.WriteString(Address);
 				}
-				if (identifier157 != 0)
+				if (Port != 0)
 				{
 					writer.WriteTag(2, WireFormatType.Varint);
-					writer.WriteInt32(identifier157);
+					writer.WriteInt32(Port);
 				}
 			}
 
@@ -303,12 +303,12 @@ namespace PlayerIOClient.Internal
 						case 1:
 							if (wireType != WireFormatType.LengthDelimited)
 								throw new ProtocolErrors.WrongWireTypeException(1, "Address");
-							identifier156 = reader.ReadString();
+							Address = reader.ReadString();
 							break;
 						case 2:
 							if (wireType != WireFormatType.Varint)
 								throw new ProtocolErrors.WrongWireTypeException(2, "Port");
-							identifier157 = reader.ReadInt32();
+							Port = reader.ReadInt32();
 							break;
 						default:
 							reader.Skip(field, wireType);
@@ -322,53 +322,53 @@ namespace PlayerIOClient.Internal
 				if (cachedSizeId == sizeCacheId)
 					return cachedSize;
 				int size = 0;
-				if (identifier156 != null)
-					size += WireSize.GetTagSize(1) + WireSize.GetStringSize(identifier156);
-				if (identifier157 != 0)
-					size += WireSize.GetTagSize(2) + WireSize.GetInt32Size(identifier157);
+				if (Address != null)
+					size += WireSize.GetTagSize(1) + WireSize.GetStringSize(Address);
+				if (Port != 0)
+					size += WireSize.GetTagSize(2) + WireSize.GetInt32Size(Port);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
 			}
 		}
 
-		public class identifier159 : IProtoMessage
+		public class ListRoomsArgs : IProtoMessage
 		{
 			private object cachedSizeId;
 			private int cachedSize;
-			public string identifier160 { get; set; }
-			public List<KeyValueEntry> identifier161 { get; set; }
-			public int identifier162 { get; set; }
-			public int identifier163 { get; set; }
-			public bool identifier164 { get; set; }
+			public string RoomType { get; set; }
+			public List<KeyValueEntry> SearchCriteria { get; set; }
+			public int ResultLimit { get; set; }
+			public int ResultOffset { get; set; }
+			public bool OnlyDevRooms { get; set; }
 
 			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
-				if (identifier160 != null)
+				if (RoomType != null)
 				{
 					writer.WriteTag(1, WireFormatType.LengthDelimited);
-					writer.WriteString(identifier160);
+					writer.WriteString(RoomType);
 				}
-				if (identifier161 != null)
-					foreach (KeyValueEntry item in identifier161)
+				if (SearchCriteria != null)
+					foreach (KeyValueEntry item in SearchCriteria)
 					{
 						writer.WriteTag(2, WireFormatType.LengthDelimited);
 						writer.WriteMessage(item, sizeCacheId);
 					}
-				if (identifier162 != 0)
+				if (ResultLimit != 0)
 				{
 					writer.WriteTag(3, WireFormatType.Varint);
-					writer.WriteInt32(identifier162);
+					writer.WriteInt32(ResultLimit);
 				}
-				if (identifier163 != 0)
+				if (ResultOffset != 0)
 				{
 					writer.WriteTag(4, WireFormatType.Varint);
-					writer.WriteInt32(identifier163);
+					writer.WriteInt32(ResultOffset);
 				}
-				if (identifier164)
+				if (OnlyDevRooms)
 				{
 					writer.WriteTag(5, WireFormatType.Varint);
-					writer.WriteBool(identifier164);
+					writer.WriteBool(OnlyDevRooms);
 				}
 			}
 
@@ -383,29 +383,29 @@ namespace PlayerIOClient.Internal
 						case 1:
 							if (wireType != WireFormatType.LengthDelimited)
 								throw new ProtocolErrors.WrongWireTypeException(1, "RoomType");
-							identifier160 = reader.ReadString();
+							RoomType = reader.ReadString();
 							break;
 						case 2:
 							if (wireType != WireFormatType.LengthDelimited)
 								throw new ProtocolErrors.WrongWireTypeException(2, "SearchCriteria");
-							if (identifier161 == null)
-								identifier161 = new List<KeyValueEntry>();
-							identifier161.Add(reader.ReadMessage(new KeyValueEntry()));
+							if (SearchCriteria == null)
+								SearchCriteria = new List<KeyValueEntry>();
+							SearchCriteria.Add(reader.ReadMessage(new KeyValueEntry()));
 							break;
 						case 3:
 							if (wireType != WireFormatType.Varint)
 								throw new ProtocolErrors.WrongWireTypeException(3, "ResultLimit");
-							identifier162 = reader.ReadInt32();
+							ResultLimit = reader.ReadInt32();
 							break;
 						case 4:
 							if (wireType != WireFormatType.Varint)
 								throw new ProtocolErrors.WrongWireTypeException(4, "ResultOffset");
-							identifier163 = reader.ReadInt32();
+							ResultOffset = reader.ReadInt32();
 							break;
 						case 5:
 							if (wireType != WireFormatType.Varint)
 								throw new ProtocolErrors.WrongWireTypeException(5, "OnlyDevRooms");
-							identifier164 = reader.ReadBool();
+							OnlyDevRooms = reader.ReadBool();
 							break;
 						default:
 							reader.Skip(field, wireType);
@@ -419,33 +419,33 @@ namespace PlayerIOClient.Internal
 				if (cachedSizeId == sizeCacheId)
 					return cachedSize;
 				int size = 0;
-				if (identifier160 != null)
-					size += WireSize.GetTagSize(1) + WireSize.GetStringSize(identifier160);
-				if (identifier161 != null)
-					foreach (KeyValueEntry item in identifier161)
+				if (RoomType != null)
+					size += WireSize.GetTagSize(1) + WireSize.GetStringSize(RoomType);
+				if (SearchCriteria != null)
+					foreach (KeyValueEntry item in SearchCriteria)
 						size += WireSize.GetTagSize(2) + WireSize.GetMessageSize(item, sizeCacheId);
-				if (identifier162 != 0)
-					size += WireSize.GetTagSize(3) + WireSize.GetInt32Size(identifier162);
-				if (identifier163 != 0)
-					size += WireSize.GetTagSize(4) + WireSize.GetInt32Size(identifier163);
-				if (identifier164)
-					size += WireSize.GetTagSize(5) + WireSize.GetBoolSize(identifier164);
+				if (ResultLimit != 0)
+					size += WireSize.GetTagSize(3) + WireSize.GetInt32Size(ResultLimit);
+				if (ResultOffset != 0)
+					size += WireSize.GetTagSize(4) + WireSize.GetInt32Size(ResultOffset);
+				if (OnlyDevRooms)
+					size += WireSize.GetTagSize(5) + WireSize.GetBoolSize(OnlyDevRooms);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
 			}
 		}
 
-		public partial class identifier165
+		public partial class ListRoomsOutput
 		{
 			private object cachedSizeId;
 			private int cachedSize;
-			public List<identifier167> identifier166 { get; set; }
+			public List<RoomEntry> Rooms { get; set; }
 
 			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
-				if (identifier166 != null)
-					foreach (identifier167 item in identifier166)
+				if (Rooms != null)
+					foreach (RoomEntry item in Rooms)
 					{
 						writer.WriteTag(1, WireFormatType.LengthDelimited);
 						writer.WriteMessage(item, sizeCacheId);
@@ -463,9 +463,9 @@ namespace PlayerIOClient.Internal
 						case 1:
 							if (wireType != WireFormatType.LengthDelimited)
 								throw new ProtocolErrors.WrongWireTypeException(1, "Rooms");
-							if (identifier166 == null)
-								identifier166 = new List<identifier167>();
-							identifier166.Add(reader.ReadMessage(new identifier167()));
+							if (Rooms == null)
+								Rooms = new List<RoomEntry>();
+							Rooms.Add(reader.ReadMessage(new RoomEntry()));
 							break;
 						default:
 							reader.Skip(field, wireType);
@@ -475,7 +475,7 @@ namespace PlayerIOClient.Internal
 			}
 		}
 
-		public partial class identifier191
+		public partial class RoomStatusUpdate
 		{
 
 			public int CalculateSize(object sizeCacheId)

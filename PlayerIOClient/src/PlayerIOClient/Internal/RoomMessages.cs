@@ -6,14 +6,14 @@ namespace PlayerIOClient.Internal
 {
     public abstract partial class ApiChannel
     {
-        public partial class identifier165 : PlayerIOClient.Internal.MPB.IProtoMessage
+        public partial class ListRoomsOutput : PlayerIOClient.Internal.MPB.IProtoMessage
         {
             public int CalculateSize(object sizeCacheId)
             {
                 if (this.cachedSizeId == sizeCacheId) return cachedSize;
                 int size = 0;
-                if (identifier166 != null && identifier166.Count > 0)
-                    foreach (PlayerIOClient.Internal.ApiChannel.identifier167 listElem in identifier166)
+                if (Rooms != null && Rooms.Count > 0)
+                    foreach (PlayerIOClient.Internal.ApiChannel.RoomEntry listElem in Rooms)
                         if (listElem != null)
                         {
                             size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) +
@@ -24,7 +24,7 @@ namespace PlayerIOClient.Internal
                 return size;
             }
         }
-        public class identifier167 : PlayerIOClient.Internal.MPB.IProtoMessage
+        public class RoomEntry : PlayerIOClient.Internal.MPB.IProtoMessage
         {
             object cachedSizeId;
             int cachedSize;
@@ -32,10 +32,10 @@ namespace PlayerIOClient.Internal
             string roomType;
             int onlineUsers;
             List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> roomData;
-            public string identifier168 { get { return id; } set { id = value; } }
-            public string identifier169 { get { return roomType; } set { roomType = value; } }
-            public int identifier170 { get { return onlineUsers; } set { onlineUsers = value; } }
-            public List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> identifier171 { get { return roomData; } set { roomData = value; } }
+            public string Id { get { return id; } set { id = value; } }
+            public string RoomType { get { return roomType; } set { roomType = value; } }
+            public int OnlineUsers { get { return onlineUsers; } set { onlineUsers = value; } }
+            public List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> RoomData { get { return roomData; } set { roomData = value; } }
             public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
                 if (id != null)
@@ -126,7 +126,7 @@ namespace PlayerIOClient.Internal
                 return size;
             }
         }
-        public abstract class identifier172<T>
+        public abstract class ListRoomsCaller<T>
         {
             public PlayerIOClient.Internal.ApiChannel Channel;
             private bool inUse;
@@ -136,17 +136,17 @@ namespace PlayerIOClient.Internal
             public int ResultLimit;
             public int ResultOffset;
             public bool OnlyDevRooms;
-            public abstract T Convert(PlayerIOClient.Internal.ApiChannel.identifier165 output);
+            public abstract T Convert(PlayerIOClient.Internal.ApiChannel.ListRoomsOutput output);
             public T Call()
             {
-                return this.Convert(this.Channel.Call<PlayerIOClient.Internal.ApiChannel.identifier159, PlayerIOClient.Internal.ApiChannel.identifier165, PlayerIOClient.Internal.PlayerIOError>(30,
-                    new PlayerIOClient.Internal.ApiChannel.identifier159()
+                return this.Convert(this.Channel.Call<PlayerIOClient.Internal.ApiChannel.ListRoomsArgs, PlayerIOClient.Internal.ApiChannel.ListRoomsOutput, PlayerIOClient.Internal.PlayerIOError>(30,
+                    new PlayerIOClient.Internal.ApiChannel.ListRoomsArgs()
                     {
-                        identifier160 = this.RoomType,
-                        identifier161 = KeyValueEntryConverter.Convert(this.SearchCriteria),
-                        identifier162 = this.ResultLimit,
-                        identifier163 = this.ResultOffset,
-                        identifier164 = this.OnlyDevRooms
+                        RoomType = this.RoomType,
+                        SearchCriteria = KeyValueEntryConverter.Convert(this.SearchCriteria),
+                        ResultLimit = this.ResultLimit,
+                        ResultOffset = this.ResultOffset,
+                        OnlyDevRooms = this.OnlyDevRooms
                     }));
             }
             public void CallAsync(
@@ -157,16 +157,16 @@ namespace PlayerIOClient.Internal
                     throw new Exception("Caller already in use");
                 this.inUse = true;
                 this.onSuccess = onSuccess;
-                this.Channel.Call<PlayerIOClient.Internal.ApiChannel.identifier159, PlayerIOClient.Internal.ApiChannel.identifier165, PlayerIOClient.Internal.PlayerIOError>(30, new PlayerIOClient.Internal.ApiChannel.identifier159()
+                this.Channel.Call<PlayerIOClient.Internal.ApiChannel.ListRoomsArgs, PlayerIOClient.Internal.ApiChannel.ListRoomsOutput, PlayerIOClient.Internal.PlayerIOError>(30, new PlayerIOClient.Internal.ApiChannel.ListRoomsArgs()
                 {
-                    identifier160 = this.RoomType,
-                    identifier161 = KeyValueEntryConverter.Convert(this.SearchCriteria),
-                    identifier162 = this.ResultLimit,
-                    identifier163 = this.ResultOffset,
-                    identifier164 = this.OnlyDevRooms
-                }, new Callback<PlayerIOClient.Internal.ApiChannel.identifier165>(this.success), onError);
+                    RoomType = this.RoomType,
+                    SearchCriteria = KeyValueEntryConverter.Convert(this.SearchCriteria),
+                    ResultLimit = this.ResultLimit,
+                    ResultOffset = this.ResultOffset,
+                    OnlyDevRooms = this.OnlyDevRooms
+                }, new Callback<PlayerIOClient.Internal.ApiChannel.ListRoomsOutput>(this.success), onError);
             }
-            private void success(PlayerIOClient.Internal.ApiChannel.identifier165 output)
+            private void success(PlayerIOClient.Internal.ApiChannel.ListRoomsOutput output)
             {
                 T obj = this.Convert(output);
                 if (this.onSuccess == null)
@@ -174,7 +174,7 @@ namespace PlayerIOClient.Internal
                 this.onSuccess(obj);
             }
         }
-        public class identifier173 : PlayerIOClient.Internal.MPB.IProtoMessage
+        public class CreateJoinRoomArgs : PlayerIOClient.Internal.MPB.IProtoMessage
         {
             object cachedSizeId;
             int cachedSize;
@@ -184,12 +184,12 @@ namespace PlayerIOClient.Internal
             List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> roomData;
             List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> joinData;
             bool isDevRoom;
-            public string identifier174 { get { return roomId; } set { roomId = value; } }
-            public string identifier175 { get { return roomType; } set { roomType = value; } }
-            public bool identifier176 { get { return visible; } set { visible = value; } }
-            public List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> identifier177 { get { return roomData; } set { roomData = value; } }
-            public List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> identifier178 { get { return joinData; } set { joinData = value; } }
-            public bool identifier179 { get { return isDevRoom; } set { isDevRoom = value; } }
+            public string RoomId { get { return roomId; } set { roomId = value; } }
+            public string RoomType { get { return roomType; } set { roomType = value; } }
+            public bool Visible { get { return visible; } set { visible = value; } }
+            public List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> RoomData { get { return roomData; } set { roomData = value; } }
+            public List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> JoinData { get { return joinData; } set { joinData = value; } }
+            public bool IsDevRoom { get { return isDevRoom; } set { isDevRoom = value; } }
             public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
                 if (roomId != null)
@@ -318,16 +318,16 @@ namespace PlayerIOClient.Internal
                 return size;
             }
         }
-        public class identifier180 : PlayerIOClient.Internal.MPB.IProtoMessage
+        public class CreateJoinRoomOutput : PlayerIOClient.Internal.MPB.IProtoMessage
         {
             object cachedSizeId;
             int cachedSize;
             string roomId;
             string joinKey;
-            List<PlayerIOClient.Internal.ApiChannel.identifier155> endpoints;
-            public string identifier181 { get { return roomId; } set { roomId = value; } }
-            public string identifier182 { get { return joinKey; } set { joinKey = value; } }
-            public List<PlayerIOClient.Internal.ApiChannel.identifier155> identifier183 { get { return endpoints; } set { endpoints = value; } }
+            List<PlayerIOClient.Internal.ApiChannel.ServerEndpoint> endpoints;
+            public string RoomId { get { return roomId; } set { roomId = value; } }
+            public string JoinKey { get { return joinKey; } set { joinKey = value; } }
+            public List<PlayerIOClient.Internal.ApiChannel.ServerEndpoint> Endpoints { get { return endpoints; } set { endpoints = value; } }
             public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
                 if (roomId != null)
@@ -341,7 +341,7 @@ namespace PlayerIOClient.Internal
                     writer.WriteString(joinKey);
                 }
                 if (endpoints != null && endpoints.Count > 0)
-                    foreach (PlayerIOClient.Internal.ApiChannel.identifier155 listElem in endpoints)
+                    foreach (PlayerIOClient.Internal.ApiChannel.ServerEndpoint listElem in endpoints)
                         if (listElem != null)
                         {
                             writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
@@ -371,8 +371,8 @@ namespace PlayerIOClient.Internal
                             if (type == PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited)
                             {
                                 if (endpoints == null)
-                                    endpoints = new List<PlayerIOClient.Internal.ApiChannel.identifier155>();
-                                endpoints.Add(reader.ReadMessage<PlayerIOClient.Internal.ApiChannel.identifier155>(new PlayerIOClient.Internal.ApiChannel.identifier155()));
+                                    endpoints = new List<PlayerIOClient.Internal.ApiChannel.ServerEndpoint>();
+                                endpoints.Add(reader.ReadMessage<PlayerIOClient.Internal.ApiChannel.ServerEndpoint>(new PlayerIOClient.Internal.ApiChannel.ServerEndpoint()));
                             }
                             else
                                 throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException((uint)'\x0003', "Endpoints");
@@ -393,7 +393,7 @@ namespace PlayerIOClient.Internal
                     size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) +
                         PlayerIOClient.Internal.MPB.WireSize.GetStringSize(joinKey);
                 if (endpoints != null && endpoints.Count > 0)
-                    foreach (PlayerIOClient.Internal.ApiChannel.identifier155 listElem in endpoints)
+                    foreach (PlayerIOClient.Internal.ApiChannel.ServerEndpoint listElem in endpoints)
                         if (listElem != null)
                         {
                             size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) +
@@ -404,7 +404,7 @@ namespace PlayerIOClient.Internal
                 return size;
             }
         }
-        public abstract class identifier184<T>
+        public abstract class CreateJoinRoomCaller<T>
         {
             public PlayerIOClient.Internal.ApiChannel Channel;
             private bool inUse;
@@ -415,18 +415,18 @@ namespace PlayerIOClient.Internal
             public Dictionary<string, string> RoomData;
             public Dictionary<string, string> JoinData;
             public bool IsDevRoom;
-            public abstract T Convert(PlayerIOClient.Internal.ApiChannel.identifier180 output);
+            public abstract T Convert(PlayerIOClient.Internal.ApiChannel.CreateJoinRoomOutput output);
             public T Call()
             {
-                return this.Convert(this.Channel.Call<PlayerIOClient.Internal.ApiChannel.identifier173, PlayerIOClient.Internal.ApiChannel.identifier180, PlayerIOClient.Internal.PlayerIOError>(27,
-                    new PlayerIOClient.Internal.ApiChannel.identifier173()
+                return this.Convert(this.Channel.Call<PlayerIOClient.Internal.ApiChannel.CreateJoinRoomArgs, PlayerIOClient.Internal.ApiChannel.CreateJoinRoomOutput, PlayerIOClient.Internal.PlayerIOError>(27,
+                    new PlayerIOClient.Internal.ApiChannel.CreateJoinRoomArgs()
                     {
-                        identifier174 = this.RoomId,
-                        identifier175 = this.RoomType,
-                        identifier176 = this.Visible,
-                        identifier177 = KeyValueEntryConverter.Convert(this.RoomData),
-                        identifier178 = KeyValueEntryConverter.Convert(this.JoinData),
-                        identifier179 = this.IsDevRoom
+                        RoomId = this.RoomId,
+                        RoomType = this.RoomType,
+                        Visible = this.Visible,
+                        RoomData = KeyValueEntryConverter.Convert(this.RoomData),
+                        JoinData = KeyValueEntryConverter.Convert(this.JoinData),
+                        IsDevRoom = this.IsDevRoom
                     }));
             }
             public void CallAsync(
@@ -437,17 +437,17 @@ namespace PlayerIOClient.Internal
                     throw new Exception("Caller already in use");
                 this.inUse = true;
                 this.onSuccess = onSuccess;
-                this.Channel.Call<PlayerIOClient.Internal.ApiChannel.identifier173, PlayerIOClient.Internal.ApiChannel.identifier180, PlayerIOClient.Internal.PlayerIOError>(27, new PlayerIOClient.Internal.ApiChannel.identifier173()
+                this.Channel.Call<PlayerIOClient.Internal.ApiChannel.CreateJoinRoomArgs, PlayerIOClient.Internal.ApiChannel.CreateJoinRoomOutput, PlayerIOClient.Internal.PlayerIOError>(27, new PlayerIOClient.Internal.ApiChannel.CreateJoinRoomArgs()
                 {
-                    identifier174 = this.RoomId,
-                    identifier175 = this.RoomType,
-                    identifier176 = this.Visible,
-                    identifier177 = KeyValueEntryConverter.Convert(this.RoomData),
-                    identifier178 = KeyValueEntryConverter.Convert(this.JoinData),
-                    identifier179 = this.IsDevRoom
-                }, new Callback<PlayerIOClient.Internal.ApiChannel.identifier180>(this.success), onError);
+                    RoomId = this.RoomId,
+                    RoomType = this.RoomType,
+                    Visible = this.Visible,
+                    RoomData = KeyValueEntryConverter.Convert(this.RoomData),
+                    JoinData = KeyValueEntryConverter.Convert(this.JoinData),
+                    IsDevRoom = this.IsDevRoom
+                }, new Callback<PlayerIOClient.Internal.ApiChannel.CreateJoinRoomOutput>(this.success), onError);
             }
-            private void success(PlayerIOClient.Internal.ApiChannel.identifier180 output)
+            private void success(PlayerIOClient.Internal.ApiChannel.CreateJoinRoomOutput output)
             {
                 T obj = this.Convert(output);
                 if (this.onSuccess == null)
@@ -455,16 +455,16 @@ namespace PlayerIOClient.Internal
                 this.onSuccess(obj);
             }
         }
-        public class identifier185 : PlayerIOClient.Internal.MPB.IProtoMessage
+        public class UpdateRoomArgs : PlayerIOClient.Internal.MPB.IProtoMessage
         {
             object cachedSizeId;
             int cachedSize;
             string extendedRoomId;
             int visible;
             List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> roomData;
-            public string identifier186 { get { return extendedRoomId; } set { extendedRoomId = value; } }
-            public int identifier187 { get { return visible; } set { visible = value; } }
-            public List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> identifier188 { get { return roomData; } set { roomData = value; } }
+            public string ExtendedRoomId { get { return extendedRoomId; } set { extendedRoomId = value; } }
+            public int Visible { get { return visible; } set { visible = value; } }
+            public List<PlayerIOClient.Internal.ApiChannel.KeyValueEntry> RoomData { get { return roomData; } set { roomData = value; } }
             public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
                 if (extendedRoomId != null)
@@ -541,7 +541,7 @@ namespace PlayerIOClient.Internal
                 return size;
             }
         }
-        public class identifier189 : PlayerIOClient.Internal.MPB.IProtoMessage
+        public class UpdateRoomOutput : PlayerIOClient.Internal.MPB.IProtoMessage
         {
             object cachedSizeId;
             int cachedSize;
@@ -566,7 +566,7 @@ namespace PlayerIOClient.Internal
                 return size;
             }
         }
-        public class identifier190
+        public class UpdateRoomCaller
         {
             public PlayerIOClient.Internal.ApiChannel Channel;
             private bool inUse;
@@ -576,12 +576,12 @@ namespace PlayerIOClient.Internal
             public Dictionary<string, string> RoomData;
             public void Call()
             {
-                this.Channel.Call<PlayerIOClient.Internal.ApiChannel.identifier185, PlayerIOClient.Internal.ApiChannel.identifier189, PlayerIOClient.Internal.PlayerIOError>(53,
-                    new PlayerIOClient.Internal.ApiChannel.identifier185()
+                this.Channel.Call<PlayerIOClient.Internal.ApiChannel.UpdateRoomArgs, PlayerIOClient.Internal.ApiChannel.UpdateRoomOutput, PlayerIOClient.Internal.PlayerIOError>(53,
+                    new PlayerIOClient.Internal.ApiChannel.UpdateRoomArgs()
                     {
-                        identifier186 = this.ExtendedRoomId,
-                        identifier187 = this.Visible,
-                        identifier188 = KeyValueEntryConverter.Convert(this.RoomData)
+                        ExtendedRoomId = this.ExtendedRoomId,
+                        Visible = this.Visible,
+                        RoomData = KeyValueEntryConverter.Convert(this.RoomData)
                     });
             }
             public void CallAsync(
@@ -593,29 +593,29 @@ namespace PlayerIOClient.Internal
                 this.inUse = true;
                 this.onSuccess = onSuccess;
                 int index = 53;
-                PlayerIOClient.Internal.ApiChannel.identifier185 data = new PlayerIOClient.Internal.ApiChannel.identifier185();
-                data.identifier186 = this.ExtendedRoomId;
-                data.identifier187 = this.Visible;
-                data.identifier188 = KeyValueEntryConverter.Convert(this.RoomData);
-                this.Channel.Call<PlayerIOClient.Internal.ApiChannel.identifier185, PlayerIOClient.Internal.ApiChannel.identifier189, PlayerIOClient.Internal.PlayerIOError>(index, data, new Callback<PlayerIOClient.Internal.ApiChannel.identifier189>(this.success), onError);
+                PlayerIOClient.Internal.ApiChannel.UpdateRoomArgs data = new PlayerIOClient.Internal.ApiChannel.UpdateRoomArgs();
+                data.ExtendedRoomId = this.ExtendedRoomId;
+                data.Visible = this.Visible;
+                data.RoomData = KeyValueEntryConverter.Convert(this.RoomData);
+                this.Channel.Call<PlayerIOClient.Internal.ApiChannel.UpdateRoomArgs, PlayerIOClient.Internal.ApiChannel.UpdateRoomOutput, PlayerIOClient.Internal.PlayerIOError>(index, data, new Callback<PlayerIOClient.Internal.ApiChannel.UpdateRoomOutput>(this.success), onError);
             }
-            private void success(PlayerIOClient.Internal.ApiChannel.identifier189 output)
+            private void success(PlayerIOClient.Internal.ApiChannel.UpdateRoomOutput output)
             {
                 if (this.onSuccess == null)
                     return;
                 this.onSuccess();
             }
         }
-        public partial class identifier191 : PlayerIOClient.Internal.MPB.IProtoMessage
+        public partial class RoomStatusUpdate : PlayerIOClient.Internal.MPB.IProtoMessage
         {
             object cachedSizeId;
             int cachedSize;
             string extendedRoomId;
             int newPlayerCount;
             bool closed;
-            public string identifier192 { get { return extendedRoomId; } set { extendedRoomId = value; } }
-            public int identifier193 { get { return newPlayerCount; } set { newPlayerCount = value; } }
-            public bool identifier194 { get { return closed; } set { closed = value; } }
+            public string ExtendedRoomId { get { return extendedRoomId; } set { extendedRoomId = value; } }
+            public int NewPlayerCount { get { return newPlayerCount; } set { newPlayerCount = value; } }
+            public bool Closed { get { return closed; } set { closed = value; } }
             public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId)
             {
                 if (extendedRoomId != null)
