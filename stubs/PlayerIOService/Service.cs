@@ -147,10 +147,10 @@ namespace PlayerIOService
 					return Fail(ErrorCode.AccessDenied, "Not connected");
 				switch (method)
 				{
-					case 163: return Ok(null, new ApiChannel.identifier402 { identifier403 = Vault(userId) });
-					case 160: return Ok(null, new ApiChannel.identifier389 { identifier390 = new List<ApiChannel.identifier391>() });
+					case 163: return Ok(null, new ApiChannel.PayVaultRefreshOutput { VaultContents = Vault(userId) });
+					case 160: return Ok(null, new ApiChannel.PayVaultReadHistoryOutput { Entries = new List<ApiChannel.PayVaultHistoryEntry>() });
 					case 172: return Debit(userId, Read<ApiChannel.Msg_SpendCurrency>(body));
-					case 166: return Consume(userId, Read<ApiChannel.identifier414>(body));
+					case 166: return Consume(userId, Read<ApiChannel.PayVaultConsumeArgs>(body));
 					case 181: return Buy(userId, Read<ApiChannel.BuyItemInput>(body));
 					case 184: return Fail(ErrorCode.UnknownPayVaultProvider, "Not paid: no payment provider takes payments here");
 					case 30: return Ok(null, rooms.List(Read<ApiChannel.ListRoomsArgs>(body)));
@@ -267,16 +267,16 @@ namespace PlayerIOService
 		}
 
 		// The vault: its coins, and its items each kept as the message it is handed out in.
-		private ApiChannel.identifier404 Vault(string userId)
+		private ApiChannel.PayVaultContents Vault(string userId)
 		{
 			JsonObject stored = LoadStored("PayVault", userId);
 			DatabaseObject vault = stored == null ? new DatabaseObject() : PlainForm.FromJson(stored);
-			List<ApiChannel.identifier408> items = new List<ApiChannel.identifier408>();
+			List<ApiChannel.PayVaultItem> items = new List<ApiChannel.PayVaultItem>();
 			if (vault.Contains("Items"))
 				foreach (KeyValuePair<string, object> item in vault.GetObject("Items"))
-					items.Add(Read<ApiChannel.identifier408>((byte[])item.Value));
+					items.Add(Read<ApiChannel.PayVaultItem>((byte[])item.Value));
 			int coins = vault.Contains("Coins") ? vault.GetInt("Coins") : 0;
-			return new ApiChannel.identifier404 { identifier405 = stored == null ? "0" : (string)stored["version"], identifier406 = coins, identifier407 = items };
+			return new ApiChannel.PayVaultContents { Version = stored == null ? "0" : (string)stored["version"], Coins = coins, Items = items };
 		}
 
 		// Buying with the vault's coins at the prices an administrator set (the PayVaultItems table), else at the price of the config's
@@ -305,30 +305,30 @@ namespace PlayerIOService
 				vault.Set("Coins", coins - price);
 				foreach (ApiChannel.Msg_KeyValuePair item in args.Items)
 				{
-					ApiChannel.identifier408 bought = NewItem(item.ItemKey);
+					ApiChannel.PayVaultItem bought = NewItem(item.ItemKey);
 					if (item.Payload != null && item.Payload.Count > 0)
-						bought.identifier412 = item.Payload[0].Properties;
-					vault.Set("Items." + bought.identifier409, MessageSerializer.Serialize(bought));
+						bought.Properties = item.Payload[0].Properties;
+					vault.Set("Items." + bought.Id, MessageSerializer.Serialize(bought));
 				}
 				SaveObject("PayVault", userId, vault, null);
-				return Ok(null, new ApiChannel.BuyItemOutputInfo { identifier403 = Vault(userId) });
+				return Ok(null, new ApiChannel.BuyItemOutputInfo { VaultContents = Vault(userId) });
 			}
 		}
 
-		private static ApiChannel.identifier408 NewItem(string itemKey)
+		private static ApiChannel.PayVaultItem NewItem(string itemKey)
 		{
-			return new ApiChannel.identifier408 { identifier409 = Guid.NewGuid().ToString("N"), identifier410 = itemKey, identifier411 = DateTime.UtcNow.Ticks };
+			return new ApiChannel.PayVaultItem { Id = Guid.NewGuid().ToString("N"), ItemKey = itemKey, PurchaseDate = DateTime.UtcNow.Ticks };
 		}
 
 		// A booster consumed puts the blueprints it draws (the game's own draw, BoosterDesc.UnwrapBooster) in the vault, at no price.
-		private byte[] Consume(string userId, ApiChannel.identifier414 args)
+		private byte[] Consume(string userId, ApiChannel.PayVaultConsumeArgs args)
 		{
 			Config config = rooms.Config;
 			lock (sync)
 			{
 				DatabaseObject vault = LoadObject("PayVault", userId) ?? new DatabaseObject();
 				DatabaseObject items = vault.GetObject("Items") ?? new DatabaseObject();
-				List<string> ids = args.identifier415 ?? new List<string>();
+				List<string> ids = args.Ids ?? new List<string>();
 				string missing = ids.Find(id => !items.Contains(id));
 				if (missing != null)
 					return Fail(ErrorCode.VaultItemNotFound, "The vault holds no item " + missing);
@@ -340,17 +340,17 @@ namespace PlayerIOService
 						kept.Set(item.Key, (byte[])item.Value);
 						continue;
 					}
-					BoosterDesc booster = config.BoosterDescMgr.LookupBoosterDesc(Read<ApiChannel.identifier408>((byte[])item.Value).identifier410);
+					BoosterDesc booster = config.BoosterDescMgr.LookupBoosterDesc(Read<ApiChannel.PayVaultItem>((byte[])item.Value).ItemKey);
 					if (booster != null)
 						foreach (string drawn in booster.UnwrapBooster(config.WODescMgr, Array.ConvertAll(new int[booster.NumItems], _ => random.Next(0, 100))))
 						{
-							ApiChannel.identifier408 blueprint = NewItem(drawn);
-							kept.Set(blueprint.identifier409, MessageSerializer.Serialize(blueprint));
+							ApiChannel.PayVaultItem blueprint = NewItem(drawn);
+							kept.Set(blueprint.Id, MessageSerializer.Serialize(blueprint));
 						}
 				}
 				vault.Set("Items", kept);
 				SaveObject("PayVault", userId, vault, null);
-				return Ok(null, new ApiChannel.identifier416 { identifier417 = Vault(userId) });
+				return Ok(null, new ApiChannel.PayVaultConsumeOutput { VaultContents = Vault(userId) });
 			}
 		}
 
@@ -367,9 +367,9 @@ namespace PlayerIOService
 			}
 		}
 
-		private static ApiChannel.PlayerObjectList ToPlayerObjectList(ApiChannel.identifier404 vault)
+		private static ApiChannel.PlayerObjectList ToPlayerObjectList(ApiChannel.PayVaultContents vault)
 		{
-			return new ApiChannel.PlayerObjectList { identifier405 = vault.identifier405, identifier406 = vault.identifier406, identifier407 = vault.identifier407 };
+			return new ApiChannel.PlayerObjectList { Version = vault.Version, Coins = vault.Coins, Items = vault.Items };
 		}
 
 		// ---- The plain form: BigDB, ErrorLog, partner pay, rooms.

@@ -11,24 +11,24 @@ namespace PlayerIOClient
 		private readonly Client client;
 		private string version;
 
-		private class RefreshCaller : ApiChannel.identifier413<ApiChannel.identifier404>
+		private class RefreshCaller : ApiChannel.PayVaultRefreshCaller<ApiChannel.PayVaultContents>
 		{
-			public override ApiChannel.identifier404 Convert(ApiChannel.identifier402 output) { return output.identifier403; }
+			public override ApiChannel.PayVaultContents Convert(ApiChannel.PayVaultRefreshOutput output) { return output.VaultContents; }
 		}
 
-		private class ConsumeCaller : ApiChannel.identifier418<ApiChannel.identifier404>
+		private class ConsumeCaller : ApiChannel.PayVaultConsumeCaller<ApiChannel.PayVaultContents>
 		{
-			public override ApiChannel.identifier404 Convert(ApiChannel.identifier416 output) { return output.identifier417; }
+			public override ApiChannel.PayVaultContents Convert(ApiChannel.PayVaultConsumeOutput output) { return output.VaultContents; }
 		}
 
-		private class DebitCaller : ApiChannel.Call_Msg_SpendCurrency<ApiChannel.identifier404>
+		private class DebitCaller : ApiChannel.Call_Msg_SpendCurrency<ApiChannel.PayVaultContents>
 		{
-			public override ApiChannel.identifier404 Convert(ApiChannel.Msg_ReceiveVaultContents output) { return output.VaultContents; }
+			public override ApiChannel.PayVaultContents Convert(ApiChannel.Msg_ReceiveVaultContents output) { return output.VaultContents; }
 		}
 
-		private class BuyCaller : ApiChannel.BuyItemCaller<ApiChannel.identifier404>
+		private class BuyCaller : ApiChannel.BuyItemCaller<ApiChannel.PayVaultContents>
 		{
-			public override ApiChannel.identifier404 Convert(ApiChannel.BuyItemOutputInfo output) { return output.identifier403; }
+			public override ApiChannel.PayVaultContents Convert(ApiChannel.BuyItemOutputInfo output) { return output.VaultContents; }
 		}
 
 		private class ProviderCaller : ApiChannel.ProviderCaller<Dictionary<string, string>>
@@ -85,15 +85,15 @@ namespace PlayerIOClient
 			new ProviderCaller { Channel = client.Channel, Provider = provider, ProviderArguments = purchaseArguments }.CallAsync(successCallback, errorCallback);
 		}
 
-		private Callback<ApiChannel.identifier404> Then(Callback successCallback)
+		private Callback<ApiChannel.PayVaultContents> Then(Callback successCallback)
 		{
-			return delegate(ApiChannel.identifier404 contents)
+			return delegate(ApiChannel.PayVaultContents contents)
 			{
 				if (contents != null)
 				{
-					version = contents.identifier405;
-					Coins = contents.identifier406;
-					Items = contents.identifier407 == null ? new VaultItem[0] : contents.identifier407.ConvertAll(item => new VaultItem(item)).ToArray();
+					version = contents.Version;
+					Coins = contents.Coins;
+					Items = contents.Items == null ? new VaultItem[0] : contents.Items.ConvertAll(item => new VaultItem(item)).ToArray();
 				}
 				if (successCallback != null)
 					successCallback();
@@ -168,12 +168,12 @@ namespace PlayerIOClient
 
 	public class VaultItem : DatabaseObject
 	{
-		internal VaultItem(ApiChannel.identifier408 item)
+		internal VaultItem(ApiChannel.PayVaultItem item)
 		{
-			Id = item.identifier409;
-			ItemKey = item.identifier410;
-			PurchaseDate = new DateTime(item.identifier411, DateTimeKind.Utc);
-			PayVault.FromProperties(this, item.identifier412);
+			Id = item.Id;
+			ItemKey = item.ItemKey;
+			PurchaseDate = new DateTime(item.PurchaseDate, DateTimeKind.Utc);
+			PayVault.FromProperties(this, item.Properties);
 		}
 
 		public string Id { get; private set; }

@@ -77,11 +77,11 @@ namespace PlayerIOClient.Internal
 		public class Msg_KeyValue : KeyValue { }
 		public class InsightState : PlayerInsightState { }
 		public class SimpleConnectResponse : SimpleConnectOutput { }
-		public class PlayerObjectList : identifier404 { }
-		public class VaultEntry : identifier404 { }
+		public class PlayerObjectList : PayVaultContents { }
+		public class VaultEntry : PayVaultContents { }
 		public class FileListInfo : PlayerInsightState { }
 		public class Msg_CreditCurrency : Msg_SpendCurrency { }
-		public class BuyItemOutputInfo : identifier402 { }
+		public class BuyItemOutputInfo : PayVaultRefreshOutput { }
 
 		public class SimpleConnectRequest : SimpleConnectArgs
 		{

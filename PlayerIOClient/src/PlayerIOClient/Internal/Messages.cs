@@ -673,24 +673,24 @@ namespace PlayerIOClient.Internal
 			}
 		}
 
-		public class identifier386 : IProtoMessage
+		public class PayVaultReadHistoryArgs : IProtoMessage
 		{
 			private object cachedSizeId;
 			private int cachedSize;
-			public uint identifier387 { get; set; }
-			public uint identifier388 { get; set; }
+			public uint Page { get; set; }
+			public uint PageSize { get; set; }
 
 			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
-				if (identifier387 != 0)
+				if (Page != 0)
 				{
 					writer.WriteTag(1, WireFormatType.Varint);
-					writer.WriteUInt32(identifier387);
+					writer.WriteUInt32(Page);
 				}
-				if (identifier388 != 0)
+				if (PageSize != 0)
 				{
 					writer.WriteTag(2, WireFormatType.Varint);
-					writer.WriteUInt32(identifier388);
+					writer.WriteUInt32(PageSize);
 				}
 			}
 
@@ -705,12 +705,12 @@ namespace PlayerIOClient.Internal
 						case 1:
 							if (wireType != WireFormatType.Varint)
 								throw new ProtocolErrors.WrongWireTypeException(1, "Page");
-							identifier387 = reader.ReadUInt32();
+							Page = reader.ReadUInt32();
 							break;
 						case 2:
 							if (wireType != WireFormatType.Varint)
 								throw new ProtocolErrors.WrongWireTypeException(2, "PageSize");
-							identifier388 = reader.ReadUInt32();
+							PageSize = reader.ReadUInt32();
 							break;
 						default:
 							reader.Skip(field, wireType);
@@ -724,26 +724,26 @@ namespace PlayerIOClient.Internal
 				if (cachedSizeId == sizeCacheId)
 					return cachedSize;
 				int size = 0;
-				if (identifier387 != 0)
-					size += WireSize.GetTagSize(1) + WireSize.GetUInt32Size(identifier387);
-				if (identifier388 != 0)
-					size += WireSize.GetTagSize(2) + WireSize.GetUInt32Size(identifier388);
+				if (Page != 0)
+					size += WireSize.GetTagSize(1) + WireSize.GetUInt32Size(Page);
+				if (PageSize != 0)
+					size += WireSize.GetTagSize(2) + WireSize.GetUInt32Size(PageSize);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
 			}
 		}
 
-		public class identifier389 : IProtoMessage
+		public class PayVaultReadHistoryOutput : IProtoMessage
 		{
 			private object cachedSizeId;
 			private int cachedSize;
-			public List<identifier391> identifier390 { get; set; }
+			public List<PayVaultHistoryEntry> Entries { get; set; }
 
 			public void Serialize(MessageWriter writer, object sizeCacheId)
 			{
-				if (identifier390 != null)
-					foreach (identifier391 item in identifier390)
+				if (Entries != null)
+					foreach (PayVaultHistoryEntry item in Entries)
 					{
 						writer.WriteTag(1, WireFormatType.LengthDelimited);
 						writer.WriteMessage(item, sizeCacheId);
@@ -761,9 +761,9 @@ namespace PlayerIOClient.Internal
 						case 1:
 							if (wireType != WireFormatType.LengthDelimited)
 								throw new ProtocolErrors.WrongWireTypeException(1, "Entries");
-							if (identifier390 == null)
-								identifier390 = new List<identifier391>();
-							identifier390.Add(reader.ReadMessage(new identifier391()));
+							if (Entries == null)
+								Entries = new List<PayVaultHistoryEntry>();
+							Entries.Add(reader.ReadMessage(new PayVaultHistoryEntry()));
 							break;
 						default:
 							reader.Skip(field, wireType);
@@ -777,8 +777,8 @@ namespace PlayerIOClient.Internal
 				if (cachedSizeId == sizeCacheId)
 					return cachedSize;
 				int size = 0;
-				if (identifier390 != null)
-					foreach (identifier391 item in identifier390)
+				if (Entries != null)
+					foreach (PayVaultHistoryEntry item in Entries)
 						size += WireSize.GetTagSize(1) + WireSize.GetMessageSize(item, sizeCacheId);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -786,17 +786,17 @@ namespace PlayerIOClient.Internal
 			}
 		}
 
-		public partial class identifier391
+		public partial class PayVaultHistoryEntry
 		{
 			private object cachedSizeId;
 			private int cachedSize;
-			public int identifier392 { get; set; }
-			public string identifier393 { get; set; }
-			public long identifier394 { get; set; }
-			public List<string> identifier395 { get; set; }
-			public string identifier396 { get; set; }
-			public string identifier397 { get; set; }
-			public string identifier398 { get; set; }
+			public int Amount { get; set; }
+			public string Type { get; set; }
+			public long Timestamp { get; set; }
+			public List<string> ItemKeys { get; set; }
+			public string Reason { get; set; }
+			public string ProviderTransactionId { get; set; }
+			public string ProviderPrice { get; set; }
 		}
 
 		public partial class identifier422
@@ -807,8 +807,8 @@ namespace PlayerIOClient.Internal
 				if (cachedSizeId == sizeCacheId)
 					return cachedSize;
 				int size = 0;
-				if (identifier423 != null)
-					size += WireSize.GetTagSize(1) + WireSize.GetMessageSize(identifier423, sizeCacheId);
+				if (VaultContents != null)
+					size += WireSize.GetTagSize(1) + WireSize.GetMessageSize(VaultContents, sizeCacheId);
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;

@@ -1,38 +1,38 @@
 namespace PlayerIOClient.Internal {
 	public abstract partial class ApiChannel {
-		public partial class identifier391 : PlayerIOClient.Internal.MPB.IProtoMessage {
+		public partial class PayVaultHistoryEntry : PlayerIOClient.Internal.MPB.IProtoMessage {
 			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
-				if (identifier392 != 0) {
+				if (Amount != 0) {
 					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
-					writer.WriteInt32(identifier392);
+					writer.WriteInt32(Amount);
 				}
-				if (identifier393 != (string)null) {
+				if (Type != (string)null) {
 					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier393);
+					writer.WriteString(Type);
 				}
-				if (identifier394 != 0L) {
+				if (Timestamp != 0L) {
 					writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
-					writer.WriteInt64(identifier394);
+					writer.WriteInt64(Timestamp);
 				}
-				if (null != identifier395 && identifier395.Count > 0) {
-					foreach (string itemKey in identifier395) {
+				if (null != ItemKeys && ItemKeys.Count > 0) {
+					foreach (string itemKey in ItemKeys) {
 						if (itemKey != (string)null) {
 							writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 							writer.WriteString(itemKey);
 						}
 					}
 				}
-				if (identifier396 != (string)null) {
+				if (Reason != (string)null) {
 					writer.WriteTag(5, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier396);
+					writer.WriteString(Reason);
 				}
-				if (identifier397 != (string)null) {
+				if (ProviderTransactionId != (string)null) {
 					writer.WriteTag(6, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier397);
+					writer.WriteString(ProviderTransactionId);
 				}
-				if (identifier398 != (string)null) {
+				if (ProviderPrice != (string)null) {
 					writer.WriteTag(7, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier398);
+					writer.WriteString(ProviderPrice);
 				}
 			}
 			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader) {
@@ -45,46 +45,46 @@ namespace PlayerIOClient.Internal {
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.Varint) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "Amount");
 						}
-						identifier392 = reader.ReadInt32();
+						Amount = reader.ReadInt32();
 						break;
 					case 2:
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "Type");
 						}
-						identifier393 = reader.ReadString();
+						Type = reader.ReadString();
 						break;
 					case 3:
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.Varint) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "Timestamp");
 						}
-						identifier394 = reader.ReadInt64();
+						Timestamp = reader.ReadInt64();
 						break;
 					case 4:
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(4, "ItemKeys");
 						}
-						if (null == identifier395) {
-							identifier395 = new System.Collections.Generic.List<string>();
+						if (null == ItemKeys) {
+							ItemKeys = new System.Collections.Generic.List<string>();
 						}
-						identifier395.Add(reader.ReadString());
+						ItemKeys.Add(reader.ReadString());
 						break;
 					case 5:
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(5, "Reason");
 						}
-						identifier396 = reader.ReadString();
+						Reason = reader.ReadString();
 						break;
 					case 6:
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(6, "ProviderTransactionId");
 						}
-						identifier397 = reader.ReadString();
+						ProviderTransactionId = reader.ReadString();
 						break;
 					case 7:
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(7, "ProviderPrice");
 						}
-						identifier398 = reader.ReadString();
+						ProviderPrice = reader.ReadString();
 						break;
 					default:
 						reader.Skip(fieldNumber, wireType);
@@ -97,30 +97,30 @@ namespace PlayerIOClient.Internal {
 					return cachedSize;
 				}
 				int size = 0;
-				if (identifier392 != 0) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetInt32Size(identifier392);
+				if (Amount != 0) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetInt32Size(Amount);
 				}
-				if (identifier393 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier393);
+				if (Type != (string)null) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(Type);
 				}
-				if (identifier394 != 0L) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetInt64Size(identifier394);
+				if (Timestamp != 0L) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetInt64Size(Timestamp);
 				}
-				if (null != identifier395 && identifier395.Count > 0) {
-					foreach (string itemKey in identifier395) {
+				if (null != ItemKeys && ItemKeys.Count > 0) {
+					foreach (string itemKey in ItemKeys) {
 						if (itemKey != (string)null) {
 							size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(4) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(itemKey);
 						}
 					}
 				}
-				if (identifier396 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(5) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier396);
+				if (Reason != (string)null) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(5) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(Reason);
 				}
-				if (identifier397 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(6) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier397);
+				if (ProviderTransactionId != (string)null) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(6) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(ProviderTransactionId);
 				}
-				if (identifier398 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(7) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier398);
+				if (ProviderPrice != (string)null) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(7) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(ProviderPrice);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -128,15 +128,15 @@ namespace PlayerIOClient.Internal {
 			}
 		}
 
-		public abstract class identifier399<T> {
+		public abstract class PayVaultReadHistoryCaller<T> {
 			public ApiChannel Channel;
 			private bool inUse;
 			private Callback<T> onSuccess;
 			public uint Page;
 			public uint PageSize;
-			public abstract T Convert(ApiChannel.identifier389 output);
+			public abstract T Convert(ApiChannel.PayVaultReadHistoryOutput output);
 			public T Call() {
-				return Convert(Channel.Call<ApiChannel.identifier386, ApiChannel.identifier389, PlayerIOError>(160, new ApiChannel.identifier386{ identifier387 = this.Page, identifier388 = this.PageSize }));
+				return Convert(Channel.Call<ApiChannel.PayVaultReadHistoryArgs, ApiChannel.PayVaultReadHistoryOutput, PlayerIOError>(160, new ApiChannel.PayVaultReadHistoryArgs{ Page = this.Page, PageSize = this.PageSize }));
 			}
 			public void CallAsync(Callback<T> onSuccess, Callback<PlayerIOError> onError) {
 				if (inUse) {
@@ -144,9 +144,9 @@ namespace PlayerIOClient.Internal {
 				}
 				inUse = true;
 				this.onSuccess = onSuccess;
-				Channel.Call<ApiChannel.identifier386, ApiChannel.identifier389, PlayerIOError>(160, new ApiChannel.identifier386{ identifier387 = this.Page, identifier388 = this.PageSize }, new Callback<ApiChannel.identifier389>(success), onError);
+				Channel.Call<ApiChannel.PayVaultReadHistoryArgs, ApiChannel.PayVaultReadHistoryOutput, PlayerIOError>(160, new ApiChannel.PayVaultReadHistoryArgs{ Page = this.Page, PageSize = this.PageSize }, new Callback<ApiChannel.PayVaultReadHistoryOutput>(success), onError);
 			}
-			private void success(ApiChannel.identifier389 output) {
+			private void success(ApiChannel.PayVaultReadHistoryOutput output) {
 				T result = Convert(output);
 				if (onSuccess != (Callback<T>)null) {
 					onSuccess(result);
@@ -154,11 +154,11 @@ namespace PlayerIOClient.Internal {
 			}
 		}
 
-		public class identifier400 : PlayerIOClient.Internal.MPB.IProtoMessage {
+		public class PayVaultRefreshArgs : PlayerIOClient.Internal.MPB.IProtoMessage {
 			private object cachedSizeId;
 			private int cachedSize;
 			private string lastVersion;
-			public string identifier401 {
+			public string LastVersion {
 				get {
 					return lastVersion;
 				}
@@ -167,9 +167,9 @@ namespace PlayerIOClient.Internal {
 				}
 			}
 			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
-				if (identifier401 != (string)null) {
+				if (LastVersion != (string)null) {
 					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier401);
+					writer.WriteString(LastVersion);
 				}
 			}
 
@@ -183,7 +183,7 @@ namespace PlayerIOClient.Internal {
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "LastVersion");
 						}
-						identifier401 = reader.ReadString();
+						LastVersion = reader.ReadString();
 						break;
 					default:
 						reader.Skip(fieldNumber, wireType);
@@ -196,8 +196,8 @@ namespace PlayerIOClient.Internal {
 					return cachedSize;
 				}
 				int size = 0;
-				if (identifier401 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier401);
+				if (LastVersion != (string)null) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(LastVersion);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -205,8 +205,8 @@ namespace PlayerIOClient.Internal {
 			}
 		}
 
-		public class identifier402 : PlayerIOClient.Internal.MPB.IProtoMessage {
-			public ApiChannel.identifier404 identifier403 {
+		public class PayVaultRefreshOutput : PlayerIOClient.Internal.MPB.IProtoMessage {
+			public ApiChannel.PayVaultContents VaultContents {
 				get {
 					return vaultContents;
 				}
@@ -217,9 +217,9 @@ namespace PlayerIOClient.Internal {
 			private object cachedSizeId;
 			private int cachedSize;
 			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
-				if (identifier403 != null) {
+				if (VaultContents != null) {
 					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteMessage(identifier403, sizeCacheId);
+					writer.WriteMessage(VaultContents, sizeCacheId);
 				}
 			}
 			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader) {
@@ -232,7 +232,7 @@ namespace PlayerIOClient.Internal {
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "VaultContents");
 						}
-						identifier403 = reader.ReadMessage<ApiChannel.identifier404>(new ApiChannel.identifier404());
+						VaultContents = reader.ReadMessage<ApiChannel.PayVaultContents>(new ApiChannel.PayVaultContents());
 						break;
 					default:
 						reader.Skip(fieldNumber, wireType);
@@ -245,23 +245,23 @@ namespace PlayerIOClient.Internal {
 					return cachedSize;
 				}
 				int size = 0;
-				if (identifier403 != null) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(identifier403, sizeCacheId);
+				if (VaultContents != null) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(VaultContents, sizeCacheId);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
 			}
-			private ApiChannel.identifier404 vaultContents;
+			private ApiChannel.PayVaultContents vaultContents;
 		}
 
-		public class identifier404 : PlayerIOClient.Internal.MPB.IProtoMessage {
+		public class PayVaultContents : PlayerIOClient.Internal.MPB.IProtoMessage {
 			private object cachedSizeId;
 			private int cachedSize;
 			private string version;
 			private int coins;
-			private System.Collections.Generic.List<ApiChannel.identifier408> items;
-			public string identifier405 {
+			private System.Collections.Generic.List<ApiChannel.PayVaultItem> items;
+			public string Version {
 				get {
 					return version;
 				}
@@ -269,7 +269,7 @@ namespace PlayerIOClient.Internal {
 					version = value;
 				}
 			}
-			public int identifier406 {
+			public int Coins {
 				get {
 					return coins;
 				}
@@ -277,7 +277,7 @@ namespace PlayerIOClient.Internal {
 					coins = value;
 				}
 			}
-			public System.Collections.Generic.List<ApiChannel.identifier408> identifier407 {
+			public System.Collections.Generic.List<ApiChannel.PayVaultItem> Items {
 				get {
 					return items;
 				}
@@ -286,16 +286,16 @@ namespace PlayerIOClient.Internal {
 				}
 			}
 			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
-				if (identifier405 != (string)null) {
+				if (Version != (string)null) {
 					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier405);
+					writer.WriteString(Version);
 				}
-				if (identifier406 != 0) {
+				if (Coins != 0) {
 					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
-					writer.WriteInt32(identifier406);
+					writer.WriteInt32(Coins);
 				}
-				if (null != identifier407 && identifier407.Count > 0) {
-					foreach (ApiChannel.identifier408 item in identifier407) {
+				if (null != Items && Items.Count > 0) {
+					foreach (ApiChannel.PayVaultItem item in Items) {
 						if (item != null) {
 							writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 							writer.WriteMessage(item, sizeCacheId);
@@ -313,22 +313,22 @@ namespace PlayerIOClient.Internal {
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "Version");
 						}
-						identifier405 = reader.ReadString();
+						Version = reader.ReadString();
 						break;
 					case 2:
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.Varint) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "Coins");
 						}
-						identifier406 = reader.ReadInt32();
+						Coins = reader.ReadInt32();
 						break;
 					case 3:
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "Items");
 						}
-						if (null == identifier407) {
-							identifier407 = new System.Collections.Generic.List<ApiChannel.identifier408>();
+						if (null == Items) {
+							Items = new System.Collections.Generic.List<ApiChannel.PayVaultItem>();
 						}
-						identifier407.Add(reader.ReadMessage<ApiChannel.identifier408>(new ApiChannel.identifier408()));
+						Items.Add(reader.ReadMessage<ApiChannel.PayVaultItem>(new ApiChannel.PayVaultItem()));
 						break;
 					default:
 						reader.Skip(fieldNumber, wireType);
@@ -341,14 +341,14 @@ namespace PlayerIOClient.Internal {
 					return cachedSize;
 				}
 				int size = 0;
-				if (identifier405 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier405);
+				if (Version != (string)null) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(Version);
 				}
-				if (identifier406 != 0) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetInt32Size(identifier406);
+				if (Coins != 0) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetInt32Size(Coins);
 				}
-				if (null != identifier407 && identifier407.Count > 0) {
-					foreach (ApiChannel.identifier408 item in identifier407) {
+				if (null != Items && Items.Count > 0) {
+					foreach (ApiChannel.PayVaultItem item in Items) {
 						if (item != null) {
 							size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(item, sizeCacheId);
 						}
@@ -360,14 +360,14 @@ namespace PlayerIOClient.Internal {
 			}
 		}
 
-		public class identifier408 : PlayerIOClient.Internal.MPB.IProtoMessage {
+		public class PayVaultItem : PlayerIOClient.Internal.MPB.IProtoMessage {
 			private object cachedSizeId;
 			private int cachedSize;
 			private string id;
 			private string itemKey;
 			private long purchaseDate;
 			private System.Collections.Generic.List<ApiChannel.ObjectProperty> properties;
-			public string identifier409 {
+			public string Id {
 				get {
 					return id;
 				}
@@ -375,7 +375,7 @@ namespace PlayerIOClient.Internal {
 					id = value;
 				}
 			}
-			public string identifier410 {
+			public string ItemKey {
 				get {
 					return itemKey;
 				}
@@ -383,7 +383,7 @@ namespace PlayerIOClient.Internal {
 					itemKey = value;
 				}
 			}
-			public long identifier411 {
+			public long PurchaseDate {
 				get {
 					return purchaseDate;
 				}
@@ -391,7 +391,7 @@ namespace PlayerIOClient.Internal {
 					purchaseDate = value;
 				}
 			}
-			public System.Collections.Generic.List<ApiChannel.ObjectProperty> identifier412 {
+			public System.Collections.Generic.List<ApiChannel.ObjectProperty> Properties {
 				get {
 					return properties;
 				}
@@ -400,20 +400,20 @@ namespace PlayerIOClient.Internal {
 				}
 			}
 			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
-				if (identifier409 != (string)null) {
+				if (Id != (string)null) {
 					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier409);
+					writer.WriteString(Id);
 				}
-				if (identifier410 != (string)null) {
+				if (ItemKey != (string)null) {
 					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier410);
+					writer.WriteString(ItemKey);
 				}
-				if (identifier411 != 0L) {
+				if (PurchaseDate != 0L) {
 					writer.WriteTag(3, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
-					writer.WriteInt64(identifier411);
+					writer.WriteInt64(PurchaseDate);
 				}
-				if (null != identifier412 && identifier412.Count > 0) {
-					foreach (ApiChannel.ObjectProperty property in identifier412) {
+				if (null != Properties && Properties.Count > 0) {
+					foreach (ApiChannel.ObjectProperty property in Properties) {
 						if (property != null) {
 							writer.WriteTag(4, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 							writer.WriteMessage(property, sizeCacheId);
@@ -431,28 +431,28 @@ namespace PlayerIOClient.Internal {
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "Id");
 						}
-						identifier409 = reader.ReadString();
+						Id = reader.ReadString();
 						break;
 					case 2:
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "ItemKey");
 						}
-						identifier410 = reader.ReadString();
+						ItemKey = reader.ReadString();
 						break;
 					case 3:
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.Varint) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(3, "PurchaseDate");
 						}
-						identifier411 = reader.ReadInt64();
+						PurchaseDate = reader.ReadInt64();
 						break;
 					case 4:
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(4, "Properties");
 						}
-						if (null == identifier412) {
-							identifier412 = new System.Collections.Generic.List<ApiChannel.ObjectProperty>();
+						if (null == Properties) {
+							Properties = new System.Collections.Generic.List<ApiChannel.ObjectProperty>();
 						}
-						identifier412.Add(reader.ReadMessage<ApiChannel.ObjectProperty>(new ApiChannel.ObjectProperty()));
+						Properties.Add(reader.ReadMessage<ApiChannel.ObjectProperty>(new ApiChannel.ObjectProperty()));
 						break;
 					default:
 						reader.Skip(fieldNumber, wireType);
@@ -465,17 +465,17 @@ namespace PlayerIOClient.Internal {
 					return cachedSize;
 				}
 				int size = 0;
-				if (identifier409 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier409);
+				if (Id != (string)null) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(Id);
 				}
-				if (identifier410 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier410);
+				if (ItemKey != (string)null) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(ItemKey);
 				}
-				if (identifier411 != 0L) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetInt64Size(identifier411);
+				if (PurchaseDate != 0L) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(3) + PlayerIOClient.Internal.MPB.WireSize.GetInt64Size(PurchaseDate);
 				}
-				if (null != identifier412 && identifier412.Count > 0) {
-					foreach (ApiChannel.ObjectProperty property in identifier412) {
+				if (null != Properties && Properties.Count > 0) {
+					foreach (ApiChannel.ObjectProperty property in Properties) {
 						if (property != null) {
 							size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(4) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(property, sizeCacheId);
 						}
@@ -487,14 +487,14 @@ namespace PlayerIOClient.Internal {
 			}
 		}
 
-		public abstract class identifier413<T> {
+		public abstract class PayVaultRefreshCaller<T> {
 			public ApiChannel Channel;
 			private bool inUse;
 			private Callback<T> onSuccess;
 			public string LastVersion;
-			public abstract T Convert(ApiChannel.identifier402 output);
+			public abstract T Convert(ApiChannel.PayVaultRefreshOutput output);
 			public T Call() {
-				return Convert(Channel.Call<ApiChannel.identifier400, ApiChannel.identifier402, PlayerIOError>(163, new ApiChannel.identifier400{ identifier401 = this.LastVersion }));
+				return Convert(Channel.Call<ApiChannel.PayVaultRefreshArgs, ApiChannel.PayVaultRefreshOutput, PlayerIOError>(163, new ApiChannel.PayVaultRefreshArgs{ LastVersion = this.LastVersion }));
 			}
 			public void CallAsync(Callback<T> onSuccess, Callback<PlayerIOError> onError) {
 				if (inUse) {
@@ -502,9 +502,9 @@ namespace PlayerIOClient.Internal {
 				}
 				inUse = true;
 				this.onSuccess = onSuccess;
-				Channel.Call<ApiChannel.identifier400, ApiChannel.identifier402, PlayerIOError>(163, new ApiChannel.identifier400{ identifier401 = this.LastVersion }, new Callback<ApiChannel.identifier402>(success), onError);
+				Channel.Call<ApiChannel.PayVaultRefreshArgs, ApiChannel.PayVaultRefreshOutput, PlayerIOError>(163, new ApiChannel.PayVaultRefreshArgs{ LastVersion = this.LastVersion }, new Callback<ApiChannel.PayVaultRefreshOutput>(success), onError);
 			}
-			private void success(ApiChannel.identifier402 output) {
+			private void success(ApiChannel.PayVaultRefreshOutput output) {
 				T result = Convert(output);
 				if (onSuccess != (Callback<T>)null) {
 					onSuccess(result);
@@ -512,11 +512,11 @@ namespace PlayerIOClient.Internal {
 			}
 		}
 
-		public class identifier414 : PlayerIOClient.Internal.MPB.IProtoMessage {
+		public class PayVaultConsumeArgs : PlayerIOClient.Internal.MPB.IProtoMessage {
 			private object cachedSizeId;
 			private int cachedSize;
 			private System.Collections.Generic.List<string> ids;
-			public System.Collections.Generic.List<string> identifier415 {
+			public System.Collections.Generic.List<string> Ids {
 				get {
 					return ids;
 				}
@@ -525,8 +525,8 @@ namespace PlayerIOClient.Internal {
 				}
 			}
 			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
-				if (null != identifier415 && identifier415.Count > 0) {
-					foreach (string id in identifier415) {
+				if (null != Ids && Ids.Count > 0) {
+					foreach (string id in Ids) {
 						if (id != (string)null) {
 							writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
 							writer.WriteString(id);
@@ -544,10 +544,10 @@ namespace PlayerIOClient.Internal {
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "Ids");
 						}
-						if (null == identifier415) {
-							identifier415 = new System.Collections.Generic.List<string>();
+						if (null == Ids) {
+							Ids = new System.Collections.Generic.List<string>();
 						}
-						identifier415.Add(reader.ReadString());
+						Ids.Add(reader.ReadString());
 						break;
 					default:
 						reader.Skip(fieldNumber, wireType);
@@ -560,8 +560,8 @@ namespace PlayerIOClient.Internal {
 					return cachedSize;
 				}
 				int size = 0;
-				if (null != identifier415 && identifier415.Count > 0) {
-					foreach (string id in identifier415) {
+				if (null != Ids && Ids.Count > 0) {
+					foreach (string id in Ids) {
 						if (id != (string)null) {
 							size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(id);
 						}
@@ -573,8 +573,8 @@ namespace PlayerIOClient.Internal {
 			}
 		}
 
-		public class identifier416 : PlayerIOClient.Internal.MPB.IProtoMessage {
-			public ApiChannel.identifier404 identifier417 {
+		public class PayVaultConsumeOutput : PlayerIOClient.Internal.MPB.IProtoMessage {
+			public ApiChannel.PayVaultContents VaultContents {
 				get {
 					return vaultContents;
 				}
@@ -585,9 +585,9 @@ namespace PlayerIOClient.Internal {
 			private object cachedSizeId;
 			private int cachedSize;
 			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
-				if (identifier417 != null) {
+				if (VaultContents != null) {
 					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteMessage(identifier417, sizeCacheId);
+					writer.WriteMessage(VaultContents, sizeCacheId);
 				}
 			}
 			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader) {
@@ -600,7 +600,7 @@ namespace PlayerIOClient.Internal {
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "VaultContents");
 						}
-						identifier417 = reader.ReadMessage<ApiChannel.identifier404>(new ApiChannel.identifier404());
+						VaultContents = reader.ReadMessage<ApiChannel.PayVaultContents>(new ApiChannel.PayVaultContents());
 						break;
 					default:
 						reader.Skip(fieldNumber, wireType);
@@ -613,24 +613,24 @@ namespace PlayerIOClient.Internal {
 					return cachedSize;
 				}
 				int size = 0;
-				if (identifier417 != null) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(identifier417, sizeCacheId);
+				if (VaultContents != null) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetMessageSize(VaultContents, sizeCacheId);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
 				return size;
 			}
-			private ApiChannel.identifier404 vaultContents;
+			private ApiChannel.PayVaultContents vaultContents;
 		}
 
-		public abstract class identifier418<T> {
+		public abstract class PayVaultConsumeCaller<T> {
 			public ApiChannel Channel;
 			private bool inUse;
 			private Callback<T> onSuccess;
 			public System.Collections.Generic.List<string> Ids;
-			public abstract T Convert(ApiChannel.identifier416 output);
+			public abstract T Convert(ApiChannel.PayVaultConsumeOutput output);
 			public T Call() {
-				return Convert(Channel.Call<ApiChannel.identifier414, ApiChannel.identifier416, PlayerIOError>(166, new ApiChannel.identifier414{ identifier415 = this.Ids }));
+				return Convert(Channel.Call<ApiChannel.PayVaultConsumeArgs, ApiChannel.PayVaultConsumeOutput, PlayerIOError>(166, new ApiChannel.PayVaultConsumeArgs{ Ids = this.Ids }));
 			}
 			public void CallAsync(Callback<T> onSuccess, Callback<PlayerIOError> onError) {
 				if (inUse) {
@@ -638,9 +638,9 @@ namespace PlayerIOClient.Internal {
 				}
 				inUse = true;
 				this.onSuccess = onSuccess;
-				Channel.Call<ApiChannel.identifier414, ApiChannel.identifier416, PlayerIOError>(166, new ApiChannel.identifier414{ identifier415 = this.Ids }, new Callback<ApiChannel.identifier416>(success), onError);
+				Channel.Call<ApiChannel.PayVaultConsumeArgs, ApiChannel.PayVaultConsumeOutput, PlayerIOError>(166, new ApiChannel.PayVaultConsumeArgs{ Ids = this.Ids }, new Callback<ApiChannel.PayVaultConsumeOutput>(success), onError);
 			}
-			private void success(ApiChannel.identifier416 output) {
+			private void success(ApiChannel.PayVaultConsumeOutput output) {
 				T result = Convert(output);
 				if (onSuccess != (Callback<T>)null) {
 					onSuccess(result);
@@ -653,7 +653,7 @@ namespace PlayerIOClient.Internal {
 			private int cachedSize;
 			private uint amount;
 			private string reason;
-			public uint identifier420 {
+			public uint Amount {
 				get {
 					return amount;
 				}
@@ -661,7 +661,7 @@ namespace PlayerIOClient.Internal {
 					amount = value;
 				}
 			}
-			public string identifier421 {
+			public string Reason {
 				get {
 					return reason;
 				}
@@ -670,13 +670,13 @@ namespace PlayerIOClient.Internal {
 				}
 			}
 			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
-				if (identifier420 != 0u) {
+				if (Amount != 0u) {
 					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.Varint);
-					writer.WriteUInt32(identifier420);
+					writer.WriteUInt32(Amount);
 				}
-				if (identifier421 != (string)null) {
+				if (Reason != (string)null) {
 					writer.WriteTag(2, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteString(identifier421);
+					writer.WriteString(Reason);
 				}
 			}
 			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader) {
@@ -689,13 +689,13 @@ namespace PlayerIOClient.Internal {
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.Varint) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "Amount");
 						}
-						identifier420 = reader.ReadUInt32();
+						Amount = reader.ReadUInt32();
 						break;
 					case 2:
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(2, "Reason");
 						}
-						identifier421 = reader.ReadString();
+						Reason = reader.ReadString();
 						break;
 					default:
 						reader.Skip(fieldNumber, wireType);
@@ -708,11 +708,11 @@ namespace PlayerIOClient.Internal {
 					return cachedSize;
 				}
 				int size = 0;
-				if (identifier420 != 0u) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetUInt32Size(identifier420);
+				if (Amount != 0u) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(1) + PlayerIOClient.Internal.MPB.WireSize.GetUInt32Size(Amount);
 				}
-				if (identifier421 != (string)null) {
-					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(identifier421);
+				if (Reason != (string)null) {
+					size += PlayerIOClient.Internal.MPB.WireSize.GetTagSize(2) + PlayerIOClient.Internal.MPB.WireSize.GetStringSize(Reason);
 				}
 				cachedSizeId = sizeCacheId;
 				cachedSize = size;
@@ -721,7 +721,7 @@ namespace PlayerIOClient.Internal {
 		}
 
 		public partial class identifier422 : PlayerIOClient.Internal.MPB.IProtoMessage {
-			public ApiChannel.identifier404 identifier423 {
+			public ApiChannel.PayVaultContents VaultContents {
 				get {
 					return vaultContents;
 				}
@@ -732,9 +732,9 @@ namespace PlayerIOClient.Internal {
 			private object cachedSizeId;
 			private int cachedSize;
 			public void Serialize(PlayerIOClient.Internal.MPB.MessageWriter writer, object sizeCacheId) {
-				if (identifier423 != null) {
+				if (VaultContents != null) {
 					writer.WriteTag(1, PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited);
-					writer.WriteMessage(identifier423, sizeCacheId);
+					writer.WriteMessage(VaultContents, sizeCacheId);
 				}
 			}
 			public void Deserialize(PlayerIOClient.Internal.MPB.MessageReader reader) {
@@ -747,7 +747,7 @@ namespace PlayerIOClient.Internal {
 						if (wireType != PlayerIOClient.Internal.MPB.WireFormatType.LengthDelimited) {
 							throw new PlayerIOClient.Internal.MPB.ProtocolErrors.WrongWireTypeException(1, "VaultContents");
 						}
-						identifier423 = reader.ReadMessage<ApiChannel.identifier404>(new ApiChannel.identifier404());
+						VaultContents = reader.ReadMessage<ApiChannel.PayVaultContents>(new ApiChannel.PayVaultContents());
 						break;
 					default:
 						reader.Skip(fieldNumber, wireType);
@@ -755,7 +755,7 @@ namespace PlayerIOClient.Internal {
 					}
 				}
 			}
-			private ApiChannel.identifier404 vaultContents;
+			private ApiChannel.PayVaultContents vaultContents;
 		}
 	}
 }
