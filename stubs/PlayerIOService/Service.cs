@@ -242,7 +242,7 @@ namespace PlayerIOService
 			if (user == null)
 				return Fail(ErrorCode.UnknownUser, "Unknown user");
 			File.AppendAllText(Path.Combine(dataDir, "mail.log"), DateTime.UtcNow.ToString("o") + " password reminder to " + user.GetString("Email") + Environment.NewLine);
-			return Ok(null, new ApiChannel.identifier487());
+			return Ok(null, new ApiChannel.EmptyOutput());
 		}
 
 		private DatabaseObject FindByEmail(string email)

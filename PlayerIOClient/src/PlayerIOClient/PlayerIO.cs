@@ -95,7 +95,7 @@ namespace PlayerIOClient
 		public override void SimpleRecoverPassword(string gameId, string usernameOrEmail, Callback successCallback, Callback<PlayerIOError> errorCallback)
 		{
 			ApiChannel.SimpleRecoverPasswordArgs args = new ApiChannel.SimpleRecoverPasswordArgs { GameId = gameId, UsernameOrEmail = usernameOrEmail };
-			PlayerIO.NewChannel().Call<ApiChannel.SimpleRecoverPasswordArgs, ApiChannel.identifier487, Internal.PlayerIOError>(406, args, delegate(ApiChannel.identifier487 output)
+			PlayerIO.NewChannel().Call<ApiChannel.SimpleRecoverPasswordArgs, ApiChannel.EmptyOutput, Internal.PlayerIOError>(406, args, delegate(ApiChannel.EmptyOutput output)
 			{
 				if (successCallback != null)
 					successCallback();

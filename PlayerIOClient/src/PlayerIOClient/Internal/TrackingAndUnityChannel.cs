@@ -9,21 +9,21 @@ namespace PlayerIOClient.Internal
 {
     public abstract partial class ApiChannel
     {
-		public class identifier482 : IProtoMessage
+		public class TrackEventsArgs : IProtoMessage
 		{
 		    private object cachedSizeId = null;
 		    private int cachedSize = 0;
 		
-		    /* FIELD identifier483 = 1 */
-		    private List<ApiChannel.identifier484> events;
+		    /* FIELD Events = 1 */
+		    private List<ApiChannel.TrackedEvent> events;
 
-		    public List<ApiChannel.identifier484> identifier483 { get { return events; } set { events = value; } }
+		    public List<ApiChannel.TrackedEvent> Events { get { return events; } set { events = value; } }
 
 		    public void Serialize(MessageWriter writer, object sizeCacheId)
 		    {
-		        if (this.identifier483 != null && this.identifier483.Count > 0)
+		        if (this.Events != null && this.Events.Count > 0)
 		        {
-		            foreach (ApiChannel.identifier484 item in this.identifier483)
+		            foreach (ApiChannel.TrackedEvent item in this.Events)
 		            {
 		                if (item != null)
 		                {
@@ -50,8 +50,8 @@ namespace PlayerIOClient.Internal
                         case 1:
                             if (wireType == WireFormatType.LengthDelimited)
                             {
-                                if (identifier483 == null) identifier483 = new List<ApiChannel.identifier484>();
-                                identifier483.Add(reader.ReadMessage<ApiChannel.identifier484>(new ApiChannel.identifier484()));
+                                if (Events == null) Events = new List<ApiChannel.TrackedEvent>();
+                                Events.Add(reader.ReadMessage<ApiChannel.TrackedEvent>(new ApiChannel.TrackedEvent()));
                             }
        			             else
                                     throw new ProtocolErrors.WrongWireTypeException(1, "Events");
@@ -69,9 +69,9 @@ namespace PlayerIOClient.Internal
 		    	if (cachedSizeId == sizeCacheId) return cachedSize;
 		    	
 		        int size = 0;
-		        if (this.identifier483 != null && this.identifier483.Count > 0)
+		        if (this.Events != null && this.Events.Count > 0)
 		        {
-		            foreach (ApiChannel.identifier484 item in this.identifier483)
+		            foreach (ApiChannel.TrackedEvent item in this.Events)
 		            {
 		                size += item == null ? 0 : WireSize.GetTagSize(1) + WireSize.GetMessageSize(item, sizeCacheId);
 		            }
@@ -82,33 +82,33 @@ namespace PlayerIOClient.Internal
 		        return size;
 		    }
 		}
-		public class identifier484 : IProtoMessage
+		public class TrackedEvent : IProtoMessage
 		{
 		    private object cachedSizeId = null;
 		    private int cachedSize = 0;
 		
-		    /* FIELD identifier485 = 1 */
+		    /* FIELD EventType = 1 */
 		    private string eventType;
 
-		    public string identifier485 { get { return eventType; } set { eventType = value; } }
+		    public string EventType { get { return eventType; } set { eventType = value; } }
 
 		
-		    /* FIELD identifier486 = 2 */
+		    /* FIELD Value = 2 */
 		    private int eventValue;
 
-		    public int identifier486 { get { return eventValue; } set { eventValue = value; } }
+		    public int Value { get { return eventValue; } set { eventValue = value; } }
 
 		    public void Serialize(MessageWriter writer, object sizeCacheId)
 		    {
-		        if (this.identifier485 != null && this.identifier485 != null)
+		        if (this.EventType != null && this.EventType != null)
 		        {
 		            writer.WriteTag(1, WireFormatType.LengthDelimited);
-		            writer.WriteString(identifier485);
+		            writer.WriteString(EventType);
 		        }
-		        if (this.identifier486 != 0)
+		        if (this.Value != 0)
 		        {
 		            writer.WriteTag(2, WireFormatType.Varint);
-		            writer.WriteInt32(identifier486);
+		            writer.WriteInt32(Value);
 		        }
 		
 		    }
@@ -127,13 +127,13 @@ namespace PlayerIOClient.Internal
 		                    break;
                         case 1:
                             if (wireType == WireFormatType.LengthDelimited)
-                                identifier485 = (reader.ReadString());
+                                EventType = (reader.ReadString());
                             else
                             throw new ProtocolErrors.WrongWireTypeException(1, "EventType");
                             break;
                         case 2:
                             if (wireType == WireFormatType.Varint)
-                                identifier486 = (reader.ReadInt32());
+                                Value = (reader.ReadInt32());
                             else
                             throw new ProtocolErrors.WrongWireTypeException(2, "Value");
                             break;
@@ -148,13 +148,13 @@ namespace PlayerIOClient.Internal
 		    	if (cachedSizeId == sizeCacheId) return cachedSize;
 		    	
 		        int size = 0;
-		        if (this.identifier485 != null)
+		        if (this.EventType != null)
 		        {
-		            size += WireSize.GetTagSize(1) + WireSize.GetStringSize(identifier485);
+		            size += WireSize.GetTagSize(1) + WireSize.GetStringSize(EventType);
 		        }
-		        if (this.identifier486 != 0)
+		        if (this.Value != 0)
 		        {
-		            size += WireSize.GetTagSize(2) + WireSize.GetInt32Size(identifier486);
+		            size += WireSize.GetTagSize(2) + WireSize.GetInt32Size(Value);
 		        }
 		        cachedSizeId = sizeCacheId;
 		        cachedSize = size;
@@ -162,7 +162,7 @@ namespace PlayerIOClient.Internal
 		        return size;
 		    }
 		}
-		public class identifier487 : IProtoMessage
+		public class EmptyOutput : IProtoMessage
 		{
 		    private object cachedSizeId = null;
 		    private int cachedSize = 0;
@@ -200,17 +200,17 @@ namespace PlayerIOClient.Internal
 		        return size;
 		    }
 		}
-		public class identifier488
+		public class TrackEventsCaller
 		{
 		    public ApiChannel Channel;
 		    private bool inUse;
 		    private Callback onSuccess;
 		
-		    public List<ApiChannel.identifier484> Events;
+		    public List<ApiChannel.TrackedEvent> Events;
 
 		    public void Call()
 		    {
-		        Channel.Call<ApiChannel.identifier482, ApiChannel.identifier487, PlayerIOError>(311, new ApiChannel.identifier482 { identifier483 = Events });
+		        Channel.Call<ApiChannel.TrackEventsArgs, ApiChannel.EmptyOutput, PlayerIOError>(311, new ApiChannel.TrackEventsArgs { Events = Events });
 		    }
 		    public void CallAsync(Callback onSuccess, Callback<PlayerIOError> onError)
 		    {
@@ -218,14 +218,14 @@ namespace PlayerIOClient.Internal
 		        {
 		            this.inUse = true;
 		            this.onSuccess = onSuccess;
-		            Channel.Call<ApiChannel.identifier482, ApiChannel.identifier487, PlayerIOError>(311, new ApiChannel.identifier482 { identifier483 = Events }, success, onError);
+		            Channel.Call<ApiChannel.TrackEventsArgs, ApiChannel.EmptyOutput, PlayerIOError>(311, new ApiChannel.TrackEventsArgs { Events = Events }, success, onError);
 		        }
 		        else
 		        {
 		            throw new System.Exception("Caller already in use");
 		        }
 		    }
-		    private void success(ApiChannel.identifier487 output)
+		    private void success(ApiChannel.EmptyOutput output)
 		    {
 		        if (onSuccess != null)
 		        {
@@ -233,33 +233,33 @@ namespace PlayerIOClient.Internal
 		        }
 		    }
 		}
-		public class identifier489 : IProtoMessage
+		public class TrackPaymentArgs : IProtoMessage
 		{
 		    private object cachedSizeId = null;
 		    private int cachedSize = 0;
 		
-		    /* FIELD identifier490 = 1 */
+		    /* FIELD Currency = 1 */
 		    private string currency;
 
-		    public string identifier490 { get { return currency; } set { currency = value; } }
+		    public string Currency { get { return currency; } set { currency = value; } }
 
 		
-		    /* FIELD identifier491 = 2 */
+		    /* FIELD Amount = 2 */
 		    private int amount;
 
-		    public int identifier491 { get { return amount; } set { amount = value; } }
+		    public int Amount { get { return amount; } set { amount = value; } }
 
 		    public void Serialize(MessageWriter writer, object sizeCacheId)
 		    {
-		        if (this.identifier490 != null && this.identifier490 != null)
+		        if (this.Currency != null && this.Currency != null)
 		        {
 		            writer.WriteTag(1, WireFormatType.LengthDelimited);
-		            writer.WriteString(identifier490);
+		            writer.WriteString(Currency);
 		        }
-		        if (this.identifier491 != 0)
+		        if (this.Amount != 0)
 		        {
 		            writer.WriteTag(2, WireFormatType.Varint);
-		            writer.WriteInt32(identifier491);
+		            writer.WriteInt32(Amount);
 		        }
 		
 		    }
@@ -278,13 +278,13 @@ namespace PlayerIOClient.Internal
 		                    break;
                         case 1:
                             if (wireType == WireFormatType.LengthDelimited)
-                                identifier490 = (reader.ReadString());
+                                Currency = (reader.ReadString());
                             else
                             throw new ProtocolErrors.WrongWireTypeException(1, "Currency");
                             break;
                         case 2:
                             if (wireType == WireFormatType.Varint)
-                                identifier491 = (reader.ReadInt32());
+                                Amount = (reader.ReadInt32());
                             else
                             throw new ProtocolErrors.WrongWireTypeException(2, "Amount");
                             break;
@@ -299,13 +299,13 @@ namespace PlayerIOClient.Internal
 		    	if (cachedSizeId == sizeCacheId) return cachedSize;
 		    	
 		        int size = 0;
-		        if (this.identifier490 != null)
+		        if (this.Currency != null)
 		        {
-		            size += WireSize.GetTagSize(1) + WireSize.GetStringSize(identifier490);
+		            size += WireSize.GetTagSize(1) + WireSize.GetStringSize(Currency);
 		        }
-		        if (this.identifier491 != 0)
+		        if (this.Amount != 0)
 		        {
-		            size += WireSize.GetTagSize(2) + WireSize.GetInt32Size(identifier491);
+		            size += WireSize.GetTagSize(2) + WireSize.GetInt32Size(Amount);
 		        }
 		        cachedSizeId = sizeCacheId;
 		        cachedSize = size;
@@ -313,7 +313,7 @@ namespace PlayerIOClient.Internal
 		        return size;
 		    }
 		}
-		public class identifier492 : IProtoMessage
+		public class TrackPaymentOutput : IProtoMessage
 		{
 		    private object cachedSizeId = null;
 		    private int cachedSize = 0;
@@ -351,7 +351,7 @@ namespace PlayerIOClient.Internal
 		        return size;
 		    }
 		}
-		public class identifier493
+		public class TrackPaymentCaller
 		{
 		    public ApiChannel Channel;
 		    private bool inUse;
@@ -363,7 +363,7 @@ namespace PlayerIOClient.Internal
 
 		    public void Call()
 		    {
-		        Channel.Call<ApiChannel.identifier489, ApiChannel.identifier492, PlayerIOError>(314, new ApiChannel.identifier489 { identifier490 = Currency, identifier491 = Amount });
+		        Channel.Call<ApiChannel.TrackPaymentArgs, ApiChannel.TrackPaymentOutput, PlayerIOError>(314, new ApiChannel.TrackPaymentArgs { Currency = Currency, Amount = Amount });
 		    }
 		    public void CallAsync(Callback onSuccess, Callback<PlayerIOError> onError)
 		    {
@@ -371,14 +371,14 @@ namespace PlayerIOClient.Internal
 		        {
 		            this.inUse = true;
 		            this.onSuccess = onSuccess;
-		            Channel.Call<ApiChannel.identifier489, ApiChannel.identifier492, PlayerIOError>(314, new ApiChannel.identifier489 { identifier490 = Currency, identifier491 = Amount }, success, onError);
+		            Channel.Call<ApiChannel.TrackPaymentArgs, ApiChannel.TrackPaymentOutput, PlayerIOError>(314, new ApiChannel.TrackPaymentArgs { Currency = Currency, Amount = Amount }, success, onError);
 		        }
 		        else
 		        {
 		            throw new System.Exception("Caller already in use");
 		        }
 		    }
-		    private void success(ApiChannel.identifier492 output)
+		    private void success(ApiChannel.TrackPaymentOutput output)
 		    {
 		        if (onSuccess != null)
 		        {
