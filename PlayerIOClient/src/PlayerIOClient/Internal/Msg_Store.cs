@@ -14,13 +14,13 @@ namespace PlayerIOClient.Internal
     			private object cachedSizeId;
     			private int cachedSize;
     
-    			private uint me;
+    			private uint amount;
     
-    			public uint Amount { get { return this.me; } set { this.me = value; } }
+    			public uint Amount { get { return this.amount; } set { this.amount = value; } }
     
-    			private string mf;
+    			private string reason;
     
-    			public string Reason { get { return this.mf; } set { this.mf = value; } }
+    			public string Reason { get { return this.reason; } set { this.reason = value; } }
     
     
     			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
@@ -219,9 +219,9 @@ namespace PlayerIOClient.Internal
     			private object cachedSizeId;
     			private int cachedSize;
     
-    			private Connection.PlayerObjectList mg;
+    			private Connection.PlayerObjectList vaultContents;
     
-    			public Connection.PlayerObjectList VaultContents { get { return this.mg; } set { this.mg = value; } }
+    			public Connection.PlayerObjectList VaultContents { get { return this.vaultContents; } set { this.vaultContents = value; } }
     
     
     			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
@@ -284,13 +284,13 @@ namespace PlayerIOClient.Internal
     			private object cachedSizeId;
     			private int cachedSize;
     
-    			private System.Collections.Generic.List<Connection.Msg_KeyValuePair> mh;
+    			private System.Collections.Generic.List<Connection.Msg_KeyValuePair> items;
     
-    			public System.Collections.Generic.List<Connection.Msg_KeyValuePair> Items { get { return this.mh; } set { this.mh = value; } }
+    			public System.Collections.Generic.List<Connection.Msg_KeyValuePair> Items { get { return this.items; } set { this.items = value; } }
     
-    			private bool mi;
+    			private bool storeItems;
     
-    			public bool StoreItems { get { return this.mi; } set { this.mi = value; } }
+    			public bool StoreItems { get { return this.storeItems; } set { this.storeItems = value; } }
     
     
     			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
@@ -392,13 +392,13 @@ namespace PlayerIOClient.Internal
     			private object cachedSizeId;
     			private int cachedSize;
 
-    			private string mj;
+    			private string itemKey;
     
-    			public string ItemKey { get { return this.mj; } set { this.mj = value; } }
+    			public string ItemKey { get { return this.itemKey; } set { this.itemKey = value; } }
     
-    			private System.Collections.Generic.List<Connection.Msg_ValueObject> mk;
+    			private System.Collections.Generic.List<Connection.Msg_ValueObject> payload;
     
-    			public System.Collections.Generic.List<Connection.Msg_ValueObject> Payload { get { return this.mk; } set { this.mk = value; } }
+    			public System.Collections.Generic.List<Connection.Msg_ValueObject> Payload { get { return this.payload; } set { this.payload = value; } }
     
     
     			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
@@ -500,9 +500,9 @@ namespace PlayerIOClient.Internal
     			private object cachedSizeId;
     			private int cachedSize;
     
-    			private Connection.PlayerObjectList ml;
+    			private Connection.PlayerObjectList vaultContents;
     
-    			public Connection.PlayerObjectList VaultContents { get { return this.ml; } set { this.ml = value; } }
+    			public Connection.PlayerObjectList VaultContents { get { return this.vaultContents; } set { this.vaultContents = value; } }
     
     
     			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
@@ -611,9 +611,9 @@ namespace PlayerIOClient.Internal
     			private object cachedSizeId;
     			private int cachedSize;
     
-    			private System.Collections.Generic.List<Connection.Msg_KeyValuePair> mm;
+    			private System.Collections.Generic.List<Connection.Msg_KeyValuePair> items;
     
-    			public System.Collections.Generic.List<Connection.Msg_KeyValuePair> Items { get { return this.mm; } set { this.mm = value; } }
+    			public System.Collections.Generic.List<Connection.Msg_KeyValuePair> Items { get { return this.items; } set { this.items = value; } }
     
     
     			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
@@ -693,9 +693,9 @@ namespace PlayerIOClient.Internal
     			private object cachedSizeId;
     			private int cachedSize;
     
-    			private Connection.PlayerObjectList mn;
+    			private Connection.PlayerObjectList vaultContents;
     
-    			public Connection.PlayerObjectList VaultContents { get { return this.mn; } set { this.mn = value; } }
+    			public Connection.PlayerObjectList VaultContents { get { return this.vaultContents; } set { this.vaultContents = value; } }
     
     
     			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
@@ -802,17 +802,17 @@ namespace PlayerIOClient.Internal
     			private object cachedSizeId;
     			private int cachedSize;
     
-    			private string mo;
+    			private string provider;
     
-    			public string Provider { get { return this.mo; } set { this.mo = value; } }
+    			public string Provider { get { return this.provider; } set { this.provider = value; } }
     
-    			private System.Collections.Generic.List<Connection.Msg_KeyValue> mp;
+    			private System.Collections.Generic.List<Connection.Msg_KeyValue> purchaseArguments;
     
-    			public System.Collections.Generic.List<Connection.Msg_KeyValue> PurchaseArguments { get { return this.mp; } set { this.mp = value; } }
+    			public System.Collections.Generic.List<Connection.Msg_KeyValue> PurchaseArguments { get { return this.purchaseArguments; } set { this.purchaseArguments = value; } }
     
-    			private System.Collections.Generic.List<Connection.Msg_KeyValuePair> mq;
+    			private System.Collections.Generic.List<Connection.Msg_KeyValuePair> items;
     
-    			public System.Collections.Generic.List<Connection.Msg_KeyValuePair> Items { get { return this.mq; } set { this.mq = value; } }
+    			public System.Collections.Generic.List<Connection.Msg_KeyValuePair> Items { get { return this.items; } set { this.items = value; } }
     
     
     			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
@@ -953,9 +953,9 @@ namespace PlayerIOClient.Internal
     			private object cachedSizeId;
     			private int cachedSize;
     
-    			private System.Collections.Generic.List<Connection.Msg_KeyValue> mr;
+    			private System.Collections.Generic.List<Connection.Msg_KeyValue> providerArguments;
     
-    			public System.Collections.Generic.List<Connection.Msg_KeyValue> ProviderArguments { get { return this.mr; } set { this.mr = value; } }
+    			public System.Collections.Generic.List<Connection.Msg_KeyValue> ProviderArguments { get { return this.providerArguments; } set { this.providerArguments = value; } }
     
     
     			public void Serialize(Internal.MPB.MessageWriter writer, object sizeCacheId)
