@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using LanleVo.Simulation;
 using LanleVoHost;
 using UnityEngine;
 
@@ -120,6 +122,23 @@ namespace LanleVo.Tests
 			Do("key LeftShift+LeftAlt+P", "key LeftShift+LeftAlt+V");
 			Assert.Contains(Application.ExternalRequests, request => request.StartsWith("CaptureScreenshot: ScreenCapture"));
 			Assert.NotNull(GameObject.Find("VideoCapture"));
+		}
+
+		// The server does a client's action for the client's own seat only: sent in one message, the player's gold is set and
+		// the other palace's seat keeps its own.
+		[Fact]
+		public void ActionForAnotherSeatIsRefused()
+		{
+			StartWorld();
+			Player other = Globals.GameInstance.Game.GetPlayerByIndex(2);
+			int otherGold = other.CurrencySetPlayer.GetGold();
+			PlayerActionTutorialCommand own = new PlayerActionTutorialCommand(Globals.GameInstance.LocalPlayer, CommandType.SetGold);
+			own.AddParam("1234");
+			PlayerActionTutorialCommand foreign = new PlayerActionTutorialCommand(other, CommandType.SetGold);
+			foreign.AddParam("7");
+			Globals.GameInstance.SendServerRequest(new SRSPlayerAction(new List<PlayerAction> { foreign, own }));
+			Until("GoldLabel: 1,234");
+			Assert.Equal(otherGold, other.CurrencySetPlayer.GetGold());
 		}
 	}
 }

@@ -234,6 +234,14 @@ public class LanleVoGameServer : ServerMessageDaemon
         completed(false, -1);
     }
 
+    // A player's own princes, and the prince one of them is also known as (SRRAddPlayer lets it in under that one's seat).
+    public bool IsPrinceOfPlayer(string princeID, string playerId)
+    {
+        PlayerDescription playerDescription;
+        return !string.IsNullOrEmpty(princeID) && _playerDescriptions.TryGetValue(playerId, out playerDescription) &&
+            playerDescription.PrinceDescriptions.Exists(p => p.PrinceID == princeID || p.PrinceAKA == princeID);
+    }
+
     public void DisconnectPlayer(string playerId, string reason)
     {
         LanleVoPlayer player = _players.Find(p => p.PlayerID == playerId);

@@ -72,6 +72,7 @@ class SRRPlayerAction : ServerRequestReceive
                 // Validate
                 if (!game.IsEditMode)
                 {
+                    knownPlayerIndex = matchedPlayer != null && server.IsPrinceOfPlayer(matchedPlayer.PrinceID, from);
                 }
 
                 if (!knownPlayerIndex || !action.CanDoAction(game))

@@ -55,6 +55,8 @@ public interface ServerMessageDaemon
 
     void CheckForInvite(string playerID, Action<bool, int> completed);
 
+    bool IsPrinceOfPlayer(string princeID, string playerID);
+
     void DisconnectPlayer(string playerId, string reason);
 
     void ProcessGameMods();

@@ -235,6 +235,7 @@ namespace LanleVo.Simulation
         // Simple case
         do
         {
+          nextLoc = nextLoc.Clone();
           if(delta.Y < 0f)
           {
             nextLoc.Y--;
@@ -245,7 +246,6 @@ namespace LanleVo.Simulation
           }
           nextLoc.Normalize(world.XSize, world.YSize);
           retval.Add(nextLoc);
-          nextLoc = nextLoc.Clone();
         }
         while((int)nextLoc.Y != (int)end.Y);
 

@@ -199,10 +199,10 @@ public class GameUI : Window
         
 		UpdateFromNavPanelTab();
 
-        GameInstance.Game.GlobalChatMgr.UpdateLocalChatReminder(GameInstance, this);
-
 		if (GameInstance != null)
 		{
+			GameInstance.Game.GlobalChatMgr.UpdateLocalChatReminder(GameInstance, this);
+
 			if (GetUIVisibility(GameUIType.UpperLeft, string.Empty))
 			{
 				GameInstance.CameraController.AddLeftOffset(this, 150);
