@@ -234,12 +234,12 @@ public class LanleVoGameServer : ServerMessageDaemon
         completed(false, -1);
     }
 
-    // A player's own princes, and the prince one of them is also known as (SRRAddPlayer lets it in under that one's seat).
+    // An empty seat has no prince and is no player's; OwnsPrince would match its empty id to any prince without an AKA.
     public bool IsPrinceOfPlayer(string princeID, string playerId)
     {
         PlayerDescription playerDescription;
         return !string.IsNullOrEmpty(princeID) && _playerDescriptions.TryGetValue(playerId, out playerDescription) &&
-            playerDescription.PrinceDescriptions.Exists(p => p.PrinceID == princeID || p.PrinceAKA == princeID);
+            playerDescription.OwnsPrince(princeID);
     }
 
     public void DisconnectPlayer(string playerId, string reason)
